@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using UnityEngine;
+
+[AddComponentMenu("NGUI/Interaction/Button")]
+public class UIButtonPressed : UIButton 
+{
+	private float pressValue;
+	private float pressTimer = -1;
+
+	[SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
+	public float TimeMin = 0f;
+	[SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
+	public float TimeReduction = 0f;
+	[SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
+	public float TimeUntilSecondEvent = 0f;
+	
+	[SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
+	public List<EventDelegate> OnPressEvents = new List<EventDelegate>();
+	
+	protected override void OnPress(bool isPressed)
+	{
+		if (isEnabled)
+		{
+			base.OnPress(isPressed);
+			// Ignores a second press while one is already being tracked; a release or any other
+			// call stops repeating.
+			if (isPressed && pressTimer < 0f)
+			{
+				pressTimer = 0f;
+				// The first repeat waits TimeUntilSecondEvent; e.g. 0.5 with TimeReduction 2 and
+				// TimeMin 0.1 gives 0.5, 0.25, 0.125, then 0.1.
+				pressValue = TimeUntilSecondEvent;
+				UIButton.current = this;
+				EventDelegate.Execute(OnPressEvents);
+			}
+			else
+			{
+				pressTimer = -1;
+				UIButton.current = null;
+			}
+		}
+	}
+
+	private void Update()
+	{
+		if(pressTimer >= 0f)
+		{
+			pressTimer += Time.deltaTime;
+			if (pressTimer >= pressValue)
+			{
+				// A TimeReduction of 0 keeps the interval fixed and avoids dividing by zero.
+				if (Mathf.Abs(TimeReduction) > 0f)
+				{
+					if (pressValue > TimeMin)
+					{
+						pressValue /= TimeReduction;
+						if (pressValue < TimeMin)
+						{
+							pressValue = TimeMin;
+						}
+					}
+				}
+				pressTimer = 0f;
+				EventDelegate.Execute(OnPressEvents);
+				Debug.Log("execute");
+			}
+		}
+	}
+}
