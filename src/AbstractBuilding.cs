@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
+using LightForce;
 
 public class AbstractBuilding : MonoBehaviour
 {

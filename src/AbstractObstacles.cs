@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Places an obstacle on the sector grid from its ObstacleData and shows a removal countdown while

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Holds the research tree and the running research timers for academies.

@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Class for the achievement reward window.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
+using Assets;
 
 public class Barracks : MonoBehaviour
 {

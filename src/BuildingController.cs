@@ -5,6 +5,8 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
+using LightForce;
 
 /// <summary>
 /// This class contains the functionality for all buildings.

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Popup window for buying one extra fight or raising the fight limit by one; the singleton SP is

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.Diagnostics.CodeAnalysis;
+using Assets;
 
 public class BuySlotWindow : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// One package row in the unit or spell shop; a unitType above zero marks a unit row, otherwise it

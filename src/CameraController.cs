@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Assets;
 /// <summary>
 /// Camera controller.
 /// </summary>

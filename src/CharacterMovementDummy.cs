@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using LightForce;
 
 /// <summary>
 /// Wanders a character over the sector grid with a breadth-first search on four neighbours. When it

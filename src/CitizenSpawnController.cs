@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using LightForce;
 
 /// <summary>
 /// Citizen spawnning controller. Mostly responsible for

@@ -1,5 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
+using LightForce;
 
 /// <summary>
 /// Click controller.

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using System.Diagnostics.CodeAnalysis;
+using Assets;
 
 public class CollectAllRewardWindow : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
-using GameResources;
 
 /// <summary>
 /// The EnemyChoiceWindow is set for set all enemys in enemy choice.
@@ -686,7 +685,7 @@ public class EnemyChoiceWindow : MonoBehaviour
     /// <param name="id">The resource id.</param>
     /// <param name="amount">The amount.</param>
     /// <param name="icon">The icon.</param>
-    private void SetResourceReward(RessourceTyp id, int amount, string icon)
+    private void SetResourceReward(GameResources.RessourceTyp id, int amount, string icon)
     {
         GameObject resource = Instantiate(this.ResourcePrefab, new Vector3(), Quaternion.identity) as GameObject;
         resource.transform.parent = this.RewardGrid.transform;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// End-of-battle screen. A win counts damage and XP up frame by frame, drops skull badges at the

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Shows how many battles are left and the timer for the next one, and offers to buy one more

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Diagnostics.CodeAnalysis;
+using Assets;
 
 /// <summary>
 /// Popup offering to finish a construction or upgrade at once for coins. There is one shared

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Click handlers for the main HUD. Apart from CollectAllFriendRewards, the two friend-cycling

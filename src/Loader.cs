@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Assets;
 
 /// <summary>
 /// Overall customized Loader including camera inits as well as eventual required server calls

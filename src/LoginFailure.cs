@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Help to handle user access

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using Assets;
 
 public class MiniQuestWindow : MonoBehaviour {
 	//init sender

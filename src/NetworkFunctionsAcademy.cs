@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using Assets;
 
 /// <summary>
 /// provides the server->client communications needed for Academy-module

@@ -1,3 +1,4 @@
+using Assets;
 public class NetworkFunctionsFriends : UnityEngine.MonoBehaviour {
     [System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
     public static NetworkFunctionsFriends SP;

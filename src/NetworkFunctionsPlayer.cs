@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using UnityEngine.SceneManagement;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// The Networkfunction regarding the Player data

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Assets;
+using LightForce;
 
 /// <summary>
 /// Sends production requests to the server and applies each reply to local production data, timers,

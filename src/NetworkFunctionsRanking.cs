@@ -1,7 +1,6 @@
-using Assets.Scripts.Network.NetworkCommands;
-using JsonFx.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Assets;
 
 /// <summary>
 /// Singleton that builds the achievement and ranking requests and turns their JSON replies into the

@@ -1,6 +1,6 @@
 using UnityEngine;
-using Assets.Scripts.Network.NetworkCommands;
-using JsonFx.Json;
+using Assets;
+using LightForce;
 
 /// <summary>
 /// Singleton that collects building storage and buys boosters. It also merges the building data

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Assets;
 
 /// <summary>
 /// 	Handels all functions refering to shops.

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// ObstacleRemove class.

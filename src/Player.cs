@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Class for the general player functionality and data, e.g. the level, name and id.

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets;
+using LightForce;
 
 /// <summary>
 /// Class for wares.

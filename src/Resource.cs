@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets;
+using LightForce;
 
 /// <summary>
 /// Class for handling the resources on the sector (storage of production out on the planes).

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Assets;
 
 /// <summary>
 /// Restarter to manage styles and the objects which are destroyed

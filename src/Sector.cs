@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using LightForce;
 
 /// <summary>
 /// Scene-wide singleton for the current sector: its grid occupancy, its pathfinding map and the

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Settings window singleton with four tabs: 1 settings, 2 account, 3 account change, 4 help.

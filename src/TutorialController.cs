@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
 using UnityEngine;
+using LightForce;
 
 /// <summary>
 /// Singleton driving the tutorial state machine. Positive steps are saved through the network and

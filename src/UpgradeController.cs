@@ -1,4 +1,5 @@
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Singleton that walks a building upgrade through a fixed chain of checks: production, then

@@ -2,7 +2,6 @@ namespace Assets
 {
   using System.Collections.Generic;
   using System.Diagnostics.CodeAnalysis;
-  using Assets.Quests;
   using UnityEngine;
 
   /// <summary>

@@ -2,6 +2,7 @@
 
 namespace LightForce
 {
+  using Assets;
   using System.Collections.Generic;
   using System.Diagnostics.CodeAnalysis;
   using UnityEngine;
