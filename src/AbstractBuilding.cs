@@ -527,7 +527,7 @@ public class AbstractBuilding : MonoBehaviour
 
         // The upgrade pin is only shown in global place mode for idle buildings whose upgrade
         // level does not exceed the player's level.
-        if (BuildingController.SP.GetPlaceMode() == PlaceMode.globalPlace && this.Data.State == Building.BuildingStates.Idle)
+        if (BuildingController.SP.GetPlaceMode() == PlaceMode.globalPlace && this.Data.State == Building.BuildingStates.Normal)
         {
             if (this.Data.UpgradeLevel > 0)
             {
@@ -596,7 +596,7 @@ public class AbstractBuilding : MonoBehaviour
         else
         {
             // Own base.
-            if (BuildingController.SP.GetPlaceMode() == PlaceMode.none && Building.SP.SectorBuildings[this.Data.ID].State == Building.BuildingStates.Idle)
+            if (BuildingController.SP.GetPlaceMode() == PlaceMode.none && Building.SP.SectorBuildings[this.Data.ID].State == Building.BuildingStates.Normal)
             {
                 // Only these producing types receive a sleeping marker, placed at half of Size.x
                 // on both axes and at PinHeight.
@@ -618,9 +618,9 @@ public class AbstractBuilding : MonoBehaviour
             this.Model.GetComponent<BoxCollider>().enabled = true;
         }
 
-        if (this.Data.State == Building.BuildingStates.Idle)
+        if (this.Data.State == Building.BuildingStates.Normal)
         {
-            if (this.Data.Type == Building.BuildingTypes.construction || this.Data.Type == Building.BuildingTypes.storage || this.Data.Type == Building.BuildingTypes.headquarters)
+            if (this.Data.Type == Building.BuildingTypes.construction || this.Data.Type == Building.BuildingTypes.storage || this.Data.Type == Building.BuildingTypes.main)
             {
                 this.ActivateModelAnimation();
             }
@@ -937,7 +937,7 @@ public class AbstractBuilding : MonoBehaviour
             Building.SP.SectorBuildings.Remove(this.Data.ID);
             Building.SP.VictorySectorBuildings.Remove(this.Data.ID);
 
-            if (this.Data.Type == Building.BuildingTypes.headquarters)
+            if (this.Data.Type == Building.BuildingTypes.main)
             {
                 FightHUD.SP.SetSkulls(true);
             }
@@ -1108,7 +1108,7 @@ public class AbstractBuilding : MonoBehaviour
     {
         if (BuildingController.SP.GetPlaceMode() == PlaceMode.none && Building.SP.SectorBuildings.ContainsKey(this.Data.ID))
         {
-            if (Building.SP.SectorBuildings[this.Data.ID].State == Building.BuildingStates.Idle)
+            if (Building.SP.SectorBuildings[this.Data.ID].State == Building.BuildingStates.Normal)
             {
                 if (this.Data.Type == Building.BuildingTypes.production || this.Data.Type == Building.BuildingTypes.resource)
                 {
@@ -1148,7 +1148,7 @@ public class AbstractBuilding : MonoBehaviour
                         this.sleepingModell.SetActive(true);
                     }
                 }
-                else if (this.Data.Type == Building.BuildingTypes.construction || this.Data.Type == Building.BuildingTypes.storage || this.Data.Type == Building.BuildingTypes.headquarters || this.Data.Type == Building.BuildingTypes.house || this.Data.Type == Building.BuildingTypes.wall || this.Data.Type == Building.BuildingTypes.defense)
+                else if (this.Data.Type == Building.BuildingTypes.construction || this.Data.Type == Building.BuildingTypes.storage || this.Data.Type == Building.BuildingTypes.main || this.Data.Type == Building.BuildingTypes.house || this.Data.Type == Building.BuildingTypes.wall || this.Data.Type == Building.BuildingTypes.defense)
                 {
                     if (this.sleepingModell != null)
                     {
@@ -1293,7 +1293,7 @@ public class AbstractBuilding : MonoBehaviour
             this.lastValidPosition = this.Data.Position;
             // The 1.01 scale makes the selected model stand out slightly.
             this.transform.localScale = new Vector3(1.01f, 1.01f, 1.01f);
-            if (this.Data.State == Building.BuildingStates.Idle)
+            if (this.Data.State == Building.BuildingStates.Normal)
             {
                 this.DeactivateModelAnimation();
             }
@@ -1305,9 +1305,9 @@ public class AbstractBuilding : MonoBehaviour
             this.transform.localScale = new Vector3(1f, 1f, 1f);
             // Defense buildings are left alone here, because their fight animation is driven by
             // Update.
-            if (this.Data.State == Building.BuildingStates.Idle && this.Data.Type != Building.BuildingTypes.defense)
+            if (this.Data.State == Building.BuildingStates.Normal && this.Data.Type != Building.BuildingTypes.defense)
             {
-                if (this.Data.Type == Building.BuildingTypes.construction || this.Data.Type == Building.BuildingTypes.storage || this.Data.Type == Building.BuildingTypes.headquarters || this.Data.Type == Building.BuildingTypes.wall)
+                if (this.Data.Type == Building.BuildingTypes.construction || this.Data.Type == Building.BuildingTypes.storage || this.Data.Type == Building.BuildingTypes.main || this.Data.Type == Building.BuildingTypes.wall)
                 {
                     this.ActivateModelAnimation();
                 }

@@ -52,7 +52,7 @@ public class AbstractObstacles : MonoBehaviour
 
     public void UpdateState()
     {
-        if (Data.State == Obstacle.ObstacleStates.inPlace)
+        if (Data.State == Obstacle.ObstacleStates.normal)
         {
             SetInfoDisplayTimeRemaining(false);
         }

@@ -516,7 +516,7 @@ public class AcademyWindow : MonoBehaviour
 				switch (this.tabId)
 				{
 					case 0:
-						if (item.Value.Type == Academy.UpgradeTypes.army)
+						if (item.Value.Type == Academy.UpgradeTypes.unit)
 						{
 							if (item.Value.Model == 1 || item.Value.Model == 2 || item.Value.Model == 3 || item.Value.Model == 4)
 							{
@@ -532,7 +532,7 @@ public class AcademyWindow : MonoBehaviour
 						}
 						break;
 					case 1:
-						if (item.Value.Type == Academy.UpgradeTypes.army)
+						if (item.Value.Type == Academy.UpgradeTypes.unit)
 						{
 							if (item.Value.Model == 5 || item.Value.Model == 6 || item.Value.Model == 7 || item.Value.Model == 8)
 							{
@@ -548,7 +548,7 @@ public class AcademyWindow : MonoBehaviour
 						}
 						break;
 					case 2:
-						if (item.Value.Type == Academy.UpgradeTypes.army)
+						if (item.Value.Type == Academy.UpgradeTypes.unit)
 						{
 							if (item.Value.Model == 13 || item.Value.Model == 14 || item.Value.Model == 15 || item.Value.Model == 16)
 							{
@@ -564,7 +564,7 @@ public class AcademyWindow : MonoBehaviour
 						}
 						break;
 					case 3:
-						if (item.Value.Type == Academy.UpgradeTypes.army)
+						if (item.Value.Type == Academy.UpgradeTypes.unit)
 						{
 							if (item.Value.Model == 9 || item.Value.Model == 10 || item.Value.Model == 11 || item.Value.Model == 12)
 							{

@@ -76,11 +76,11 @@ public class AchievementReward : MonoBehaviour
 			{
 				this.AchievementRewardAmount.text = Achievements.SP.CurrentReachedAchievement[0].Reward[i].Amount.ToString();
 				// Reward types other than star money and resource leave the icon sprite as it was.
-				if (Achievements.SP.CurrentReachedAchievement[0].Reward[i].Type == (int)Quest.QuestRewardType.Starmoney)
+				if (Achievements.SP.CurrentReachedAchievement[0].Reward[i].Type == (int)StoryQuests.QuestRewardType.premium)
 				{
 					this.AchievementRewardIcon.spriteName = "icon_star";
 				}
-				else if (Achievements.SP.CurrentReachedAchievement[0].Reward[i].Type == (int)Quest.QuestRewardType.Resource)
+				else if (Achievements.SP.CurrentReachedAchievement[0].Reward[i].Type == (int)StoryQuests.QuestRewardType.resource)
 				{
 					this.AchievementRewardIcon.spriteName = "Icon_coin";
 				}

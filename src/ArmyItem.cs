@@ -110,7 +110,7 @@ public class ArmyItem : MonoBehaviour
 				{
 					buildingExists = true;
 					// Spell buildings are opened without a level check.
-					if (buildingType == (int)Building.BuildingTypes.spells)
+					if (buildingType == (int)Building.BuildingTypes.laboratory)
 					{
 						BuildingOverviewWindow.SP.SetUnitID(this.id);
 						BuildingOverviewWindow.SP.Init(item.Value.Building);

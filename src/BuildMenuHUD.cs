@@ -190,7 +190,7 @@ public class BuildMenuHUD : MonoBehaviour
             var lvl = this.buildingObject.GetComponent<AbstractBuilding>().Data.UpgradeLevel;
             Player.PlayerData data = Player.SP.CurrentPlayerData;
             if (lvl <= data.PlayerLevel.Level
-                && this.buildingObject.GetComponent<AbstractBuilding>().Data.State == AbstractBuilding.PossessionState.possessed)
+                && this.buildingObject.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Normal)
             {
                 // The interaction is cancelled and the menu closed before the request goes out.
                 // ClosePlaceMode keeps walls, so the row gathered earlier is still there for the
@@ -342,14 +342,14 @@ public class BuildMenuHUD : MonoBehaviour
         }
 
         // The upgrade button is shown as available only when the upgrade level is not negative,
-        // does not exceed the player's level, and the building is possessed. This is the same test
+        // does not exceed the player's level, and the building is Normal. This is the same test
         // OnClickOpenUpgradeMenu applies before it acts.
         if (this.buildingObject.GetComponent<AbstractBuilding>().Data.UpgradeLevel > -1)
         {
             var lvl = this.buildingObject.GetComponent<AbstractBuilding>().Data.UpgradeLevel;
             Player.PlayerData data = Player.SP.CurrentPlayerData;
             if (lvl <= data.PlayerLevel.Level
-                && this.buildingObject.GetComponent<AbstractBuilding>().Data.State == AbstractBuilding.PossessionState.possessed)
+                && this.buildingObject.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Normal)
             {
                 this.UpgradeButton.spriteName = "b_small_n";
             }

@@ -939,7 +939,7 @@ public class BuildingController : MonoBehaviour
                 {
                     BuildingOverviewWindow.SP.Storage = newModel;
                 }
-                else if (Building.SP.SectorBuildings[buildingID].Type == Building.BuildingTypes.headquarter)
+                else if (Building.SP.SectorBuildings[buildingID].Type == Building.BuildingTypes.main)
                 {
                     BuildingOverviewWindow.SP.Headquarter = newModel;
                 }
@@ -1649,7 +1649,7 @@ public class BuildingController : MonoBehaviour
             building.Value.Building.GetComponent<AbstractBuilding>().ChangeUnderground(false);
             // The given building keeps the standard material. All others switch to the placing
             // material.
-            building.Value.Building.GetComponent<AbstractBuilding>().ChangeMaterial(building.Value.ID.Equals(buildingid) ? AbstractBuilding.MaterialType.Standard : AbstractBuilding.MaterialType.Placing);
+            building.Value.Building.GetComponent<AbstractBuilding>().ChangeMaterial(building.Value.ID.Equals(buildingid) ? AbstractBuilding.MaterialType.Standard : AbstractBuilding.MaterialType.BuildMode);
         }
     }
 
@@ -1679,7 +1679,7 @@ public class BuildingController : MonoBehaviour
             {
                 // An upgrade pin shows only for ready buildings whose UpgradeLevel is between 1
                 // and the player level.
-                if (building.Value.State == Building.BuildingStates.Ready && building.Value.UpgradeLevel > 0 && building.Value.UpgradeLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
+                if (building.Value.State == Building.BuildingStates.Normal && building.Value.UpgradeLevel > 0 && building.Value.UpgradeLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
                 {
                     building.Value.Building.GetComponent<AbstractBuilding>().SetUpgradePinState();
                 }
@@ -2066,7 +2066,7 @@ public class BuildingController : MonoBehaviour
         int endTime = 0;
         foreach (KeyValuePair<string, Building.BuildingData> building in Building.SP.SectorBuildings)
         {
-            if (building.Value.State != Building.BuildingStates.Ready)
+            if (building.Value.State != Building.BuildingStates.Normal)
             {
                 // An endTime of 0 doubles as "none found yet", so the first unfinished building
                 // always seeds the minimum.

@@ -167,7 +167,7 @@ public class BuildingOverviewWindow : MonoBehaviour
 				{
 					foreach (KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
 					{
-						if (item.Value.Type == buildingScript.Data.Type && item.Value.State == Building.BuildingStates.Finished)
+						if (item.Value.Type == buildingScript.Data.Type && item.Value.State == Building.BuildingStates.Normal)
 						{
 							buildingKeys.Add(item.Key);
 						}
@@ -243,7 +243,7 @@ public class BuildingOverviewWindow : MonoBehaviour
 				{
 					TabActionIcon.spriteName = "Research";
 				}
-				else if (buildingScript.Data.Type == Building.BuildingTypes.headquarter)
+				else if (buildingScript.Data.Type == Building.BuildingTypes.main)
 				{
 					TabActionIcon.spriteName = "icn_soldat";
 					RemoveBuildingTab.SetActive(false);
@@ -334,7 +334,7 @@ public class BuildingOverviewWindow : MonoBehaviour
 			AcademyContent.gameObject.SetActive(true);
 			AcademyContent.GetComponent<AcademyWindow>().Init(buildingScript.Data.ID);
 		}
-		else if (buildingScript.Data.Type == Building.BuildingTypes.headquarter) 
+		else if (buildingScript.Data.Type == Building.BuildingTypes.main) 
 		{
 			HeadquarterContent.gameObject.SetActive(true);
 			HeadquarterContent.GetComponent<HeadquarterWindow>().Init();
@@ -497,9 +497,9 @@ public class BuildingOverviewWindow : MonoBehaviour
 		Player.PlayerData data = Player.SP.CurrentPlayerData;
 		if (!data.Tutorial.IsTutorial)
 		{
-			if (BuildingController.SP.GetPlaceMode() == BuildingController.PlaceModes.inactive)
+			if (BuildingController.SP.GetPlaceMode() == PlaceMode.none)
 			{
-				if (Storage.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Finished)
+				if (Storage.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Normal)
 				{
 					MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
 					Init(Storage);
@@ -522,11 +522,11 @@ public class BuildingOverviewWindow : MonoBehaviour
 		Player.PlayerData data = Player.SP.CurrentPlayerData;
 		if (!data.Tutorial.IsTutorial)
 		{
-			if (BuildingController.SP.GetPlaceMode() == BuildingController.PlaceModes.inactive)
+			if (BuildingController.SP.GetPlaceMode() == PlaceMode.none)
 			{
 				if (MenuController.SP.GetState() != MenuController.MenuStates.buildingOverview)
 				{
-					if (Storage.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Finished)
+					if (Storage.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Normal)
 					{
 						MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
 						Init(Storage);
@@ -547,11 +547,11 @@ public class BuildingOverviewWindow : MonoBehaviour
 		Player.PlayerData data = Player.SP.CurrentPlayerData;
 		if (!data.Tutorial.IsTutorial)
 		{
-			if (BuildingController.SP.GetPlaceMode() == BuildingController.PlaceModes.inactive)
+			if (BuildingController.SP.GetPlaceMode() == PlaceMode.none)
 			{
 				if (MenuController.SP.GetState() != MenuController.MenuStates.buildingOverview)
 				{
-					if (Headquarter.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Finished)
+					if (Headquarter.GetComponent<AbstractBuilding>().Data.State == Building.BuildingStates.Normal)
 					{
 						MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
 						Init(Headquarter);

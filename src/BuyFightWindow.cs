@@ -118,7 +118,7 @@ public class BuyFightWindow : MonoBehaviour
             // The OK button calls OpenPayment on this object by method name, so renaming it breaks
             // the button silently.
             PopupManager.NewPopup(infoTxt, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-            SoundController.SP.PlaySound(SoundController.GameSounds.Error);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
         else
         {
@@ -141,7 +141,7 @@ public class BuyFightWindow : MonoBehaviour
             string infoTxt = Translation.SP.GetTranslation("ERROR_CODE_87");
             infoTxt = infoTxt.Replace("##Currency##", Player.SP.CurrentPlayerData.FightsInfo.PriceMaximum.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
             PopupManager.NewPopup(infoTxt, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-            SoundController.SP.PlaySound(SoundController.GameSounds.Error);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
         else
         {

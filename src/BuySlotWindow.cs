@@ -47,7 +47,7 @@ public class BuySlotWindow : MonoBehaviour
 	            text = text.Replace("##Currency##", Player.SP.CurrentPlayerData.PlayerInteraction.CostsForNextFriendSlot.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 	            // The button calls OpenPayment by name, so keep that method name.
 	            PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-				SoundController.SP.PlaySound(SoundController.GameSoundTyp.click);
+				SoundController.SP.PlaySound(SoundController.Clips.UIButton);
 			}
 			else
 			{

@@ -104,7 +104,7 @@ public class BuyUnitPackage : MonoBehaviour
                 infoTxt = infoTxt.Replace("##Currency##", FightingUnits.SP.UnitsConfig[this.unitType].UnitPackages[this.packageId].Price.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
                 // OK calls OpenPayment on this row by method name.
                 PopupManager.NewPopup(infoTxt, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(SoundController.GameSounds.Error);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
         else
@@ -119,7 +119,7 @@ public class BuyUnitPackage : MonoBehaviour
                 string infoTxt = Translation.SP.GetTranslation("ERROR_CODE_87");
                 infoTxt = infoTxt.Replace("##Currency##", FightingSpells.SP.SpellsConfig[this.spellType].SpellPackages[this.packageId].Price.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(infoTxt, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(SoundController.GameSounds.Error);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
     }

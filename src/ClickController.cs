@@ -87,7 +87,7 @@ public class ClickController : MonoBehaviour
                             // 23. Any other click is swallowed.
                             if (playerData.Tutorial.IsTutorial &&
                                 !(playerData.Tutorial.IsTutorial && playerData.Tutorial.TutorialStep == 9 && Building.SP.SectorBuildings[ident].Type == Building.BuildingTypes.barracks && building.Data.State == Building.BuildingStates.Building ||
-                                playerData.Tutorial.IsTutorial && playerData.Tutorial.TutorialStep == 13 && Building.SP.SectorBuildings[ident].Type == Building.BuildingTypes.barracks && building.Data.State == Building.BuildingStates.Ready ||
+                                playerData.Tutorial.IsTutorial && playerData.Tutorial.TutorialStep == 13 && Building.SP.SectorBuildings[ident].Type == Building.BuildingTypes.barracks && building.Data.State == Building.BuildingStates.Normal ||
                                 playerData.Tutorial.IsTutorial && playerData.Tutorial.TutorialStep == 23 && Building.SP.SectorBuildings[ident].Type == Building.BuildingTypes.storage))
                             {
                                 // in the tutorial only the expected building reacts
@@ -118,7 +118,7 @@ public class ClickController : MonoBehaviour
                                 SoundController.SP.PlaySound(SoundController.Clips.UIButton);
 
                                 // show building overview or finish window
-                                if (building.Data.State == Building.BuildingStates.Ready)
+                                if (building.Data.State == Building.BuildingStates.Normal)
                                 {
                                     MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                                     BuildingOverviewWindow.SP.Init(building.transform);
@@ -148,7 +148,7 @@ public class ClickController : MonoBehaviour
                     if (this.IsRayCastHitValid(hit) && BuildingController.SP.GetPlaceMode() == PlaceMode.none && !Fight.SP.FightInformation.Active && Player.SP.CurrentPlayerData.Tutorial.IsTutorial == false)
                     {
                         AbstractObstacles obstacle = hit.collider.GetComponent<AbstractObstacles>() ?? hit.collider.transform.parent.GetComponent<AbstractObstacles>();
-                        if (obstacle.Data.State == Obstacle.ObstacleStates.Ready)
+                        if (obstacle.Data.State == Obstacle.ObstacleStates.normal)
                         {
                             SoundController.SP.PlaySound(SoundController.Clips.UIButton);
 

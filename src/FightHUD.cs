@@ -207,9 +207,9 @@ public class FightHUD : MonoBehaviour
         // finish requests.
         if (NetworkController.SP.RequestInProgress == false)
         {
-            // Fight must still be active, in the fight menu, with no popup open; Active is cleared
+            // Fight must still be active, in the inGame menu, with no popup open; Active is cleared
             // before the request so a second call does nothing.
-            if (Fight.SP.FightInformation.Active && MenuController.SP.GetState() == MenuController.MenuState.Fight && PopupManager.Instance.ActivePopups.Count == 0)
+            if (Fight.SP.FightInformation.Active && MenuController.SP.GetState() == MenuController.MenuStates.inGame && PopupManager.Instance.ActivePopups.Count == 0)
             {
                 // FightInformation is copied, changed and written back as a whole, which suggests
                 // a value type; setting Active on the property result directly would not stick.
@@ -262,7 +262,7 @@ public class FightHUD : MonoBehaviour
     {
         // Switching to units is allowed only outside the tutorial, with no popup, and only when no
         // unit buttons are shown yet, so a repeat click does not rebuild them.
-        if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial && MenuController.SP.GetState() == MenuController.MenuState.Fight && PopupManager.Instance.ActivePopups.Count == 0 && UnitHUD.SP.UnitItems.Count == 0)
+        if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial && MenuController.SP.GetState() == MenuController.MenuStates.inGame && PopupManager.Instance.ActivePopups.Count == 0 && UnitHUD.SP.UnitItems.Count == 0)
         {
             UnitButtonBG.spriteName = "b_normal_gold";
 
@@ -290,7 +290,7 @@ public class FightHUD : MonoBehaviour
     public void OnClickSetSpells()
     {
         // Also requires at least one spell, so the inner count check always holds.
-        if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial && MenuController.SP.GetState() == MenuController.MenuState.Fight && PopupManager.Instance.ActivePopups.Count == 0 && SpellHUD.SP.SpellItems.Count == 0 
+        if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial && MenuController.SP.GetState() == MenuController.MenuStates.inGame && PopupManager.Instance.ActivePopups.Count == 0 && SpellHUD.SP.SpellItems.Count == 0 
             && FightingSpells.SP.FightingSpellsInformation.Count > 0)
         {
             UnitButtonBG.spriteName = "b_small_n";
@@ -314,7 +314,7 @@ public class FightHUD : MonoBehaviour
     {
         // Blocked during the warm-up countdown. Friend fights stop at once, active fights ask for
         // confirmation before FinishFight, and otherwise the player returns to the home sector.
-        if (!Fight.SP.FightInformation.IsContdown && MenuController.SP.GetState() == MenuController.MenuState.Fight && PopupManager.Instance.ActivePopups.Count == 0)
+        if (!Fight.SP.FightInformation.IsContdown && MenuController.SP.GetState() == MenuController.MenuStates.inGame && PopupManager.Instance.ActivePopups.Count == 0)
         {
             if (Fight.SP.FightInformation.IsFriendFight)
             {
@@ -347,7 +347,7 @@ public class FightHUD : MonoBehaviour
         // Starting early needs the countdown still running and no request in flight.
         if (NetworkController.SP.RequestInProgress == false)
         {
-            if (Fight.SP.FightInformation.IsContdown && MenuController.SP.GetState() == MenuController.MenuState.Fight)
+            if (Fight.SP.FightInformation.IsContdown && MenuController.SP.GetState() == MenuController.MenuStates.inGame)
             {
                 NetworkFunctionsFightingUnits.SP.StartPVPRequest();
             }

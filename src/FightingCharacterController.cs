@@ -104,6 +104,13 @@ public class FightingCharacterController : MonoBehaviour
 
     public void OnClick(Vector3 pos)
     {
+        // While a spell is chosen, a tap in the fight casts it instead of placing a unit.
+        if(FightingSpellController.SP.Type > 0)
+        {
+            FightingSpellController.SP.OnClick(pos);
+            return;
+        }
+
         try
         {
             if(!this.setUnit && this.Type > 0)
@@ -128,7 +135,7 @@ public class FightingCharacterController : MonoBehaviour
                         {
                             if(!Fight.SP.FightInformation.Finished)
                             {
-                                if(!Fight.SP.FightInformation.IsContdown && Fight.SP.SetUnits && MenuController.SP.GetState() == MenuController.State.normal)
+                                if(!Fight.SP.FightInformation.IsContdown && Fight.SP.SetUnits && MenuController.SP.GetState() == MenuController.MenuStates.inGame)
                                 {
                                     // Units are placed only when NGUI reports the root as the
                                     // hovered object, so clicks on HUD widgets do not drop units.

@@ -60,7 +60,7 @@ public class FinishBuildingWindow : MonoBehaviour
 			tmp = tmp.Replace("##Currency##", skipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 			// The OK button calls OpenPayment by its name as a string.
 			PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-			SoundController.SP.PlaySound(SoundController.SoundsInGame.pay_error);
+			SoundController.SP.PlaySound(SoundController.Clips.Error);
 		}
 	}
 	

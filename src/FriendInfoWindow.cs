@@ -172,7 +172,7 @@ public class FriendInfoWindow : MonoBehaviour
 	public void OnClickOpenNewMessages()
 	{
 		MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
-		MessageWindow.SP.SetCategory((int)MessageWindow.MessageCategories.newMessage);
+		MessageWindow.SP.SetCategory(3);
 		MessageWindow.SP.Init();
 		MessageWindow.SP.SetReceiverName(Friends.SP.PlayerFriends[friendId].Name);
 	}

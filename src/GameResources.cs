@@ -25,7 +25,17 @@ public class GameResources : MonoBehaviour
         fuel,
         energyDrink,
         ammo,
-        gas
+        gas,
+
+        /// <summary>
+        /// Keys that are not resources lie outside the server ids 0..11 and have no counter in
+        /// Resources. Coins are -1, the key ResourceCheck uses.
+        /// </summary>
+        coins = -1,
+        settler = -2,
+        time = -3,
+        none = -4,
+        buildingPermissions = -5
     }
 
     /// <summary>

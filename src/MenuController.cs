@@ -106,6 +106,16 @@ public class MenuController : MonoBehaviour
         additionalTutorial = 55
     }
 
+    /// <summary>
+    /// Quest types as the server numbers them ("questType").
+    /// </summary>
+    public enum QuestCategories
+    {
+        Mini = 0,
+        Story = 1,
+        Time = 2
+    }
+
     [SuppressMessageAttribute("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
     public List<MenuController.MenuStates> GameStartPopUps { get; set; }
 

@@ -334,9 +334,9 @@ public class NetworkFunctionsBuildings : MonoBehaviour
                 newBuilding.IsProducing = table.GetObject("data").GetBool("producing").Value;
                 newBuilding.ShowNotification = table.GetObject("data").GetObject("storage").GetBool("notification").Value;
 
-                // The collect notification only shows while the building is Idle, whatever the
+                // The collect notification only shows while the building is Normal, whatever the
                 // server sends.
-                if (newBuilding.State != Building.BuildingStates.Idle)
+                if (newBuilding.State != Building.BuildingStates.Normal)
                 {
                     newBuilding.ShowNotification = false;
                 }
@@ -649,7 +649,7 @@ public class NetworkFunctionsBuildings : MonoBehaviour
             Building.SP.SectorBuildings.Remove(table.GetObject("buildingData").GetString("id"));
         }
 
-        SoundController.SP.PlaySound(SoundController.Sounds.FinishedConstruction);
+        SoundController.SP.PlaySound(SoundController.Clips.FinishedConstruction);
 
         // update building data     
         this.UpdateBuildingData(table.GetObject("buildingData"));
@@ -749,7 +749,7 @@ public class NetworkFunctionsBuildings : MonoBehaviour
         }
         else
         {
-            SoundController.SP.PlaySound(SoundController.Sounds.FinishedConstruction);
+            SoundController.SP.PlaySound(SoundController.Clips.FinishedConstruction);
         }
 
         // Both flags are reset after every info reply, whichever request set them.

@@ -355,7 +355,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
         MessageWindow.SP.SetCategory(MessageWindow.SP.GetTabId());
 
         // only open when not open
-        if (MenuController.SP.GetState() == MenuController.MenuStates.none)
+        if (MenuController.SP.GetState() == MenuController.MenuStates.inGame)
         {
             // The contact list is fetched only when the window opens, not on every message reply.
             this.GetContactList();

@@ -88,7 +88,7 @@ public class NetworkFunctionsNews : MonoBehaviour
         }
         else
         {
-            this.closeState = (int)MenuController.MenuStates.none;
+            this.closeState = (int)MenuController.MenuStates.inGame;
         }
 
 		NetworkController.SP.AddRequest(parameter, this.DeleteNewsCallback);
@@ -215,7 +215,7 @@ public class NetworkFunctionsNews : MonoBehaviour
                 if (BuildingController.SP == null || BuildingController.SP.GetPlaceMode() == PlaceMode.none)
                 {
                     Player.PlayerData playerData = Player.SP.CurrentPlayerData;
-                    if (playerData.PlayerInteraction.IsVisitFriend == false && MenuController.SP.GetState() == MenuController.MenuStates.none)
+                    if (playerData.PlayerInteraction.IsVisitFriend == false && MenuController.SP.GetState() == MenuController.MenuStates.inGame)
                     {
                         StartCoroutine(this.LoadTextures());
                     }

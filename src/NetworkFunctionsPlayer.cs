@@ -1615,7 +1615,7 @@ public class NetworkFunctionsPlayer : MonoBehaviour
         if (!this.NewGameNews && Sector.SP.CurrentSector.IsOwner && !Fight.SP.FightInformation.Active && (BuildingController.SP == null || BuildingController.SP.GetPlaceMode() == PlaceMode.none) && !Player.SP.CurrentPlayerData.PlayerInteraction.IsVisitFriend)
         {
             // Popups are queued only when no menu is open, so they never cover another window.
-            if (MenuController.SP.GetState() == MenuController.MenuStates.none)
+            if (MenuController.SP.GetState() == MenuController.MenuStates.inGame)
             {
                 if (Fight.SP.FightRewards.Count > 0)
                 {

@@ -151,7 +151,7 @@ public class NetworkFunctionsShop : MonoBehaviour
 			tempShopBuilding.Width = jsonItem.GetObject("dimensions").GetInt("width").Value;
 			tempShopBuilding.Height = jsonItem.GetObject("dimensions").GetInt("height").Value;
 			tempShopBuilding.Health = jsonItem.GetInt("health").Value;
-			if (tempShopBuilding.Type == (int)Building.BuildingType.defense)
+			if (tempShopBuilding.Type == (int)Building.BuildingTypes.defense)
 			{
 				tempShopBuilding.Defense = new Building.DefenseData();
 				tempShopBuilding.Defense.AttackRange = jsonItem.GetObject("data").GetInt("range").Value;
@@ -164,7 +164,7 @@ public class NetworkFunctionsShop : MonoBehaviour
 				tempShopBuilding.AttackTypeAir = jsonItem.GetObject("data").GetBool("air").Value;
 				tempShopBuilding.AttackTypeGround = jsonItem.GetObject("data").GetBool("ground").Value;
 			}
-			else if (tempShopBuilding.Type == (int)Building.BuildingType.factory)
+			else if (tempShopBuilding.Type == (int)Building.BuildingTypes.production)
 			{
 				// Factory input is rebuilt per entry, so each factory gets its own list.
 				tempShopBuilding.Input = new List<ResourceCheck.ResourceCostsData>();
@@ -360,7 +360,7 @@ public class NetworkFunctionsShop : MonoBehaviour
 		BuildingController.SP.InstantiateBuilding(jsonObject.GetObject("buildingData").GetString("id"));
 
 		// Only walls return "wallPrice"; reading it for another type would fail.
-		if (jsonObject.GetObject("buildingData").GetInt("type").Value == (int)Building.BuildingType.wall)
+		if (jsonObject.GetObject("buildingData").GetInt("type").Value == (int)Building.BuildingTypes.wall)
 		{
 			Shop.SP.NextWallPrice = jsonObject.GetObject("wallPrice").GetInt("coins").Value;
 
@@ -372,7 +372,7 @@ public class NetworkFunctionsShop : MonoBehaviour
 
 			QuestController.SP.CheckQuestStates(1, StoryQuests.QuestTaskType.buyBuilding, args);
 		}
-		SoundController.SP.PlaySound(SoundController.Sounds.BuildingConstructedByUser);
+		SoundController.SP.PlaySound(SoundController.Clips.BuildingConstructedByUser);
 		
 		if (Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
 		{

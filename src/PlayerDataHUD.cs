@@ -666,7 +666,7 @@ public class PlayerDataHUD : MonoBehaviour
             // Outside the tutorial, the bottom menus are shown again only in the default menu
             // state with the friend list closed. Otherwise they keep whatever state they already
             // have.
-            if (MenuController.SP.GetState() == MenuController.MenuState.DEFAULT && !NetworkFunctionsFriends.SP.OpenFriendList)
+            if (MenuController.SP.GetState() == MenuController.MenuStates.inGame && !NetworkFunctionsFriends.SP.OpenFriendList)
             {
                 this.MenuBottomLeft.SetActive(true);
                 this.MenuBottomRight.SetActive(true);

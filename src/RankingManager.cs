@@ -107,7 +107,7 @@ public class RankingManager : MonoBehaviour
 			if (this.rankingEntry.SendMessage)
 			{
 				MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
-				MessageWindow.SP.SetCategory((int)MessageWindow.MessageCategoryTypes.NewMessage);
+				MessageWindow.SP.SetCategory(3);
 				MessageWindow.SP.Init();
 				// The receiver name is set after Init so Init cannot clear it.
 				MessageWindow.SP.SetReceiverName(this.PlayerName.text);

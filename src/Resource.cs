@@ -148,7 +148,7 @@ public class Resource : MonoBehaviour
                                     Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].Storage = editData;
 
                                     // Check if NotificationPin flag has to be set (42% of max amount storage):
-                                    if ((Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].State == AbstractBuilding.BuildingState.normal) && (insert.CurrentAmountStorage >= insert.MaxAmountStorage * 42 / 100) && (!Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].ShowNotification))
+                                    if ((Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].State == Building.BuildingStates.Normal) && (insert.CurrentAmountStorage >= insert.MaxAmountStorage * 42 / 100) && (!Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].ShowNotification))
                                     {
                                         Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].ShowNotification = true;
 

@@ -64,7 +64,7 @@ public class ResourceChildren : MonoBehaviour
         }
         else
         {
-            if (id == GameResources.RessourceTyp.COINS)
+            if (id == GameResources.RessourceTyp.coins)
             {
                 if (amount > Player.SP.CurrentPlayerData.Coins)
                 {
@@ -77,7 +77,7 @@ public class ResourceChildren : MonoBehaviour
 
                 this.ResourceAmount.text = amount.ToString("n0", Player.SP.Culture_Info);
             }
-            else if (id == GameResources.RessourceTyp.SETTLER)
+            else if (id == GameResources.RessourceTyp.settler)
             {
                 // Free settlers are SettlerAmount minus RealSettler. For example, 10 - 4 leaves 6,
                 // so a cost of 8 shows red as "6/8".

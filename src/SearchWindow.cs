@@ -33,18 +33,28 @@ public class SearchWindow : MonoBehaviour
     private int searchState = 0;
 
     /// <summary>
+    /// The search states that callers pass to SetSearchParameters.
+    /// </summary>
+    public enum SearchStates
+    {
+        buddyInvite = 1,
+        search = 2,
+        serachRanking = 3
+    }
+
+    /// <summary>
     /// Sets the search parameters.
     /// </summary>
     /// <param name="state">The state.</param>
     public void SetSearchParameters(int state)
     {
-        // The state is a MenuController.MenuStates value cast to int and picks both the visible
+        // The state is a SearchStates value cast to int and picks both the visible
         // panel and what the search button does.
         this.searchState = state;
 
         // Only the buddyInvite state shows the friend search panel; every other state shows the
         // player search panel.
-        if (this.searchState == (int)MenuController.MenuStates.buddyInvite)
+        if (this.searchState == (int)SearchStates.buddyInvite)
         {
             this.PlayerSearch.SetActive(false);
             this.FriendSearch.SetActive(true);
@@ -80,17 +90,17 @@ public class SearchWindow : MonoBehaviour
             // States other than the three listed leave the window open and do nothing.
             switch (this.searchState)
             {
-                case (int)MenuController.MenuStates.buddyInvite:
+                case (int)SearchStates.buddyInvite:
                     // The search is sent and the menu closed; the results appear once the network
                     // reply fills PlayerSearch.
                     NetworkFunctionsFriends.SP.SearchPersonRequest(this.PlayerName.text);
                     MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
                     break;
-                case (int)MenuController.MenuStates.search:
+                case (int)SearchStates.search:
                     EnemyChoiceWindow.SP.InitChoice(this.PlayerName.text);
                     MenuController.SP.SwitchMenuState(MenuController.MenuStates.pvpChoice);
                     break;
-                case (int)MenuController.MenuStates.serachRanking:
+                case (int)SearchStates.serachRanking:
                     // The menu is switched to ranking before the search, so the ranking window is
                     // open when SearchPlayer runs.
                     MenuController.SP.SwitchMenuState(MenuController.MenuStates.ranking);

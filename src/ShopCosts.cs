@@ -35,7 +35,7 @@ public class ShopCosts : MonoBehaviour
                         {
                             if (entry.Value.Type == Building.BuildingTypes.resource || entry.Value.Type == Building.BuildingTypes.production)
                             {
-                                if (entry.Value.State == Building.BuildingStates.idle)
+                                if (entry.Value.State == Building.BuildingStates.Normal)
                                 {
                                     if (entry.Value.Storage.Resource == (GameResources.RessourceTyp)this.shopCategory)
                                     {

@@ -174,11 +174,11 @@ public class ShopDetailWindow : MonoBehaviour
         this.WindowBG.GetComponent<PopUpAnimation>().StartAnimation();
         this.ShopDetailContent.SetActive(false);
 
-        // The picture name is Model plus an offset: 2 for most buildings, 9 for Defense and
-        // Pacemaker. With Model 3 that gives "Building_5" or "Building_12".
+        // The picture name is Model plus an offset: 2 for most buildings, 9 for defense and
+        // wall. With Model 3 that gives "Building_5" or "Building_12".
         int spritenumber = 2;
-        if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.Defense ||
-            Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.Pacemaker)
+        if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.defense ||
+            Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.wall)
         {
             spritenumber = 9;
         }
@@ -198,7 +198,7 @@ public class ShopDetailWindow : MonoBehaviour
         this.UnitProduction.SetActive(false);
         this.Production.SetActive(false);
         this.ResourceProduction.SetActive(false);
-        if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.Defense)
+        if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.defense)
         {
             // Builds "ground", "air" or "ground AND air" from the two flags. With neither flag
             // set, ##Type## is replaced by an empty string.
@@ -247,7 +247,7 @@ public class ShopDetailWindow : MonoBehaviour
 
             this.Defense.SetActive(true);
         }
-        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.GasDepot)
+        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.resource)
         {
             // The same ResourceID drives the description placeholder, the icon name and the label,
             // so all three always name the same resource.
@@ -256,7 +256,7 @@ public class ShopDetailWindow : MonoBehaviour
             this.ResourceIcon.spriteName = "ressourceIcon_" + Shop.SP.ShopBuildingEntries[currentBuilding].ResourceID;
             this.ResourceName.text = Translation.SP.GetTranslation("RESOURCE_" + Shop.SP.ShopBuildingEntries[currentBuilding].ResourceID);
         }
-        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.ProteinFactory)
+        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.production)
         {
             description = description.Replace("##Product##", Translation.SP.GetTranslation("RESOURCE_" + Shop.SP.ShopBuildingEntries[currentBuilding].ResourceID));
 
@@ -296,10 +296,10 @@ public class ShopDetailWindow : MonoBehaviour
             this.ProductAmount.text = 1 + "x";
             this.ProductIcon.spriteName = "ressourceIcon_" + Shop.SP.ShopBuildingEntries[currentBuilding].ResourceID;
         }
-        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.VehicleFactory ||
-            Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.ShipYard
-            || Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.Patraccommodation1
-            || Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.Patraccommodation2)
+        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.warfactory ||
+            Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.airfield
+            || Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.barracks
+            || Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.archery)
         {
             this.UnitProduction.SetActive(true);
 
@@ -331,7 +331,7 @@ public class ShopDetailWindow : MonoBehaviour
             this.UnitScrollview.localPosition = new Vector3(-225f, this.UnitScrollview.localPosition.y, this.UnitScrollview.localPosition.z);
             this.UnitScrollview.GetComponent<UIPanel>().clipOffset = new Vector2(225f, this.UnitScrollview.GetComponent<UIPanel>().clipOffset.y);
         }
-        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)ManagementBuilding.Type.ResearchLaboratory)
+        else if (Shop.SP.ShopBuildingEntries[currentBuilding].Type == (int)Building.BuildingTypes.laboratory)
         {
             this.UnitProduction.SetActive(true);
 
@@ -360,76 +360,76 @@ public class ShopDetailWindow : MonoBehaviour
         // these checks and skip free resources.
         if (Shop.SP.ShopBuildingEntries[currentBuilding].PriceCoins > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Coins, Shop.SP.ShopBuildingEntries[currentBuilding].PriceCoins, "Icon_coin");
+            this.SetResource(GameResources.RessourceTyp.coins, Shop.SP.ShopBuildingEntries[currentBuilding].PriceCoins, "Icon_coin");
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Hydrogen > 0)
         {
             // The icon index differs from the order of the checks: Crystal uses 3 but is checked
             // after Fuel's 8.
-            this.SetResource(GameResources.RessourceTyp.Hydrogen, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Hydrogen, "ressourceIcon_" + 0);
+            this.SetResource(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Hydrogen, "ressourceIcon_" + 0);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Oil > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Oil, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Oil, "ressourceIcon_" + 1);
+            this.SetResource(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Oil, "ressourceIcon_" + 1);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Mineral > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Minerals, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Mineral, "ressourceIcon_" + 2);
+            this.SetResource(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Mineral, "ressourceIcon_" + 2);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Water > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Water, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Water, "ressourceIcon_" + 4);
+            this.SetResource(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Water, "ressourceIcon_" + 4);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.IronOre > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.IronOre, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.IronOre, "ressourceIcon_" + 5);
+            this.SetResource(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.IronOre, "ressourceIcon_" + 5);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Algae > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Algae, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Algae, "ressourceIcon_" + 6);
+            this.SetResource(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Algae, "ressourceIcon_" + 6);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.ProteinPowder > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.ProteinPowder, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.ProteinPowder, "ressourceIcon_" + 7);
+            this.SetResource(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.ProteinPowder, "ressourceIcon_" + 7);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Fuel > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Fuel, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Fuel, "ressourceIcon_" + 8);
+            this.SetResource(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Fuel, "ressourceIcon_" + 8);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Crystal > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Crystals, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Crystal, "ressourceIcon_" + 3);
+            this.SetResource(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Crystal, "ressourceIcon_" + 3);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.EnergyDrink > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.EnergyDrink, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.EnergyDrink, "ressourceIcon_" + 9);
+            this.SetResource(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.EnergyDrink, "ressourceIcon_" + 9);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Ammo > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Ammo, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Ammo, "ressourceIcon_" + 10);
+            this.SetResource(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Ammo, "ressourceIcon_" + 10);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Gas > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.Gas, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Gas, "ressourceIcon_" + 11);
+            this.SetResource(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Gas, "ressourceIcon_" + 11);
         }
 
         // The last two rows always come after the costs. One shows "current / max" building
         // permits and the other the build time. Both go through the text overload, so the numeric
         // amount shown is replaced by the string.
-        this.SetResource(GameResources.RessourceTyp.BuildingPermissions, Shop.SP.ShopBuildingEntries[currentBuilding].CurrentAmount + " / " + Shop.SP.ShopBuildingEntries[currentBuilding].MaxAmount, "buildingPermission");
-        this.SetResource(GameResources.RessourceTyp.Coins, TimeAddon.ConvertSecondsToTimeString(Shop.SP.ShopBuildingEntries[currentBuilding].Duration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds), "uhr");
+        this.SetResource(GameResources.RessourceTyp.buildingPermissions, Shop.SP.ShopBuildingEntries[currentBuilding].CurrentAmount + " / " + Shop.SP.ShopBuildingEntries[currentBuilding].MaxAmount, "buildingPermission");
+        this.SetResource(GameResources.RessourceTyp.coins, TimeAddon.ConvertSecondsToTimeString(Shop.SP.ShopBuildingEntries[currentBuilding].Duration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds), "uhr");
 
         this.RessourceGrid.repositionNow = true;
     }
@@ -467,8 +467,8 @@ public class ShopDetailWindow : MonoBehaviour
         this.ShopName.text = Shop.SP.ShopShieldEntries[currentShield].Name;
         this.ShopDescription.text = Translation.SP.GetTranslation("SHOP_SHIELD_INFO");
 
-        this.SetResource(GameResources.RessourceTyp.None, Shop.SP.ShopShieldEntries[currentShield].PriceCoins, "Icon_coin");
-        this.SetResource(GameResources.RessourceTyp.Coins, TimeAddon.ConvertSecondsToTimeString(Shop.SP.ShopShieldEntries[currentShield].Duration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds), "uhr");
+        this.SetResource(GameResources.RessourceTyp.none, Shop.SP.ShopShieldEntries[currentShield].PriceCoins, "Icon_coin");
+        this.SetResource(GameResources.RessourceTyp.coins, TimeAddon.ConvertSecondsToTimeString(Shop.SP.ShopShieldEntries[currentShield].Duration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds), "uhr");
 
         this.RessourceGrid.repositionNow = true;
     }
@@ -504,10 +504,10 @@ public class ShopDetailWindow : MonoBehaviour
         this.ShopName.text = Translation.SP.GetTranslation("FIGHTING_MAXIMUM");
         this.ShopDescription.text = Translation.SP.GetTranslation("SHOP_FIGHT_MAXIMUM_INFO");
 
-        this.SetResource(GameResources.RessourceTyp.None, Player.SP.CurrentPlayerData.FightsInfo.PriceMaximum, "Icon_coin");
+        this.SetResource(GameResources.RessourceTyp.none, Player.SP.CurrentPlayerData.FightsInfo.PriceMaximum, "Icon_coin");
         // Shows the fight count the player would have after buying, that is CurrentFights plus
         // one. With 4 current fights it shows 5.
-        this.SetResource(GameResources.RessourceTyp.Coins, Player.SP.CurrentPlayerData.FightsInfo.CurrentFights + 1, "icn_fight");
+        this.SetResource(GameResources.RessourceTyp.coins, Player.SP.CurrentPlayerData.FightsInfo.CurrentFights + 1, "icn_fight");
 
         this.RessourceGrid.repositionNow = true;
     }
@@ -545,10 +545,10 @@ public class ShopDetailWindow : MonoBehaviour
         this.ShopName.text = Shop.SP.ShopResourceEntries[currentResource].Amount + "x " + Translation.SP.GetTranslation("RESOURCE_" + (int)Shop.SP.ShopResourceEntries[currentResource].Resources);
         this.ShopDescription.text = Translation.SP.GetTranslation("RESOURCE_DESCRIPTION_" + (int)Shop.SP.ShopResourceEntries[currentResource].Resources);
 
-        this.SetResource(GameResources.RessourceTyp.None, Shop.SP.ShopResourceEntries[currentResource].PriceCoins, "Icon_coin");
+        this.SetResource(GameResources.RessourceTyp.none, Shop.SP.ShopResourceEntries[currentResource].PriceCoins, "Icon_coin");
         // Shows how much of this resource is already in storage, with an "x" in front. The
         // StorageResources lookup requires an entry for the pack's resource.
-        this.SetResource(GameResources.RessourceTyp.Coins, "x" + Storage.SP.StorageResources[Shop.SP.ShopResourceEntries[currentResource].Resources].Amount.ToString("n0", Player.SP.Culture_Info), "Icon_storage");
+        this.SetResource(GameResources.RessourceTyp.coins, "x" + Storage.SP.StorageResources[Shop.SP.ShopResourceEntries[currentResource].Resources].Amount.ToString("n0", Player.SP.Culture_Info), "Icon_storage");
 
         this.RessourceGrid.repositionNow = true;
     }

@@ -85,7 +85,7 @@ public class SpellDetailWindow : MonoBehaviour
         // always added, even when their value is 0.
         if (FightingSpells.SP.SpellsConfig[currentSpell].Coins > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.COINS, FightingSpells.SP.SpellsConfig[currentSpell].Coins, "Icon_coin");
+            this.SetResource(GameResources.RessourceTyp.coins, FightingSpells.SP.SpellsConfig[currentSpell].Coins, "Icon_coin");
 
         }
 
@@ -94,10 +94,10 @@ public class SpellDetailWindow : MonoBehaviour
             this.SetResource(FightingSpells.SP.SpellsConfig[currentSpell].Resources[i].Resource, FightingSpells.SP.SpellsConfig[currentSpell].Resources[i].Amount, "ressourceIcon_" + (int)FightingSpells.SP.SpellsConfig[currentSpell].Resources[i].Resource);
         }
 
-        this.SetResource(GameResources.RessourceTyp.SETTLER, FightingSpells.SP.SpellsConfig[currentSpell].SettlerAmount, "Icon_Soldier");
+        this.SetResource(GameResources.RessourceTyp.settler, FightingSpells.SP.SpellsConfig[currentSpell].SettlerAmount, "Icon_Soldier");
         // The time row passes FREEPOINTS with amount 0. It falls through to the white, unchecked
         // branch, and its text is then replaced by the formatted duration.
-        this.SetTime(GameResources.RessourceTyp.FREEPOINTS, TimeAddon.ConvertSecondsToTimeString(FightingSpells.SP.SpellsConfig[currentSpell].BuildDuration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds), "uhr");
+        this.SetTime(GameResources.RessourceTyp.time, TimeAddon.ConvertSecondsToTimeString(FightingSpells.SP.SpellsConfig[currentSpell].BuildDuration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds), "uhr");
         // The rows are created in a fixed order (coins, other resources, settlers, time), and the
         // grid is asked to lay them out in that order.
         this.RessourceGrid.repositionNow = true;

@@ -279,7 +279,7 @@ public class StoryQuestWindow : MonoBehaviour
                         {
                             // A building in the Default state opens its overview. Any other state
                             // opens the finish-building window for that building's id.
-                            if (data.Value.State == Building.ObjectState.Default)
+                            if (data.Value.State == Building.BuildingStates.Normal)
                             {
                                 MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                                 BuildingOverviewWindow.SP.Init(data.Value.Building);
@@ -335,7 +335,7 @@ public class StoryQuestWindow : MonoBehaviour
                     // falls through to the shop popup.
                     if (data.Value.ConfigId == taskId)
                     {
-                        if (data.Value.State == Building.ObjectState.Default)
+                        if (data.Value.State == Building.BuildingStates.Normal)
                         {
                             MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                             BuildingOverviewWindow.SP.Init(data.Value.Building);
@@ -382,7 +382,7 @@ public class StoryQuestWindow : MonoBehaviour
                 {
                     if (data.Value.Type == Building.BuildingTypes.house)
                     {
-                        if (data.Value.State == Building.ObjectState.Default)
+                        if (data.Value.State == Building.BuildingStates.Normal)
                         {
                             MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                             BuildingOverviewWindow.SP.Init(data.Value.Building);
@@ -418,7 +418,7 @@ public class StoryQuestWindow : MonoBehaviour
                 {
                     if (data.Value.Type == Building.BuildingTypes.laboratory)
                     {
-                        if (data.Value.State == Building.ObjectState.Default)
+                        if (data.Value.State == Building.BuildingStates.Normal)
                         {
                             MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                             // SetUnitID is called before Init so the overview can open on the
@@ -447,7 +447,7 @@ public class StoryQuestWindow : MonoBehaviour
                 {
                     if (data.Value.Type == Building.BuildingTypes.research)
                     {
-                        if (data.Value.State == Building.ObjectState.Default)
+                        if (data.Value.State == Building.BuildingStates.Normal)
                         {
                             MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                             BuildingOverviewWindow.SP.Init(data.Value.Building);
@@ -475,7 +475,7 @@ public class StoryQuestWindow : MonoBehaviour
                     // exists.
                     if ((int)data.Value.Type == FightingUnits.SP.UnitsConfig[taskId].ProductionBuilding)
                     {
-                        if (data.Value.State == Building.ObjectState.Default)
+                        if (data.Value.State == Building.BuildingStates.Normal)
                         {
                             MenuController.SP.SwitchMenuState(MenuController.MenuStates.buildingOverview);
                             BuildingOverviewWindow.SP.SetUnitID(taskId);

@@ -73,7 +73,7 @@ public class TutorialController : MonoBehaviour
 				OpenPopUp(0);
 				foreach (KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
 				{
-					if (item.Value.Type == Building.BuildingTypes.headQuarter)
+					if (item.Value.Type == Building.BuildingTypes.main)
 					{
 						buildingID = item.Value.ID;
 						break;
@@ -103,7 +103,7 @@ public class TutorialController : MonoBehaviour
 				UnitHUD.SP.SwitchToCard(9);
 				foreach (KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
 				{
-					if (item.Value.Type == Building.BuildingTypes.headQuarter)
+					if (item.Value.Type == Building.BuildingTypes.main)
 					{
 						buildingID = item.Value.ID;
 						break;
@@ -205,7 +205,7 @@ public class TutorialController : MonoBehaviour
 				// If the player is already placing something, this restarts placement with the
 				// shop building of type 1; with several matches the last one in the dictionary
 				// wins.
-				if (BuildingController.SP.GetPlaceMode() != BuildingController.PlaceMode.none)
+				if (BuildingController.SP.GetPlaceMode() != PlaceMode.none)
 				{
 					int ID = 0;
 					foreach (KeyValuePair<int, Shop.ShopBuildingData> pair in Shop.SP.ShopBuildingEntries)
@@ -215,7 +215,7 @@ public class TutorialController : MonoBehaviour
 							ID = pair.Value.Id;
 						}
 					}
-					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[ID]);
+					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[ID], false);
 				}
 				TutorialInfo.SP.Init(Translation.SP.GetTranslation("TUTORIAL_DESCRIPTION_12"), false);
 				OpenPopUp(0);
@@ -237,7 +237,7 @@ public class TutorialController : MonoBehaviour
 				{
 					// If the barracks is already finished, steps 9 and 10 are skipped: one
 					// increment here plus one in ChangeTutorialStep.
-					if (Building.SP.SectorBuildings[buildingID].State != Building.BuildingStates.normal)
+					if (Building.SP.SectorBuildings[buildingID].State != Building.BuildingStates.Normal)
 					{
 						CameraController.Instance.CenterCamera(new Vector3(Building.SP.SectorBuildings[buildingID].Position.x + (Building.SP.SectorBuildings[buildingID].Size.x / 2f), 0, Building.SP.SectorBuildings[buildingID].Position.z + (Building.SP.SectorBuildings[buildingID].Size.z / 2f)));
 						BuildingController.SP.SetPlacementShader(buildingID);
@@ -272,7 +272,7 @@ public class TutorialController : MonoBehaviour
 				}				
 				if (Building.SP.SectorBuildings.ContainsKey(buildingID))
 				{
-					if (Building.SP.SectorBuildings[buildingID].State != Building.BuildingStates.normal)
+					if (Building.SP.SectorBuildings[buildingID].State != Building.BuildingStates.Normal)
 					{
 						this.RepostionArrow(true, PopupManager.Instance.gameObject.transform, new Vector3(65f, -155f, 0));
 					}
@@ -364,7 +364,7 @@ public class TutorialController : MonoBehaviour
 				OpenPopUp(-1);
 				if (MenuController.SP.GetState() != MenuController.MenuStates.pvpChoice)
 				{
-					EnemyChoiceWindow.SP.InitChoice();
+					EnemyChoiceWindow.SP.InitChoice(string.Empty);
 					MenuController.SP.SwitchMenuState(MenuController.MenuStates.pvpChoice);
 				}
 				this.RepostionArrow(true, EnemyChoiceWindow.SP.gameObject.transform, new Vector3(125f, -240f, 0));
@@ -378,7 +378,7 @@ public class TutorialController : MonoBehaviour
 				}
 				foreach (KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
 				{
-					if (item.Value.Type == Building.BuildingTypes.headQuarter)
+					if (item.Value.Type == Building.BuildingTypes.main)
 					{
 						buildingID = item.Value.ID;
 						break;
@@ -411,7 +411,7 @@ public class TutorialController : MonoBehaviour
 				this.RepostionArrow(true, ShopWindow.SP.gameObject.transform, new Vector3(160f, -340f, 0));
 				break;
 			case 22:
-				if (BuildingController.SP.GetPlaceMode() != BuildingController.PlaceMode.none)
+				if (BuildingController.SP.GetPlaceMode() != PlaceMode.none)
 				{
 					int ID2 = 0;
 					foreach (KeyValuePair<int, Shop.ShopBuildingData> pair in Shop.SP.ShopBuildingEntries)
@@ -426,7 +426,7 @@ public class TutorialController : MonoBehaviour
 							}
 						}
 					}
-					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[ID2]);
+					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[ID2], false);
 				}
 				TutorialInfo.SP.Init(Translation.SP.GetTranslation("TUTORIAL_DESCRIPTION_25"), false);
 				OpenPopUp(0);
@@ -624,7 +624,7 @@ public class TutorialController : MonoBehaviour
 		{
 			foreach (KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
 			{
-				if (item.Value.Type == Building.BuildingTypes.headQuarter)
+				if (item.Value.Type == Building.BuildingTypes.main)
 				{
 					hqId = item.Value.ID;
 					break;

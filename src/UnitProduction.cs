@@ -1169,7 +1169,7 @@ public class UnitProduction : MonoBehaviour
                 {
                     if (Barracks.SP.AvailableUnits[this.currentUnit].Coins > 0)
                     {
-                        this.SetResource(GameResources.RessourceTyp.coin, Barracks.SP.AvailableUnits[this.currentUnit].Coins, "Icon_coin");
+                        this.SetResource(GameResources.RessourceTyp.coins, Barracks.SP.AvailableUnits[this.currentUnit].Coins, "Icon_coin");
                     }
 
                     if (Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Hydrogen > 0)
@@ -1237,7 +1237,7 @@ public class UnitProduction : MonoBehaviour
                     int i = 0;
                     if (Barracks.SP.AvailableUnits[this.currentUnit].Coins > 0)
                     {
-                        this.resources[i].GetComponent<ResourceChildren>().SetResourceData(GameResources.RessourceTyp.coin, Barracks.SP.AvailableUnits[this.currentUnit].Coins, "Icon_coin");
+                        this.resources[i].GetComponent<ResourceChildren>().SetResourceData(GameResources.RessourceTyp.coins, Barracks.SP.AvailableUnits[this.currentUnit].Coins, "Icon_coin");
                         i++;
                     }
 

@@ -190,7 +190,7 @@ public class UnitsChildren : MonoBehaviour
 			// -70 puts each model in front of the card sprites.
 			if (Barracks.SP.AvailableUnits[this.unitId].AttackType == FightingUnits.AttackTypes.air)
 			{
-				if (Barracks.SP.AvailableUnits[this.unitId].Type == (int)FightingUnits.AllUnits.Bomber)
+				if (Barracks.SP.AvailableUnits[this.unitId].Type == (int)UnitType.Bomb)
 				{
 					this.unitModell.transform.localPosition = new Vector3(0f, -85f, -70f);
 				}
@@ -199,9 +199,9 @@ public class UnitsChildren : MonoBehaviour
 					this.unitModell.transform.localPosition = new Vector3(0f, -65f, -70f);
 				}
 			}
-			else if (Barracks.SP.AvailableUnits[this.unitId].Type == (int)FightingUnits.AllUnits.Lieutenant
-				|| Barracks.SP.AvailableUnits[this.unitId].Type == (int)FightingUnits.AllUnits.Command
-				|| Barracks.SP.AvailableUnits[this.unitId].Type == (int)FightingUnits.AllUnits.Tower)
+			else if (Barracks.SP.AvailableUnits[this.unitId].Type == (int)UnitType.Tank
+				|| Barracks.SP.AvailableUnits[this.unitId].Type == (int)UnitType.Catapult
+				|| Barracks.SP.AvailableUnits[this.unitId].Type == (int)UnitType.Mortar)
 			{
 				this.unitModell.transform.localPosition = new Vector3(0f, -20.5f, -70f);
 			}

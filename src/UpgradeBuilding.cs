@@ -452,62 +452,62 @@ public class UpgradeBuilding : MonoBehaviour
                 // order.
                 if (Building.SP.CurrentUpgradeData.Resources.Hydrogen > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Hydrogen, Building.SP.CurrentUpgradeData.Resources.Hydrogen, "ressourceIcon_" + (int)GameResources.RessourceTyp.Hydrogen);
+                    this.SetCosts(GameResources.RessourceTyp.hydrogen, Building.SP.CurrentUpgradeData.Resources.Hydrogen, "ressourceIcon_" + (int)GameResources.RessourceTyp.hydrogen);
                 }
         
                 if (Building.SP.CurrentUpgradeData.Resources.Oil > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Oil, Building.SP.CurrentUpgradeData.Resources.Oil, "ressourceIcon_" + (int)GameResources.RessourceTyp.Oil);
+                    this.SetCosts(GameResources.RessourceTyp.oil, Building.SP.CurrentUpgradeData.Resources.Oil, "ressourceIcon_" + (int)GameResources.RessourceTyp.oil);
                 }
                 
                 if (Building.SP.CurrentUpgradeData.Resources.Mineral > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Mineral, Building.SP.CurrentUpgradeData.Resources.Mineral, "ressourceIcon_" + (int)GameResources.RessourceTyp.Mineral);
+                    this.SetCosts(GameResources.RessourceTyp.mineral, Building.SP.CurrentUpgradeData.Resources.Mineral, "ressourceIcon_" + (int)GameResources.RessourceTyp.mineral);
                 }
         
                 if (Building.SP.CurrentUpgradeData.Resources.Water > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Water, Building.SP.CurrentUpgradeData.Resources.Water, "ressourceIcon_" + (int)GameResources.RessourceTyp.Water);
+                    this.SetCosts(GameResources.RessourceTyp.water, Building.SP.CurrentUpgradeData.Resources.Water, "ressourceIcon_" + (int)GameResources.RessourceTyp.water);
                 }
         
                 if (Building.SP.CurrentUpgradeData.Resources.IronOre > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.IronOre, Building.SP.CurrentUpgradeData.Resources.IronOre, "ressourceIcon_" + (int)GameResources.RessourceTyp.IronOre);
+                    this.SetCosts(GameResources.RessourceTyp.ironOre, Building.SP.CurrentUpgradeData.Resources.IronOre, "ressourceIcon_" + (int)GameResources.RessourceTyp.ironOre);
                 }
         
                 if (Building.SP.CurrentUpgradeData.Resources.Algae > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Algae, Building.SP.CurrentUpgradeData.Resources.Algae, "ressourceIcon_" + (int)GameResources.RessourceTyp.Algae);
+                    this.SetCosts(GameResources.RessourceTyp.algae, Building.SP.CurrentUpgradeData.Resources.Algae, "ressourceIcon_" + (int)GameResources.RessourceTyp.algae);
                 }
         
                 if (Building.SP.CurrentUpgradeData.Resources.ProteinPowder > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.ProteinPowder, Building.SP.CurrentUpgradeData.Resources.ProteinPowder, "ressourceIcon_" + (int)GameResources.RessourceTyp.ProteinPowder);
+                    this.SetCosts(GameResources.RessourceTyp.proteinPowder, Building.SP.CurrentUpgradeData.Resources.ProteinPowder, "ressourceIcon_" + (int)GameResources.RessourceTyp.proteinPowder);
                 }
         
                 if (Building.SP.CurrentUpgradeData.Resources.Fuel > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Fuel, Building.SP.CurrentUpgradeData.Resources.Fuel, "ressourceIcon_" + (int)GameResources.RessourceTyp.Fuel);
+                    this.SetCosts(GameResources.RessourceTyp.fuel, Building.SP.CurrentUpgradeData.Resources.Fuel, "ressourceIcon_" + (int)GameResources.RessourceTyp.fuel);
                 }
                 
                 if (Building.SP.CurrentUpgradeData.Resources.Crystal > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Crystal, Building.SP.CurrentUpgradeData.Resources.Crystal, "ressourceIcon_" + (int)GameResources.RessourceTyp.Crystal);
+                    this.SetCosts(GameResources.RessourceTyp.crystal, Building.SP.CurrentUpgradeData.Resources.Crystal, "ressourceIcon_" + (int)GameResources.RessourceTyp.crystal);
                 }
                 
                 if (Building.SP.CurrentUpgradeData.Resources.EnergyDrink > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.EnergyDrink, Building.SP.CurrentUpgradeData.Resources.EnergyDrink, "ressourceIcon_" + (int)GameResources.RessourceTyp.EnergyDrink);
+                    this.SetCosts(GameResources.RessourceTyp.energyDrink, Building.SP.CurrentUpgradeData.Resources.EnergyDrink, "ressourceIcon_" + (int)GameResources.RessourceTyp.energyDrink);
                 }
                 
                 if (Building.SP.CurrentUpgradeData.Resources.Ammo > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Ammo, Building.SP.CurrentUpgradeData.Resources.Ammo, "ressourceIcon_" + (int)GameResources.RessourceTyp.Ammo);
+                    this.SetCosts(GameResources.RessourceTyp.ammo, Building.SP.CurrentUpgradeData.Resources.Ammo, "ressourceIcon_" + (int)GameResources.RessourceTyp.ammo);
                 }
                 
                 if (Building.SP.CurrentUpgradeData.Resources.Gas > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.Gas, Building.SP.CurrentUpgradeData.Resources.Gas, "ressourceIcon_" + (int)GameResources.RessourceTyp.Gas);
+                    this.SetCosts(GameResources.RessourceTyp.gas, Building.SP.CurrentUpgradeData.Resources.Gas, "ressourceIcon_" + (int)GameResources.RessourceTyp.gas);
                 }
                 
                 // The costs grid is repositioned only here, because only this branch adds cost

@@ -135,14 +135,14 @@ public class UpgradeController : MonoBehaviour
             // Any failed check ends the chain here; the popups below do not restart it.
             this.State = -1;
 
-            // A Credits entry means coins are short. The popup shows the missing amount and its OK
+            // A coins entry means coins are short. The popup shows the missing amount and its OK
             // button opens the payment window.
-            if (ResourceCheckResult.PopUpInfo.ContainsKey(GameResources.RessourceTyp.Credits))
+            if (ResourceCheckResult.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
             {
                 string okText = Translation.SP.GetTranslation("ERROR_CODE_87");
-                okText = okText.Replace("##Currency##", ResourceCheckResult.PopUpInfo[GameResources.RessourceTyp.Credits] + " " + Translation.SP.GetTranslation("COINS"));
+                okText = okText.Replace("##Currency##", ResourceCheckResult.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(okText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound((int)SoundController.SoundTypes.Click);
+                SoundController.SP.PlaySound(SoundController.Clips.UIButton);
             }
             else
             {
@@ -156,7 +156,7 @@ public class UpgradeController : MonoBehaviour
                         string okText = Translation.SP.GetTranslation("ERROR_CODE_87");
                         okText = okText.Replace("##Currency##", Building.SP.CurrentUpgradeData.PriceResourcesLocked + " " + Translation.SP.GetTranslation("COINS"));
                         PopupManager.NewPopup(okText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                        SoundController.SP.PlaySound((int)SoundController.SoundTypes.Click);
+                        SoundController.SP.PlaySound(SoundController.Clips.UIButton);
                         return;
                     }
 
@@ -222,7 +222,7 @@ public class UpgradeController : MonoBehaviour
                 string okText = Translation.SP.GetTranslation("ERROR_CODE_87");
                 okText = okText.Replace("##Currency##", Building.SP.CurrentUpgradeData.InstantUpgradeCosts + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(okText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound((int)SoundController.SoundTypes.Click);
+                SoundController.SP.PlaySound(SoundController.Clips.UIButton);
             }
         }
         else

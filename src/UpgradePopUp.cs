@@ -193,7 +193,7 @@ public class UpgradePopUp : MonoBehaviour
 
 			if (Building.SP.CurrentUpgradeData.Resources.IronOre > 0)
 			{
-				this.SetCosts(GameResources.RessourceTyp.ironore, Building.SP.CurrentUpgradeData.Resources.IronOre, "ressourceIcon_" + (int)GameResources.RessourceTyp.ironore);
+				this.SetCosts(GameResources.RessourceTyp.ironOre, Building.SP.CurrentUpgradeData.Resources.IronOre, "ressourceIcon_" + (int)GameResources.RessourceTyp.ironOre);
 			}
 
 			if (Building.SP.CurrentUpgradeData.Resources.Algae > 0)
@@ -203,7 +203,7 @@ public class UpgradePopUp : MonoBehaviour
 
 			if (Building.SP.CurrentUpgradeData.Resources.ProteinPowder > 0)
 			{
-				this.SetCosts(GameResources.RessourceTyp.proteinpowder, Building.SP.CurrentUpgradeData.Resources.ProteinPowder, "ressourceIcon_" + (int)GameResources.RessourceTyp.proteinpowder);
+				this.SetCosts(GameResources.RessourceTyp.proteinPowder, Building.SP.CurrentUpgradeData.Resources.ProteinPowder, "ressourceIcon_" + (int)GameResources.RessourceTyp.proteinPowder);
 			}
 
 			if (Building.SP.CurrentUpgradeData.Resources.Fuel > 0)
@@ -218,7 +218,7 @@ public class UpgradePopUp : MonoBehaviour
 
 			if (Building.SP.CurrentUpgradeData.Resources.EnergyDrink > 0)
 			{
-				this.SetCosts(GameResources.RessourceTyp.energydrink, Building.SP.CurrentUpgradeData.Resources.EnergyDrink, "ressourceIcon_" + (int)GameResources.RessourceTyp.energydrink);
+				this.SetCosts(GameResources.RessourceTyp.energyDrink, Building.SP.CurrentUpgradeData.Resources.EnergyDrink, "ressourceIcon_" + (int)GameResources.RessourceTyp.energyDrink);
 			}
 
 			if (Building.SP.CurrentUpgradeData.Resources.Ammo > 0)

@@ -28,7 +28,7 @@ public class VisitRewardItemManager : MonoBehaviour
 
         // None shows a star; other types use an icon named by their numeric value, e.g.
         // ressourceIcon_3.
-        if (resource == GameResources.RessourceTyp.None)
+        if (resource == GameResources.RessourceTyp.none)
         {
             this.Resource.spriteName = "icon_star";
         }

@@ -284,9 +284,9 @@ namespace Assets
     /// <param name="hit">Ray cast hit.</param>
     private static bool IsRayCastHitValid(RaycastHit hit)
     {
-      // A hit counts only in the Fight menu state while NGUI's hovered object is the UI root,
+      // A hit counts only in the inGame menu state while NGUI's hovered object is the UI root,
       // meaning no widget is under the pointer.
-      if (MenuController.SP.GetState() == MenuController.State.Fight &&
+      if (MenuController.SP.GetState() == MenuController.MenuStates.inGame &&
         UICamera.hoveredObject.name.Equals("UI Root (2D)"))
       {
         // Bounds are half-open: with a sector width of 40, x from 0 up to but excluding 40 is

@@ -39,6 +39,30 @@ namespace Assets
     public AudioClip[] MenuSounds;
 
     /// <summary>
+    /// Named indices into MenuSounds. Callers also play by number: 0 placing, 1 fight result
+    /// skull, 2 error, 5 reward, 8 level up.
+    /// </summary>
+    public enum Clips
+    {
+      Error = 2,
+      UIButton = 3,
+      ButtonClose = 4,
+      ClickBuilding = 6,
+      ResourceClaim = 7,
+      BuildingConstructedByUser = 9,
+      FinishedConstruction = 10
+    }
+
+    /// <summary>
+    /// Plays a named sound.
+    /// </summary>
+    /// <param name="sound">The sound.</param>
+    public void PlaySound(Clips sound)
+    {
+      this.PlaySound((int)sound);
+    }
+
+    /// <summary>
     /// Plays a sound.
     /// </summary>
     /// <param name="sound">The sound index.</param>
