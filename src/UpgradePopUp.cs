@@ -340,7 +340,7 @@ public class UpgradePopUp : MonoBehaviour
 				else if (popUpData.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
 				{
 					var message = Translation.SP.GetTranslation("ERROR_CODE_87");
-					message = message.Replace("##Currency##", popUpData.PopUpInfo[(GameResources.RessourceTyp)(-2)] + " " + Translation.SP.GetTranslation("COINS"));
+					message = message.Replace("##Currency##", popUpData.PopUpInfo[(GameResources.RessourceTyp)(-1)] + " " + Translation.SP.GetTranslation("COINS"));
 					PopupManager.NewPopup(message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 
 					SoundController.SP.PlaySound(2);

@@ -1,0 +1,181 @@
+// The start program plays the part of the Unity player: the scenes are not in the repository, so it composes them in
+// code (Scenes.cs), loads scene 0 and runs the frames, taking the player's input as commands on standard input, one a
+// line (call, set, tap, hold, drag, wait, show, quit; see Commands). The game server's address comes from the
+// environment variable GAME_SERVER (the engine stand-in sends the game's requests there).
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    /// <summary>Registers the scenes and loads scene 0 (fresh: every object of an earlier boot is gone).</summary>
+    public static void Boot()
+    {
+        EngineHost.Reset();
+        Scenes.Roots.Clear();
+        Scenes.Register();
+        SceneManager.LoadScene(0);
+        EngineHost.RunFrames(1);
+    }
+
+    public static int Main(string[] args)
+    {
+        Boot();
+        var lines = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) { lines.Add(line); }
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+        while (!Commands.Quit && !lines.IsCompleted)
+        {
+            string line;
+            if (lines.TryTake(out line, (int)(EngineHost.FrameTime * 1000)))
+            {
+                var reply = Commands.Run(line);
+                if (!string.IsNullOrEmpty(reply)) { Console.WriteLine(reply); }
+            }
+
+            EngineHost.RunFrames(1);
+        }
+
+        return 0;
+    }
+}
+
+/// <summary>The player's input, one command a line.</summary>
+public static class Commands
+{
+    const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// <summary>Set by quit.</summary>
+    public static bool Quit { get; private set; }
+
+    /// <summary>
+    /// Runs one command and returns what it prints (null when nothing):
+    /// call Type.Method [args] (public method of the active component of that type, arguments converted to its parameters),
+    /// set Type.field[.member...] value (a UIInput/UIToggle/UIPopupList at the end of the path gets its value set, which runs its onChange),
+    /// tap x y, hold x y seconds, drag x1 y1 x2 y2 (touches on the screen, whose frames run), wait seconds, show, quit.
+    /// </summary>
+    public static string Run(string line)
+    {
+        var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) { return null; }
+        Func<int, float> num = i => float.Parse(words[i], CultureInfo.InvariantCulture);
+        try
+        {
+            switch (words[0])
+            {
+                case "call": return Call(words[1], words.Skip(2).ToArray());
+                case "set": return Set(words[1], string.Join(" ", words.Skip(2)));
+                case "tap": EngineHost.Tap(num(1), num(2)); EngineHost.RunFrames(3); return null;
+                case "hold": EngineHost.Hold(num(1), num(2), num(3)); EngineHost.RunSeconds(num(3)); EngineHost.RunFrames(3); return null;
+                case "drag": EngineHost.Drag(num(1), num(2), num(3), num(4)); EngineHost.RunFrames(13); return null;
+                case "wait": EngineHost.RunSeconds(num(1)); return null;
+                case "show": return Show();
+                case "quit": Quit = true; return null;
+                default: return "error: unknown command " + words[0];
+            }
+        }
+        catch (Exception e)
+        {
+            e = e is TargetInvocationException ? e.InnerException : e;
+            return "error: " + e.GetType().Name + ": " + e.Message;
+        }
+    }
+
+    /// <summary>The first active, enabled component of that class (game classes by name, with or without namespace).</summary>
+    public static Component Find(string typeName)
+    {
+        Type type;
+        if (!Scenes.Types.TryGetValue(typeName, out type)) { type = Scenes.Types.Values.FirstOrDefault(t => t.FullName == typeName); }
+        if (type == null) { throw new ArgumentException("no class " + typeName); }
+        var found = Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<Component>(false))
+            .FirstOrDefault(c => type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled));
+        if (found == null) { throw new ArgumentException("no active " + typeName); }
+        return found;
+    }
+
+    static string Call(string target, string[] args)
+    {
+        int dot = target.LastIndexOf('.');
+        var component = Find(target.Substring(0, dot));
+        string name = target.Substring(dot + 1);
+        var method = component.GetType().GetMethods().Where(m => m.Name == name)
+            .OrderBy(m => m.GetParameters().Length == args.Length ? 0 : m.GetParameters().Count(p => !p.IsOptional) <= args.Length ? 1 : 2).FirstOrDefault();
+        if (method == null) { return "error: no method " + target; }
+        var ps = method.GetParameters();
+        var values = ps.Select((p, i) => i >= args.Length ? p.DefaultValue
+            : Convert(i == ps.Length - 1 && p.ParameterType == typeof(string) ? string.Join(" ", args.Skip(i)) : args[i], p.ParameterType)).ToArray();
+        var result = method.Invoke(component, values);
+        if (result is IEnumerator) { ((MonoBehaviour)component).StartCoroutine((IEnumerator)result); return null; }
+        return result == null || method.ReturnType == typeof(void) ? null : result.ToString();
+    }
+
+    static string Set(string path, string value)
+    {
+        var parts = path.Split('.');
+        object target = Find(parts[0]);
+        for (int i = 1; i < parts.Length - 1; i++) { target = Member(target, parts[i], null, false); }
+        var last = Member(target, parts[parts.Length - 1], null, false);
+        if (last is UIInput || last is UIToggle || last is UIPopupList) { target = last; parts[parts.Length - 1] = "value"; }
+        Member(target, parts[parts.Length - 1], value, true);
+        return null;
+    }
+
+    /// <summary>Reads or writes a field or property (any visibility) of the object.</summary>
+    static object Member(object target, string name, string value, bool write)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
+            var p = f == null ? t.GetProperty(name, Members | BindingFlags.DeclaredOnly) : null;
+            if (f == null && p == null) { continue; }
+            if (!write) { return f != null ? f.GetValue(target) : p.GetValue(target, null); }
+            if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); } else { p.SetValue(target, Convert(value, p.PropertyType), null); }
+            return null;
+        }
+
+        throw new ArgumentException(target.GetType().Name + " has no member " + name);
+    }
+
+    static object Convert(string s, Type t)
+    {
+        if (t == typeof(string)) { return s; }
+        if (t.IsEnum) { return Enum.Parse(t, s, true); }
+        if (t == typeof(bool)) { return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase); }
+        return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The scene and menu state, the open windows, popups and HUDs with the text of their active labels.</summary>
+    public static string Show()
+    {
+        var text = new StringBuilder("scene " + SceneManager.GetActiveScene().buildIndex);
+        var menu = MenuController.SP;
+        if (menu == null) { return text.ToString(); }
+        text.Append(", state ").Append(menu.GetState());
+        foreach (var window in menu.Menus.Where(w => w && w.gameObject.activeInHierarchy)) { text.Append("\nwindow ").Append(Labels(window)); }
+        if (PopupManager.Instance != null)
+        {
+            foreach (var popup in PopupManager.Instance.ActivePopups.Where(p => p)) { text.Append("\npopup ").Append(Labels(popup.transform)); }
+        }
+
+        foreach (var hud in menu.Hud.Where(h => h && h.gameObject.activeInHierarchy)) { text.Append("\nhud ").Append(Labels(hud)); }
+        return text.ToString();
+    }
+
+    static string Labels(Transform root)
+    {
+        var labels = root.GetComponentsInChildren<UILabel>(false).Where(l => l.enabled && !string.IsNullOrEmpty(l.text))
+            .Select(l => l.name + "=" + l.text.Replace("\r", string.Empty).Replace("\n", " / "));
+        return root.name + ": " + string.Join("; ", labels);
+    }
+}
