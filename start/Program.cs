@@ -15,14 +15,14 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    /// <summary>Registers the scenes and loads scene 0 (fresh: every object of an earlier boot is gone).</summary>
+    /// <summary>Registers the scenes and loads scene 0 (fresh: every object of an earlier boot is gone); runs two frames.</summary>
     public static void Boot()
     {
         EngineHost.Reset();
         Scenes.Roots.Clear();
         Scenes.Register();
         SceneManager.LoadScene(0);
-        EngineHost.RunFrames(1);
+        EngineHost.RunFrames(2); // the load, then the first Start (the login window opens)
     }
 
     public static int Main(string[] args)
@@ -63,6 +63,7 @@ public static class Commands
     /// Runs one command and returns what it prints (null when nothing):
     /// call Type.Method [args] (public method of the active component of that type, arguments converted to its parameters),
     /// set Type.field[.member...] value (a UIInput/UIToggle/UIPopupList at the end of the path gets its value set, which runs its onChange),
+    /// press text (the button of the newest popup with that text, its number from 1, or "close"),
     /// tap x y, hold x y seconds, drag x1 y1 x2 y2 (touches on the screen, whose frames run), wait seconds, show, quit.
     /// </summary>
     public static string Run(string line)
@@ -80,6 +81,7 @@ public static class Commands
                 case "hold": EngineHost.Hold(num(1), num(2), num(3)); EngineHost.RunSeconds(num(3)); EngineHost.RunFrames(3); return null;
                 case "drag": EngineHost.Drag(num(1), num(2), num(3), num(4)); EngineHost.RunFrames(13); return null;
                 case "wait": EngineHost.RunSeconds(num(1)); return null;
+                case "press": return Press(string.Join(" ", words.Skip(1)));
                 case "show": return Show();
                 case "quit": Quit = true; return null;
                 default: return "error: unknown command " + words[0];
@@ -88,7 +90,8 @@ public static class Commands
         catch (Exception e)
         {
             e = e is TargetInvocationException ? e.InnerException : e;
-            return "error: " + e.GetType().Name + ": " + e.Message;
+            var at = (e.StackTrace ?? string.Empty).Split('\n')[0].Trim();
+            return "error: " + e.GetType().Name + ": " + e.Message + (at.Length > 0 ? " (" + at + ")" : string.Empty);
         }
     }
 
@@ -118,6 +121,26 @@ public static class Commands
         var result = method.Invoke(component, values);
         if (result is IEnumerator) { ((MonoBehaviour)component).StartCoroutine((IEnumerator)result); return null; }
         return result == null || method.ReturnType == typeof(void) ? null : result.ToString();
+    }
+
+    /// <summary>Clicks a button of the newest popup: NGUI sends OnClick to the scripts of the button's object.</summary>
+    static string Press(string text)
+    {
+        var popup = PopupManager.Instance == null ? null : PopupManager.Instance.ActivePopups.LastOrDefault(p => p);
+        if (popup == null) { return "error: no popup"; }
+        int number;
+        var buttons = popup.Buttons.Select(b => b.GetComponent<GenericButton>()).Where(b => b != null).ToList();
+        var button = text.Equals("close", StringComparison.OrdinalIgnoreCase) ? popup.CloseButton
+            : int.TryParse(text, out number) ? buttons[number - 1].ButtonScript
+            : buttons.Where(b => b.LabelScript.text == text || b.LabelLeftScript.text == text).Select(b => b.ButtonScript).FirstOrDefault();
+        if (button == null) { return "error: no button " + text; }
+        foreach (var script in button.GetComponentsInChildren<MonoBehaviour>(true).Where(x => x.gameObject == button.gameObject))
+        {
+            var click = script.GetType().GetMethod("OnClick", Members, null, Type.EmptyTypes, null);
+            if (click != null) { click.Invoke(script, null); }
+        }
+
+        return null;
     }
 
     static string Set(string path, string value)
@@ -162,7 +185,7 @@ public static class Commands
         var menu = MenuController.SP;
         if (menu == null) { return text.ToString(); }
         text.Append(", state ").Append(menu.GetState());
-        foreach (var window in menu.Menus.Where(w => w && w.gameObject.activeInHierarchy)) { text.Append("\nwindow ").Append(Labels(window)); }
+        foreach (var window in menu.Menus.Where(w => w && w.gameObject.activeInHierarchy)) { text.Append("\nwindow ").Append(Labels(window.parent ?? window)); }
         if (PopupManager.Instance != null)
         {
             foreach (var popup in PopupManager.Instance.ActivePopups.Where(p => p)) { text.Append("\npopup ").Append(Labels(popup.transform)); }

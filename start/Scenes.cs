@@ -1,8 +1,9 @@
 // Part of the start program (see Program.cs): the game's two scenes, composed in code since the scene files are not
 // in the repository. A scene file holds the objects, their components and the references set in the editor; here the
 // objects and components are placed by name, and the references are set from what the code does with them: a field
-// whose object the code asks GetComponent<T>() of gets an object carrying T, a field the code instantiates is a
-// prefab (kept under an inactive holder, so only its copies run), an array the code indexes gets placeholder entries.
+// whose object (or its parent) the code asks GetComponent<T>() of gets an object carrying T, a field the code instantiates is a
+// prefab (kept under an inactive holder, so only its copies run), an array the code indexes gets placeholder entries,
+// an object the code shows and hides with SetActive starts hidden.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,10 @@ using UnityEngine;
 /// <summary>Builds scene 0 (loading and login) and scene 1 (the base).</summary>
 public static class Scenes
 {
-    /// <summary>The windows MenuController switches, in MenuStates order from login (Menus[state - 1]).</summary>
+    /// <summary>
+    /// The windows MenuController switches, in MenuStates order from login. Each window's script sits on an object that
+    /// stays active (the scripts fill their lists and start coroutines while closed); Menus[state - 1] is its child "Window".
+    /// </summary>
     const string Windows = "LoginWindow ShopWindow BuildingOverviewWindow SectorOverviewWindow FightEndWindow UnitDetailWindow "
         + "SpellDetailWindow ResourceTrade ObstacleRemove SectorList BuyResourcePopUp BuyFightWindow FightInfoWindow InvitesOverview "
         + "SearchWindow ResultWindow BuySlotWindow CollectAllRewardWindow MessageWindow MessageDetail SettingsWindow EnemyChoiceWindow "
@@ -27,14 +31,20 @@ public static class Scenes
     static readonly string[] Huds = { "BuildMenuHUD", "FightHUD UnitHUD SpellHUD TutorialFightHUD",
         "PlayerDataHUD HUDButtonActions FriendHUD PaymentIcons", "HUDButtonActions", "UpdateWallsHUD" };
 
-    /// <summary>The prefab arrays indexed by the model ids of the server's data: size, component, layer of the collider.</summary>
+    /// <summary>
+    /// The prefab arrays indexed by model ids (size; 0: a single prefab), the component the code takes from the prefab, the
+    /// layer of its collider (for the taps).
+    /// The server's data gives building models 0, 10, ... 90 (plus the level); walls are 90 to 99, the last ten entries, as
+    /// the wall code expects. All entries of an array share one blank prefab.
+    /// </summary>
     static readonly string[][] Models =
     {
-        new[] { "BuildingPrefabs", "30", "AbstractBuilding", "Building" }, new[] { "BuildingSitePrefabs", "10", "AbstractBuilding", "Building" },
+        new[] { "BuildingPrefabs", "100", "AbstractBuilding", "Building" }, new[] { "BuildingSitePrefabs", "10", "AbstractBuilding", "Building" },
         new[] { "WallCornerPrefabs", "22", "AbstractBuilding", "Building" }, new[] { "WallCrossPrefabs", "22", "AbstractBuilding", "Building" },
         new[] { "WallTPiecesPrefabs", "22", "AbstractBuilding", "Building" }, new[] { "DestroyedPrefabs", "10", "DestroyedBuilding", null },
         new[] { "UnitPrefabs", "20", "AbstractCharacter", "Unit" }, new[] { "SpellPrefabs", "20", "AbstractSpell", null },
-        new[] { "ObstaclePrefabs", "20", "AbstractObstacles", "Obstacle" },
+        new[] { "ObstaclePrefabs", "20", "AbstractObstacles", "Obstacle" }, new[] { "ResourcePin", "0", "ResourcePin", "Pin" },
+        new[] { "FriendPin", "0", "FriendPin", "FriendPin" },
     };
 
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -42,8 +52,10 @@ public static class Scenes
     static readonly MethodInfo AddScene = typeof(EngineHost).GetMethod("AddSceneComponent"), GetOne = typeof(GameObject).GetMethod("GetComponent", Type.EmptyTypes);
     static readonly Dictionary<Type, Component> Placed = new Dictionary<Type, Component>();
     static readonly List<Component> Fresh = new List<Component>();
+    static readonly Dictionary<Component, Transform> Parts = new Dictionary<Component, Transform>();
     static Dictionary<string, List<Type>> needs;
-    static HashSet<string> instantiated, indexed;
+    static HashSet<string> instantiated, indexed, shown, hidden;
+    static Dictionary<string, Type> casts;
 
     /// <summary>The scene's root objects (and the kept ones): where the commands look for components.</summary>
     public static readonly List<GameObject> Roots = new List<GameObject>();
@@ -58,7 +70,10 @@ public static class Scenes
         EngineHost.RegisterScene(1, "Game", BuildBase);
     }
 
-    /// <summary>Scene 0: MainControl (Loader and the controls), UI Root (2D) (menus, HUDs, popups), Scripts (network, data); all three are kept.</summary>
+    /// <summary>
+    /// Scene 0: MainControl (Loader and the controls), UI Root (2D) (menus, HUDs, popups), Scripts (network, data), all three
+    /// kept across scenes (Restarter.ChangeAccount destroys them), and Restarter, which each scene has.
+    /// </summary>
     static void BuildLoader()
     {
         Begin();
@@ -75,8 +90,9 @@ public static class Scenes
         var camera = Child(ui.transform, "Camera");
         camera.AddComponent<Camera>();
         camera.AddComponent<UICamera>();
+        scripts.GetComponent<Player>().Version = 1; // the client version the server's data expects (clientVersion)
         var menu = ui.GetComponent<MenuController>();
-        menu.Menus = Windows.Split(' ').Select(w => Place(Child(ui.transform, w), w).transform).ToArray();
+        menu.Menus = Windows.Split(' ').Select(w => Panel(Place(Child(ui.transform, w), w))).ToArray();
         menu.Hud = Huds.Select((h, i) => Place(Child(ui.transform, ((MenuController.HUDElelements)i).ToString()), h).transform).ToArray();
         Place(Child(ui.transform, "FinishBuildingWindow"), "FinishBuildingWindow");
         Place(Child(ui.transform, "TutorialInfo"), "TutorialInfo");
@@ -86,7 +102,8 @@ public static class Scenes
         var holder = Holder(popups.transform);
         popups.PopupPrefabs = new List<Popup> { (Popup)Make(holder, "Popup", typeof(Popup), null, 1),
             (Popup)Make(holder, "LevelUpPopup", typeof(Popup), new List<Type> { typeof(LevelUpPopUp) }, 1) };
-        Place(Root("MainControl"), "Loader NetworkController Restarter SoundController TimerController PlayerPrefStorage Translation PaymentController");
+        Place(Root("MainControl"), "Loader NetworkController SoundController TimerController PlayerPrefStorage Translation PaymentController");
+        Place(Root("Restarter"), "Restarter"); // not kept: ChangeAccount's coroutine must outlive the three objects it destroys
         Finish();
         foreach (var hud in menu.Hud) { hud.gameObject.SetActive(false); }
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
@@ -107,15 +124,27 @@ public static class Scenes
         camera.AddComponent<Camera>();
         camera.transform.position = new Vector3(25, 30, 25);
         camera.transform.eulerAngles = new Vector3(90, 0, 0); // looks straight down, like the taps
-        Place(camera, "CameraController");
+        var view = Place(camera, "CameraController").GetComponent<CameraController>();
+        view.ZoomMin = 10;
+        view.ZoomMax = 40;
+        view.MoveSensitivity = view.ZoomSensitivity = 1;
         var controllers = Place(Root("Controllers"), "BuildingController ClickController FightingCharacterController FightingSpellController "
-            + "ObstacleController CitizenSpawnController TutorialController QuestController TouchControls PaymentPreviewController");
+            + "ObstacleController CitizenSpawnController TutorialController QuestController TouchControls PaymentPreviewController Restarter");
+        var touch = controllers.GetComponent<Assets.TouchControls>();
+        touch.TapThreshold = 0.5f; // a touch held longer is a long press
+        touch.ZoomSensitivity = touch.RotateSensitivity = 1;
         Root("Buildings");
         Root("Citizen");
-        Ground("Floor", "Floor", true);
-        Ground("CameraMovement", "CameraMovement", true);
-        var fighting = controllers.GetComponent<FightingCharacterController>();
-        if (fighting != null) { fighting.UnitLandingPlace = Ground("UnitLandingPlace", "LandingPlace", false); }
+        Ground("Floor");
+        Ground("CameraMovement");
+        var landing = Fit(Root("UnitLandingPlace"), "FightingCharacterController::UnitLandingPlace");
+        landing.SetActive(false);
+        controllers.GetComponent<FightingCharacterController>().UnitLandingPlace = landing;
+        foreach (var side in landing.GetComponent<LightForce.SwitchShader>().Sides)
+        {
+            side.gameObject.layer = LayerMask.NameToLayer("LandingPlace"); // the strips along the edges, which Sector.SetPlaceGridsSize scales
+            side.size = new Vector3(1, 1, 4);
+        }
         foreach (var c in Fresh.ToArray())
         {
             foreach (var m in Models)
@@ -123,20 +152,16 @@ public static class Scenes
                 var f = c.GetType().GetField(m[0]);
                 Type type;
                 if (f == null || !Types.TryGetValue(m[2], out type)) { continue; }
-                var holder = Holder(c.transform);
-                var array = Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(m[1]));
-                for (int i = 0; i < array.Length; i++)
-                {
-                    var go = Child(holder, m[0] + i);
-                    var main = Add(go, type, 1);
-                    var model = main.GetType().GetField("Model");
-                    if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
-                    var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
-                    if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
-                    array.SetValue(f.FieldType.GetElementType() == typeof(GameObject) ? (object)go : go.transform, i);
-                }
-
-                f.SetValue(c, array);
+                var go = Child(Holder(c.transform), m[0]);
+                var main = Add(go, type, 1);
+                var model = main.GetType().GetField("Model");
+                if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
+                var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
+                if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
+                var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                var array = Array.CreateInstance(et, int.Parse(m[1]));
+                for (int i = 0; i < array.Length; i++) { array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i); }
+                f.SetValue(c, f.FieldType.IsArray ? array : et == typeof(GameObject) ? (object)go : go.transform);
             }
         }
 
@@ -148,10 +173,11 @@ public static class Scenes
         Roots.RemoveAll(r => !r);
         foreach (var t in Placed.Keys.ToArray()) { if (!Placed[t]) { Placed.Remove(t); } }
         Fresh.Clear();
+        Parts.Clear();
         if (needs == null) { Scan(); }
     }
 
-    /// <summary>Fills the references of the placed components (depth 0); the engine fills what is left.</summary>
+    /// <summary>Fills the references of the placed components (depth 0); the engine fills what is left (lists, deeper levels).</summary>
     static void Finish()
     {
         foreach (var c in Fresh.ToArray()) { Compose(c, 0); }
@@ -179,15 +205,28 @@ public static class Scenes
         return t;
     }
 
-    /// <summary>A box of 200 x 200 tiles whose top is the ground (y = 0), on the layer the ray casts look for.</summary>
-    static GameObject Ground(string name, string layer, bool active)
+    /// <summary>A box of 200 x 200 tiles whose top is the ground (y = 0), on the layer of that name the ray casts look for.</summary>
+    static void Ground(string layer)
     {
-        var go = Root(name);
+        var go = Root(layer);
         go.layer = LayerMask.NameToLayer(layer);
         var box = go.AddComponent<BoxCollider>();
         box.center = new Vector3(25, -0.5f, 25);
         box.size = new Vector3(200, 1, 200);
-        go.SetActive(active);
+    }
+
+    /// <summary>A window's child "Window" (the entry of MenuController.Menus), where the window's parts are put.</summary>
+    static Transform Panel(GameObject window)
+    {
+        var panel = Child(window.transform, "Window").transform;
+        foreach (var c in Fresh.Where(x => x.gameObject == window)) { Parts[c] = panel; }
+        return panel;
+    }
+
+    /// <summary>Adds to an object set by hand what the code takes from the field's object.</summary>
+    static GameObject Fit(GameObject go, string key)
+    {
+        foreach (var n in Needs(key)) { Add(go, n, 1); }
         return go;
     }
 
@@ -210,7 +249,14 @@ public static class Scenes
         if (t.IsAbstract || t.IsInterface || t == typeof(Transform)) { return null; }
         var have = (Component)GetOne.MakeGenericMethod(t).Invoke(go, null);
         if (have != null) { return have; }
-        if (t.Assembly != Game) { return go.AddComponent(t); }
+        if (t.Assembly != Game)
+        {
+            var added = go.AddComponent(t);
+            var r = added as Renderer;
+            if (r != null) { r.material = r.material; } // a renderer in a scene has its material
+            return added;
+        }
+
         var c = (Component)AddScene.MakeGenericMethod(t).Invoke(null, new object[] { go });
         for (var b = t; b.Assembly == Game; b = b.BaseType) { foreach (var n in Needs("self:" + b.FullName)) { Add(go, n, depth); } }
         if (depth >= 0) { Compose(c, depth); } else { Fresh.Add(c); }
@@ -235,6 +281,8 @@ public static class Scenes
     static void Compose(Component c, int depth)
     {
         if (depth > 4) { return; }
+        Transform home;
+        if (!Parts.TryGetValue(c, out home)) { home = c.transform; }
         for (var t = c.GetType(); t.Assembly == Game; t = t.BaseType)
         {
             foreach (var f in t.GetFields(All))
@@ -243,14 +291,15 @@ public static class Scenes
                 string key = Key(f);
                 var need = Needs(key);
                 bool prefab = instantiated.Contains(key);
-                Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : null;
+                Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : null, cast;
+                if (casts.TryGetValue(key, out cast) && (et ?? ft).IsAssignableFrom(cast)) { if (et != null) { et = cast; } else { ft = cast; } } // the type the code casts it to
                 if (et != null && typeof(UnityEngine.Object).IsAssignableFrom(et))
                 {
                     if (!indexed.Contains(key) && !prefab) { continue; }
                     bool cheap = et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et);
-                    var a = Array.CreateInstance(et, cheap || depth == 0 ? 16 : 4);
-                    var parent = prefab ? Holder(c.transform) : c.transform;
-                    for (int i = 0; i < a.Length; i++) { a.SetValue(Make(parent, f.Name + i, et, need, depth + 1), i); }
+                    var a = Array.CreateInstance(ft.GetElementType(), cheap || depth == 0 || prefab ? 16 : 4);
+                    var shared = prefab ? Make(Holder(c.transform), f.Name, et, need, depth + 1) : null;
+                    for (int i = 0; i < a.Length; i++) { a.SetValue(shared ?? Make(home, f.Name + i, et, need, depth + 1), i); }
                     f.SetValue(c, a);
                 }
                 else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
@@ -264,11 +313,16 @@ public static class Scenes
                     }
 
                     bool single = new[] { "SP", "Instance" }.Any(n => ft.GetField(n, BindingFlags.Static | BindingFlags.Public) != null);
-                    f.SetValue(c, Make(prefab || single ? Holder(c.transform) : c.transform, f.Name, ft, need, depth + 1));
+                    var up = Needs("parent:" + key);
+                    var parent = prefab || single ? Holder(c.transform) : home;
+                    if (up.Count > 0 && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
+                    var made = Make(parent, f.Name, ft, need, depth + 1);
+                    f.SetValue(c, made);
+                    if (shown.Contains(key) && hidden.Contains(key) && made != null) { (made as GameObject ?? ((Component)made).gameObject).SetActive(false); }
                 }
                 else if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
                 {
-                    f.SetValue(c, Make(c.transform, f.Name, ft, need, depth + 1));
+                    f.SetValue(c, Make(home, f.Name, ft, need, depth + 1));
                 }
             }
         }
@@ -284,16 +338,22 @@ public static class Scenes
 
     /// <summary>
     /// Reads the game's code (IL) once, following the values loaded from fields through locals, array and list
-    /// elements, .gameObject/.transform and Instantiate: what GetComponent&lt;T&gt;() asks of a field's object (not when the
-    /// result is only tested against null), which fields are instantiated, which arrays are indexed.
+    /// elements, .gameObject/.transform, Instantiate and calls (and into the fields, arrays and lists a value is stored in): what
+    /// GetComponent&lt;T&gt;() asks of a field's object (not when the
+    /// component is tested against null anywhere: an optional one), which fields are instantiated, which arrays are indexed.
     /// </summary>
     static void Scan()
     {
         needs = new Dictionary<string, List<Type>>();
         instantiated = new HashSet<string>();
         indexed = new HashSet<string>();
+        shown = new HashSet<string>();
+        hidden = new HashSet<string>();
+        casts = new Dictionary<string, Type>();
         var ops = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
         var alias = new Dictionary<string, string>();
+        var optional = new HashSet<string>();
+        var flows = new List<KeyValuePair<string, string>>(); // (value, where it is stored): the value's objects serve there too
         foreach (var type in Game.GetTypes())
         {
             foreach (var m in type.GetMethods(All).Cast<MethodBase>().Concat(type.GetConstructors(All)))
@@ -327,14 +387,21 @@ public static class Scenes
                     int slot = name.Length > 2 && name[name.Length - 2] == '.' && char.IsDigit(name[name.Length - 1]) ? name[name.Length - 1] - '0' : arg;
                     try
                     {
-                        if (name == "ldarg.0") { stack.Push(m.IsStatic ? null : "self:" + type.FullName); }
+                        if (name == "ldarg.0" && !m.IsStatic) { stack.Push("self:" + type.FullName); }
+                        else if (name.StartsWith("ldarg") && !name.StartsWith("ldarga")) { stack.Push(Arg(m, slot - (m.IsStatic ? 0 : 1))); }
                         else if (name.StartsWith("ldloc") && !name.StartsWith("ldloca")) { stack.Push(slot < locals.Length ? locals[slot] : null); }
                         else if (name.StartsWith("stloc")) { var v = pop(); if (slot < locals.Length) { locals[slot] = v; } }
                         else if (name == "ldfld" || name == "ldsfld" || name == "stfld")
                         {
                             var f = m.Module.ResolveField(arg, ta, ma);
                             string key = Key(f), a;
-                            if (name == "stfld") { var v = pop(); pop(); if (f.Name.StartsWith("<") && v != null) { alias[key] = v; } continue; }
+                            if (name == "stfld")
+                            {
+                                var v = pop();
+                                pop();
+                                if (v != null && f.Name.StartsWith("<")) { alias[key] = v; } else if (v != null) { flows.Add(new KeyValuePair<string, string>(v, key)); }
+                                continue;
+                            }
                             if (name == "ldfld") { pop(); }
                             var ft = f.FieldType;
                             bool objects = typeof(UnityEngine.Object).IsAssignableFrom(ft) || ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType())
@@ -342,6 +409,12 @@ public static class Scenes
                             stack.Push(f.Name == "<>4__this" ? "self:" + ft.FullName : alias.TryGetValue(key, out a) ? a : objects ? key : null);
                         }
                         else if (name.StartsWith("ldelem")) { pop(); var v = pop(); if (v != null) { indexed.Add(v); } stack.Push(v); }
+                        else if (name.StartsWith("stelem")) { var v = pop(); pop(); var a = pop(); if (v != null && a != null) { flows.Add(new KeyValuePair<string, string>(v, a)); } }
+                        else if (name == "castclass" && stack.Count > 0 && stack.Peek() != null)
+                        {
+                            var to = m.Module.ResolveType(arg, ta, ma);
+                            if (typeof(Component).IsAssignableFrom(to)) { casts[stack.Peek()] = to; }
+                        }
                         else if (name == "castclass" || name == "isinst" || name == "unbox.any") { }
                         else if (name == "dup") { stack.Push(stack.Count > 0 ? stack.Peek() : null); }
                         else if (name == "call" || name == "callvirt" || name == "newobj")
@@ -351,16 +424,24 @@ public static class Scenes
                             for (int j = args.Length - 1; j >= 0; j--) { args[j] = pop(); }
                             string self = !mb.IsStatic && name != "newobj" ? pop() : null, push = null;
                             var mi = mb as MethodInfo;
-                            if (mb.Name.StartsWith("GetComponent") && mb.Name != "GetComponentInParent" && mb.IsGenericMethod && self != null && !Tested(code, k + 1, m, ta, ma))
+                            for (int j = 0; j < args.Length; j++) { if (args[j] != null) { flows.Add(new KeyValuePair<string, string>(args[j], Arg(mb, j))); } }
+                            if (mb.Name.StartsWith("GetComponent") && mb.Name != "GetComponentInParent" && mb.IsGenericMethod && self != null)
                             {
                                 var need = mi.GetGenericArguments()[0];
                                 List<Type> list;
                                 if (!needs.TryGetValue(self, out list)) { needs[self] = list = new List<Type>(); }
                                 if (!list.Contains(need) && typeof(Component).IsAssignableFrom(need)) { list.Add(need); }
+                                if (Tested(code, k + 1, m, ta, ma)) { optional.Add(self + "|" + need.FullName); }
                             }
                             else if (mb.Name == "get_gameObject" || mb.Name == "get_transform") { push = self; }
+                            else if (mb.Name == "get_parent" && self != null && !self.StartsWith("parent:")) { push = "parent:" + self; }
+                            else if (mb.Name == "SetActive" && self != null && code[k - 1].Key.Name.StartsWith("ldc.i4.")) { (code[k - 1].Key.Name == "ldc.i4.1" ? shown : hidden).Add(self); }
                             else if (mb.Name == "Instantiate" && mb.DeclaringType == typeof(UnityEngine.Object) && args[0] != null) { instantiated.Add(args[0]); push = args[0]; }
-                            else if (mb.Name == "get_Item" && self != null && mb.DeclaringType.IsGenericType && mb.DeclaringType.GetGenericTypeDefinition() == typeof(List<>)) { indexed.Add(self); push = self; }
+                            else if (self != null && (mb.DeclaringType.IsArray || mb.DeclaringType.IsGenericType && mb.DeclaringType.GetGenericTypeDefinition() == typeof(List<>)))
+                            {
+                                if (mb.Name == "get_Item" || mb.Name == "Get") { indexed.Add(self); push = self; }
+                                if ((mb.Name == "Add" || mb.Name == "Insert" || mb.Name == "Set") && args[args.Length - 1] != null) { flows.Add(new KeyValuePair<string, string>(args[args.Length - 1], self)); }
+                            }
                             if (name == "newobj" || mi != null && mi.ReturnType != typeof(void)) { stack.Push(push); }
                         }
                         else if (name == "ret" || name == "throw" || name == "calli" || name.StartsWith("br") && !name.StartsWith("brtrue") && !name.StartsWith("brfalse") || name.StartsWith("leave")) { stack.Clear(); }
@@ -378,7 +459,27 @@ public static class Scenes
                 }
             }
         }
+
+        foreach (var pair in needs) { pair.Value.RemoveAll(t => optional.Contains(pair.Key + "|" + t.FullName)); }
+        flows = flows.Where(x => x.Key != x.Value).Distinct().ToList();
+        var sources = flows.GroupBy(x => x.Value).ToDictionary(g => g.Key, g => g.Count());
+        for (int pass = 0; pass < 4; pass++)
+        {
+            foreach (var flow in flows)
+            {
+                List<Type> list;
+                if (instantiated.Contains(flow.Value)) { instantiated.Add(flow.Key); }
+                if (shown.Contains(flow.Value)) { shown.Add(flow.Key); }
+                if (hidden.Contains(flow.Value)) { hidden.Add(flow.Key); }
+                if (!needs.ContainsKey(flow.Value)) { continue; }
+                if (!needs.TryGetValue(flow.Key, out list)) { needs[flow.Key] = list = new List<Type>(); }
+                // a place filled from several sources holds mixed objects: only the engine's and NGUI's parts go back to each
+                list.AddRange(needs[flow.Value].Except(list).Where(t => sources[flow.Value] == 1 || t.Assembly != Game).ToList());
+            }
+        }
     }
+
+    static string Arg(MethodBase m, int index) { return "arg:" + m.DeclaringType.FullName + "." + m.Name + ":" + index; }
 
     /// <summary>Whether the value just returned is only tested (== null, != null, ??, if (component)).</summary>
     static bool Tested(List<KeyValuePair<OpCode, int>> code, int k, MethodBase m, Type[] ta, Type[] ma)

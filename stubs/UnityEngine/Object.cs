@@ -201,7 +201,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -282,8 +282,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle) { this.localRotationValue = this.localRotationValue * Quaternion.AngleAxis(angle, axis); }
         public void LookAt(Vector3 worldPosition) { this.LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) { this.rotation = Quaternion.LookRotation(worldPosition - this.position, worldUp); }
-
-        public IEnumerator GetEnumerator() { return this.children.ToArray().GetEnumerator(); }
 
         internal void Collect<T>(List<T> list, bool includeInactive)
         {

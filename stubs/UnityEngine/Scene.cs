@@ -34,7 +34,20 @@ namespace UnityEngine.SceneManagement
             Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
         }
 
-        internal static void Raise(Scene scene) { sceneLoaded?.Invoke(scene, LoadSceneMode.Single); }
+        internal static void Raise(Scene scene)
+        {
+            foreach (var handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    ((Action<Scene, LoadSceneMode>)handler)(scene, LoadSceneMode.Single);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
         internal static void ClearHandlers() { sceneLoaded = null; }
     }
 }

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Boots the real program in-process, as the start program does: the server stand-in on a free loopback port,
+/// the start's scene builders, frames run by the engine stand-in and input given as start's commands.
+/// </summary>
+public static class TestGame
+{
+    static GameServerHost server;
+
+    /// <summary>Starts the program fresh; clearPrefs also forgets what earlier starts saved.</summary>
+    public static void Boot(bool clearPrefs = true)
+    {
+        if (server == null)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            server = GameServerHost.Start(port, null);
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+        }
+
+        if (clearPrefs)
+        {
+            EngineHost.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "tests-playerprefs-" + Guid.NewGuid().ToString("N") + ".txt");
+        }
+
+        Program.Boot();
+    }
+
+    /// <summary>Runs start's commands, failing on a command error; returns what the last one printed.</summary>
+    public static string Run(params string[] lines)
+    {
+        string reply = null;
+        foreach (var line in lines)
+        {
+            reply = Commands.Run(line);
+            Assert.False(reply != null && reply.StartsWith("error:"), line + " -> " + reply);
+        }
+
+        return reply;
+    }
+
+    /// <summary>Runs frames until the condition holds (fails after the time given).</summary>
+    public static void WaitFor(Func<bool> done, float seconds = 30f)
+    {
+        Assert.True(EngineHost.RunUntil(done, seconds), "timed out");
+    }
+
+    public static string UniqueName(string prefix)
+    {
+        return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+    }
+}
