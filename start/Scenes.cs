@@ -3,7 +3,8 @@
 // objects and components are placed by name, and the references are set from what the code does with them: a field
 // whose object (or its parent) the code asks GetComponent<T>() of gets an object carrying T, a field the code instantiates is a
 // prefab (kept under an inactive holder, so only its copies run), an array the code indexes gets placeholder entries,
-// an object the code shows and hides with SetActive starts hidden.
+// an object with a script that the code shows and hides with SetActive starts hidden, an array filled from the
+// server's data has the data's size.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +47,9 @@ public static class Scenes
         new[] { "ObstaclePrefabs", "20", "AbstractObstacles", "Obstacle" }, new[] { "ResourcePin", "0", "ResourcePin", "Pin" },
         new[] { "FriendPin", "0", "FriendPin", "FriendPin" },
     };
+
+    /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
+    static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
     static readonly Assembly Game = typeof(Loader).Assembly;
@@ -297,7 +301,9 @@ public static class Scenes
                 {
                     if (!indexed.Contains(key) && !prefab) { continue; }
                     bool cheap = et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et);
-                    var a = Array.CreateInstance(ft.GetElementType(), cheap || depth == 0 || prefab ? 16 : 4);
+                    int size;
+                    if (!Sizes.TryGetValue(key, out size)) { size = cheap || depth == 0 || prefab ? 16 : 4; }
+                    var a = Array.CreateInstance(ft.GetElementType(), size);
                     var shared = prefab ? Make(Holder(c.transform), f.Name, et, need, depth + 1) : null;
                     for (int i = 0; i < a.Length; i++) { a.SetValue(shared ?? Make(home, f.Name + i, et, need, depth + 1), i); }
                     f.SetValue(c, a);
@@ -318,7 +324,10 @@ public static class Scenes
                     if (up.Count > 0 && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
                     var made = Make(parent, f.Name, ft, need, depth + 1);
                     f.SetValue(c, made);
-                    if (shown.Contains(key) && hidden.Contains(key) && made != null) { (made as GameObject ?? ((Component)made).gameObject).SetActive(false); }
+                    if (shown.Contains(key) && hidden.Contains(key) && (ft.Assembly == Game || need.Any(n => n.Assembly == Game)))
+                    {
+                        (made as GameObject ?? ((Component)made).gameObject).SetActive(false); // e.g. a window's tab: its script waits
+                    }
                 }
                 else if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
                 {
