@@ -1257,8 +1257,8 @@ public class FightingCharacterController : MonoBehaviour
     }
 
     /// <summary>
-    /// Sorts by total cost, ascending, with nulls first. It never returns 0, so the order of equal
-    /// costs is not fixed.
+    /// Sorts by total cost, ascending, with nulls first. Equal costs compare as 0, as List.Sort
+    /// requires.
     /// </summary>
     private class DistanceComparer : IComparer<PathNode>
     {
@@ -1274,7 +1274,7 @@ public class FightingCharacterController : MonoBehaviour
                 return 1;
             }
 
-            return a.CompleteDistance > b.CompleteDistance ? 1 : -1;
+            return a.CompleteDistance.CompareTo(b.CompleteDistance);
         }
     }
 }

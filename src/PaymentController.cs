@@ -191,11 +191,11 @@ public class PaymentController : MonoBehaviour, IStoreListener
     }
 
     /// <summary>
-    /// Shows the popup the payment windows show when no payment can be made.
+    /// Shows the general error popup when a payment has not been made.
     /// </summary>
     private void ShowPaymentFailed()
     {
-        PopupManager.NewPopup("Kein Payment auf dem DEV Server", Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
+        PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_0"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
     }
 
     /// <summary>

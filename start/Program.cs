@@ -1,6 +1,6 @@
 // The start program plays the part of the Unity player: the scenes are not in the repository, so it composes them in
 // code (Scenes.cs), loads scene 0 and runs the frames, taking the player's input as commands on standard input, one a
-// line (call, set, tap, hold, drag, wait, show, quit; see Commands). The game server's address comes from the
+// line (call, set, press, tap, hold, drag, wait, show, quit; see Commands). The game server's address comes from the
 // environment variable GAME_SERVER (the engine stand-in sends the game's requests there).
 using System;
 using System.Collections;
@@ -20,6 +20,7 @@ public static class Program
     {
         EngineHost.Reset();
         Scenes.Roots.Clear();
+        Commands.Quit = false;
         Scenes.Register();
         SceneManager.LoadScene(0);
         EngineHost.RunFrames(2); // the load, then the first Start (the login window opens)
@@ -57,7 +58,7 @@ public static class Commands
     const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     /// <summary>Set by quit.</summary>
-    public static bool Quit { get; private set; }
+    public static bool Quit { get; internal set; }
 
     /// <summary>
     /// Runs one command and returns what it prints (null when nothing):

@@ -16,8 +16,8 @@ using UnityEngine;
 public static class Scenes
 {
     /// <summary>
-    /// The windows MenuController switches, in MenuStates order from login. Each window's script sits on an object that
-    /// stays active (the scripts fill their lists and start coroutines while closed); Menus[state - 1] is its child "Window".
+    /// The windows MenuController switches, in MenuStates order from login. Each window's script and parts sit on an object
+    /// that stays active (the scripts fill their lists and start coroutines while closed); Menus[state - 1] is its child "Window".
     /// </summary>
     const string Windows = "LoginWindow ShopWindow BuildingOverviewWindow SectorOverviewWindow FightEndWindow UnitDetailWindow "
         + "SpellDetailWindow ResourceTrade ObstacleRemove SectorList BuyResourcePopUp BuyFightWindow FightInfoWindow InvitesOverview "
@@ -51,12 +51,14 @@ public static class Scenes
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
+    /// <summary>What the code takes from a prefab through a local that another branch fills from a second prefab (the scan sees one).</summary>
+    static readonly Dictionary<string, string> AlsoNeeds = new Dictionary<string, string> { { "UnitProduction::FirstSlot", "SlotChildren" } };
+
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
     static readonly Assembly Game = typeof(Loader).Assembly;
     static readonly MethodInfo AddScene = typeof(EngineHost).GetMethod("AddSceneComponent"), GetOne = typeof(GameObject).GetMethod("GetComponent", Type.EmptyTypes);
     static readonly Dictionary<Type, Component> Placed = new Dictionary<Type, Component>();
     static readonly List<Component> Fresh = new List<Component>();
-    static readonly Dictionary<Component, Transform> Parts = new Dictionary<Component, Transform>();
     static Dictionary<string, List<Type>> needs;
     static HashSet<string> instantiated, indexed, shown, hidden;
     static Dictionary<string, Type> casts;
@@ -96,7 +98,7 @@ public static class Scenes
         camera.AddComponent<UICamera>();
         scripts.GetComponent<Player>().Version = 1; // the client version the server's data expects (clientVersion)
         var menu = ui.GetComponent<MenuController>();
-        menu.Menus = Windows.Split(' ').Select(w => Panel(Place(Child(ui.transform, w), w))).ToArray();
+        menu.Menus = Windows.Split(' ').Select(w => Child(Place(Child(ui.transform, w), w).transform, "Window").transform).ToArray();
         menu.Hud = Huds.Select((h, i) => Place(Child(ui.transform, ((MenuController.HUDElelements)i).ToString()), h).transform).ToArray();
         Place(Child(ui.transform, "FinishBuildingWindow"), "FinishBuildingWindow");
         Place(Child(ui.transform, "TutorialInfo"), "TutorialInfo");
@@ -177,8 +179,7 @@ public static class Scenes
         Roots.RemoveAll(r => !r);
         foreach (var t in Placed.Keys.ToArray()) { if (!Placed[t]) { Placed.Remove(t); } }
         Fresh.Clear();
-        Parts.Clear();
-        if (needs == null) { Scan(); }
+        if (needs == null) { Scan(); foreach (var n in AlsoNeeds) { needs[n.Key] = Needs(n.Key).Concat(new[] { Types[n.Value] }).ToList(); } }
     }
 
     /// <summary>Fills the references of the placed components (depth 0); the engine fills what is left (lists, deeper levels).</summary>
@@ -217,14 +218,6 @@ public static class Scenes
         var box = go.AddComponent<BoxCollider>();
         box.center = new Vector3(25, -0.5f, 25);
         box.size = new Vector3(200, 1, 200);
-    }
-
-    /// <summary>A window's child "Window" (the entry of MenuController.Menus), where the window's parts are put.</summary>
-    static Transform Panel(GameObject window)
-    {
-        var panel = Child(window.transform, "Window").transform;
-        foreach (var c in Fresh.Where(x => x.gameObject == window)) { Parts[c] = panel; }
-        return panel;
     }
 
     /// <summary>Adds to an object set by hand what the code takes from the field's object.</summary>
@@ -285,8 +278,7 @@ public static class Scenes
     static void Compose(Component c, int depth)
     {
         if (depth > 4) { return; }
-        Transform home;
-        if (!Parts.TryGetValue(c, out home)) { home = c.transform; }
+        var home = c.transform;
         for (var t = c.GetType(); t.Assembly == Game; t = t.BaseType)
         {
             foreach (var f in t.GetFields(All))

@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-public partial class World
+internal partial class World
 {
     private void RegisterFight()
     {

@@ -23,6 +23,7 @@ public class GameServerHost
         this.world = new World(dataFile);
         this.Url = "http://127.0.0.1:" + port;
         this.listener.Prefixes.Add(this.Url + "/");
+        this.listener.Prefixes.Add("http://localhost:" + port + "/");
         this.listener.Start();
         new Thread(this.Loop) { IsBackground = true, Name = "GameServer" }.Start();
     }

@@ -24,7 +24,7 @@ using System.Globalization;
 using System.Linq;
 
 /// <summary>The values of one request.</summary>
-public class Req
+internal class Req
 {
     public Dictionary<string, string> F;
     public Player P;
@@ -67,7 +67,7 @@ public class Req
     }
 }
 
-public partial class World
+internal partial class World
 {
     private static readonly HashSet<string> Open = new HashSet<string> { "Player/checkVersion", "Player/login", "Player/register", "Player/loginDevice", "Player/loginWithUsernameAndPassword", "Game/getTranslations", "Client/logError" };
     private readonly Dictionary<string, Func<Req, Hashtable>> handlers = new Dictionary<string, Func<Req, Hashtable>>();
@@ -508,7 +508,7 @@ public partial class World
                 if (b.Q.Count >= St(b, "queue")) { throw new GameError(91, "QUEUE_FULL"); }
                 if (b.Level < I(u, "buildingLevel")) { throw new GameError(96, "BUILDING_LEVEL_TOO_LOW"); }
                 if (this.Level(r.P) < I(u, "level")) { throw new GameError(88, "LEVEL_TOO_LOW"); }
-                if (this.UsedSettlers(r.P) + I(u, "soldierAmount") > r.P.Home.B.Where(x => x.State != 1).Sum(x => St(x, "settlers"))) { throw new GameError(92, "NO_SETTLERS"); }
+                if (this.UsedSettlers(r.P) + I(u, "soldierAmount") > SettlerMax(r.P)) { throw new GameError(92, "NO_SETTLERS"); }
                 var job = new Job { Ident = this.NewId("u"), Unit = I(u, "configId"), Coins = order.Value ? I(u, "coins") : 0, Cost = order.Value ? new int[12] : R(u, "res") };
                 this.Pay(r.P, job.Coins, job.Cost, false);
                 job.Start = b.Q.Count > 0 ? b.Q[b.Q.Count - 1].End : r.Now;

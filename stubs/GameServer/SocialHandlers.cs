@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-public partial class World
+internal partial class World
 {
     private void RegisterSocial()
     {
@@ -400,7 +400,7 @@ public partial class World
         switch (key)
         {
             case "resourceAmount": return Counter(p, 0, id);
-            case "settlerAmount": return p.Home.B.Where(b => b.State != 1).Sum(b => St(b, "settlers"));
+            case "settlerAmount": return SettlerMax(p);
             case "fightAmountPercent": return Counter(p, 5, -1);
             case "fightSpellAmount": return Counter(p, 13, id);
             case "fightUnitAmount": return Counter(p, 14, id);

@@ -10,14 +10,14 @@ using System.IO;
 using System.Linq;
 
 /// <summary>An error reply: number is what the client translates as ERROR_CODE_number.</summary>
-public class GameError : Exception
+internal class GameError : Exception
 {
     public GameError(int number, string code) : base(code) { this.Number = number; }
 
     public int Number { get; private set; }
 }
 
-public class Player
+internal class Player
 {
     public string Id, Name, Password = string.Empty, Device;
     public bool Npc;
@@ -38,7 +38,7 @@ public class Player
     public FightState Fight;
 }
 
-public class Sector
+internal class Sector
 {
     public string Id, Name, MapId = string.Empty;
     public int W = 40, H = 40, Env, Type = 2;
@@ -49,7 +49,7 @@ public class Sector
 }
 
 /// <summary>A building; It is its shop item from the data file.</summary>
-public class Bld
+internal class Bld
 {
     public string Id;
     public Hashtable It;
@@ -59,7 +59,7 @@ public class Bld
 }
 
 /// <summary>A queued unit production (Ref null) or research (Ref = research id).</summary>
-public class Job
+internal class Job
 {
     public string Ident, Ref;
     public int Unit, Start, End, Coins;
@@ -67,14 +67,14 @@ public class Job
     public int[] Cost = new int[12];
 }
 
-public class Block
+internal class Block
 {
     public string Id;
     public Hashtable It;
     public int X, Y, Rot, Destroyed;
 }
 
-public class FightState
+internal class FightState
 {
     public Sector S;
     public Player Def;
@@ -85,7 +85,7 @@ public class FightState
 }
 
 /// <summary>The server state and the reply builders; the handlers are in Handlers.cs.</summary>
-public partial class World
+internal partial class World
 {
     private static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     private static readonly string[] ResNames = { "hydrogen", "oil", "minerals", "crystals", "water", "ore", "algae", "protein_powder", "fuel", "energy_drink", "ammo", "gas" };
@@ -93,7 +93,6 @@ public partial class World
     private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
     private readonly Dictionary<string, Player> sessions = new Dictionary<string, Player>();
     private readonly Dictionary<string, Sector> sectors = new Dictionary<string, Sector>();
-    private readonly Random random = new Random();
     private int seq;
 
     public World(string dataFile)
@@ -333,6 +332,11 @@ public partial class World
         return p.Workers - p.Home.B.Where(b => b.State != 0).Sum(b => I(b.It, "workers"));
     }
 
+    private static int SettlerMax(Player p)
+    {
+        return p.Home.B.Where(b => b.State != 1).Sum(b => St(b, "settlers"));
+    }
+
     private int UsedSettlers(Player p)
     {
         return L(this.data, "units").Cast<Hashtable>().Sum(u => Get(p.Units, I(u, "configId")) * I(u, "soldierAmount"))
@@ -465,7 +469,7 @@ public partial class World
         return O(
             "id", p.Id, "name", p.Name, "coins", p.Coins, "userIdForPayment", (double)p.PayId,
             "league", O("fame", p.Fame, "league", League(p)),
-            "settlers", O("maximum", p.Home.B.Where(b => b.State != 1).Sum(b => St(b, "settlers")), "soldierReal", this.UsedSettlers(p), "spells", L(this.data, "spells").Cast<Hashtable>().Sum(s => Get(p.Spells, I(s, "configId")) * I(s, "settlerCost"))),
+            "settlers", O("maximum", SettlerMax(p), "soldierReal", this.UsedSettlers(p), "spells", L(this.data, "spells").Cast<Hashtable>().Sum(s => Get(p.Spells, I(s, "configId")) * I(s, "settlerCost"))),
             "score", O("current", p.Xp, "base", I(this.LevelRow(level), "xp"), "next", next == null ? I(this.LevelRow(level), "xp") + 1000 : I(next, "xp"), "level", level),
             "tutorialStep", p.Tutorial, "workers", O("current", this.FreeWorkers(p), "maximum", p.Workers),
             "homeSector", p.Home.Id, "currentMap", S(L(this.data, "maps")[p.Map], "id"),

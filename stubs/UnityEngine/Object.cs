@@ -210,7 +210,7 @@ namespace UnityEngine
         Vector3 localScaleValue = Vector3.one;
 
         public Vector3 localPosition { get { return this.localPositionValue; } set { this.localPositionValue = value; } }
-        public Quaternion localRotation { get { return this.localRotationValue; } set { this.localRotationValue = value; } }
+        public Quaternion localRotation { get { return this.localRotationValue; } set { this.localRotationValue = Safe(value); } }
         public Vector3 localScale { get { return this.localScaleValue; } set { this.localScaleValue = value; } }
         public Vector3 localEulerAngles { get { return this.localRotationValue.eulerAngles; } set { this.localRotationValue = Quaternion.Euler(value.x, value.y, value.z); } }
         public Transform parent { get { return this.parentTransform; } set { this.SetParent(value); } }
@@ -228,8 +228,11 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return this.parentTransform == null ? this.localRotationValue : this.parentTransform.rotation * this.localRotationValue; }
-            set { this.localRotationValue = this.parentTransform == null ? value : Quaternion.Inverse(this.parentTransform.rotation) * value; }
+            set { this.localRotationValue = this.parentTransform == null ? Safe(value) : Quaternion.Inverse(this.parentTransform.rotation) * Safe(value); }
         }
+
+        /// <summary>Like the engine, a zero quaternion (default(Quaternion), new Quaternion()) is taken as no rotation.</summary>
+        static Quaternion Safe(Quaternion q) { return q.x == 0 && q.y == 0 && q.z == 0 && q.w == 0 ? Quaternion.identity : q; }
 
         public Vector3 eulerAngles
         {

@@ -1,0 +1,90 @@
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+/// <summary>The base's obstacles and the unit production of the barracks (notes/jobs.md §2, §4), played from the program's start.</summary>
+public class BaseArmyTests
+{
+    [Fact]
+    public void TappedObstacleIsRemovedAfterItsTimer()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("army"));
+        var rock = Obstacle.SP.SectorObstacles.Values.First(o => o.Name == "Rock");
+        Assert.NotNull(rock.Obstacle);
+        TestGame.Run("tap " + (rock.Position.x + 0.5f) + " " + (rock.Position.z + 0.5f));
+        Assert.Equal(MenuController.MenuStates.removeObstacle, MenuController.SP.GetState());
+        TestGame.Run("call ObstacleRemove.OnClickRemoveObstacle");
+        TestGame.WaitFor(() => Obstacle.SP.SectorObstacles[rock.Id].State == Obstacle.ObstacleStates.removing);
+        var removing = Obstacle.SP.SectorObstacles[rock.Id].Obstacle;
+        Assert.True(removing);
+        TestGame.WaitFor(() => !removing, 10);
+    }
+
+    [Fact]
+    public void TrainedUnitJoinsTheArmyWhenItsTimeIsUp()
+    {
+        string barracks = OpenBarracks();
+        Train(1);
+        Assert.Equal(390, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Equal(11, Player.SP.CurrentPlayerData.RealSettler);
+        Thread.Sleep(3500); // the server's clock: the soldier takes 3 s
+        TestGame.WaitFor(() => Soldiers() == 6);
+        Assert.Empty(Barracks.SP.GetBarrackInfo(barracks).ProductionUnits);
+    }
+
+    [Fact]
+    public void FinishNowPaysCoinsForTheCurrentUnitOrTheWholeQueue()
+    {
+        string barracks = OpenBarracks();
+        Train(3);
+        int coins = Player.SP.CurrentPlayerData.Coins;
+        TestGame.Run("call UnitProduction.OnClickConfirmCompleteCurrent", "press OK");
+        TestGame.WaitFor(() => Soldiers() == 6);
+        Assert.Equal(2, Barracks.SP.GetBarrackInfo(barracks).ProductionUnits.Count);
+        Assert.True(Player.SP.CurrentPlayerData.Coins < coins);
+        TestGame.Run("call UnitProduction.OnClickConfirmCompleteAll", "press OK");
+        TestGame.WaitFor(() => Soldiers() == 8);
+        Assert.Empty(Barracks.SP.GetBarrackInfo(barracks).ProductionUnits);
+    }
+
+    [Fact]
+    public void AbortedUnitLeavesTheQueueAndItsCostsComeBack()
+    {
+        string barracks = OpenBarracks();
+        Train(2);
+        Assert.Equal(380, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        TestGame.Run("call UnitProduction.OnClickAbortProduction 1");
+        TestGame.WaitFor(() => Barracks.SP.GetBarrackInfo(barracks).ProductionUnits.Count == 1);
+        Assert.Equal(390, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Equal(11, Player.SP.CurrentPlayerData.RealSettler);
+        Assert.Equal(5, Soldiers());
+    }
+
+    /// <summary>Registers, taps the barracks and waits until the window has chosen a unit; returns the barracks' id.</summary>
+    static string OpenBarracks()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("army"));
+        var barracks = Building.SP.SectorBuildings.Values.First(b => b.Type == Building.BuildingTypes.barracks);
+        TestGame.Run("tap " + (barracks.Position.x + 0.5f) + " " + (barracks.Position.z + 0.5f));
+        Assert.Equal(MenuController.MenuStates.buildingOverview, MenuController.SP.GetState());
+        TestGame.WaitFor(() => !string.IsNullOrEmpty(UnitProduction.SP.UnitTime.text)); // a unit is chosen
+        return barracks.ID;
+    }
+
+    /// <summary>Trains soldiers (the unit the window selects first) in the open barracks until the server has queued them.</summary>
+    static void Train(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK");
+            TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress && NetworkFunctionsBarracks.SP.CurrentProductionList.Count == 0);
+        }
+
+        TestGame.WaitFor(() => Barracks.SP.UnitProductions.Values.Sum(b => b.ProductionUnits.Count(p => p.Ident.Length > 0)) == count);
+    }
+
+    static int Soldiers()
+    {
+        return FightingUnits.SP.FightingUnitsInformation[1].Number;
+    }
+}
