@@ -146,10 +146,12 @@ public static class Scenes
         var landing = Fit(Root("UnitLandingPlace"), "FightingCharacterController::UnitLandingPlace");
         landing.SetActive(false);
         controllers.GetComponent<FightingCharacterController>().UnitLandingPlace = landing;
-        foreach (var side in landing.GetComponent<LightForce.SwitchShader>().Sides)
+        var sides = landing.GetComponent<LightForce.SwitchShader>().Sides;
+        for (int i = 0; i < sides.Length; i++)
         {
-            side.gameObject.layer = LayerMask.NameToLayer("LandingPlace"); // the strips along the edges, which Sector.SetPlaceGridsSize scales
-            side.size = new Vector3(1, 1, 4);
+            sides[i].gameObject.layer = LayerMask.NameToLayer("LandingPlace"); // the strips along the edges, which Sector.SetPlaceGridsSize scales
+            sides[i].size = new Vector3(1, 1, 4);
+            sides[i].transform.localEulerAngles = new Vector3(0, i < 2 ? 0 : 90, 0); // sides 2 and 3 run along x
         }
         foreach (var c in Fresh.ToArray())
         {
@@ -164,6 +166,15 @@ public static class Scenes
                 if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
                 var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
                 if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
+                if ((main is AbstractCharacter || main is AbstractSpell) && go.GetComponent<Rigidbody>() == null) { go.AddComponent<Rigidbody>(); } // they move: their colliders get the trigger and collision messages
+                if (main is AbstractCharacter) { go.GetComponent<BoxCollider>().isTrigger = true; } // a tower's range and a spell notice the units, which pass through
+                var building = main as AbstractBuilding;
+                if (building != null && building.AttackRange != null)
+                {
+                    UnityEngine.Object.Destroy(building.AttackRange.gameObject); // the range trigger sits on the building's own object, whose script gets its messages
+                    building.AttackRange = go.AddComponent<BoxCollider>();
+                    building.AttackRange.isTrigger = true;
+                }
                 var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
                 var array = Array.CreateInstance(et, int.Parse(m[1]));
                 for (int i = 0; i < array.Length; i++) { array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i); }

@@ -10,9 +10,10 @@ public class BaseArmyTests
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("army"));
         var rock = Obstacle.SP.SectorObstacles.Values.First(o => o.Name == "Rock");
-        Assert.NotNull(rock.Obstacle);
+        Assert.All(Obstacle.SP.SectorObstacles.Values, o => Assert.True(o.Obstacle)); // the base shows its obstacles
         TestGame.Run("tap " + (rock.Position.x + 0.5f) + " " + (rock.Position.z + 0.5f));
         Assert.Equal(MenuController.MenuStates.removeObstacle, MenuController.SP.GetState());
+        Assert.Equal("Remove Rock?", ObstacleRemove.SP.Headline.text);
         TestGame.Run("call ObstacleRemove.OnClickRemoveObstacle");
         TestGame.WaitFor(() => Obstacle.SP.SectorObstacles[rock.Id].State == Obstacle.ObstacleStates.removing);
         var removing = Obstacle.SP.SectorObstacles[rock.Id].Obstacle;
@@ -38,10 +39,12 @@ public class BaseArmyTests
         string barracks = OpenBarracks();
         Train(3);
         int coins = Player.SP.CurrentPlayerData.Coins;
+        Idle();
         TestGame.Run("call UnitProduction.OnClickConfirmCompleteCurrent", "press OK");
         TestGame.WaitFor(() => Soldiers() == 6);
         Assert.Equal(2, Barracks.SP.GetBarrackInfo(barracks).ProductionUnits.Count);
         Assert.True(Player.SP.CurrentPlayerData.Coins < coins);
+        Idle();
         TestGame.Run("call UnitProduction.OnClickConfirmCompleteAll", "press OK");
         TestGame.WaitFor(() => Soldiers() == 8);
         Assert.Empty(Barracks.SP.GetBarrackInfo(barracks).ProductionUnits);
@@ -53,6 +56,7 @@ public class BaseArmyTests
         string barracks = OpenBarracks();
         Train(2);
         Assert.Equal(380, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Idle();
         TestGame.Run("call UnitProduction.OnClickAbortProduction 1");
         TestGame.WaitFor(() => Barracks.SP.GetBarrackInfo(barracks).ProductionUnits.Count == 1);
         Assert.Equal(390, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
@@ -76,11 +80,21 @@ public class BaseArmyTests
     {
         for (int i = 0; i < count; i++)
         {
+            Idle();
             TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK");
-            TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress && NetworkFunctionsBarracks.SP.CurrentProductionList.Count == 0);
+            TestGame.WaitFor(() => NetworkFunctionsBarracks.SP.CurrentProductionList.Count == 0);
         }
 
         TestGame.WaitFor(() => Barracks.SP.UnitProductions.Values.Sum(b => b.ProductionUnits.Count(p => p.Ident.Length > 0)) == count);
+    }
+
+    /// <summary>
+    /// Waits for a moment without a request: the window drops a click while one runs, and the engine's frames run ahead of the
+    /// server's clock, so a unit's timer may end early and check with the server again and again until it is done there.
+    /// </summary>
+    static void Idle()
+    {
+        TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress);
     }
 
     static int Soldiers()

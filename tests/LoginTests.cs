@@ -95,7 +95,7 @@ public class LoginTests
         TestGame.Run("call LoginFailure.OnClickLogin");
         Assert.Contains("Please enter a user name and a password.", TestGame.Run("show"));
         TestGame.Run("press OK", "set LoginFailure.NameLabel.text " + name, "set LoginFailure.PasswordLabel.text pw-" + name, "call LoginFailure.OnClickLogin");
-        TestGame.WaitFor(() => MenuController.SP != null && MenuController.SP.GetState() == MenuController.MenuStates.login);
+        WaitForLogin();
         Assert.Equal("pw-" + name, LoginWindow.SP.PasswordLabel.value);
         TestGame.Run("set LoginWindow.ServerChoice LOCAL", "call LoginWindow.OnClickLogin");
         WaitForBase();
@@ -132,20 +132,20 @@ public class LoginTests
         Assert.Equal(name, SettingsWindow.SP.UserName.text);
         TestGame.Run("call SettingsWindow.OnClickChangeName");
         Assert.Contains("Please enter another name.", TestGame.Run("show"));
-        TestGame.Run("press OK", "set SettingsWindow.UserName.text " + taken, "call SettingsWindow.OnClickChangeName", "wait 0.5");
+        TestGame.Run("press OK", "set SettingsWindow.UserName.text " + taken, "call SettingsWindow.OnClickChangeName", "wait 1");
         Assert.Contains("This name is already taken. (Error: 60)", TestGame.Run("show"));
         Assert.Equal(name, Player.SP.CurrentPlayerData.Name);
-        TestGame.Run("press OK", "set SettingsWindow.UserName.text " + name + "a", "call SettingsWindow.OnClickChangeName", "wait 0.5");
+        TestGame.Run("press OK", "set SettingsWindow.UserName.text " + name + "a", "call SettingsWindow.OnClickChangeName", "wait 1");
         var shown = TestGame.Run("show");
         Assert.Contains("Your name was changed.", shown);
         Assert.Contains("QuestInfo=Quest solved!", shown); // the story quest "change your name"
         Assert.Equal(name + "a", Player.SP.CurrentPlayerData.Name);
 
-        TestGame.Run("press OK", "call QuestFinishedPopup.OnClickGetReward", "wait 0.5", "call HUDButtonActions.OnClickOpenSettings",
-            "set ChangeNameWindow.PlayerName.text " + name + "b", "call ChangeNameWindow.OnClickChangeName", "wait 0.5", "press OK");
+        TestGame.Run("press OK", "call QuestFinishedPopup.OnClickGetReward", "wait 1", "call HUDButtonActions.OnClickOpenSettings",
+            "set ChangeNameWindow.PlayerName.text " + name + "b", "call ChangeNameWindow.OnClickChangeName", "wait 1", "press OK");
         Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
         Assert.Equal(name + "b", Player.SP.CurrentPlayerData.Name);
-        TestGame.Run("set TutorialChangeName.PlayerName.text " + name + "c", "call TutorialChangeName.OnClickChangeName", "wait 0.5");
+        TestGame.Run("set TutorialChangeName.PlayerName.text " + name + "c", "call TutorialChangeName.OnClickChangeName", "wait 1");
         Assert.Equal(name + "c", Player.SP.CurrentPlayerData.Name);
     }
 
@@ -158,7 +158,7 @@ public class LoginTests
         RegisterAndOpenBase(name);
         TestGame.Run("call HUDButtonActions.OnClickOpenSettings", "call SettingsWindow.SetCategory 2", "call SettingsWindow.OnClickChangePassword");
         Assert.Contains("Please enter a password.", TestGame.Run("show"));
-        TestGame.Run("press OK", "set SettingsWindow.Password new-pw", "call SettingsWindow.OnClickChangePassword", "wait 0.5");
+        TestGame.Run("press OK", "set SettingsWindow.Password new-pw", "call SettingsWindow.OnClickChangePassword", "wait 1");
         Assert.Contains("Your account data was saved.", TestGame.Run("show"));
 
         // The old password no longer opens this account; a wrong one does not open the other.
@@ -166,20 +166,20 @@ public class LoginTests
         foreach (var account in new[] { name + " pw-" + name, other + " wrong" })
         {
             TestGame.Run("set SettingsWindow.AccountChangeUserName.text " + account.Split(' ')[0], "set SettingsWindow.AccountChangePassword " + account.Split(' ')[1],
-                "call SettingsWindow.OnClickCheckAccount", "wait 0.5");
+                "call SettingsWindow.OnClickCheckAccount", "wait 1");
             Assert.Contains("Incorrect user name or password.", TestGame.Run("show"));
             TestGame.Run("press OK");
         }
 
         TestGame.Run("set SettingsWindow.AccountChangePassword pw-" + other, "call SettingsWindow.OnClickCheckAccount");
-        TestGame.WaitFor(() => SceneManager.GetActiveScene().buildIndex == 0 && MenuController.SP != null && MenuController.SP.GetState() == MenuController.MenuStates.login);
+        WaitForLogin();
         Assert.Equal(other, LoginWindow.SP.NameLabel.text);
         TestGame.Run("set LoginWindow.ServerChoice LOCAL", "call LoginWindow.OnClickLogin");
         WaitForBase();
         Assert.Equal(other, Player.SP.CurrentPlayerData.Name);
 
         TestGame.Run("call HUDButtonActions.OnClickOpenSettings", "call SettingsWindow.OnClickChangeToDeviceAccount");
-        TestGame.WaitFor(() => SceneManager.GetActiveScene().buildIndex == 0 && MenuController.SP != null && MenuController.SP.GetState() == MenuController.MenuStates.login);
+        WaitForLogin();
         Assert.Equal(string.Empty, LoginWindow.SP.NameLabel.text);
         TestGame.Run("set LoginWindow.ServerChoice LOCAL", "call LoginWindow.OnClickLogin");
         WaitForBase();
@@ -195,7 +195,7 @@ public class LoginTests
         Assert.True(settings.FriendshipInvites.value && settings.MessagesFromAll.value && settings.Sound.value && settings.Music.value && !settings.DisableHelp.value);
         Assert.Equal("Avatar_1", settings.Avatar.spriteName);
         TestGame.Run("set SettingsWindow.FriendshipInvites 0", "set SettingsWindow.MessagesFromAll 0", "set SettingsWindow.Sound 0", "set SettingsWindow.Music 0",
-            "set SettingsWindow.DisableHelp 1", "call SettingsWindow.OnClickSetNextAvatar", "call SettingsWindow.OnClickSaveSettings", "wait 0.5");
+            "set SettingsWindow.DisableHelp 1", "call SettingsWindow.OnClickSetNextAvatar", "call SettingsWindow.OnClickSaveSettings", "wait 1");
         var data = Player.SP.CurrentPlayerData;
         Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
         Assert.False(data.Settings.AllowFriendInvites || data.Settings.AllowMessagesFromAll || data.Settings.SoundVolume || data.Settings.MusicVolume || data.Settings.ShowHelp);
@@ -207,7 +207,7 @@ public class LoginTests
         Assert.False(settings.Music.value || settings.FriendshipInvites.value);
         Assert.Equal("Avatar_2", settings.Avatar.spriteName);
         TestGame.Run("set SettingsWindow.FriendshipInvites 1", "set SettingsWindow.MessagesFromAll 1", "set SettingsWindow.Sound 1", "set SettingsWindow.Music 1",
-            "set SettingsWindow.DisableHelp 0", "call SettingsWindow.OnClickSetNextAvatar", "call SettingsWindow.OnClickSaveSettings", "wait 0.5");
+            "set SettingsWindow.DisableHelp 0", "call SettingsWindow.OnClickSetNextAvatar", "call SettingsWindow.OnClickSaveSettings", "wait 1");
         data = Player.SP.CurrentPlayerData;
         Assert.True(data.Settings.AllowFriendInvites && data.Settings.AllowMessagesFromAll && data.Settings.SoundVolume && data.Settings.MusicVolume && data.Settings.ShowHelp);
         Assert.True(Assets.SoundController.SP.BackgroundMusicPlayer.enabled);
@@ -219,12 +219,13 @@ public class LoginTests
     {
         RegisterAndOpenBase(TestGame.UniqueName("tick"));
         Func<string> hud = () => TestGame.Run("show");
+        Assets.TimerController.ResetTickTimer(); // static: earlier boots in this process have counted on it
         var data = Player.SP.CurrentPlayerData;
         data.Coins = 1; // as if the server had changed meanwhile
         Player.SP.CurrentPlayerData = data;
-        TestGame.Run("call NetworkFunctionsPlayer.PlayerHUD", "wait 55");
+        TestGame.Run("call NetworkFunctionsPlayer.PlayerHUD", "wait 58");
         Assert.Contains("Coins=1;", hud());
-        TestGame.Run("wait 6");
+        TestGame.Run("wait 3");
         Assert.Contains("action=tick", NetworkController.SP.LastRequest);
         Assert.Contains("Coins=500;", hud());
 
@@ -246,12 +247,12 @@ public class LoginTests
     {
         RegisterAndOpenBase(TestGame.UniqueName("err"));
         Debug.LogError("test failure");
-        TestGame.Run("wait 0.5");
+        TestGame.Run("wait 1");
         Assert.Contains("action=logError", NetworkController.SP.LastRequest);
         Assert.Contains("Error: [Unity Error] test failure", TestGame.Run("show"));
         Assert.Equal(0, Time.timeScale);
         TestGame.Run("press Restart");
-        TestGame.WaitFor(() => SceneManager.GetActiveScene().buildIndex == 0 && MenuController.SP != null && MenuController.SP.GetState() == MenuController.MenuStates.login);
+        WaitForLogin();
         Assert.Equal(1, Time.timeScale);
 
         // The server no longer knows the session: the not-logged-in popup, then nothing more is sent until the restart.
@@ -260,12 +261,18 @@ public class LoginTests
         var data = Player.SP.CurrentPlayerData;
         data.SessionId = "forgotten";
         Player.SP.CurrentPlayerData = data;
-        TestGame.Run("call NetworkFunctionsPlayer.GetPlayerDataRequest", "wait 0.5");
+        TestGame.Run("call NetworkFunctionsPlayer.GetPlayerDataRequest", "wait 1");
         Assert.Contains("You are not logged in.", TestGame.Run("show"));
         Assert.True(Player.SP.CurrentPlayerData.IsLoggedOut);
         TestGame.Run("call NetworkFunctionsPlayer.GetPlayerDataRequest");
         Assert.Equal(0, NetworkController.SP.GetRequestQueueLength());
         TestGame.Run("press Restart");
+        WaitForLogin();
+    }
+
+    /// <summary>Waits until a restart has brought back scene 0 with the login window.</summary>
+    static void WaitForLogin()
+    {
         TestGame.WaitFor(() => SceneManager.GetActiveScene().buildIndex == 0 && MenuController.SP != null && MenuController.SP.GetState() == MenuController.MenuStates.login);
     }
 

@@ -72,6 +72,7 @@ namespace UnityEngine
             coroutines.Clear();
             touchQueue.Clear();
             touches.Clear();
+            contacts.Clear();
             activeScene = new SceneManagement.Scene(-1, string.Empty);
             SceneManagement.SceneManager.ClearHandlers();
             Application.ClearHandlers();
@@ -91,6 +92,7 @@ namespace UnityEngine
                 if (!c.destroyed && !c.started && c.enabledCalled) { c.started = true; Call(c, "Start"); }
             }
 
+            Contacts();
             foreach (var c in all) { if (!c.destroyed && c.started && c.enabledCalled) { Call(c, "Update"); } }
             foreach (var co in coroutines.ToArray())
             {

@@ -1,6 +1,8 @@
-// Stands in for the Unity engine: touch input, the screen, the camera's screen-to-world mapping and ray casts.
+// Stands in for the Unity engine: touch input, the screen, the camera's screen-to-world mapping, ray casts and the
+// trigger and collision messages of overlapping colliders.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -77,6 +79,7 @@ namespace UnityEngine
     {
         bool enabledValue = true;
         public bool enabled { get { return this.enabledValue; } set { this.enabledValue = value; } }
+        public bool isTrigger { get; set; }
 
         /// <summary>World box: a unit cube at the position unless the collider says otherwise.</summary>
         internal virtual void Box(out Vector3 center, out Vector3 size) { center = this.transform.position; size = this.transform.lossyScale; }
@@ -154,6 +157,88 @@ namespace UnityEngine
 
     public static partial class EngineHost
     {
+        static HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        /// <summary>
+        /// The physics step's messages, before Update: two active colliders, at least one with a Rigidbody on its object or a
+        /// parent (and not the same one), whose world boxes start to overlap send OnTriggerEnter (one of them a trigger) or
+        /// OnCollisionEnter to the scripts of both objects; OnTriggerExit when they part. A collider that is gone or off leaves
+        /// without a message.
+        /// </summary>
+        static void Contacts()
+        {
+            var live = new List<Collider>();
+            var bodies = new List<Rigidbody>();
+            foreach (var c in components)
+            {
+                var col = c as Collider;
+                if (col == null || col.destroyed || !col.enabled || !col.gameObject.activeInHierarchy) { continue; }
+                live.Add(col);
+                bodies.Add(col.GetComponentInParent<Rigidbody>());
+            }
+
+            var now = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    if ((bodies[i] == null && bodies[j] == null) || bodies[i] == bodies[j] || !Overlap(live[i], live[j])) { continue; }
+                    var pair = new KeyValuePair<Collider, Collider>(live[i], live[j]);
+                    now.Add(pair);
+                    if (!contacts.Contains(pair)) { Touch(pair, true); }
+                }
+            }
+
+            foreach (var pair in contacts)
+            {
+                if (!now.Contains(pair) && pair.Key && pair.Value && pair.Key.enabled && pair.Value.enabled && pair.Key.gameObject.activeInHierarchy && pair.Value.gameObject.activeInHierarchy)
+                {
+                    Touch(pair, false);
+                }
+            }
+
+            contacts = now;
+        }
+
+        static bool Overlap(Collider a, Collider b)
+        {
+            Vector3 ca, sa, cb, sb;
+            a.Box(out ca, out sa);
+            b.Box(out cb, out sb);
+            return Math.Abs(ca.x - cb.x) * 2 < sa.x + sb.x && Math.Abs(ca.y - cb.y) * 2 < sa.y + sb.y && Math.Abs(ca.z - cb.z) * 2 < sa.z + sb.z;
+        }
+
+        static void Touch(KeyValuePair<Collider, Collider> pair, bool enter)
+        {
+            Collider a = pair.Key, b = pair.Value;
+            if (a.isTrigger || b.isTrigger)
+            {
+                Send(a.gameObject, enter ? "OnTriggerEnter" : "OnTriggerExit", b);
+                Send(b.gameObject, enter ? "OnTriggerEnter" : "OnTriggerExit", a);
+            }
+            else if (enter)
+            {
+                Send(a.gameObject, "OnCollisionEnter", new Collision { gameObject = b.gameObject });
+                Send(b.gameObject, "OnCollisionEnter", new Collision { gameObject = a.gameObject });
+            }
+        }
+
+        /// <summary>Calls the message, with its one argument, on each script of the object that declares it.</summary>
+        static void Send(GameObject go, string message, object arg)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                if (!(c is MonoBehaviour)) { continue; }
+                for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    var mi = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { arg.GetType() }, null);
+                    if (mi == null) { continue; }
+                    try { mi.Invoke(c, new[] { arg }); } catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+                    break;
+                }
+            }
+        }
+
         internal static readonly List<Touch> touches = new List<Touch>();
         static readonly Queue<Touch?> touchQueue = new Queue<Touch?>();
 
