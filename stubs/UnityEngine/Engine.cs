@@ -35,6 +35,8 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static int frameCount;
         static bool endOfFrame;
+        static readonly System.Diagnostics.Stopwatch wallClock = System.Diagnostics.Stopwatch.StartNew();
+        static double frameEnd;
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Runs n frames.</summary>
@@ -114,6 +116,11 @@ namespace UnityEngine
             if (pendingScene != null) { LoadNow(pendingScene.Value); }
             Time.Advance();
             WWW.WaitForReplies();
+
+            // Frames keep pace with the wall clock, as on a device, so the game's timers and the server's agree.
+            frameEnd = Math.Max(frameEnd + FrameTime, wallClock.Elapsed.TotalSeconds - FrameTime);
+            var ahead = frameEnd - wallClock.Elapsed.TotalSeconds;
+            if (ahead > 0) { System.Threading.Thread.Sleep((int)(ahead * 1000)); }
         }
 
         /// <summary>Resumes a coroutine until its next yield (nested enumerators run inside it).</summary>

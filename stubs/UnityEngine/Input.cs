@@ -35,9 +35,9 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 origin { get; private set; }
-        public Vector3 direction { get; private set; }
+        internal Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        internal Vector3 origin { get; private set; }
+        internal Vector3 direction { get; private set; }
     }
 
     public struct RaycastHit
