@@ -104,13 +104,6 @@ public class FightingCharacterController : MonoBehaviour
 
     public void OnClick(Vector3 pos)
     {
-        // While a spell is chosen, a tap in the fight casts it instead of placing a unit.
-        if(FightingSpellController.SP.Type > 0)
-        {
-            FightingSpellController.SP.OnClick(pos);
-            return;
-        }
-
         try
         {
             if(!this.setUnit && this.Type > 0)

@@ -1,9 +1,11 @@
 using System.Diagnostics.CodeAnalysis;
+using Assets;
 using UnityEngine;
 
 /// <summary>
-/// Casts the chosen fighting spell where the player taps during a fight, the spell counterpart of
-/// FightingCharacterController.OnClick. The spell object (AbstractSpell) does the spell's effect.
+/// Casts the chosen fighting spell where the player taps on the ground during a fight, anywhere
+/// in the sector, the spell counterpart of FightingCharacterController.OnClick. The spell object
+/// (AbstractSpell) does the spell's effect.
 /// </summary>
 public class FightingSpellController : MonoBehaviour
 {
@@ -83,6 +85,18 @@ public class FightingSpellController : MonoBehaviour
     }
 
     /// <summary>
+    /// The tap (a screen point) from PlayerInputEvent.Click: casts at the ground point under it.
+    /// </summary>
+    public void Click(Vector3 pos)
+    {
+        RaycastHit hit;
+        if (this.Type > 0 && Physics.Raycast(Camera.main.ScreenPointToRay(pos), out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Floor")))
+        {
+            this.OnClick(hit.point);
+        }
+    }
+
+    /// <summary>
     /// Brings the spell choice back to the start of a fight and removes spells still playing.
     /// </summary>
     public void ResettSpellData()
@@ -102,5 +116,11 @@ public class FightingSpellController : MonoBehaviour
         }
 
         this.Type = 0;
+        PlayerInputEvent.Click += this.Click;
+    }
+
+    private void OnDestroy()
+    {
+        PlayerInputEvent.Click -= this.Click;
     }
 }

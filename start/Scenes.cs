@@ -324,7 +324,7 @@ public static class Scenes
                     bool single = new[] { "SP", "Instance" }.Any(n => ft.GetField(n, BindingFlags.Static | BindingFlags.Public) != null);
                     var up = Needs("parent:" + key);
                     var parent = prefab || single ? Holder(c.transform) : home;
-                    if (up.Count > 0 && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
+                    if ((up.Count > 0 || hidden.Contains("parent:" + key)) && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
                     var made = Make(parent, f.Name, ft, need, depth + 1);
                     f.SetValue(c, made);
                     if (shown.Contains(key) && hidden.Contains(key) && (ft.Assembly == Game || need.Any(n => n.Assembly == Game)))

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Xunit;
 
@@ -6,38 +5,111 @@ using Xunit;
 public class BuildingTests
 {
     [Fact]
-    public void Explore()
+    public void BoughtBuildingStandsWherePlacedAndIsReadyWhenItsTimeIsUp()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
-        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 2");
-        Console.Error.WriteLine(TestGame.Run("show"));
-        TestGame.Run("call ShopWindow.SetShopCategory 0 1", "wait 2");
-        Console.Error.WriteLine(TestGame.Run("show"));
-        var mine = Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 5);
-        mine.OnClickSelectBuilding();
-        TestGame.Run("wait 2", "call ShopWindow.OnClickConfirmBuyItem", "wait 1");
-        Console.Error.WriteLine(TestGame.Run("show"));
-        var sel = BuildingController.SP.SelectedBuildings;
-        Console.Error.WriteLine("selected " + sel.Count + " " + string.Join(",", sel.Select(b => b.Building.Data.Position.ToString())));
-        var pos = sel[0].Building.Data.Position;
-        TestGame.Run("drag " + (pos.x + 0.5f) + " " + (pos.z + 0.5f) + " 30.5 30.5");
-        Console.Error.WriteLine("selected " + sel.Count + " " + string.Join(",", sel.Select(b => b.Building.Data.Position.ToString() + b.Building.transform.position)));
-        TestGame.Run("call BuildMenuHUD.OnClickBuyItem", "wait 2");
-        Console.Error.WriteLine(TestGame.Run("show"));
-        foreach (var b in Building.SP.SectorBuildings.Values) Console.Error.WriteLine("bld " + b.ID + " " + b.Name + " " + b.Position + " " + b.State);
-        var nb = Building.SP.SectorBuildings.Values.First(b => b.State == Building.BuildingStates.Building);
-        TestGame.Run("tap " + (nb.Position.x + 0.5f) + " " + (nb.Position.z + 0.5f), "wait 1");
-        Console.Error.WriteLine("T1 " + TestGame.Run("show"));
-        TestGame.Run("press OK", "wait 1");
-        Console.Error.WriteLine("T2 " + TestGame.Run("show") + " " + Building.SP.SectorBuildings[nb.ID].State);
-        TestGame.Run("tap 18.5 18.5", "wait 1");
-        Console.Error.WriteLine("T3 " + TestGame.Run("show"));
-        TestGame.Run("call UpgradeBuilding.OnClickUpgrade", "wait 1");
-        Console.Error.WriteLine("T4 " + TestGame.Run("show") + " " + Building.SP.SectorBuildings.Values.First(b => b.Type == Building.BuildingTypes.main).State);
-        TestGame.Run("tap 10.5 10.5", "wait 1");
-        Console.Error.WriteLine("T5 " + TestGame.Run("show"));
-        TestGame.Run("call UpgradeBuilding.OnClickUpgrade", "wait 1");
-        Console.Error.WriteLine("T6 " + TestGame.Run("show"));
-        foreach (var m in Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(true))) Console.Error.WriteLine("item " + m.GetId() + " " + m.transform.position);
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1");
+        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 5).OnClickSelectBuilding();
+        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem");
+        Assert.Equal(PlaceMode.purchase, BuildingController.SP.GetPlaceMode());
+        var ghost = BuildingController.SP.SelectedBuildings[0].Building;
+        var auto = ghost.Data.Position;
+        TestGame.Run("drag " + (auto.x + 0.5f) + " " + (auto.z + 0.5f) + " 30.5 30.5");
+        var placed = ghost.Data.Position;
+        Assert.NotEqual(auto, placed);
+        TestGame.Run("call BuildMenuHUD.OnClickBuyItem");
+        TestGame.WaitFor(() => Building.SP.SectorBuildings.Count == 6);
+        var mine = Building.SP.SectorBuildings.Values.Last();
+        Assert.Equal(new[] { "Mineral Mine", placed.ToString(), "Building" }, new[] { mine.Name, mine.Position.ToString(), mine.State.ToString() });
+        Assert.Equal(350, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Contains("Workers=1 / 2", TestGame.Run("show"));
+        TestGame.WaitFor(() => Building.SP.SectorBuildings[mine.ID].State == Building.BuildingStates.Normal, 10); // construction takes 5 s
+        Assert.Contains("Workers=2 / 2", TestGame.Run("show"));
+    }
+
+    [Fact]
+    public void UpgradeTakesResourcesAndAWorkerAndFinishesForCoins()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        var barracks = Upgrade(10, 10);
+        TestGame.WaitFor(() => Get(barracks).State == Building.BuildingStates.Upgrading);
+        Assert.Equal(200, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Equal(300, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount);
+        var storage = Upgrade(26, 10);
+        TestGame.WaitFor(() => Get(storage).State == Building.BuildingStates.Upgrading);
+        Assert.Contains("Workers=0 / 2", TestGame.Run("show"));
+
+        // no worker left: the popup offers to finish the job that ends first
+        Upgrade(14, 26);
+        TestGame.Run("press OK");
+        TestGame.WaitFor(() => Get(barracks).Level == 2 && Get(barracks).State == Building.BuildingStates.Normal);
+        int coins = Player.SP.CurrentPlayerData.Coins;
+        Assert.True(coins < 485);
+
+        // 100 oil left, the mine asks 120: the window to buy the shortfall opens, nothing is sent
+        Upgrade(14, 26);
+        Assert.Equal(MenuController.MenuStates.buyResource, MenuController.SP.GetState());
+        Assert.Contains("action=getInfo", NetworkController.SP.LastRequest);
+
+        // tapping the upgrading storage finishes it for coins
+        TestGame.Run("call BuyResourcePopUp.OnClickCloseWindow", "call BuildingOverviewWindow.OnClickCloseWindow", "tap 26.5 10.5", "wait 1", "press OK");
+        TestGame.WaitFor(() => Get(storage).Level == 2);
+        Assert.True(Player.SP.CurrentPlayerData.Coins < coins);
+    }
+
+    [Fact]
+    public void CollectingTheResourceBuildingMovesItsStockIntoTheStorage()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("wait 3", "tap 10.5 26.5"); // the pump makes one oil a second
+        Assert.Equal(MenuController.MenuStates.buildingOverview, MenuController.SP.GetState());
+        TestGame.Run("call ResourceProduction.OnClickClearStorage");
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount > 400);
+        Assert.Equal(0, Resource.SP.RessourceProductions[Building.SP.SectorBuildings.Values.First(b => b.Name == "Oil Pump").ID].CurrentAmountStorage);
+    }
+
+    [Fact]
+    public void BuildingMovedInEditModeKeepsItsNewPlace()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        var pump = Building.SP.SectorBuildings.Values.First(b => b.Name == "Oil Pump").ID;
+        TestGame.Run("call HUDButtonActions.OnClickStartPlaceMode", "tap 10.5 26.5", "drag 10.5 26.5 5.5 33.5");
+        var dropped = Get(pump).Building.GetComponent<AbstractBuilding>().Data.Position;
+        TestGame.Run("call BuildMenuHUD.OnClickPlaceItem", "call HUDButtonActions.OnClickFinishPlaceMode");
+        TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress && NetworkController.SP.LastRequest.Contains("action=move"));
+        Assert.NotEqual(new UnityEngine.Vector4(10, 0, 26, 0), dropped);
+        Assert.Equal(dropped, Get(pump).Position);
+        Assert.Equal(PlaceMode.none, BuildingController.SP.GetPlaceMode());
+    }
+
+    [Fact]
+    public void WallsBuildInAChainAndUpgradeTogether()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 3", "wait 1");
+        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 10).OnClickSelectBuilding();
+        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem", "wait 1", "call BuildMenuHUD.OnClickBuyItem", "wait 1");
+        Assert.Contains("BuildingName=Wall (2/50)", TestGame.Run("show")); // the third wall waits beside the second
+        TestGame.Run("call BuildMenuHUD.OnClickCloseMenu", "wait 1");
+        var walls = Building.SP.SectorBuildings.Values.Where(b => b.Type == Building.BuildingTypes.wall).ToList();
+        Assert.Equal(new[] { walls[0].Position.x + 1, walls[0].Position.z }, new[] { walls[1].Position.x, walls[1].Position.z });
+        TestGame.Run("tap " + (walls[1].Position.x + 0.5f) + " " + (walls[1].Position.z + 0.5f), "wait 1", "call UpgradeBuilding.OnClickUpgradeAllWalls", "wait 1");
+        Assert.Contains("Info=Upgrade 2 walls?", TestGame.Run("show"));
+        TestGame.Run("call UpdateWallsHUD.OnClickUpgradeWalls");
+        TestGame.WaitFor(() => walls.All(w => Get(w.ID).Level == 2));
+        Assert.Equal(400 - 20 - 60, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount);
+    }
+
+    /// <summary>Taps the building at that tile and clicks upgrade on the window's upgrade tab; returns the building's id.</summary>
+    static string Upgrade(int x, int y)
+    {
+        string id = Building.SP.SectorBuildings.Values.First(b => b.Position.x == x && b.Position.z == y).ID;
+        TestGame.Run("tap " + (x + 0.5f) + " " + (y + 0.5f), "call BuildingOverviewWindow.InitTabUpgrade", "wait 1", "call UpgradeBuilding.OnClickUpgrade", "wait 1");
+        return id;
+    }
+
+    static Building.BuildingData Get(string id)
+    {
+        return Building.SP.SectorBuildings[id];
     }
 }

@@ -1,32 +1,70 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// Fights against a map sector (notes/jobs.md §6–§7): the attack from the map, units placed on the landing place, a spell,
+/// the end of the fight. The server stand-in's first sector is the camp layout: main building b1, tower b2 at (14, 14),
+/// resource building b3 at (24, 18) and two walls; the new player owns 5 soldiers, 3 riflemen and 2 bombard spells.
+/// </summary>
 public class FightTests
 {
     [Fact]
+    public void AttackFromTheMapOpensTheEnemySectorWithTheFightHud()
+    {
+        StartSectorFight();
+        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+        Assert.True(MenuController.SP.Hud[(int)MenuController.HUDElelements.unitMenu].gameObject.activeInHierarchy);
+        Assert.False(Sector.SP.CurrentSector.IsOwner);
+        Assert.Equal(new[] { "b1", "b2", "b3", "b4", "b5" }, Building.SP.SectorBuildings.Keys.OrderBy(k => k));
+        Assert.Contains("UnitAmount=5; UnitName=Soldier", Commands.Show());
+        Assert.False(Fight.SP.FightInformation.Active); // a sector fight starts with the first unit
+    }
+
+    [Fact]
+    public void UnitsPlacedOnTheLandingPlaceWalkToABuildingAndDestroyIt()
+    {
+        StartSectorFight();
+        TestGame.Run("tap 39 15", "tap 39 17", "tap 39 19", "tap 39 21", "tap 39 23", "tap 20 20");
+        Assert.Equal(5, FightingCharacterController.SP.Army.Count); // the tap inside the sector places none
+        Assert.True(Fight.SP.FightInformation.Active);
+        Assert.Contains("UnitAmount=0; UnitName=Soldier", Commands.Show());
+        TestGame.WaitFor(() => !Building.SP.SectorBuildings.ContainsKey("b3"), 60);
+        Assert.Contains("b3", NetworkFunctionsFightingUnits.SP.DestroyedBuilding.Concat(NetworkFunctionsFightingUnits.SP.SendedDestroyedBuilding));
+        Assert.Contains("PVEProgressPercent=34%", Commands.Show());
+    }
+
+    [Fact]
+    public void SpellCastOnTheGroundHitsTheBuildingsItCovers()
+    {
+        StartSectorFight();
+        TestGame.Run("tap 39 19", "call FightHUD.OnClickSetSpells", "wait 1", "tap 25 19", "wait 1");
+        Assert.Equal(350, Building.SP.SectorBuildings["b3"].Building.GetComponent<AbstractBuilding>().Data.Health); // bombard: 50
+        Assert.Equal(1500, Building.SP.SectorBuildings["b1"].Building.GetComponent<AbstractBuilding>().Data.Health); // out of its reach
+        Assert.Contains("SpellAmount=1; SpellName=Bombard", Commands.Show());
+        Assert.Equal(1, NetworkFunctionsFightingSpells.SP.CurrentPlacedSpells[17]);
+    }
+
+    [Fact]
     public void Diag()
     {
+        StartSectorFight();
+        TestGame.Run("tap 39 15", "tap 39 17", "tap 39 19", "tap 39 21", "tap 39 23");
+        TestGame.WaitFor(() => !Building.SP.SectorBuildings.ContainsKey("b3"), 60);
+        TestGame.Run("call FightHUD.OnClickEventStartFightAction", "wait 1");
+        System.Console.WriteLine(Commands.Show());
+        TestGame.Run("press OK", "wait 3");
+        System.Console.WriteLine(Commands.Show());
+        TestGame.Run("wait 5");
+        System.Console.WriteLine(Commands.Show());
+    }
+
+    /// <summary>A new player attacks the next sector of the map.</summary>
+    static void StartSectorFight()
+    {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("fight"));
-        TestGame.Run("call HUDButtonActions.OnClickOpenSectorOverview", "wait 2", "call SectorOverviewWindow.OnClickStartFight", "wait 3");
-        var fcc = FightingCharacterController.SP;
-        Console.WriteLine("Type=" + fcc.Type + " landing active=" + fcc.UnitLandingPlace.activeInHierarchy
-            + " setunits=" + Fight.SP.SetUnits + " countdown=" + Fight.SP.FightInformation.IsContdown + " state=" + MenuController.SP.GetState() + " hovered=" + UICamera.hoveredObject.name);
-        foreach (var s in fcc.UnitLandingPlace.GetComponent<LightForce.SwitchShader>().Sides) { Console.WriteLine("side " + s.transform.position + " " + s.transform.localScale + " " + s.gameObject.layer + " " + s.gameObject.activeInHierarchy); }
-        foreach (var b in Building.SP.SectorBuildings.Values) { Console.WriteLine("b " + b.ID + " " + b.Type + " " + b.Position + " " + b.Size); }
-        Console.WriteLine("units: " + string.Join(",", FightingUnits.SP.FightingUnitsInformation.Select(u => u.Key + ":" + u.Value.Number)));
-        foreach (var u in UnitHUD.SP.UnitItems) { var m = u.Value.GetComponent<UnitItemManager>(); Console.WriteLine("card " + u.Key + " amt=" + m.Amount + " pos=" + u.Value.transform.position + " lp=" + u.Value.transform.localPosition + " par=" + u.Value.transform.parent.name + "/" + (u.Value.transform.parent.GetComponent<UIWrapContent>() != null) + " sv=" + UnitHUD.SP.UnitScrollview.localPosition + " grid=" + typeof(UnitItemManager).GetField("gridPos", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(m)); }
-        for (var t = UnitHUD.SP.UnitItems.Values.First().transform; t != null; t = t.parent) { Console.WriteLine("chain " + t.name + " ls=" + t.localScale + " lp=" + t.localPosition); }
-        TestGame.Run("tap 1 10", "wait 1");
-        Console.WriteLine("army=" + fcc.Army.Count + " Type=" + fcc.Type);
-        TestGame.Run("tap 1 12", "tap 1 14", "tap 1 16");
-        for (int i = 0; i < 12; i++)
-        {
-            TestGame.Run("wait 5");
-            Console.WriteLine("t=" + Time.time + " active=" + Fight.SP.FightInformation.Active + " fin=" + Fight.SP.FightInformation.Finished + " state=" + MenuController.SP.GetState() + " units=" + string.Join(" ", fcc.Army.Values.Select(u => u.transform.position + ":" + u.GetComponent<AbstractCharacter>().GetCurrentHitpoints() + ">" + u.GetComponent<AbstractCharacter>().GetTargetBuilding()))
-                + " bs=" + string.Join(" ", Building.SP.SectorBuildings.Values.Select(b => b.ID + ":" + (b.Building == null ? "-" : b.Building.GetComponent<AbstractBuilding>().Data.Health.ToString()))));
-        }
-        Console.WriteLine(Commands.Show());
+        TestGame.Run("call HUDButtonActions.OnClickOpenSectorOverview", "wait 1", "call SectorOverviewWindow.OnClickStartFight");
+        TestGame.WaitFor(() => Building.SP.SectorBuildings.ContainsKey("b2") && FightingCharacterController.SP.UnitLandingPlace.activeSelf, 10);
+        TestGame.Run("wait 1");
     }
 }

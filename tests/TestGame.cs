@@ -32,6 +32,8 @@ public static class TestGame
             EngineHost.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "tests-playerprefs-" + Guid.NewGuid().ToString("N") + ".txt");
         }
 
+        // A fresh process starts without the input handlers that earlier boots in this one subscribed.
+        foreach (var f in typeof(Assets.PlayerInputEvent).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType))) { f.SetValue(null, null); }
         Program.Boot();
     }
 

@@ -498,7 +498,7 @@ internal partial class World
             "id", b.Id, "name", S(it, "name"), "type", Type(b), "level", b.Level, "configId", I(it, "id"), "state", b.State, "nextState", b.Next,
             "model", I(it, "model") + b.Level - 1, "maxModelId", I(it, "model") + max - 1, "size", O("width", I(it, "width"), "height", I(it, "height")),
             "position", O("x", b.X, "y", b.Y), "rotation", b.Rot, "health", O("current", St(b, "health"), "maximum", St(b, "health")),
-            "nextUpgradeLevel", Math.Min(b.Level + 1, max), "currentTime", now, "data", this.BuildingData(b, now));
+            "nextUpgradeLevel", b.Level < max ? I(Lv(b, b.Level + 1), "requiredLevel") : -1, "currentTime", now, "data", this.BuildingData(b, now));
     }
 
     private Hashtable BuildingData(Bld b, int now)
@@ -567,7 +567,7 @@ internal partial class World
     {
         var levels = L(b.It, "levels");
         bool has = b.Level < levels.Count;
-        var h = O("upgradeActive", b.State == 2, "nextUpgradeLevel", has ? b.Level + 1 : b.Level, "nextUpgradeAvailable", has,
+        var h = O("upgradeActive", b.State == 2, "nextUpgradeLevel", has ? I((Hashtable)levels[b.Level], "requiredLevel") : -1, "nextUpgradeAvailable", has,
             "maxUpgrade", Stats((Hashtable)levels[levels.Count - 1], (I(b.It, "id") * 100) + levels.Count));
         if (has)
         {

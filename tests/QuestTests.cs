@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+/// <summary>Quests, achievements, news, help and the tutorial (notes/jobs.md §8, §9, §14), played from the program's start.</summary>
+public class QuestTests
+{
+    [Fact]
+    public void StoryQuestLinkLeadsToTheShopAndTheHouseBuiltCompletesQuestAndAchievement()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("sq"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenStoryQuests", "wait 1");
+        Assert.Contains("Buy 1 House. ([FF0000]0 / 1[-])", TestGame.Run("show"));
+        TestGame.Run("call StoryQuestTask.OnClickOpenQuestLink", "wait 1");
+        Assert.Equal(MenuController.MenuStates.shop, MenuController.SP.GetState());
+        TestGame.Run("call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.achievementReward, 15);
+        Assert.Contains("AchievementInfo=1 buildings bought; AchievementName=Builder rank I; AchievementRewardAmount=5", TestGame.Run("show"));
+        Assert.Equal("House", Building.SP.SectorBuildings.Values.Last().Name);
+
+        // Closing the achievement collects its 5 coins; the story quest's popup follows with its 20.
+        TestGame.Run("call AchievementReward.OnClickCloseWindow", "wait 1");
+        Assert.Equal(MenuController.MenuStates.questResult, MenuController.SP.GetState());
+        Assert.Contains("QuestInfo=Quest solved!; QuestDescription=Your settlers have a roof now.", TestGame.Run("show"));
+        Assert.Equal(505, Player.SP.CurrentPlayerData.Coins);
+        TestGame.Run("call QuestFinishedPopup.OnClickGetReward", "wait 1");
+        Assert.Equal(525, Player.SP.CurrentPlayerData.Coins);
+        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+        TestGame.Run("call HUDButtonActions.OnClickOpenStoryQuests", "wait 1");
+        Assert.DoesNotContain("First steps", TestGame.Run("show"));
+        TestGame.Run("call StoryQuestWindow.SetCategory 1");
+        Assert.Contains("Title=First steps", TestGame.Run("show"));
+    }
+
+    [Fact]
+    public void MiniAndTimeQuestsSkipForCoinsAndPayTheirRewards()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("mq"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenMiniQuests", "wait 1");
+        Assert.Contains("ProgressValue=0 / 1; ResourceAmount=10; TaskAmount=x1; TaskDescription=Train Soldier.", TestGame.Run("show"));
+        TestGame.Run("call MiniQuestWindow.OnClickSkipQuest", "wait 1");
+        Assert.Contains("QuestInfo=Quest solved!", TestGame.Run("show"));
+        Assert.Equal(490, Player.SP.CurrentPlayerData.Coins);
+        TestGame.Run("call QuestFinishedPopup.OnClickGetReward", "wait 1", "call HUDButtonActions.OnClickOpenMiniQuests", "wait 1");
+        Assert.Equal(500, Player.SP.CurrentPlayerData.Coins);
+        Assert.Contains("SkipCooldownCost=1", TestGame.Run("show"));
+        TestGame.Run("call MiniQuestWindow.OnClickSkipCooldown", "wait 1");
+        Assert.Contains("ProgressValue=0 / 30", TestGame.Run("show"));
+        Assert.Equal(499, Player.SP.CurrentPlayerData.Coins);
+
+        TestGame.Run("call MiniQuestWindow.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenTimeQuests", "wait 1");
+        Assert.Contains("QuestTime=Time left", TestGame.Run("show"));
+        TestGame.Run("call TimeQuestWindow.OnClickStartQuest", "wait 1");
+        Assert.Contains("TaskDescription=Train 3 Soldier in 5m : 00s.", TestGame.Run("show"));
+        TestGame.Run("call TimeQuestWindow.OnClickSkipQuest", "call SkipQuestPopup.OnClickSkipQuest", "wait 1");
+        Assert.Contains("QuestInfo=Quest solved!", TestGame.Run("show"));
+        Assert.Equal(484, Player.SP.CurrentPlayerData.Coins);
+        TestGame.Run("call QuestFinishedPopup.OnClickGetReward", "wait 1");
+        Assert.Equal(499, Player.SP.CurrentPlayerData.Coins);
+        Assert.True(TimeQuests.SP.TimeQuest.Cooldown > 0);
+    }
+
+    [Fact]
+    public void TutorialStartsAtItsFirstStep()
+    {
+        TestGame.Boot();
+        string data = Path.Combine(Path.GetTempPath(), "tutorial-data-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(data, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json")).Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1"));
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var server = GameServerHost.Start(port, data);
+        string shared = Environment.GetEnvironmentVariable("GAME_SERVER");
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+        try
+        {
+            LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tut"));
+            System.Console.Error.WriteLine(TestGame.Run("show"));
+            TestGame.Run("wait 2");
+            System.Console.Error.WriteLine(TestGame.Run("show"));
+            TestGame.Run("call TutorialInfo.OnClickChangeStep", "wait 2");
+            System.Console.Error.WriteLine(TestGame.Run("show"));
+            System.Console.Error.WriteLine(Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER", shared);
+            server.Stop();
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Friends, visits, messages, contacts and ranking (notes/jobs.md §11–§13), two accounts on one server stand-in.</summary>
+public class SocialTests
+{
+    [Fact]
+    public void InvitedPlayerAcceptsThenVisitsAndHelpsTheFriend()
+    {
+        string a = TestGame.UniqueName("fa"), b = TestGame.UniqueName("fb");
+        LoginTests.RegisterAndOpenBase(a);
+        LoginTests.RegisterAndOpenBase(b);
+        TestGame.Run("call HUDButtonActions.OnClickOpenFriendList", "wait 1", "call FriendItemManager.OnClickAddFriend");
+        Assert.Equal(MenuController.MenuStates.searchPlayer, MenuController.SP.GetState());
+        TestGame.Run("set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1");
+        Assert.Equal(MenuController.MenuStates.searchResult, MenuController.SP.GetState());
+        TestGame.Run("call ResultItemManager.OnClickInvitePlayer", "wait 1");
+        Assert.Contains(a + " (Level: 1) was invited.", TestGame.Run("show"));
+
+        // A sees the invitation when opening the friend list, accepts, and B joins the strip
+        Login(a);
+        TestGame.Run("call HUDButtonActions.OnClickOpenFriendList", "wait 1");
+        Assert.Equal(MenuController.MenuStates.inviteInfo, MenuController.SP.GetState());
+        Assert.Contains("PlayerName=" + b, TestGame.Run("show"));
+        TestGame.Run("call InviteItemManager.OnClickAcceptFriendship", "wait 1", "call InvitesOverview.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenFriendList", "wait 1");
+        Assert.Contains("FriendLevel=1; FriendName=" + b, TestGame.Run("show"));
+
+        // the visit rebuilds B's base with a pin on each resource building; tapping them all sends them at once
+        TestGame.Run("call FriendItemManager.OnClickVisitFriend", "wait 2");
+        Assert.False(Sector.SP.CurrentSector.IsOwner);
+        Assert.Equal(b, Friends.SP.CurrentVisitedFriend.Name);
+        Assert.Contains("FriendName=Base of " + b + "; FriendPins=Help 0 / 2; GlobalStorage=950", TestGame.Run("show"));
+        foreach (var pin in BuildingController.SP.SectorFriendPins.ToList())
+        {
+            TestGame.Run("tap " + pin.transform.position.x + " " + pin.transform.position.z);
+        }
+
+        TestGame.Run("wait 1");
+        Assert.Contains("FriendPins=Help 2 / 2; GlobalStorage=970", TestGame.Run("show"));
+        Assert.Contains("action=pins&friend=" + Friends.SP.CurrentVisitedFriend.Id + "&pins%5B0%5D=1&pins%5B1%5D=2&", NetworkController.SP.LastRequest);
+        Assert.Equal("All done", PopupManager.Instance.ActivePopups.Last().Headline.text);
+    }
+
+    [Fact]
+    public void MessageReachesTheInboxAndItsSenderBecomesAContact()
+    {
+        string a = TestGame.UniqueName("ma"), b = TestGame.UniqueName("mb");
+        LoginTests.RegisterAndOpenBase(a);
+        LoginTests.RegisterAndOpenBase(b);
+        TestGame.Run("call HUDButtonActions.OnClickOpenMessages", "wait 1", "call MessageWindow.SetCategory 2",
+            "set MessageWindow.ReceiverName.text " + a, "set MessageWindow.Subject.text Hello", "set MessageWindow.Message.text Come visit", "call MessageWindow.OnClickSendMessage", "wait 1");
+        Assert.Contains(Messages.SP.Outbox.Values, m => m.SenderName == a && m.Subject == "Hello");
+
+        Login(a);
+        TestGame.Run("call HUDButtonActions.OnClickOpenMessages", "wait 1");
+        Assert.Contains("InboxCounter=1 Mails", TestGame.Run("show"));
+        Assert.Equal(1, Player.SP.CurrentPlayerData.PlayerInteraction.CurrentMessages);
+        TestGame.Run("call MessageManager.OnClickOpenDetails", "wait 1");
+        Assert.Equal(MenuController.MenuStates.messageDetail, MenuController.SP.GetState());
+        System.Console.WriteLine(TestGame.Run("show"));
+        TestGame.Run("call MessageDetail.OnClickAddToContactList", "wait 1");
+        System.Console.WriteLine(TestGame.Run("show"));
+        Assert.Equal(0, Player.SP.CurrentPlayerData.PlayerInteraction.CurrentMessages);
+        Assert.Contains(Messages.SP.Contacts.Values, c => c.PlayerName == b && !c.Blocked);
+    }
+
+    /// <summary>Boots and logs the registered account in, waiting for the base.</summary>
+    static void Login(string name)
+    {
+        TestGame.Boot();
+        TestGame.Run("set LoginWindow.ServerChoice LOCAL", "set LoginWindow.NameLabel.text " + name, "set LoginWindow.PasswordLabel pw-" + name, "call LoginWindow.OnClickLogin");
+        TestGame.WaitFor(() => SceneManager.GetActiveScene().buildIndex == 1 && Loader.SP != null && !Loader.SP.enabled);
+    }
+}
