@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Academy research, spells and the shop's coin purchases (notes/jobs.md §5, §6, §10), played from the program's start.</summary>
@@ -41,6 +42,8 @@ public class AcademyShopTests
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("shp"));
         TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 1 1", "wait 1");
         System.Console.Error.WriteLine("S1 " + TestGame.Run("show"));
+        foreach (var rm in Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopResourceManager>(true)))
+            System.Console.Error.WriteLine("F " + rm.gameObject.activeInHierarchy + " " + (rm.Shine ? (bool)rm.Shine.GetComponent<UISprite>() : false) + (rm.BonusAmount ? (bool)rm.BonusAmount.GetComponentInChildren<UISprite>() : false) + (rm.Discount ? (bool)rm.Discount.GetComponent<UISprite>() : false) + (rm.Discount ? (bool)rm.Discount.GetComponentInChildren<UILabel>() : false) + " " + (bool)rm.Item + (bool)rm.ItemBG + (bool)rm.ItemName + (bool)rm.Picture + (bool)rm.PriceBG + (bool)rm.Price + (bool)rm.PriceIcon);
         Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopResourceManager>(false)).First().OnClickSelectResource();
         TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyResource");
         System.Console.Error.WriteLine("S2 " + TestGame.Run("show"));

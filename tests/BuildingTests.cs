@@ -73,7 +73,9 @@ public class BuildingTests
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
         var pump = Building.SP.SectorBuildings.Values.First(b => b.Name == "Oil Pump").ID;
-        TestGame.Run("call HUDButtonActions.OnClickStartPlaceMode", "tap 10.5 26.5", "drag 10.5 26.5 5.5 33.5");
+        TestGame.Run("call HUDButtonActions.OnClickStartPlaceMode", "wait 1", "tap 10.5 26.5");
+        Assert.Contains("BuildingName=Oil Pump", TestGame.Run("show"));
+        TestGame.Run("drag 10.5 26.5 5.5 33.5");
         var dropped = Get(pump).Building.GetComponent<AbstractBuilding>().Data.Position;
         TestGame.Run("call BuildMenuHUD.OnClickPlaceItem", "call HUDButtonActions.OnClickFinishPlaceMode");
         TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress && NetworkController.SP.LastRequest.Contains("action=move"));

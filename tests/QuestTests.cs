@@ -78,13 +78,20 @@ public class QuestTests
         Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
         try
         {
-            LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tut"));
-            System.Console.Error.WriteLine(TestGame.Run("show"));
-            TestGame.Run("wait 2");
-            System.Console.Error.WriteLine(TestGame.Run("show"));
-            TestGame.Run("call TutorialInfo.OnClickChangeStep", "wait 2");
-            System.Console.Error.WriteLine(TestGame.Run("show"));
-            System.Console.Error.WriteLine(Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
+            string name = TestGame.UniqueName("tut");
+            LoginTests.RegisterAndOpenBase(name);
+            TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Tutorial.TutorialStep == 2 && Fight.SP.FightInformation.Active);
+            Assert.Equal("Welcome, " + name + "! Let us defend the base.", TutorialInfo.SP.TutorialDescription.text);
+            Assert.True(TutorialInfo.SP.Button.activeSelf);
+            Assert.Equal(Player.SP.CurrentPlayerData.Tutorial.TutorialEnemy1.HomeSector, Sector.SP.CurrentSector.Id);
+
+            // The info button leads into the fight's own sub-steps (-1, then -2 and -3 at once).
+            TestGame.Run("call TutorialInfo.OnClickChangeStep");
+            Assert.Equal("Place your units to attack.", TutorialInfo.SP.TutorialDescription.text);
+            Assert.True(MenuController.SP.TutorialPopUps[0].gameObject.activeSelf);
+            TestGame.Run("call TutorialInfo.OnClickChangeStep");
+            Assert.Equal(-3, Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
+            Assert.False(TutorialInfo.SP.Button.activeSelf);
         }
         finally
         {

@@ -58,11 +58,26 @@ public class SocialTests
         Assert.Equal(1, Player.SP.CurrentPlayerData.PlayerInteraction.CurrentMessages);
         TestGame.Run("call MessageManager.OnClickOpenDetails", "wait 1");
         Assert.Equal(MenuController.MenuStates.messageDetail, MenuController.SP.GetState());
-        System.Console.WriteLine(TestGame.Run("show"));
+        Assert.Contains("Message=Come visit; Receiver=" + a + "; Subject=Hello; UserName=" + b, TestGame.Run("show"));
         TestGame.Run("call MessageDetail.OnClickAddToContactList", "wait 1");
-        System.Console.WriteLine(TestGame.Run("show"));
+        Assert.Contains("Name=" + b + "; Level=1; ContactsCounter=1 Contacts", TestGame.Run("show"));
         Assert.Equal(0, Player.SP.CurrentPlayerData.PlayerInteraction.CurrentMessages);
         Assert.Contains(Messages.SP.Contacts.Values, c => c.PlayerName == b && !c.Blocked);
+    }
+
+    [Fact]
+    public void RankingListsThePlayersAndFindsOneByName()
+    {
+        string a = TestGame.UniqueName("ra"), b = TestGame.UniqueName("rb");
+        LoginTests.RegisterAndOpenBase(a);
+        LoginTests.RegisterAndOpenBase(b);
+        TestGame.Run("call HUDButtonActions.OnClickOpenRankingList", "wait 1");
+        Assert.Equal(MenuController.MenuStates.ranking, MenuController.SP.GetState());
+        System.Console.WriteLine(TestGame.Run("show"));
+        TestGame.Run("call RankingWindow.SetCategory 1", "wait 1");
+        System.Console.WriteLine(TestGame.Run("show"));
+        TestGame.Run("call RankingWindow.OnClickSearchPlayer", "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1");
+        System.Console.WriteLine(TestGame.Run("show"));
     }
 
     /// <summary>Boots and logs the registered account in, waiting for the base.</summary>
