@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,13 @@ public class AcademyShopTests
         Assert.True(Player.SP.CurrentPlayerData.Coins < coins);
         Assert.Equal(1, Academy.SP.AcademyUpgrades["u1-2"].CurrentValues.Step);
 
+        // the next Soldier step needs player level 2: a warning, nothing is sent
+        Select(0);
+        string sent = NetworkController.SP.LastRequest;
+        Assert.Contains("popup Popup(Clone): Label=" + Translation.SP.GetTranslation("ERROR_CODE_88").Replace("##Level##", "2"), TestGame.Run("call AcademyWindow.OnClickStartUpgrade", "show"));
+        Assert.Equal(sent, NetworkController.SP.LastRequest);
+        TestGame.Run("press OK");
+
         // Bombard (spell tab): 20 of resource 8, 15 s; the academy's timer asks the server when it runs out
         TestGame.Run("call AcademyWindow.SetTab 4", "wait 1");
         Select(0);
@@ -37,37 +45,50 @@ public class AcademyShopTests
     }
 
     [Fact]
-    public void CoinsBuyAResourcePackageAShieldAndOneMoreFight()
+    public void CoinsBuyAShieldMoreFightsAResourcePackageAndAFriendSlot()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("shp"));
-        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 1 1", "wait 1");
-        System.Console.Error.WriteLine("S1 " + TestGame.Run("show"));
-        foreach (var rm in Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopResourceManager>(true)))
-            System.Console.Error.WriteLine("F " + rm.gameObject.activeInHierarchy + " " + (rm.Shine ? (bool)rm.Shine.GetComponent<UISprite>() : false) + (rm.BonusAmount ? (bool)rm.BonusAmount.GetComponentInChildren<UISprite>() : false) + (rm.Discount ? (bool)rm.Discount.GetComponent<UISprite>() : false) + (rm.Discount ? (bool)rm.Discount.GetComponentInChildren<UILabel>() : false) + " " + (bool)rm.Item + (bool)rm.ItemBG + (bool)rm.ItemName + (bool)rm.Picture + (bool)rm.PriceBG + (bool)rm.Price + (bool)rm.PriceIcon);
-        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopResourceManager>(false)).First().OnClickSelectResource();
-        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyResource");
-        System.Console.Error.WriteLine("S2 " + TestGame.Run("show"));
-        TestGame.Run("press OK", "wait 1");
-        System.Console.Error.WriteLine("S3 " + TestGame.Run("show"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShieldShop", "wait 1");
+        Pick<ShopShieldManager>().OnClickSelectShield();
+        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyShield", "press OK");
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 480);
+        Assert.Matches("Shield=(1h : 0m|0h : 59m)", TestGame.Run("wait 1", "show")); // was "inactive"
 
-        TestGame.Run("call ShopWindow.OnClickCloseShop", "call HUDButtonActions.OnClickOpenShieldShop", "wait 1");
-        System.Console.Error.WriteLine("S4 " + TestGame.Run("show"));
-        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopShieldManager>(false)).First().OnClickSelectShield();
-        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyShield");
-        System.Console.Error.WriteLine("S5 " + TestGame.Run("show"));
-        TestGame.Run("press OK", "wait 1");
-        System.Console.Error.WriteLine("S6 " + TestGame.Run("show"));
+        TestGame.Run("call ShopWindow.OnClickCloseShop", "call HUDButtonActions.OnClickBuyFight", "wait 1");
+        Assert.Equal(MenuController.MenuStates.fightInfo, MenuController.SP.GetState());
+        TestGame.Run("call FightInfoWindow.OnClickBuyMaximum", "press OK");
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 430);
+        Assert.Contains("FightCounter=6 / 6", TestGame.Run("wait 1", "show"));
 
-        TestGame.Run("call ShopWindow.SetShopCategory 2 0", "wait 1");
-        System.Console.Error.WriteLine("S7 " + TestGame.Run("show"));
-        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopFightMaximumManager>(false)).First().OnClickSelectFightMaximum();
-        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyBooster");
-        System.Console.Error.WriteLine("S8 " + TestGame.Run("show"));
-        TestGame.Run("press OK", "wait 1");
-        System.Console.Error.WriteLine("S9 " + TestGame.Run("show"));
+        // the storage window's oil row opens the shop on the oil packages
+        TestGame.Run("press OK", "tap 26.5 10.5", "wait 1");
+        var id = typeof(StorageResourceChildren).GetField("id", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Pick<StorageResourceChildren>(row => (GameResources.RessourceTyp)id.GetValue(row) == GameResources.RessourceTyp.oil).OnClickOpenResourceShop();
+        TestGame.Run("wait 1");
+        Pick<ShopResourceManager>().OnClickSelectResource();
+        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyResource", "press OK");
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount == 500);
+        Assert.Equal(420, Player.SP.CurrentPlayerData.Coins);
+        Assert.Contains("ResourceStorage=In storage: 500", TestGame.Run("wait 1", "show"));
+
+        // the friend list's last card buys one more friend slot
+        TestGame.Run("call ShopWindow.OnClickCloseShop", "call HUDButtonActions.OnClickOpenFriendList", "wait 1");
+        var price = typeof(FriendItemManager).GetField("slotPrice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Pick<FriendItemManager>(card => (int)price.GetValue(card) > 0).OnClickAddFriend();
+        Assert.Contains("Coins=20", TestGame.Run("show").Split('\n')[1]);
+        TestGame.Run("call BuySlotWindow.OnClickBuySlot");
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.PlayerInteraction.MaximumFriends == 6);
+        Assert.Equal(400, Player.SP.CurrentPlayerData.Coins);
+        Assert.Equal(6, Regex.Matches(TestGame.Run("wait 1", "show"), "FriendName=Add friend").Count);
     }
 
-    /// <summary>Taps the card of the open academy tab at that place; the card is chosen once centred.</summary>
+    /// <summary>The first shown component of that kind (that matches).</summary>
+    static T Pick<T>(System.Func<T, bool> match = null) where T : Component
+    {
+        return Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<T>(false)).First(match ?? (x => true));
+    }
+
+    /// <summary>Taps that card of the open academy tab; the card is chosen once centred.</summary>
     static void Select(int card)
     {
         Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UpgradeChildren>(false)).ElementAt(card).OnClickSelectUpgrade();
@@ -78,12 +99,11 @@ public class AcademyShopTests
     static string BuildAcademy()
     {
         TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 4", "wait 1");
-        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 8).OnClickSelectBuilding();
+        Pick<ShopItemManager>(m => m.GetId() == 8).OnClickSelectBuilding();
         TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem");
         TestGame.WaitFor(() => Building.SP.SectorBuildings.Values.Any(x => x.Name == "Academy"));
         var academy = Building.SP.SectorBuildings.Values.First(x => x.Name == "Academy");
-        TestGame.Run("tap " + (academy.Position.x + 0.5f) + " " + (academy.Position.z + 0.5f), "wait 1");
-        TestGame.Run("press OK");
+        TestGame.Run("tap " + (academy.Position.x + 0.5f) + " " + (academy.Position.z + 0.5f), "wait 1", "press OK");
         TestGame.WaitFor(() => Building.SP.SectorBuildings[academy.ID].State == Building.BuildingStates.Normal);
         TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.achievementReward);
         TestGame.Run("call AchievementReward.OnClickCloseWindow");

@@ -73,11 +73,22 @@ public class SocialTests
         LoginTests.RegisterAndOpenBase(b);
         TestGame.Run("call HUDButtonActions.OnClickOpenRankingList", "wait 1");
         Assert.Equal(MenuController.MenuStates.ranking, MenuController.SP.GetState());
-        System.Console.WriteLine(TestGame.Run("show"));
-        TestGame.Run("call RankingWindow.SetCategory 1", "wait 1");
-        System.Console.WriteLine(TestGame.Run("show"));
-        TestGame.Run("call RankingWindow.OnClickSearchPlayer", "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1");
-        System.Console.WriteLine(TestGame.Run("show"));
+        Assert.Matches("Headline=League ranking; PlayerName=[^;]+; Points=[0-9]+ \\(Level: [0-9]+ \\); Rank=1;", TestGame.Run("show"));
+        TestGame.Run("call RankingWindow.OnClickShowPlayerRank", "wait 1");
+        Assert.Equal(new[] { b }, MarkedRows());
+
+        // the level tab, then the search for A shows A's page with A's row marked
+        TestGame.Run("call RankingWindow.SetCategory 1", "wait 1", "call RankingWindow.OnClickSearchPlayer", "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1");
+        Assert.Equal(MenuController.MenuStates.ranking, MenuController.SP.GetState());
+        Assert.Contains("Headline=Level ranking;", TestGame.Run("show"));
+        Assert.Equal(new[] { a }, MarkedRows());
+    }
+
+    /// <summary>The names on the ranking rows shown as marked.</summary>
+    static string[] MarkedRows()
+    {
+        return Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<RankingManager>(false))
+            .Where(m => m.Background.spriteName.EndsWith("_selected")).Select(m => m.PlayerName.text).ToArray();
     }
 
     /// <summary>Boots and logs the registered account in, waiting for the base.</summary>
