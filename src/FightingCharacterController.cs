@@ -648,7 +648,6 @@ public class FightingCharacterController : MonoBehaviour
                         }
                     }
 
-                    var DBGsw = System.Diagnostics.Stopwatch.StartNew();
                     //Start Node at the beginning
                     nodes[(int)start.x, (int)start.y].State = PathNodeState.nothing;
                     unvisitedNodes.Add(nodes[(int)start.x, (int)start.y]);
@@ -741,7 +740,6 @@ public class FightingCharacterController : MonoBehaviour
                         }
                     }
 
-                    System.Console.WriteLine("DBG path unit=" + unitId + " " + start + "->" + target + " b=" + buildingTarget + " found=" + pathFound + " visited=" + visitedNodes.Count + " ms=" + DBGsw.ElapsedMilliseconds + " t=" + Time.time);
                     if(pathFound)
                     {
                         //Here are waypoints saved, we start at the Target and going backwards until we reach our start

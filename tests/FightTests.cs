@@ -46,17 +46,29 @@ public class FightTests
     }
 
     [Fact]
-    public void Diag()
+    public void TowerShootsTheUnitsThatEnterItsRange()
     {
         StartSectorFight();
-        TestGame.Run("tap 39 15", "tap 39 17", "tap 39 19", "tap 39 21", "tap 39 23");
-        TestGame.WaitFor(() => !Building.SP.SectorBuildings.ContainsKey("b3"), 60);
-        TestGame.Run("call FightHUD.OnClickEventStartFightAction", "wait 1");
-        System.Console.WriteLine(Commands.Show());
-        TestGame.Run("press OK", "wait 3");
-        System.Console.WriteLine(Commands.Show());
-        TestGame.Run("wait 5");
-        System.Console.WriteLine(Commands.Show());
+        TestGame.Run("tap 1 14"); // the left side: the soldier heads for the tower b2 at (14, 14), range 6
+        Assert.Single(FightingCharacterController.SP.Army);
+        TestGame.WaitFor(() => FightingCharacterController.SP.Army.Count == 0, 30);
+        Assert.Equal(0, Fight.SP.CurrentActiveUnits);
+        Assert.Contains("MaximumFightUnits=0 /20", Commands.Show());
+        Assert.True(Fight.SP.FightInformation.Active); // 4 soldiers and 3 riflemen are left
+    }
+
+    [Fact]
+    public void EndingTheFightSendsTheResultAndShowsTheEndWindow()
+    {
+        StartSectorFight();
+        TestGame.Run("tap 39 19", "wait 1", "call FightHUD.OnClickEventStartFightAction", "press OK");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 10);
+        Assert.Contains("DamagePerecent=0%; HeadlineLabel=Defeat", Commands.Show());
+        TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1", "call HelpWindow.OnClickCloseWindow");
+        TestGame.WaitFor(() => Sector.SP.CurrentSector.IsOwner && MenuController.SP.GetState() == MenuController.MenuStates.inGame, 10);
+        Assert.Contains("FightCounter=4 / 5", Commands.Show());
+        Assert.Equal(20, Player.SP.CurrentPlayerData.PlayerLevel.Xp); // the server's XP for a fight
+        Assert.False(Fight.SP.FightInformation.Active);
     }
 
     /// <summary>A new player attacks the next sector of the map.</summary>

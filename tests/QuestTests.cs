@@ -33,6 +33,8 @@ public class QuestTests
         Assert.DoesNotContain("First steps", TestGame.Run("show"));
         TestGame.Run("call StoryQuestWindow.SetCategory 1");
         Assert.Contains("Title=First steps", TestGame.Run("show"));
+        TestGame.Run("call StoryQuestWindow.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenRankingList", "wait 1", "call RankingWindow.SetCategory 0", "wait 1");
+        Assert.Contains("AchievementDescription=1 / 5 buildings bought; AchievementName=Builder rank II; RewardAmount=10", TestGame.Run("show"));
     }
 
     [Fact]
@@ -54,7 +56,7 @@ public class QuestTests
         TestGame.Run("call MiniQuestWindow.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenTimeQuests", "wait 1");
         Assert.Contains("QuestTime=Time left", TestGame.Run("show"));
         TestGame.Run("call TimeQuestWindow.OnClickStartQuest", "wait 1");
-        Assert.Contains("TaskDescription=Train 3 Soldier in 5m : 00s.", TestGame.Run("show"));
+        Assert.Matches(@"TaskDescription=Train 3 Soldier in (5m : 00|4m : 5\d)s\.", TestGame.Run("show"));
         TestGame.Run("call TimeQuestWindow.OnClickSkipQuest", "call SkipQuestPopup.OnClickSkipQuest", "wait 1");
         Assert.Contains("QuestInfo=Quest solved!", TestGame.Run("show"));
         Assert.Equal(484, Player.SP.CurrentPlayerData.Coins);
@@ -64,8 +66,39 @@ public class QuestTests
     }
 
     [Fact]
+    public void NewsAtStartHelpTipsInSettingsAndLegalLinks()
+    {
+        TestGame.Boot();
+        TestGame.Run("set LoginWindow.ServerChoice LOCAL", "set LoginWindow.NameLabel.text " + TestGame.UniqueName("news"), "set LoginWindow.PasswordLabel pw",
+            "call LoginWindow.OnClickRegister");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.news);
+        Assert.Contains("Description=Welcome, commander! / Build your base, train an army and conquer the plains.; Title=Welcome; ButtonText=OK", TestGame.Run("show"));
+        TestGame.Run("call NewsWindow.OnClickConfirmNews", "wait 1");
+        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+        Assert.Empty(News.SP.GameNews);
+
+        TestGame.Run("call HUDButtonActions.OnClickOpenSettings", "call SettingsWindow.SetCategory 4");
+        Assert.Contains("HelpAmount=1 / 3; HelpHeadline=Tip 1; HelpText=Tap a building to open its window.", TestGame.Run("show"));
+        TestGame.Run("call SettingsWindow.OnClickSetPreviousHelpEntry");
+        Assert.Contains("HelpAmount=3 / 3; HelpHeadline=Tip 3", TestGame.Run("show"));
+
+        TestGame.Run("call SettingsWindow.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenLegalNotice");
+        Assert.Equal(MenuController.MenuStates.legalNotice, MenuController.SP.GetState());
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        TestGame.Run("call LegalNotice.OnClickOpenDataProtection", "call LegalNotice.OnClickOpenSupport", "call LegalNotice.OnClickCloseWindow");
+        Console.SetOut(console);
+        Assert.Contains("[OpenURL] http://www.game.example/privacy", output.ToString());
+        Assert.Contains("[OpenURL] http://support.game.example", output.ToString());
+        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+    }
+
+    [Fact]
     public void TutorialStartsAtItsFirstStep()
     {
+        // The stand-in seeds new players with step 100 (done): a second server from a copy of its data seeds step 1,
+        // the first step BeginNextStep knows (0 has no case).
         TestGame.Boot();
         string data = Path.Combine(Path.GetTempPath(), "tutorial-data-" + Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(data, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json")).Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1"));
