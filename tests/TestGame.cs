@@ -32,7 +32,10 @@ public static class TestGame
             EngineHost.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "tests-playerprefs-" + Guid.NewGuid().ToString("N") + ".txt");
         }
 
-        // A fresh process starts without the input handlers that earlier boots in this one subscribed.
+        // A fresh process starts without the input handlers that earlier boots in this one subscribed, and with the
+        // game's static timers at zero.
+        Assets.TimerController.ResetTickTimer();
+        Assets.TimerController.TimeEvents.Clear();
         foreach (var f in typeof(Assets.PlayerInputEvent).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType))) { f.SetValue(null, null); }
         Program.Boot();
     }
