@@ -162,6 +162,13 @@ public static class Scenes
                 if (f == null || !Types.TryGetValue(m[2], out type)) { continue; }
                 var go = Child(Holder(c.transform), m[0]);
                 var main = Add(go, type, 1);
+                var drop = main.GetType().GetField("DropAni"); // a pin's end animation: its clip's events, received by PinAnimationEvents
+                if (drop != null)
+                {
+                    var ani = (Animator)drop.GetValue(main);
+                    Add(ani.gameObject, typeof(LightForce.PinAnimationEvents), 2);
+                    ani.Events["StartEnd"] = new[] { "CollectResource", "DestroyPinLabel", "DestroyGameObject" };
+                }
                 var model = main.GetType().GetField("Model");
                 if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
                 var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;

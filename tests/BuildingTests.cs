@@ -69,6 +69,22 @@ public class BuildingTests
     }
 
     [Fact]
+    public void TappingTheResourcePinCollectsThePumpsOil()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        // the pin shows at 42 % of the pump's storage (84 s of production) or, sooner, when the server's building data at login says it holds oil
+        TestGame.Run("wait 3");
+        TestGame.Boot(clearPrefs: false);
+        TestGame.Run("set LoginWindow.ServerChoice LOCAL", "call LoginWindow.OnClickLogin");
+        TestGame.WaitFor(() => BuildingController.SP != null && BuildingController.SP.SectorPins.Count > 0 && MenuController.SP.GetState() == MenuController.MenuStates.inGame);
+        var pin = BuildingController.SP.SectorPins[0];
+        int oil = Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount;
+        TestGame.Run("tap " + pin.transform.position.x + " " + pin.transform.position.z);
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount > oil && !pin); // the end animation's events collect, then remove the pin
+        Assert.Contains("action=clearStorage", NetworkController.SP.LastRequest);
+    }
+
+    [Fact]
     public void BuildingMovedInEditModeKeepsItsNewPlace()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));

@@ -241,11 +241,34 @@ namespace UnityEngine
         public void Stop() { }
     }
 
+    /// <summary>
+    /// Keeps its bools. No clips here: Events (filled by the start program) lists per bool the methods the clip it starts calls
+    /// at its events; when the bool turns true they are sent to the object's scripts, one a frame from the next frame on.
+    /// </summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public void SetBool(string name, bool value) { this.bools[name] = value; }
-        public bool GetBool(string name) { bool v; return this.bools.TryGetValue(name, out v) && v; }
+        public Dictionary<string, string[]> Events = new Dictionary<string, string[]>();
+        readonly List<string> on = new List<string>(); // a list, so that Instantiate's copy gets its own
+
+        public void SetBool(string name, bool value)
+        {
+            string[] events;
+            var script = this.GetComponent<MonoBehaviour>();
+            if (value && !this.on.Contains(name) && this.Events.TryGetValue(name, out events) && script != null) { script.StartCoroutine(this.Play(events)); }
+            this.on.Remove(name);
+            if (value) { this.on.Add(name); }
+        }
+
+        public bool GetBool(string name) { return this.on.Contains(name); }
+
+        System.Collections.IEnumerator Play(string[] events)
+        {
+            foreach (var e in events)
+            {
+                yield return null;
+                foreach (var c in this.gameObject.components.ToArray()) { EngineHost.Call(c, e); }
+            }
+        }
     }
 
     /// <summary>No particles here: nothing ever plays.</summary>
