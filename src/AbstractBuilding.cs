@@ -1887,8 +1887,8 @@ public class AbstractBuilding : MonoBehaviour
     }
 
     /// <summary>
-    /// Orders nodes by ascending CompleteDistance, with null entries first. Equal distances never
-    /// return 0, so equal nodes have no fixed order after a sort.
+    /// Orders nodes by ascending CompleteDistance, with null entries first. Equal distances
+    /// compare as 0, as List.Sort requires.
     /// </summary>
     private class DistanceComparer : IComparer<PathNode>
     {
@@ -1904,7 +1904,7 @@ public class AbstractBuilding : MonoBehaviour
                 return 1;
             }
 
-            return a.CompleteDistance > b.CompleteDistance ? 1 : -1;
+            return a.CompleteDistance.CompareTo(b.CompleteDistance);
         }
     }
 
