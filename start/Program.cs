@@ -62,8 +62,9 @@ public static class Commands
 
     /// <summary>
     /// Runs one command and returns what it prints (null when nothing):
-    /// call Type.Method [args] (public method of the active component of that type, arguments converted to its parameters),
-    /// set Type.field[.member...] value (a UIInput/UIToggle/UIPopupList at the end of the path gets its value set, which runs its onChange),
+    /// call Type[#n].Method [args] (public method of the (n-th) active component of that type, arguments converted to its parameters),
+    /// set Type[#n].field[.member...] value (a UIInput/UIToggle/UIPopupList at the end of the path gets its value set, which runs its onChange;
+    /// a member may name a component on the object the path has reached, e.g. TradeBar.UIProgressBar.value),
     /// press text (the button of the newest popup with that text, its number from 1, or "close"),
     /// tap x y, hold x y seconds, drag x1 y1 x2 y2 (touches on the screen, whose frames run), wait seconds, show, quit.
     /// </summary>
@@ -96,15 +97,17 @@ public static class Commands
         }
     }
 
-    /// <summary>The first active, enabled component of that class (game classes by name, with or without namespace).</summary>
+    /// <summary>The first active, enabled component of that class (game classes by name, with or without namespace); Type#n: the n-th.</summary>
     public static Component Find(string typeName)
     {
         Type type;
+        int hash = typeName.IndexOf('#'), n = hash < 0 ? 1 : int.Parse(typeName.Substring(hash + 1));
+        typeName = hash < 0 ? typeName : typeName.Substring(0, hash);
         if (!Scenes.Types.TryGetValue(typeName, out type)) { type = Scenes.Types.Values.FirstOrDefault(t => t.FullName == typeName); }
         if (type == null) { throw new ArgumentException("no class " + typeName); }
         var found = Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<Component>(false))
-            .FirstOrDefault(c => type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled));
-        if (found == null) { throw new ArgumentException("no active " + typeName); }
+            .Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)).ElementAtOrDefault(n - 1);
+        if (found == null) { throw new ArgumentException("no active " + typeName + (n > 1 ? " #" + n : string.Empty)); }
         return found;
     }
 
@@ -168,7 +171,15 @@ public static class Commands
             return null;
         }
 
+        var go = target as GameObject ?? (target as Component)?.gameObject; // else a component on the object, by its class or a base class
+        var part = go == null || write ? null : go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => c.gameObject == go && IsA(c.GetType(), name));
+        if (part != null) { return part; }
         throw new ArgumentException(target.GetType().Name + " has no member " + name);
+    }
+
+    static bool IsA(Type type, string name)
+    {
+        return type != null && (type.Name == name || IsA(type.BaseType, name));
     }
 
     static object Convert(string s, Type t)

@@ -112,6 +112,10 @@ public static class Scenes
         Place(Root("Restarter"), "Restarter"); // not kept: ChangeAccount's coroutine must outlive the three objects it destroys
         Finish();
         foreach (var hud in menu.Hud) { hud.gameObject.SetActive(false); }
+        var storage = ((BuildingOverviewWindow)Placed[typeof(BuildingOverviewWindow)]).StorageContent; // inside the window: the menu switch disables it
+        storage.transform.parent = menu.Menus[(int)MenuController.MenuStates.buildingOverview - 1];
+        var trade = (ResourceTrade)Placed[typeof(ResourceTrade)];
+        trade.TradeBar.GetComponent<UIProgressBar>().onChange.Add(new EventDelegate(trade, "OnDragChanceTradeParameters"));
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
         login.ServerChoice.items.AddRange(new[] { "DEV", "LIVE", "LOCAL" });
         login.ServerChoice.onChange.Add(new EventDelegate(login, "OnValueChange"));

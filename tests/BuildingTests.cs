@@ -118,6 +118,19 @@ public class BuildingTests
         Assert.Equal(400 - 20 - 60, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount);
     }
 
+    [Fact]
+    public void AShareOfTheOilIsTradedForExperienceAndTheStorageListsEachResourceOnce()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("trd"));
+        TestGame.Run("tap 26.5 10.5", "wait 1", "call StorageResourceChildren#9.OnClickOpenResourceTrade", "wait 1", "set ResourceTrade.TradeBar.UIProgressBar.value 0.25");
+        Assert.Contains("ResourceStorageAmount=In storage: 400; TradeHeadline=Trade Oil; TradeInfo=Trade 100 Oil for 10 XP.", TestGame.Run("show"));
+        TestGame.Run("call ResourceTrade.OnClickTrade");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.buildingOverview);
+        Assert.Equal(300, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Equal(10, Player.SP.CurrentPlayerData.PlayerLevel.Xp);
+        Assert.Equal(12, System.Text.RegularExpressions.Regex.Matches(TestGame.Run("wait 1", "show"), "ResourceAmount=").Count);
+    }
+
     /// <summary>Taps the building at that tile and clicks upgrade on the window's upgrade tab; returns the building's id.</summary>
     static string Upgrade(int x, int y)
     {

@@ -118,12 +118,26 @@ public class UIInput : MonoBehaviour
 
 public class UIProgressBar : MonoBehaviour
 {
+    public List<EventDelegate> onChange = new List<EventDelegate>();
     private float current;
 
+    /// <summary>A changed value runs onChange (a slider dragged by the player).</summary>
     public float value
     {
-        get { return this.current; }
-        set { this.current = Mathf.Clamp(value, 0f, 1f); }
+        get
+        {
+            return this.current;
+        }
+
+        set
+        {
+            float before = this.current;
+            this.current = Mathf.Clamp(value, 0f, 1f);
+            if (before != this.current)
+            {
+                EventDelegate.Execute(this.onChange);
+            }
+        }
     }
 }
 
