@@ -338,6 +338,7 @@ public static class Scenes
                     if ((up.Count > 0 || hidden.Contains("parent:" + key)) && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
                     var made = Make(parent, f.Name, ft, need, depth + 1);
                     f.SetValue(c, made);
+                    foreach (var n in Needs("child:" + key)) { Add(Child((made as GameObject ?? ((Component)made).gameObject).transform, n.Name), n, depth + 1); } // e.g. a badge's label
                     if (shown.Contains(key) && hidden.Contains(key) && (ft.Assembly == Game || need.Any(n => n.Assembly == Game)))
                     {
                         (made as GameObject ?? ((Component)made).gameObject).SetActive(false); // e.g. a window's tab: its script waits
@@ -451,6 +452,7 @@ public static class Scenes
                             if (mb.Name.StartsWith("GetComponent") && mb.Name != "GetComponentInParent" && mb.IsGenericMethod && self != null)
                             {
                                 var need = mi.GetGenericArguments()[0];
+                                if (mb.Name == "GetComponentInChildren" && !self.StartsWith("self:")) { self = "child:" + self; } // a child carries it (Compose)
                                 List<Type> list;
                                 if (!needs.TryGetValue(self, out list)) { needs[self] = list = new List<Type>(); }
                                 if (!list.Contains(need) && typeof(Component).IsAssignableFrom(need)) { list.Add(need); }

@@ -82,6 +82,19 @@ public class AcademyShopTests
         Assert.Equal(6, Regex.Matches(TestGame.Run("wait 1", "show"), "FriendName=Add friend").Count);
     }
 
+    [Fact]
+    public void APackageWithoutDiscountIsCentredAndBought()
+    {
+        // the minerals package has discount 0: its card hides the bonus and the badge, and still sends its details once centred
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("pkg"));
+        int minerals = Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount;
+        TestGame.Run("tap 26.5 10.5", "wait 1", "call StorageResourceChildren#10.OnClickOpenResourceShop", "wait 1"); // the storage's minerals row
+        Assert.Contains("ResourceCosts=10; ItemName=100x / Minerals; Price=10", TestGame.Run("show"));
+        TestGame.Run("call ShopWindow.OnClickConfirmBuyResource", "press OK");
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount == minerals + 100);
+        Assert.Equal(490, Player.SP.CurrentPlayerData.Coins);
+    }
+
     /// <summary>The first shown component of that kind (that matches).</summary>
     static T Pick<T>(System.Func<T, bool> match = null) where T : Component
     {

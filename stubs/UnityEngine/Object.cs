@@ -145,10 +145,17 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>Depth first: the object itself, active or not, then its active children (their own flag), as Unity searches.</summary>
         public T GetComponentInChildren<T>()
         {
-            var all = this.GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default(T);
+            var own = this.GetComponent<T>();
+            foreach (var child in this.transform.children.ToArray())
+            {
+                if (own != null) { return own; }
+                if (child.gameObject.activeSelf && !child.destroyed) { own = child.GetComponentInChildren<T>(); }
+            }
+
+            return own;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
