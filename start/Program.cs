@@ -1,6 +1,6 @@
 // The start program plays the part of the Unity player: the scenes are not in the repository, so it composes them in
 // code (Scenes.cs), loads scene 0 and runs the frames, taking the player's input as commands on standard input, one a
-// line (call, set, press, tap, hold, drag, wait, show, quit; see Commands). The game server's address comes from the
+// line (call, set, press, tap, hold, drag, wait, pause, show, quit; see Commands). The game server's address comes from the
 // environment variable GAME_SERVER (the engine stand-in sends the game's requests there).
 using System;
 using System.Collections;
@@ -66,7 +66,8 @@ public static class Commands
     /// set Type[#n].field[.member...] value (a UIInput/UIToggle/UIPopupList at the end of the path gets its value set, which runs its onChange;
     /// a member may name a component on the object the path has reached, e.g. TradeBar.UIProgressBar.value),
     /// press text (the button of the newest popup with that text, its number from 1, or "close"),
-    /// tap x y, hold x y seconds, drag x1 y1 x2 y2 (touches on the screen, whose frames run), wait seconds, show, quit.
+    /// tap x y, hold x y seconds, drag x1 y1 x2 y2 (touches on the screen, whose frames run), wait seconds,
+    /// pause seconds (the app in the background that long, then back), show, quit.
     /// </summary>
     public static string Run(string line)
     {
@@ -83,6 +84,7 @@ public static class Commands
                 case "hold": EngineHost.Hold(num(1), num(2), num(3)); EngineHost.RunSeconds(num(3)); EngineHost.RunFrames(3); return null;
                 case "drag": EngineHost.Drag(num(1), num(2), num(3), num(4)); EngineHost.RunFrames(13); return null;
                 case "wait": EngineHost.RunSeconds(num(1)); return null;
+                case "pause": EngineHost.Background(num(1)); EngineHost.RunFrames(3); return null;
                 case "press": return Press(string.Join(" ", words.Skip(1)));
                 case "show": return Show();
                 case "quit": Quit = true; return null;

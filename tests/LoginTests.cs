@@ -243,6 +243,21 @@ public class LoginTests
     }
 
     [Fact]
+    public void ResumeFromBackgroundClosesTheWindowAndTicks()
+    {
+        RegisterAndOpenBase(TestGame.UniqueName("bg"));
+        TestGame.Run("tap 26.5 10.5", "wait 1");
+        Assert.Equal(MenuController.MenuStates.buildingOverview, MenuController.SP.GetState());
+        var data = Player.SP.CurrentPlayerData;
+        data.Coins = 1; // as if the server had changed meanwhile
+        Player.SP.CurrentPlayerData = data;
+        TestGame.Run("pause 1", "wait 1");
+        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+        Assert.Contains("action=tick&buildings=True", NetworkController.SP.LastRequest);
+        Assert.Equal(500, Player.SP.CurrentPlayerData.Coins);
+    }
+
+    [Fact]
     public void ErrorsShowTheirPopupReportAndRestart()
     {
         RegisterAndOpenBase(TestGame.UniqueName("err"));

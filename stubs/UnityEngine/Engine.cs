@@ -123,6 +123,17 @@ namespace UnityEngine
             if (ahead > 0) { System.Threading.Thread.Sleep((int)(ahead * 1000)); }
         }
 
+        /// <summary>
+        /// The app goes to the background for that many seconds, then comes back, as on a device: OnApplicationPause(true)
+        /// reaches the active scripts, no frames run while the wall clock goes on, then OnApplicationPause(false).
+        /// </summary>
+        public static void Background(float seconds)
+        {
+            foreach (var c in components.ToArray()) { if (!c.destroyed && c.enabledCalled) { Call(c, "OnApplicationPause", true); } }
+            System.Threading.Thread.Sleep((int)(seconds * 1000));
+            foreach (var c in components.ToArray()) { if (!c.destroyed && c.enabledCalled) { Call(c, "OnApplicationPause", false); } }
+        }
+
         /// <summary>Resumes a coroutine until its next yield (nested enumerators run inside it).</summary>
         internal static void Step(Coroutine co)
         {
@@ -156,7 +167,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a script message (Awake, Start, Update, ...) if the script declares it; exceptions are logged.</summary>
-        internal static void Call(Component c, string message)
+        internal static void Call(Component c, string message, params object[] args)
         {
             var mb = c as MonoBehaviour;
             if (mb == null) { return; }
@@ -166,7 +177,7 @@ namespace UnityEngine
             {
                 for (var t = c.GetType(); mi == null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
-                    mi = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    mi = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.GetTypeArray(args), null);
                 }
 
                 messages[key] = mi;
@@ -175,7 +186,7 @@ namespace UnityEngine
             if (mi == null) { return; }
             try
             {
-                var r = mi.Invoke(c, null) as IEnumerator;
+                var r = mi.Invoke(c, args) as IEnumerator;
                 if (r != null) { mb.StartCoroutine(r); }
             }
             catch (TargetInvocationException ex)
