@@ -38,6 +38,14 @@ public class QuestTests
     }
 
     [Fact]
+    public void ALaterStoryQuestOfTheListShowsItsDetails()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("sq"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenStoryQuests", "wait 1", "call StoryQuestItem#2.OnClickSetDetails", "wait 1");
+        Assert.Contains("Description=Train 3 Soldier. ([FF0000]0 / 3[-]); Title=Train an army", TestGame.Run("show"));
+    }
+
+    [Fact]
     public void MiniAndTimeQuestsSkipForCoinsAndPayTheirRewards()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("mq"));
