@@ -64,6 +64,21 @@ public class BaseArmyTests
         Assert.Equal(5, Soldiers());
     }
 
+    [Fact]
+    public void UnitPaidWithCoinsTakesThePriceTheWindowShows()
+    {
+        OpenBarracks();
+        TestGame.Run("call NetworkFunctionsShop.ExchangeResourcesRequest 1 395"); // 5 oil left, a soldier needs 10
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount == 5);
+        TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK");
+        Assert.Equal(MenuController.MenuStates.buyResource, MenuController.SP.GetState());
+        Assert.Equal("7", BuyResourcePopUp.SP.BuyNow.text);
+        TestGame.Run("call BuyResourcePopUp.OnClickOpenResourceShop");
+        TestGame.WaitFor(() => Barracks.SP.UnitProductions.Values.Sum(b => b.ProductionUnits.Count(p => p.Ident.Length > 0)) == 1);
+        Assert.Equal(493, Player.SP.CurrentPlayerData.Coins);
+        Assert.Equal(5, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+    }
+
     /// <summary>Registers, taps the barracks and waits until the window has chosen a unit; returns the barracks' id.</summary>
     static string OpenBarracks()
     {

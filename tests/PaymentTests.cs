@@ -17,6 +17,15 @@ public class PaymentTests
     }
 
     [Fact]
+    public void LargerPackagesShowThePaymentItemBonus()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("pay"));
+        string shown = TestGame.Run("call HUDButtonActions.OnClickOpenPayment", "wait 1", "show");
+        Assert.Contains("Amount=10,500 coins; BonusItemAmount=+8x Shock;", shown);
+        Assert.Contains("Amount=600 coins; DiscountAmount=", shown); // the small packages have no bonus row
+    }
+
+    [Fact]
     public void DeclinedStorePaymentShowsTheErrorAndDropsThePendingPurchase()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("pay"));

@@ -95,6 +95,21 @@ public class QuestTests
     }
 
     [Fact]
+    public void TickOpensTheFullScreenAdWhoseButtonOpensThePaymentWindow()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("ad"));
+        TestGame.Run("call NetworkFunctionsPlayer.TickRequest False");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.advertisment, 5);
+        Assert.Contains("window AdvertismentWindow: OpenLink=Buy coins", TestGame.Run("show"));
+        TestGame.Run("call AdvertismentWindow.OnButtonClick");
+        Assert.Equal(MenuController.MenuStates.payment, MenuController.SP.GetState());
+        TestGame.Run("call PaymentWindow.OnClickCloseWindow", "call NetworkFunctionsPlayer.TickRequest False", "wait 1");
+        Assert.Contains("window AdvertismentWindow: OpenLink=Open", TestGame.Run("show")); // the second ad, at the next tick
+        TestGame.Run("call AdvertismentWindow.OnClickCloseAdvertisement", "call NetworkFunctionsPlayer.TickRequest False", "wait 1");
+        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState()); // each shown once a session
+    }
+
+    [Fact]
     public void TutorialStartsAtItsFirstStep()
     {
         // The stand-in seeds new players with step 100 (done): a second server from a copy of its data seeds step 1,

@@ -43,6 +43,42 @@ public class SocialTests
     }
 
     [Fact]
+    public void CollectAllTakesTheFriendsRewardsOnceADay()
+    {
+        string a = TestGame.UniqueName("ca"), b = TestGame.UniqueName("cb");
+        LoginTests.RegisterAndOpenBase(a);
+        string id = Player.SP.CurrentPlayerData.Id;
+        LoginTests.RegisterAndOpenBase(b);
+        TestGame.Run("call NetworkFunctionsFriends.InviteFriendshipRequest " + id + " " + a, "wait 1");
+        string friend = Player.SP.CurrentPlayerData.Id;
+        Login(a);
+        TestGame.Run("call NetworkFunctionsFriends.AcceptFriendshipRequest " + friend, "wait 1");
+        TestGame.Run("call HUDButtonActions.OnClickOpenFriendList", "wait 1", "call HUDButtonActions.OnClickCollectAllFriendRewards", "press OK", "wait 1");
+        Assert.Equal(MenuController.MenuStates.collectAllPins, MenuController.SP.GetState());
+        Assert.Equal(495, Player.SP.CurrentPlayerData.Coins);
+        TestGame.Run("call CollectAllRewardWindow.OnClickCloseWindow", "call HUDButtonActions.OnClickCollectAllFriendRewards", "press OK");
+        Assert.Equal("There is nothing left to collect.", PopupManager.Instance.ActivePopups.Last().Label.text);
+        TestGame.Run("press OK", "call NetworkFunctionsFriends.CollectAllPinsRequest", "wait 1"); // the server refuses too
+        Assert.Equal(495, Player.SP.CurrentPlayerData.Coins);
+    }
+
+    [Fact]
+    public void ActivityCardBoughtWithoutStarsPaysItsReward()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("act"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenFriendActivity", "wait 1");
+        Assert.Contains("ActivityRewardInfo=Not enough friend activity yet.", TestGame.Run("show"));
+        TestGame.Run("call ActivityRewardCard.GetReward");
+        Assert.Equal("Buy another reward card?", PopupManager.Instance.ActivePopups.Last().Label.text);
+        TestGame.Run("press OK", "wait 1");
+        Assert.Contains("RewardName=100 Oil", TestGame.Run("show"));
+        Assert.Equal(495, Player.SP.CurrentPlayerData.Coins);
+        Assert.Equal(500, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        TestGame.Run("call FriendActivityWindow.OnClickCollectReward", "wait 1");
+        Assert.All(Friends.SP.FriendActivity.Reward, c => Assert.False(c.Choosen)); // a new round is dealt
+    }
+
+    [Fact]
     public void MessageReachesTheInboxAndItsSenderBecomesAContact()
     {
         string a = TestGame.UniqueName("ma"), b = TestGame.UniqueName("mb");

@@ -133,7 +133,7 @@ internal partial class World
 
     private Hashtable BuildingReply(Req r, Bld b)
     {
-        return this.Base(r, "buildingData", this.BuildingJson(b, r.Now), "upgradeInfo", this.UpgradeInfo(b));
+        return this.Base(r, "buildingData", this.BuildingJson(b, r.Now), "upgradeInfo", this.UpgradeInfo(b, r.P));
     }
 
     private Player Other(string id)
@@ -205,6 +205,8 @@ internal partial class World
             var h = this.Base(r, "serverData", O("currentTime", r.Now), "incomingMessages", Incoming(r.P), "incomingFriends", r.P.InvitesIn.Count,
                 "incomingFights", O("fights", A(r.P.IncomingFights)), "newsToRead", L(this.data, "news").Cast<Hashtable>().Any(n => !r.P.NewsRead.Contains(S(n, "id"))));
             if (r.S("buildings") == "True") { ((Hashtable)h["playerData"])["currentSector"] = this.SectorJson(r.P.Home, r.P, r.Now); }
+            var ads = L(this.data, "fullscreenAds").Cast<Hashtable>().Where(a => I(a, "from") <= r.Now && r.Now < I(a, "to") && r.P.AdsShown.Add(S(a, "_id"))).ToList();
+            if (ads.Count > 0) { h["fullscreenAds"] = A(ads); }
             return h;
         });
         this.On("Tutorial/saveTutorialStep", r => { r.P.Tutorial = r.I("step"); return this.Base(r); });
@@ -215,7 +217,7 @@ internal partial class World
         this.On("Game/getTipsAndTricksConfig", r => O("tips", L(this.data, "tips")));
         this.On("Game/rankingLevel", r => this.Ranking(r, "rankingLevel", x => x.Xp));
         this.On("Game/rankingLeague", r => this.Ranking(r, "rankingLeague", x => x.Fame));
-        this.On("Payment/getPaymentItem", r => O("active", false));
+        this.On("Payment/getPaymentItem", r => O("active", H(H(this.data, "payment"), "paymentItem").Count > 0, "paymentItem", H(H(this.data, "payment"), "paymentItem")));
         this.On("Payment/getMobilePackages", r => O("packages", L(H(this.data, "payment"), "packages")));
         this.On("Payment/getStarterpackage", r => O("startpackage", H(H(this.data, "payment"), "starter")));
     }
@@ -228,6 +230,7 @@ internal partial class World
     private Hashtable LoginReply(Player p, int now)
     {
         this.Settle(p, now);
+        p.AdsShown.Clear();
         string session = Guid.NewGuid().ToString("N");
         this.sessions[session] = p;
         var pd = this.PlayerJson(p, now);
@@ -395,7 +398,7 @@ internal partial class World
             if (Type(b) != 7 || b.ProdTotal > 0 || b.State != 0 || n < 1 || n > St(b, "storage") - (int)b.Stored) { throw Bad("PRODUCTION_NOT_POSSIBLE"); }
             var cost = new int[12];
             foreach (Hashtable x in L(b.It, "input")) { cost[I(x, "type")] += I(x, "amount") * n; }
-            this.Pay(r.P, 0, cost, false);
+            this.Pay(r.P, 0, cost, true);
             b.ProdTotal = n;
             b.ProdGiven = 0;
             b.ProdStart = r.Now;
@@ -430,7 +433,7 @@ internal partial class World
             "resources", Named(R(first, "res")), "requiredLevel", I(first, "requiredLevel"), "requiredWorkers", I(it, "workers"),
             "dimensions", O("width", I(it, "width"), "height", I(it, "height")), "health", I(first, "health"), "nextUnlockLevel", 0,
             "sectorBuildPlaces", I(it, "max"), "maxAmountPerLevel", I(it, "max"), "currentAmount", count, "canBeBuildInSector", true,
-            "buildingAmountOverAll", count, "duration", I(first, "duration"), "resourcesLocked", this.Locked(R(first, "res")));
+            "buildingAmountOverAll", count, "duration", I(first, "duration"), "resourcesLocked", this.Locked(R(first, "res"), p));
         if (category == 1 || category == 2) { h["output"] = I(it, "output"); }
         if (type == 7) { h["input"] = L(it, "input"); }
         if (type == 2)
@@ -509,7 +512,7 @@ internal partial class World
                 if (b.Level < I(u, "buildingLevel")) { throw new GameError(96, "BUILDING_LEVEL_TOO_LOW"); }
                 if (this.Level(r.P) < I(u, "level")) { throw new GameError(88, "LEVEL_TOO_LOW"); }
                 if (this.UsedSettlers(r.P) + I(u, "soldierAmount") > SettlerMax(r.P)) { throw new GameError(92, "NO_SETTLERS"); }
-                var job = new Job { Ident = this.NewId("u"), Unit = I(u, "configId"), Coins = order.Value ? I(u, "coins") : 0, Cost = order.Value ? new int[12] : R(u, "res") };
+                var job = new Job { Ident = this.NewId("u"), Unit = I(u, "configId"), Coins = order.Value ? this.Locked(R(u, "res"), r.P) : 0, Cost = order.Value ? Owned(R(u, "res"), r.P) : R(u, "res") };
                 this.Pay(r.P, job.Coins, job.Cost, false);
                 job.Start = b.Q.Count > 0 ? b.Q[b.Q.Count - 1].End : r.Now;
                 job.End = job.Start + I(u, "duration");
@@ -605,7 +608,7 @@ internal partial class World
                     next["requiredLevel"] = I(row, "requiredLevel");
                     next["requiredBuildingLevel"] = I(row, "requiredBuildingLevel");
                     next["resources"] = ResList(R(row, "res"));
-                    next["resourcesLocked"] = this.Locked(R(row, "res"));
+                    next["resourcesLocked"] = this.Locked(R(row, "res"), p);
                     h["next"] = next;
                     h["maxUpgradeConf"] = Values(steps[steps.Count - 1], spell, steps.Count);
                 }

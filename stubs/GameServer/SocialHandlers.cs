@@ -66,30 +66,30 @@ internal partial class World
         });
         this.On("Visit/finishAll", r =>
         {
+            var left = r.P.Friends.Select(this.Other).Where(f => Get(r.P.Visited, f.Id) <= r.Now - 86400).ToList();
+            if (left.Count == 0) { throw Bad("NO_PINS"); }
             this.Pay(r.P, this.C("collectAllPinCost"), new int[12], false);
             var got = new int[12];
-            int score = r.P.Friends.Select(this.Other).Sum(f => this.CollectPins(r.P, f, Enumerable.Range(1, 100), r.Now, got));
+            int score = left.Sum(f => this.CollectPins(r.P, f, Enumerable.Range(1, 100), r.Now, got));
+            this.Count(r.P, 2, 0, left.Count);
+            foreach (var f in left) { r.P.Visited[f.Id] = f.VisitedBy[r.P.Id] = r.Now; }
             this.AddXp(r.P, score);
             return this.FriendsBlock(r.P, this.Base(r, "visitRewards", O("resources", ResList(got), "score", score)), r.Now);
         });
         this.On("Visit/activity", r => this.Activity(r));
         this.On("Visit/activityBonus", r =>
         {
-            var h = this.Activity(r);
-            if (I(h["friendActivity"], "stars") < this.C("activityStarsNeeded")) { throw Bad("NOT_ENOUGH_FRIEND_ACTIVITY"); }
-            if (r.P.Cards.Count == 0)
-            {
-                int id = 0;
-                foreach (Hashtable c in L(this.data, "activityCards")) { r.P.Cards.Add(O("id", ++id, "type", I(c, "type"), "resource", I(c, "resource"), "amount", I(c, "amount"), "chosen", false)); }
-            }
-
+            int chosen = r.P.Cards.Count(c => (bool)c["chosen"]);
+            if (chosen == 0 || chosen < I(this.Activity(r)["friendActivity"], "stars") / 8) { throw Bad("NOT_ENOUGH_FRIEND_ACTIVITY"); }
+            r.P.Cards.Clear();
+            r.P.ActivitySince = r.Now;
             return this.Activity(r);
         });
         this.On("Visit/chooseCard", r =>
         {
             var card = r.P.Cards.FirstOrDefault(c => I(c, "id") == r.I("cardId") && !(bool)c["chosen"]);
             if (card == null) { throw Bad("CARD_NOT_FOUND"); }
-            if (r.P.CardTaken) { this.Pay(r.P, this.C("activityCardCost"), new int[12], false); }
+            if (B(this.Activity(r)["friendActivity"], "onlyForCoins")) { this.Pay(r.P, this.C("activityCardCost"), new int[12], false); }
             int amount = I(card, "amount");
             switch (I(card, "type"))
             {
@@ -101,7 +101,6 @@ internal partial class World
             }
 
             card["chosen"] = true;
-            r.P.CardTaken = true;
             return this.Activity(r);
         });
         this.On("Messages/getOverview", r => this.Messages(r.P));
@@ -209,9 +208,16 @@ internal partial class World
     private Hashtable Activity(Req r)
     {
         var p = r.P;
-        if (p.CardDay != r.Now / 86400) { p.Cards.Clear(); p.CardTaken = false; p.CardDay = r.Now / 86400; }
-        int stars = Math.Min(5, p.Friends.Count(id => Get(p.VisitedBy, id) > r.Now - 86400 || Get(p.Visited, id) > r.Now - 86400));
-        return this.Base(r, "friendActivity", O("stars", stars, "onlyForCoins", p.CardTaken, "rewards", A(p.Cards)), "coinsPriceNextCard", this.C("activityCardCost"));
+        if (p.CardDay != r.Now / 86400) { p.Cards.Clear(); p.CardDay = r.Now / 86400; }
+        int id = 0, since = Math.Max(r.Now - 86400, p.ActivitySince);
+        if (p.Cards.Count == 0)
+        {
+            foreach (Hashtable c in L(this.data, "activityCards")) { p.Cards.Add(O("id", ++id, "type", I(c, "type"), "resource", I(c, "resource"), "amount", I(c, "amount"), "chosen", false)); }
+        }
+
+        // A visit either way since the last collected round gives stars; 8 stars are one free card.
+        int stars = this.C("activityStarsPerVisit") * p.Friends.Sum(f => (Get(p.VisitedBy, f) > since ? 1 : 0) + (Get(p.Visited, f) > since ? 1 : 0));
+        return this.Base(r, "friendActivity", O("stars", stars, "onlyForCoins", p.Cards.Count(c => (bool)c["chosen"]) >= stars / 8, "rewards", A(p.Cards)), "coinsPriceNextCard", this.C("activityCardCost"));
     }
 
     private ArrayList Achievements(Player p)

@@ -33,7 +33,8 @@ internal class Player
     public Dictionary<string, HashSet<int>> Pins = new Dictionary<string, HashSet<int>>();
     public long PayId;
     public int PinDay, CardDay, MiniIdx, MiniCool, MiniBase, TimeIdx, TimeCool, TimeBase, TimeStart, TimeEnd;
-    public bool CardTaken;
+    public int ActivitySince;
+    public HashSet<string> AdsShown = new HashSet<string>();
     public Sector Home;
     public FightState Fight;
 }
@@ -228,27 +229,34 @@ internal partial class World
         return a;
     }
 
-    /// <summary>Coins that replace a resource cost ("locked" payment), as the client's own formula.</summary>
-    private int Locked(int[] r)
+    /// <summary>Coins that replace a resource cost ("locked" payment), as the client's own formula; given a player, only the resources he lacks.</summary>
+    private int Locked(int[] r, Player p = null)
     {
         int sum = 0;
         for (int i = 0; i < 12; i++)
         {
-            if (r[i] > 0) { sum += Math.Max(1, (int)Math.Ceiling(Math.Pow(r[i], D(this.data, "lockedFactor")) - D(this.data, "lockedMinus"))); }
+            if (r[i] > 0 && (p == null || p.Res[i] < r[i])) { sum += Math.Max(1, (int)Math.Ceiling(Math.Pow(r[i], D(this.data, "lockedFactor")) - D(this.data, "lockedMinus"))); }
         }
 
         return sum;
     }
 
+    /// <summary>Coins that finish a timer now, as the client prices it: ceil(max(minutes^0.56 - 5, 1)).</summary>
     private int Skip(int seconds)
     {
-        int per = Math.Max(1, this.C("skipSecondsPerCoin"));
-        return seconds <= 0 ? 0 : (seconds + per - 1) / per;
+        return seconds <= 0 ? 0 : (int)Math.Ceiling(Math.Max(Math.Pow(seconds / 60.0, 0.56) - 5, 1));
     }
 
+    /// <summary>The part of a cost that the player has in store; what he lacks is left out.</summary>
+    private static int[] Owned(int[] r, Player p)
+    {
+        return r.Select((n, i) => p.Res[i] < n ? 0 : n).ToArray();
+    }
+
+    /// <summary>Takes coins and resources; locked pays the resources the player lacks with coins instead (and no coin price).</summary>
     private void Pay(Player p, int coins, int[] res, bool locked)
     {
-        if (locked) { coins += this.Locked(res); res = new int[12]; }
+        if (locked) { coins = this.Locked(res, p); res = Owned(res, p); }
         if (p.Coins < coins) { throw new GameError(87, "NOT_ENOUGH_COINS"); }
         for (int i = 0; i < 12; i++) { if (p.Res[i] < res[i]) { throw new GameError(86, "NOT_ENOUGH_RESOURCES"); } }
         p.Coins -= coins;
@@ -563,7 +571,7 @@ internal partial class World
             "attackRange", I(row, "attackRange"), "attackSpeed", I(row, "attackSpeed"), "settlers", I(row, "settlers"), "maxUnits", I(row, "maxUnits"));
     }
 
-    private Hashtable UpgradeInfo(Bld b)
+    private Hashtable UpgradeInfo(Bld b, Player p)
     {
         var levels = L(b.It, "levels");
         bool has = b.Level < levels.Count;
@@ -579,7 +587,7 @@ internal partial class World
             next["requiredLevel"] = I(row, "requiredLevel");
             next["price"] = O("coins", I(row, "coins"));
             next["resources"] = Named(R(row, "res"));
-            next["resourcesLocked"] = this.Locked(R(row, "res"));
+            next["resourcesLocked"] = this.Locked(R(row, "res"), p);
             h["nextUpgrade"] = next;
             h["coinsPriceInstantUpgrade"] = this.InstantPrice(row);
         }
