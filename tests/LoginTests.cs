@@ -252,7 +252,7 @@ public class LoginTests
         data.Coins = 1; // as if the server had changed meanwhile
         Player.SP.CurrentPlayerData = data;
         TestGame.Run("pause 1", "wait 1");
-        Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+        Assert.Equal(MenuController.MenuStates.advertisment, MenuController.SP.GetState()); // the window closed; the tick brought the session's first ad
         Assert.Contains("action=tick&buildings=True", NetworkController.SP.LastRequest);
         Assert.Equal(500, Player.SP.CurrentPlayerData.Coins);
     }
