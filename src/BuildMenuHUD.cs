@@ -146,9 +146,9 @@ public class BuildMenuHUD : MonoBehaviour
         // While the tutorial is active, deleting does nothing.
         if (!data.Tutorial.IsTutorial)
         {
-            // In place mode the new building is cancelled. In any other mode only the current
+            // In purchase mode the new building is cancelled. In any other mode only the current
             // interaction is.
-            if (BuildingController.SP.GetPlaceMode() == PlaceMode.place)
+            if (BuildingController.SP.GetPlaceMode() == PlaceMode.purchase)
             {
                 BuildingController.SP.CancelBuilding();
             }

@@ -28,6 +28,26 @@ public class BuildingTests
     }
 
     [Fact]
+    public void DeleteRemovesTheBoughtBuildingsGhostButPutsBackAMovedOne()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1");
+        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 5).OnClickSelectBuilding();
+        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem");
+        var ghost = BuildingController.SP.SelectedBuildings[0].Building;
+        TestGame.Run("call BuildMenuHUD.OnClickDeleteItem", "wait 0.1");
+        Assert.False(ghost);
+        Assert.Equal(PlaceMode.none, BuildingController.SP.GetPlaceMode());
+
+        // the pump, moved from its window and deleted, goes back to its place
+        var pump = Get(Building.SP.SectorBuildings.Values.First(b => b.Name == "Oil Pump").ID).Building;
+        TestGame.Run("tap 10.5 26.5", "call BuildingOverviewWindow.MoveObject", "drag 10.5 26.5 5.5 33.5", "call BuildMenuHUD.OnClickDeleteItem", "wait 0.1");
+        Assert.True(pump);
+        Assert.Equal(new UnityEngine.Vector4(10, 0, 26, 0), pump.GetComponent<AbstractBuilding>().Data.Position);
+        Assert.Equal(5, Building.SP.SectorBuildings.Count);
+    }
+
+    [Fact]
     public void UpgradeTakesResourcesAndAWorkerAndFinishesForCoins()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
