@@ -693,11 +693,10 @@ public class BuildingController : MonoBehaviour
             destroyedBuilding.name = "DestroyedBuilding_" + Building.SP.SectorBuildings[row[rc]].Building.GetComponent<AbstractBuilding>().Data.ID;
         }
 
-        // Only one remove request is sent, for the given building, even though every wall in the
-        // row is deleted locally.
-        NetworkFunctionsBuildings.SP.RemoveBuildingRequest(building.Data.ID);
+        // One remove request is sent for each wall of the row.
         for (int rc = 0; rc < row.Count; rc++)
         {
+            NetworkFunctionsBuildings.SP.RemoveBuildingRequest(row[rc]);
             Building.SP.SectorBuildings[row[rc]].Building.GetComponent<AbstractBuilding>().Delete();
             // The id is read before Remove runs, so the dictionary entry is still valid while it
             // is looked up.

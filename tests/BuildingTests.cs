@@ -138,6 +138,23 @@ public class BuildingTests
         Assert.Equal(400 - 20 - 60, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount);
     }
 
+    [Fact]
+    public void DeletedRowOfWallsStaysGoneAfterANewLogin()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 3", "wait 1");
+        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 10).OnClickSelectBuilding();
+        TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem", "wait 1", "call BuildMenuHUD.OnClickBuyItem", "wait 1", "call BuildMenuHUD.OnClickCloseMenu", "wait 1");
+        var wall = Building.SP.SectorBuildings.Values.First(b => b.Type == Building.BuildingTypes.wall);
+        TestGame.Run("tap " + (wall.Position.x + 0.5f) + " " + (wall.Position.z + 0.5f), "wait 1", "call BuildingOverviewWindow.DeleteWallRowObjects", "call UpdateWallsHUD.OnClickUpgradeWalls");
+        Assert.DoesNotContain(Building.SP.SectorBuildings.Values, b => b.Type == Building.BuildingTypes.wall);
+        TestGame.WaitFor(() => !NetworkController.SP.OutstandingRequests());
+        TestGame.Boot(clearPrefs: false);
+        TestGame.Run("set LoginWindow.ServerChoice LOCAL", "call LoginWindow.OnClickLogin");
+        TestGame.WaitFor(() => BuildingController.SP != null && Loader.SP != null && !Loader.SP.enabled);
+        Assert.DoesNotContain(Building.SP.SectorBuildings.Values, b => b.Type == Building.BuildingTypes.wall);
+    }
+
     /// <summary>Taps the building at that tile and clicks upgrade on the window's upgrade tab; returns the building's id.</summary>
     static string Upgrade(int x, int y)
     {
