@@ -169,9 +169,8 @@ public class NetworkFunctionsFightingSpells : MonoBehaviour
                 FightingSpells.SP.FightingSpellsInformation.Add(this.buySpellType, fightingSpellsData);
             }
 
-            // The HUD is given the package amount, not the new total held in
-            // FightingSpellsInformation.
-            SpellHUD.SP.SpellItems[this.buySpellType].GetComponent<SpellItemManager>().SetAmount(this.buySpellAmount);
+            // The HUD is given the new total held in FightingSpellsInformation.
+            SpellHUD.SP.SpellItems[this.buySpellType].GetComponent<SpellItemManager>().SetAmount(FightingSpells.SP.FightingSpellsInformation[this.buySpellType].Number);
             SpellHUD.SP.SpellItems[this.buySpellType].GetComponent<SpellItemManager>().SelectSpell();
         }
 

@@ -603,7 +603,7 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
 
             // This assumes a HUD item exists for the bought type. The indexer throws if it does
             // not.
-            UnitHUD.SP.UnitItems[this.buyUnitType].GetComponent<UnitItemManager>().SetAmount(this.buyUnitAmount);
+            UnitHUD.SP.UnitItems[this.buyUnitType].GetComponent<UnitItemManager>().SetAmount(FightingUnits.SP.FightingUnitsInformation[this.buyUnitType].Number);
             UnitHUD.SP.UnitItems[this.buyUnitType].GetComponent<UnitItemManager>().SelectUnit();
         }
 

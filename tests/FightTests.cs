@@ -71,6 +71,17 @@ public class FightTests
         Assert.False(Fight.SP.FightInformation.Active);
     }
 
+    [Fact]
+    public void BoughtUnitPackageShowsTheTotalOnTheCard()
+    {
+        StartSectorFight();
+        TestGame.Run("call UnitItemManager.OnClickBuyUnit");
+        Assert.Contains("window BuyUnitWindow: BuyInfo=Buy 5 Soldier?; Price=10", TestGame.Run("show"));
+        TestGame.Run("call BuyUnitPackage.OnClickBuyUnit"); // 5 soldiers for 10 coins
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 490);
+        Assert.Contains("UnitAmount=10; UnitName=Soldier", Commands.Show());
+    }
+
     /// <summary>A new player attacks the next sector of the map.</summary>
     static void StartSectorFight()
     {
