@@ -8,6 +8,9 @@ using UnityEngine;
 public class SpellItemManager : MonoBehaviour
 {
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
+    public GameObject BuySpellBTN;
+
+    [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
     public GameObject Item;
 
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
@@ -58,6 +61,28 @@ public class SpellItemManager : MonoBehaviour
     public int Amount { get; set; }
 
     public int Level { get; set; }
+
+    /// <summary>
+    /// Does nothing during the tutorial. A card above the player's level shows a popup naming the
+    /// unlock level from SpellsConfig, not from this.Level.
+    /// </summary>
+    public void OnClickBuySpell()
+    {
+        if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
+        {
+            if (this.Level > Player.SP.CurrentPlayerData.PlayerLevel.Level)
+            {
+                string text = Translation.SP.GetTranslation("ERROR_CODE_88");
+                text = text.Replace("##Level##", FightingSpells.SP.SpellsConfig[this.spellType].Level.ToString());
+                PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
+            }
+            else
+            {
+                BuyUnitWindow.SP.Init(0, this.spellType);
+                MenuController.SP.SwitchMenuState(MenuController.MenuStates.buyUnit);
+            }
+        }
+    }
 
     public void OnClickSelectUnit()
     {
@@ -130,6 +155,10 @@ public class SpellItemManager : MonoBehaviour
                 this.SpellAmountBG.spriteName = "preisschild";
             }
         }
+
+        // As on the unit card, the buy button shows on an empty card the player may use, outside
+        // the tutorial.
+        this.BuySpellBTN.SetActive(this.Amount == 0 && this.Level <= Player.SP.CurrentPlayerData.PlayerLevel.Level && !Player.SP.CurrentPlayerData.Tutorial.IsTutorial);
     }
 
     public void SetData(string name, int amount, int upgrade, int level, int spellType, Vector3 gridPos)
@@ -181,6 +210,8 @@ public class SpellItemManager : MonoBehaviour
                 this.SpellAmountBG.spriteName = "preisschild";
             }
         }
+
+        this.BuySpellBTN.SetActive(this.Amount == 0 && this.Level <= Player.SP.CurrentPlayerData.PlayerLevel.Level && !Player.SP.CurrentPlayerData.Tutorial.IsTutorial);
 
         // Update measures the distance to this position, so it must be the grid's world position
         // when the card is built.

@@ -82,6 +82,18 @@ public class FightTests
         Assert.Contains("UnitAmount=10; UnitName=Soldier", Commands.Show());
     }
 
+    [Fact]
+    public void SpellCardBuysASpellPackageAndShowsTheTotal()
+    {
+        StartSectorFight();
+        TestGame.Run("call FightHUD.OnClickSetSpells", "wait 1", "call SpellItemManager.OnClickBuySpell");
+        Assert.True(SpellHUD.SP.SpellItems[18].GetComponent<SpellItemManager>().BuySpellBTN.activeSelf); // shown on the empty Medkit card
+        Assert.Contains("window BuyUnitWindow: BuyInfo=Buy 3 Bombard?; Price=10", TestGame.Run("show"));
+        TestGame.Run("call BuyUnitPackage.OnClickBuyUnit");
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 490);
+        Assert.Contains("SpellAmount=5; SpellName=Bombard", Commands.Show());
+    }
+
     /// <summary>A new player attacks the next sector of the map.</summary>
     static void StartSectorFight()
     {
