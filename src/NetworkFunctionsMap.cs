@@ -558,6 +558,8 @@ public class NetworkFunctionsMap : MonoBehaviour
                 Map.SP.CurrentMapOrder = kvp.Value.Order;
             }
         }
+
+        SectorOverviewWindow.SP.SetTerritories();
     }
 
     /// <summary>

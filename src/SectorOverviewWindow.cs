@@ -114,6 +114,47 @@ public class SectorOverviewWindow : MonoBehaviour
     }
 
     /// <summary>
+    /// Builds the territory items of the current map and selects the next territory
+    /// </summary>
+    public void SetTerritories()
+    {
+        this.DeleteItems();
+        this.MapName.text = Map.SP.CurrentMapData.Name;
+        this.currentTerritory = string.Empty;
+        string next = string.Empty;
+
+        foreach (KeyValuePair<string, Map.TerritoryData> kvp in Map.SP.CurrentMapData.Territories)
+        {
+            if (kvp.Value.Type == Map.SectorTypes.step)
+            {
+                this.territory = Instantiate(this.StepItem, new Vector3(), new Quaternion()) as GameObject;
+            }
+            else if (kvp.Value.Type == Map.SectorTypes.point)
+            {
+                this.territory = Instantiate(this.PointItem, new Vector3(), new Quaternion()) as GameObject;
+            }
+            else
+            {
+                this.territory = Instantiate(this.SectorItem, new Vector3(), new Quaternion()) as GameObject;
+            }
+
+            this.territory.transform.parent = this.MapBG;
+            this.territory.transform.localScale = new Vector3(1, 1, 1);
+            this.territory.transform.localPosition = new Vector3(kvp.Value.Position.x, kvp.Value.Position.y, 0);
+            this.territory.GetComponent<TerritoryItemManager>().SetData(kvp.Key);
+            this.territory.name = "territory_" + kvp.Key;
+            this.territories.Add(this.territory);
+
+            if (kvp.Value.IsNext)
+            {
+                next = kvp.Key;
+            }
+        }
+
+        this.SetCurrentTerritory(next);
+    }
+
+    /// <summary>
     /// Click event for close window
     /// </summary>
     public void OnClickClose()

@@ -51,8 +51,9 @@ public static class Scenes
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
-    /// <summary>What the code takes from a prefab through a local that another branch fills from a second prefab (the scan sees one).</summary>
-    static readonly Dictionary<string, string> AlsoNeeds = new Dictionary<string, string> { { "UnitProduction::FirstSlot", "SlotChildren" } };
+    /// <summary>What the code takes from a prefab through a local or field that other branches fill from other prefabs (the scan sees one).</summary>
+    static readonly Dictionary<string, string> AlsoNeeds = new Dictionary<string, string> { { "UnitProduction::FirstSlot", "SlotChildren" },
+        { "SectorOverviewWindow::SectorItem", "TerritoryItemManager" }, { "SectorOverviewWindow::StepItem", "TerritoryItemManager" }, { "SectorOverviewWindow::PointItem", "TerritoryItemManager" } };
 
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
     static readonly Assembly Game = typeof(Loader).Assembly;

@@ -94,6 +94,21 @@ public class FightTests
         Assert.Contains("SpellAmount=5; SpellName=Bombard", Commands.Show());
     }
 
+    [Fact]
+    public void MapShowsItsTerritoriesAndVisitsTheOneTapped()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("fight"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenSectorOverview", "wait 1", "call SectorOverviewWindow.OnClickClose", "call HUDButtonActions.OnClickOpenSectorOverview", "wait 1");
+        var items = SectorOverviewWindow.SP.MapBG.GetComponentsInChildren<TerritoryItemManager>(false);
+        Assert.Equal(new[] { "0", "1", "2" }, items.Select(i => i.GetId())); // opened again: the old items are gone
+        Assert.Equal(new Vector3(0.5f, 0.4f, 0), items[1].transform.localPosition); // the step Crossing
+        Assert.Contains("MapName=Dust Plains; ResourceAmount=150; ResourceAmount=150", TestGame.Run("show")); // the next sector, Outpost, with its loot
+        items[2].OnClickSelectTerritory();
+        Assert.True(SectorOverviewWindow.SP.NotAvailible.activeSelf); // Fort Ash comes later
+        TestGame.Run("call TerritoryItemManager.OnClickSelectTerritory", "call SectorOverviewWindow.OnClickVisitSector");
+        TestGame.WaitFor(() => Sector.SP.CurrentSector.Id == "m1s1");
+    }
+
     /// <summary>A new player attacks the next sector of the map.</summary>
     static void StartSectorFight()
     {
