@@ -100,8 +100,9 @@ public class NewsWindow : MonoBehaviour
         this.NormalNews.SetActive(false);
         this.PaymentNews.SetActive(false);
 
-        // Type 1 means a payment notice with a shop button; any other type gets an OK button.
-        if (News.SP.GameNews[0].Type == 1)
+        // The payment type (the menu state its button opens) means a payment notice with a shop
+        // button; any other type gets an OK button.
+        if (News.SP.GameNews[0].Type == (int)MenuController.MenuStates.payment)
         {
             this.PaymentNews.SetActive(true);
             this.ButtonText.text = Translation.SP.GetTranslation("BUTTON_SHOP");

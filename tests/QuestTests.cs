@@ -73,7 +73,7 @@ public class QuestTests
             "call LoginWindow.OnClickRegister");
         TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.news);
         Assert.Contains("Description=Welcome, commander! / Build your base, train an army and conquer the plains.; Title=Welcome; ButtonText=OK", TestGame.Run("show"));
-        TestGame.Run("call NewsWindow.OnClickConfirmNews", "wait 1");
+        TestGame.Run("call NewsWindow.OnClickConfirmNews", "wait 1", "call NewsWindow.OnClickCloseNews", "wait 1"); // the next news, the payment one, is closed
         Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
         Assert.Empty(News.SP.GameNews);
 
@@ -92,6 +92,19 @@ public class QuestTests
         Assert.Contains("[OpenURL] http://www.game.example/privacy", output.ToString());
         Assert.Contains("[OpenURL] http://support.game.example", output.ToString());
         Assert.Equal(MenuController.MenuStates.inGame, MenuController.SP.GetState());
+    }
+
+    [Fact]
+    public void PaymentNewsShowsTheShopButtonThatOpensThePaymentWindow()
+    {
+        TestGame.Boot();
+        TestGame.Run("set LoginWindow.ServerChoice LOCAL", "set LoginWindow.NameLabel.text " + TestGame.UniqueName("news"), "set LoginWindow.PasswordLabel pw",
+            "call LoginWindow.OnClickRegister");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.news);
+        TestGame.Run("call NewsWindow.OnClickConfirmNews", "wait 1");
+        Assert.Contains("Description=Every coin package comes with bonus coins.; Title=Coin offer; ButtonText=Shop", TestGame.Run("show"));
+        TestGame.Run("call NewsWindow.OnClickConfirmNews", "wait 1");
+        Assert.Equal(MenuController.MenuStates.payment, MenuController.SP.GetState());
     }
 
     [Fact]
