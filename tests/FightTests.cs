@@ -71,6 +71,44 @@ public class FightTests
         Assert.False(Fight.SP.FightInformation.Active);
     }
 
+    [Fact]
+    public void BoughtUnitPackageShowsTheTotalOnTheCard()
+    {
+        StartSectorFight();
+        TestGame.Run("call UnitItemManager.OnClickBuyUnit");
+        Assert.Contains("window BuyUnitWindow: BuyInfo=Buy 5 Soldier?; Price=10", TestGame.Run("show"));
+        TestGame.Run("call BuyUnitPackage.OnClickBuyUnit"); // 5 soldiers for 10 coins
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 490);
+        Assert.Contains("UnitAmount=10; UnitName=Soldier", Commands.Show());
+    }
+
+    [Fact]
+    public void SpellCardBuysASpellPackageAndShowsTheTotal()
+    {
+        StartSectorFight();
+        TestGame.Run("call FightHUD.OnClickSetSpells", "wait 1", "call SpellItemManager.OnClickBuySpell");
+        Assert.True(SpellHUD.SP.SpellItems[18].GetComponent<SpellItemManager>().BuySpellBTN.activeSelf); // shown on the empty Medkit card
+        Assert.Contains("window BuyUnitWindow: BuyInfo=Buy 3 Bombard?; Price=10", TestGame.Run("show"));
+        TestGame.Run("call BuyUnitPackage.OnClickBuyUnit");
+        TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 490);
+        Assert.Contains("SpellAmount=5; SpellName=Bombard", Commands.Show());
+    }
+
+    [Fact]
+    public void MapShowsItsTerritoriesAndVisitsTheOneTapped()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("fight"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenSectorOverview", "wait 1", "call SectorOverviewWindow.OnClickClose", "call HUDButtonActions.OnClickOpenSectorOverview", "wait 1");
+        var items = SectorOverviewWindow.SP.MapBG.GetComponentsInChildren<TerritoryItemManager>(false);
+        Assert.Equal(new[] { "0", "1", "2" }, items.Select(i => i.GetId())); // opened again: the old items are gone
+        Assert.Equal(new Vector3(0.5f, 0.4f, 0), items[1].transform.localPosition); // the step Crossing
+        Assert.Contains("MapName=Dust Plains; ResourceAmount=150; ResourceAmount=150", TestGame.Run("show")); // the next sector, Outpost, with its loot
+        items[2].OnClickSelectTerritory();
+        Assert.True(SectorOverviewWindow.SP.NotAvailible.activeSelf); // Fort Ash comes later
+        TestGame.Run("call TerritoryItemManager.OnClickSelectTerritory", "call SectorOverviewWindow.OnClickVisitSector");
+        TestGame.WaitFor(() => Sector.SP.CurrentSector.Id == "m1s1");
+    }
+
     /// <summary>A new player attacks the next sector of the map.</summary>
     static void StartSectorFight()
     {
