@@ -118,6 +118,22 @@ public class BuildingTests
         Assert.Equal(400 - 20 - 60, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount);
     }
 
+    [Fact]
+    public void BoostedWareProductionEndsSooner()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 2", "wait 1", "call ShopItemManager.OnClickSelectBuilding", "wait 1",
+            "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.achievementReward, 10); // built after 5 s: the first building bought earns an achievement
+        var refinery = Building.SP.SectorBuildings.Values.First(b => b.Name == "Fuel Refinery");
+        TestGame.Run("call AchievementReward.OnClickCloseWindow", "wait 1", "tap " + (refinery.Position.x + 0.5f) + " " + (refinery.Position.z + 0.5f), "call BuildingOverviewWindow.InitTabAction", "wait 1",
+            "set ProductionTab.ProductBar.value 0.04", "call ProductionTab.OnDragChanceProductionParameters", "call ProductionTab.OnClickStartProduction", "wait 1");
+        Assert.Contains("ProduceAmount=x2", TestGame.Run("show")); // two units of 5 s each
+        TestGame.Run("call ProductionTab.OnClickBuyBooster", "press OK", "wait 1");
+        Assert.InRange(Production.SP.WareProductions[refinery.ID].EndTime - Assets.TimerController.GetTimestamp(), 0, 5);
+        TestGame.WaitFor(() => Production.SP.WareProductions[refinery.ID].CurrentAmountStorage == 2, 6);
+    }
+
     /// <summary>Taps the building at that tile and clicks upgrade on the window's upgrade tab; returns the building's id.</summary>
     static string Upgrade(int x, int y)
     {

@@ -382,8 +382,10 @@ internal partial class World
             var b = this.Own(r, "id");
             if (I(b.It, "boosterPrice") == 0) { throw Bad("NO_BOOSTER"); }
             this.Pay(r.P, I(b.It, "boosterPrice"), new int[12], false);
+            int work = b.ProdTotal > 0 ? b.ProdEnd - r.Now + Math.Max(0, Math.Min(b.ProdEnd, b.BoostEnd) - Math.Max(r.Now, b.BoostStart)) : 0;
             b.BoostStart = r.Now;
             b.BoostEnd = Math.Max(r.Now, b.BoostEnd) + I(b.It, "boosterDuration");
+            if (work > 0) { b.ProdEnd = Boosted(b, r.Now, work); }
             return this.Base(r, "buildingData", this.BuildingJson(b, r.Now));
         });
         this.On("Resources/clearStorage", r => this.Collect(r, 0));
@@ -399,7 +401,7 @@ internal partial class World
             b.ProdTotal = n;
             b.ProdGiven = 0;
             b.ProdStart = r.Now;
-            b.ProdEnd = r.Now + (int)Math.Ceiling(n * 3600.0 / Math.Max(1, St(b, "productionRate")));
+            b.ProdEnd = Boosted(b, r.Now, (int)Math.Ceiling(n * 3600.0 / Math.Max(1, St(b, "productionRate"))));
             return this.Base(r, "buildingData", this.BuildingJson(b, r.Now));
         });
         this.On("Production/skip", r =>

@@ -392,6 +392,13 @@ internal partial class World
         if (p.TimeStart > 0 && now > p.TimeEnd && Counter(p, I(tq, "taskType"), I(tq, "itemId")) - p.TimeBase < I(tq, "amount")) { p.TimeStart = p.TimeEnd = 0; }
     }
 
+    /// <summary>When work seconds of ware production begun at from end, the booster's time counting twice.</summary>
+    private static int Boosted(Bld b, int from, int work)
+    {
+        int a = Math.Max(from, b.BoostStart), rest = work - (a - from), span = b.BoostEnd - a;
+        return rest <= 0 || span <= 0 ? from + work : rest <= 2 * span ? a + ((rest + 1) / 2) : b.BoostEnd + rest - (2 * span);
+    }
+
     /// <summary>Completes a queued job: the unit joins the army or the research step is reached.</summary>
     private void Done(Player p, Bld b, Job j)
     {
