@@ -58,6 +58,14 @@ public class BuildingTests
     }
 
     [Fact]
+    public void UpgradePreviewAddsWhatTheNextLevelGains()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("tap 10.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
+        Assert.Contains("Value=5 ([00FF00]+3[-]); Description=Queue", TestGame.Run("show")); // the barracks' queue grows from 5 to 8
+    }
+
+    [Fact]
     public void CollectingTheResourceBuildingMovesItsStockIntoTheStorage()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));

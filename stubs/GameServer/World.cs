@@ -580,6 +580,8 @@ internal partial class World
         {
             var row = (Hashtable)levels[b.Level];
             var next = Stats(row, UpgradeId(b));
+            next["settlers"] = I(row, "settlers") - St(b, "settlers");
+            next["queue"] = I(row, "queue") - St(b, "queue");
             next["model"] = I(b.It, "model") + b.Level;
             next["requiredWorkers"] = I(b.It, "workers");
             next["duration"] = I(row, "duration");
