@@ -88,6 +88,16 @@ public class AcademyShopTests
         return Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<T>(false)).First(match ?? (x => true));
     }
 
+    [Fact]
+    public void ShopCardsTellTheLevelOfTheNextBuildingOrThatTheMaximumIsReached()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("shop"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 0", "wait 1");
+        Assert.Equal("Unlocked at level 3.", Pick<ShopItemManager>(m => m.GetId() == 2).Level.text); // the base's barracks is all level 1 allows
+        TestGame.Run("call ShopWindow.SetShopCategory 0 4", "wait 1");
+        Assert.Equal("Maximum reached.", Pick<ShopItemManager>(m => m.GetId() == 1).Level.text);
+    }
+
     /// <summary>Taps that card of the open academy tab; the card is chosen once centred.</summary>
     static void Select(int card)
     {

@@ -116,6 +116,7 @@ public class BuildingTests
         Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 10).OnClickSelectBuilding();
         TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem", "wait 1", "call BuildMenuHUD.OnClickBuyItem", "wait 1");
         Assert.Contains("BuildingName=Wall (2/50)", TestGame.Run("show")); // the third wall waits beside the second
+        Assert.Equal(7, Shop.SP.NextWallPrice); // what its 10 minerals cost in coins when they run short
         TestGame.Run("call BuildMenuHUD.OnClickCloseMenu", "wait 1");
         var walls = Building.SP.SectorBuildings.Values.Where(b => b.Type == Building.BuildingTypes.wall).ToList();
         Assert.Equal(new[] { walls[0].Position.x + 1, walls[0].Position.z }, new[] { walls[1].Position.x, walls[1].Position.z });

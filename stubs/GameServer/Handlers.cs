@@ -268,7 +268,7 @@ internal partial class World
             if (it == null) { throw Bad("ITEM_NOT_FOUND"); }
             var first = (Hashtable)L(it, "levels")[0];
             int x = r.I("posX"), y = r.I("posY");
-            if (p.Home.B.Count(b => b.It == it) >= I(it, "max") || x < 0 || y < 0 || x >= p.Home.W || y >= p.Home.H) { throw new GameError(18, "NOT_PLACEABLE"); }
+            if (p.Home.B.Count(b => b.It == it) >= I(it, "max") - this.Unlocks(it).Count(l => l > this.Level(p)) || x < 0 || y < 0 || x >= p.Home.W || y >= p.Home.H) { throw new GameError(18, "NOT_PLACEABLE"); }
             if (this.Level(p) < I(first, "requiredLevel")) { throw new GameError(88, "LEVEL_TOO_LOW"); }
             if (this.FreeWorkers(p) < I(it, "workers")) { throw new GameError(89, "NO_FREE_WORKER"); }
             this.Pay(p, I(first, "coins"), R(first, "res"), r.I("locked") == 1);
@@ -277,7 +277,7 @@ internal partial class World
             this.Count(p, 9, I(it, "id"), 1);
             this.Settle(p, r.Now);
             var h = this.Base(r, "buildingData", this.BuildingJson(nb, r.Now));
-            if (I(it, "type") == 4) { h["wallPrice"] = O("coins", I(first, "coins")); }
+            if (I(it, "type") == 4) { h["wallPrice"] = O("coins", I(first, "coins") + this.Locked(R(first, "res"))); }
             return h;
         });
         this.On("Shop/buyResources", r =>
@@ -427,11 +427,12 @@ internal partial class World
     private Hashtable ShopItem(Hashtable it, Player p)
     {
         var first = (Hashtable)L(it, "levels")[0];
-        int count = p.Home.B.Count(b => b.It == it), type = I(it, "type"), category = I(it, "category");
+        int count = p.Home.B.Count(b => b.It == it), type = I(it, "type"), category = I(it, "category"), level = this.Level(p);
+        var later = this.Unlocks(it).Where(l => l > level).ToList();
         var h = O("id", I(it, "id"), "name", S(it, "name"), "type", type, "category", category, "model", I(it, "model"), "price", O("coins", I(first, "coins")),
             "resources", Named(R(first, "res")), "requiredLevel", I(first, "requiredLevel"), "requiredWorkers", I(it, "workers"),
-            "dimensions", O("width", I(it, "width"), "height", I(it, "height")), "health", I(first, "health"), "nextUnlockLevel", 0,
-            "sectorBuildPlaces", I(it, "max"), "maxAmountPerLevel", I(it, "max"), "currentAmount", count, "canBeBuildInSector", true,
+            "dimensions", O("width", I(it, "width"), "height", I(it, "height")), "health", I(first, "health"), "nextUnlockLevel", later.DefaultIfEmpty(-1).Min(),
+            "sectorBuildPlaces", I(it, "max"), "maxAmountPerLevel", I(it, "max") - later.Count, "currentAmount", count, "canBeBuildInSector", I(it, "max") > 0,
             "buildingAmountOverAll", count, "duration", I(first, "duration"), "resourcesLocked", this.Locked(R(first, "res")));
         if (category == 1 || category == 2) { h["output"] = I(it, "output"); }
         if (type == 7) { h["input"] = L(it, "input"); }
@@ -442,6 +443,12 @@ internal partial class World
         }
 
         return h;
+    }
+
+    /// <summary>The levels whose unlockedItems.buildings free one more of the item's "max" (the sector's build places).</summary>
+    private List<int> Unlocks(Hashtable it)
+    {
+        return L(this.data, "levels").Cast<Hashtable>().SelectMany(row => L(H(row, "unlockedItems"), "buildings").Cast<Hashtable>().Where(x => I(x, "id") == I(it, "id")).Select(x => I(row, "level"))).ToList();
     }
 
     private Hashtable FinishNow(Req r)
