@@ -66,6 +66,37 @@ public class QuestTests
     }
 
     [Fact]
+    public void TimeQuestThatRunsOutIsShownFailedAndItsClaimEndsIt()
+    {
+        // a second server from a copy of the data whose first time quest lasts 3 s
+        TestGame.Boot();
+        string data = Path.Combine(Path.GetTempPath(), "timequest-data-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(data, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json")).Replace("\"amount\": 3, \"duration\": 300", "\"amount\": 3, \"duration\": 3"));
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var server = GameServerHost.Start(port, data);
+        string shared = Environment.GetEnvironmentVariable("GAME_SERVER");
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+        try
+        {
+            LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tq"));
+            TestGame.Run("call HUDButtonActions.OnClickOpenTimeQuests", "wait 1", "call TimeQuestWindow.OnClickStartQuest");
+            TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.questResult, 10);
+            Assert.Contains("QuestInfo=Quest failed.", TestGame.Run("show"));
+            TestGame.Run("call QuestFinishedPopup.OnClickGetReward", "wait 1");
+            Assert.True(TimeQuests.SP.TimeQuest.Cooldown > 0); // ended without a reward: the next quest waits for its cooldown
+            Assert.Equal(500, Player.SP.CurrentPlayerData.Coins);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER", shared);
+            server.Stop();
+        }
+    }
+
+    [Fact]
     public void NewsAtStartHelpTipsInSettingsAndLegalLinks()
     {
         TestGame.Boot();

@@ -278,8 +278,9 @@ internal partial class World
             }
 
             var quest = type == 0 ? this.MiniJson(r.P) : this.TimeJson(r.P);
-            if (!(bool)quest["finished"] || (string)quest["id"] != r.S("questId")) { throw Bad("NO_REWARD"); }
-            foreach (Hashtable reward in L(quest, "reward")) { this.Reward(r.P, reward); }
+            bool failed = type == 2 && r.P.TimeFailed;
+            if ((!(bool)quest["finished"] && !failed) || (string)quest["id"] != r.S("questId")) { throw Bad("NO_REWARD"); }
+            foreach (Hashtable reward in failed ? new ArrayList() : L(quest, "reward")) { this.Reward(r.P, reward); }
             if (type == 0)
             {
                 r.P.MiniIdx++;
@@ -292,6 +293,7 @@ internal partial class World
                 r.P.TimeIdx++;
                 r.P.TimeCool = cooldown;
                 r.P.TimeStart = r.P.TimeEnd = 0;
+                r.P.TimeFailed = false;
             }
 
             return this.Army(r, "cooldown", O("questType", type, "end", cooldown, "skipCost", this.Skip(cooldown - r.Now)));
@@ -313,7 +315,7 @@ internal partial class World
     private Hashtable QuestJson(Player p, Hashtable q, int type, int baseline, bool started)
     {
         int amount = I(q, "amount"), current = started ? Math.Max(0, Counter(p, I(q, "taskType"), I(q, "itemId")) - baseline) : 0;
-        var h = O("id", S(q, "id"), "questType", type, "finished", started && current >= amount, "skipCost", I(q, "skipCost"), "taskType", I(q, "taskType"),
+        var h = O("id", S(q, "id"), "questType", type, "finished", started && current >= amount && !(type == 2 && p.TimeFailed), "skipCost", I(q, "skipCost"), "taskType", I(q, "taskType"),
             "todo", O("itemId", I(q, "itemId"), "amount", amount), "current", Math.Min(current, amount), "reward", L(q, "reward"));
         if (type == 2) { h["countdown"] = O("start", p.TimeStart, "end", p.TimeEnd); }
         return h;

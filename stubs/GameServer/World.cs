@@ -32,6 +32,7 @@ internal class Player
     public Dictionary<string, int> Count = new Dictionary<string, int>(), VisitedBy = new Dictionary<string, int>(), Visited = new Dictionary<string, int>();
     public Dictionary<string, HashSet<int>> Pins = new Dictionary<string, HashSet<int>>();
     public long PayId;
+    public bool TimeFailed;
     public int PinDay, CardDay, MiniIdx, MiniCool, MiniBase, TimeIdx, TimeCool, TimeBase, TimeStart, TimeEnd;
     public bool CardTaken;
     public Sector Home;
@@ -389,7 +390,7 @@ internal partial class World
         }
 
         var tq = this.TimeQuest(p);
-        if (p.TimeStart > 0 && now > p.TimeEnd && Counter(p, I(tq, "taskType"), I(tq, "itemId")) - p.TimeBase < I(tq, "amount")) { p.TimeStart = p.TimeEnd = 0; }
+        if (p.TimeStart > 0 && now > p.TimeEnd && Counter(p, I(tq, "taskType"), I(tq, "itemId")) - p.TimeBase < I(tq, "amount")) { p.TimeFailed = true; }
     }
 
     /// <summary>When work seconds of ware production begun at from end, the booster's time counting twice.</summary>
