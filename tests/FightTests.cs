@@ -67,7 +67,7 @@ public class FightTests
         TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1", "call HelpWindow.OnClickCloseWindow");
         TestGame.WaitFor(() => Sector.SP.CurrentSector.IsOwner && MenuController.SP.GetState() == MenuController.MenuStates.inGame, 10);
         Assert.Contains("FightCounter=4 / 5", Commands.Show());
-        Assert.Equal(20, Player.SP.CurrentPlayerData.PlayerLevel.Xp); // the server's XP for a fight
+        Assert.Equal(0, Player.SP.CurrentPlayerData.PlayerLevel.Xp); // the end window shows no XP for a lost fight and the server credits none
         Assert.False(Fight.SP.FightInformation.Active);
     }
 

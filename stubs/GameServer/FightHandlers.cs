@@ -187,6 +187,11 @@ internal partial class World
         {
             var targets = f.S.B.Where(b => Type(b) != 4).ToList();
             double damage = targets.Count == 0 ? 0 : (double)targets.Count(b => f.Destroyed.Contains(b.Id)) / targets.Count;
+
+            // What FightEndWindow shows: fame only against a player; XP for a won player fight, one a destroyed percent
+            // plus a skull's XP at 75 %, at 100 % and for the main building.
+            int fame = f.Def == null ? 0 : this.C("fameWin"), percent = (int)Math.Ceiling(100 - ((float)targets.Count(b => !f.Destroyed.Contains(b.Id)) / targets.Count * 100));
+            int xp = !won || f.Def == null ? 0 : percent + (this.C("skullXp") * ((percent >= 75 ? 1 : 0) + (percent >= 100 ? 1 : 0) + (targets.Any(b => Type(b) == 0 && f.Destroyed.Contains(b.Id)) ? 1 : 0)));
             if (won)
             {
                 loot = f.Def == null ? (int[])f.S.Loot.Clone() : this.MaxLoot(f.Def).Select(x => (int)(x * damage)).ToArray();
@@ -201,20 +206,20 @@ internal partial class World
                     p.Conquered.Add(f.S.Id);
                 }
 
-                p.Fame += this.C("fameWin");
+                p.Fame += fame;
                 p.Wins++;
                 this.Count(p, 6, 0, 1);
-                this.Count(p, 8, 0, this.C("fameWin"));
+                this.Count(p, 8, 0, fame);
                 if (damage >= 1) { this.Count(p, 7, 0, 1); }
             }
             else
             {
-                p.Fame = Math.Max(0, p.Fame - this.C("fameLoose"));
+                p.Fame = Math.Max(0, p.Fame - (f.Def == null ? 0 : this.C("fameLoose")));
                 if (f.Def != null) { f.Def.WinsPassive++; f.Def.Fame += this.C("fameWin"); }
             }
 
             this.Count(p, 5, 0, 1);
-            this.AddXp(p, this.C("fightXp"));
+            this.AddXp(p, xp);
             if (f.Def != null)
             {
                 f.Def.IncomingFights.Add(O("_id", this.NewId("f"), "player", O("name", p.Name), "damage", damage, "mainBuildingDestroyed", targets.Any(b => Type(b) == 0 && f.Destroyed.Contains(b.Id)),
