@@ -64,6 +64,16 @@ public class BaseArmyTests
         Assert.Equal(5, Soldiers());
     }
 
+    [Fact]
+    public void SwitchingUnitsShowsTheChosenUnitsCosts()
+    {
+        OpenBarracks();
+        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UnitsChildren>(false)).First(u => u.GetUnitType() == 2).OnClickSelectUnit();
+        TestGame.WaitFor(() => UnitProduction.SP.UnitTime.text.Contains("05s"), 5); // the rifleman takes 5 s
+        Assert.Contains("ResourceAmount=4; ResourceAmount=15; ResourceAmount=5", TestGame.Run("show")); // coins, oil and minerals
+        Assert.Equal(MenuController.MenuStates.buildingOverview, MenuController.SP.GetState());
+    }
+
     /// <summary>Registers, taps the barracks and waits until the window has chosen a unit; returns the barracks' id.</summary>
     static string OpenBarracks()
     {
