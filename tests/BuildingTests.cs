@@ -78,6 +78,14 @@ public class BuildingTests
     }
 
     [Fact]
+    public void UpgradePreviewAddsWhatTheNextLevelGains()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("tap 10.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
+        Assert.Contains("Value=5 ([00FF00]+3[-]); Description=Queue", TestGame.Run("show")); // the barracks' queue grows from 5 to 8
+    }
+
+    [Fact]
     public void CollectingTheResourceBuildingMovesItsStockIntoTheStorage()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
@@ -128,6 +136,7 @@ public class BuildingTests
         Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<ShopItemManager>(false)).First(m => m.GetId() == 10).OnClickSelectBuilding();
         TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem", "wait 1", "call BuildMenuHUD.OnClickBuyItem", "wait 1");
         Assert.Contains("BuildingName=Wall (2/50)", TestGame.Run("show")); // the third wall waits beside the second
+        Assert.Equal(7, Shop.SP.NextWallPrice); // what its 10 minerals cost in coins when they run short
         TestGame.Run("call BuildMenuHUD.OnClickCloseMenu", "wait 1");
         var walls = Building.SP.SectorBuildings.Values.Where(b => b.Type == Building.BuildingTypes.wall).ToList();
         Assert.Equal(new[] { walls[0].Position.x + 1, walls[0].Position.z }, new[] { walls[1].Position.x, walls[1].Position.z });
@@ -166,6 +175,22 @@ public class BuildingTests
         TestGame.Run("set LoginWindow.ServerChoice LOCAL", "call LoginWindow.OnClickLogin");
         TestGame.WaitFor(() => BuildingController.SP != null && Loader.SP != null && !Loader.SP.enabled);
         Assert.DoesNotContain(Building.SP.SectorBuildings.Values, b => b.Type == Building.BuildingTypes.wall);
+    }
+
+    [Fact]
+    public void BoostedWareProductionEndsSooner()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 2", "wait 1", "call ShopItemManager.OnClickSelectBuilding", "wait 1",
+            "call ShopWindow.OnClickConfirmBuyItem", "call BuildMenuHUD.OnClickBuyItem");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.achievementReward, 10); // built after 5 s: the first building bought earns an achievement
+        var refinery = Building.SP.SectorBuildings.Values.First(b => b.Name == "Fuel Refinery");
+        TestGame.Run("call AchievementReward.OnClickCloseWindow", "wait 1", "tap " + (refinery.Position.x + 0.5f) + " " + (refinery.Position.z + 0.5f), "call BuildingOverviewWindow.InitTabAction", "wait 1",
+            "set ProductionTab.ProductBar.value 0.04", "call ProductionTab.OnDragChanceProductionParameters", "call ProductionTab.OnClickStartProduction", "wait 1");
+        Assert.Contains("ProduceAmount=x2", TestGame.Run("show")); // two units of 5 s each
+        TestGame.Run("call ProductionTab.OnClickBuyBooster", "press OK", "wait 1");
+        Assert.InRange(Production.SP.WareProductions[refinery.ID].EndTime - Assets.TimerController.GetTimestamp(), 0, 5);
+        TestGame.WaitFor(() => Production.SP.WareProductions[refinery.ID].CurrentAmountStorage == 2, 6);
     }
 
     /// <summary>Taps the building at that tile and clicks upgrade on the window's upgrade tab; returns the building's id.</summary>

@@ -32,6 +32,7 @@ internal class Player
     public Dictionary<string, int> Count = new Dictionary<string, int>(), VisitedBy = new Dictionary<string, int>(), Visited = new Dictionary<string, int>();
     public Dictionary<string, HashSet<int>> Pins = new Dictionary<string, HashSet<int>>();
     public long PayId;
+    public bool TimeFailed;
     public int PinDay, CardDay, MiniIdx, MiniCool, MiniBase, TimeIdx, TimeCool, TimeBase, TimeStart, TimeEnd;
     public int ActivitySince;
     public HashSet<string> AdsShown = new HashSet<string>();
@@ -397,7 +398,14 @@ internal partial class World
         }
 
         var tq = this.TimeQuest(p);
-        if (p.TimeStart > 0 && now > p.TimeEnd && Counter(p, I(tq, "taskType"), I(tq, "itemId")) - p.TimeBase < I(tq, "amount")) { p.TimeStart = p.TimeEnd = 0; }
+        if (p.TimeStart > 0 && now > p.TimeEnd && Counter(p, I(tq, "taskType"), I(tq, "itemId")) - p.TimeBase < I(tq, "amount")) { p.TimeFailed = true; }
+    }
+
+    /// <summary>When work seconds of ware production begun at from end, the booster's time counting twice.</summary>
+    private static int Boosted(Bld b, int from, int work)
+    {
+        int a = Math.Max(from, b.BoostStart), rest = work - (a - from), span = b.BoostEnd - a;
+        return rest <= 0 || span <= 0 ? from + work : rest <= 2 * span ? a + ((rest + 1) / 2) : b.BoostEnd + rest - (2 * span);
     }
 
     /// <summary>Completes a queued job: the unit joins the army or the research step is reached.</summary>
@@ -581,6 +589,8 @@ internal partial class World
         {
             var row = (Hashtable)levels[b.Level];
             var next = Stats(row, UpgradeId(b));
+            next["settlers"] = I(row, "settlers") - St(b, "settlers");
+            next["queue"] = I(row, "queue") - St(b, "queue");
             next["model"] = I(b.It, "model") + b.Level;
             next["requiredWorkers"] = I(b.It, "workers");
             next["duration"] = I(row, "duration");
