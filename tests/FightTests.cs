@@ -71,6 +71,25 @@ public class FightTests
         Assert.False(Fight.SP.FightInformation.Active);
     }
 
+    [Fact]
+    public void UnitsDestroyAPlayersStorageAndTheFinishedFightSendsItsLoot()
+    {
+        string a = TestGame.UniqueName("sa"), b = TestGame.UniqueName("sb");
+        LoginTests.RegisterAndOpenBase(a);
+        LoginTests.RegisterAndOpenBase(b);
+        TestGame.Run("call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1", "call EnemyChoiceWindow.OnClickOpenPlayerSearch",
+            "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1", "call EnemyChoiceWindow.OnClickStartFight", "wait 1");
+        TestGame.WaitFor(() => Fight.SP.FightInformation.IsContdown, 5);
+        TestGame.Run("call FightHUD.OnClickEventStartPVPFight", "wait 1", "tap 39 10", "tap 39 11", "tap 39 9", "tap 39 12", "tap 39 10");
+        string storage = Building.SP.SectorBuildings.First(x => x.Value.Type == Building.BuildingTypes.storage).Key; // at (26, 10)
+        TestGame.WaitFor(() => NetworkFunctionsFightingUnits.SP.StorageBuildings.ContainsKey(storage), 30);
+        Assert.Null(PopupManager.Instance.ActivePopups.FirstOrDefault(p => p)); // no error popup: the fight goes on
+        TestGame.Run("call FightHUD.OnClickEventStartFightAction", "press OK");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 10);
+        Assert.Contains("action=finish", NetworkController.SP.LastRequest);
+        Assert.Contains("destroyedStorage%5B" + storage + "%5D=", NetworkController.SP.LastRequest);
+    }
+
     /// <summary>A new player attacks the next sector of the map.</summary>
     static void StartSectorFight()
     {

@@ -108,7 +108,7 @@ namespace UnityEngine
             SceneManager.Raise(activeScene);
         }
 
-        /// <summary>Fills the null public/[SerializeField] object fields of a scene component (see ENGINE_API.md).</summary>
+        /// <summary>Fills the null public/[SerializeField] object and string fields of a scene component (see ENGINE_API.md).</summary>
         static void Fill(Component c, int depth)
         {
             for (var t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
@@ -120,6 +120,7 @@ namespace UnityEngine
                     if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(ft.GetGenericArguments()[0])) { f.SetValue(c, Activator.CreateInstance(ft)); }
                     else if (typeof(Object).IsAssignableFrom(ft)) { f.SetValue(c, Placeholder(c, f.Name, ft, depth)); }
+                    else if (ft == typeof(string)) { f.SetValue(c, string.Empty); } // the serializer leaves no string null
                 }
             }
         }
