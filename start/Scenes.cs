@@ -118,6 +118,9 @@ public static class Scenes
         login.DeviceId.onChange.Add(new EventDelegate(login, "ToogleDeviceId"));
         var messages = (MessageWindow)Placed[typeof(MessageWindow)];
         messages.AllFriends.onChange.Add(new EventDelegate(messages, "OnChanceSendMessageToAllFriends"));
+        messages.ReceiverInput.label = messages.ReceiverName; // each input shows its text in its label
+        messages.SubjectInput.label = messages.Subject;
+        messages.MessageInput.label = messages.Message;
         UICamera.hoveredObject = ui; // touches on the world land on the UI root, as NGUI reports them
     }
 

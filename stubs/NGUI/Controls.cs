@@ -113,7 +113,29 @@ public class UIPopupList : MonoBehaviour
 
 public class UIInput : MonoBehaviour
 {
-    public string value = string.Empty;
+    public UILabel label;
+    private string current = string.Empty;
+
+    /// <summary>The text typed; a new value is shown in the label.</summary>
+    public string value
+    {
+        get
+        {
+            return this.current;
+        }
+
+        set
+        {
+            if (this.current != value)
+            {
+                this.current = value;
+                if (this.label != null)
+                {
+                    this.label.text = value;
+                }
+            }
+        }
+    }
 }
 
 public class UIProgressBar : MonoBehaviour
