@@ -48,6 +48,14 @@ public static class Scenes
         new[] { "FriendPin", "0", "FriendPin", "FriendPin" },
     };
 
+    /// <summary>
+    /// The tab and page buttons of the windows: the window, the button's script and the Category (.SubCategory) of each
+    /// button, in the order the tabs stand (none: one button with the script's methods).
+    /// </summary>
+    static readonly string[] Tabs = { "MessageWindow MessagesTab 0 1 3 4", "InvitesOverview InvitesTab 0 1", "RankingWindow RankingTabs 0 1 2",
+        "RankingWindow RankingClickScroll", "RankingWindow AchievementClickScroll", "StoryQuestWindow StoryQuestTab 0 1", "SettingsWindow SettingsTabs 1 2 3 4",
+        "AcademyWindow AcademyTab 0 1 2 3 4", "ShopWindow ShopTabs 0.0 0.1 0.2 0.3 0.4 1.0 1.1 1.2 1.3 1.4 1.5 1.6 1.7 1.8 1.9 1.10 1.11 2.0 2.1 3.0" };
+
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
@@ -112,6 +120,7 @@ public static class Scenes
         Place(Root("Restarter"), "Restarter"); // not kept: ChangeAccount's coroutine must outlive the three objects it destroys
         Finish();
         foreach (var hud in menu.Hud) { hud.gameObject.SetActive(false); }
+        AddTabs(ui.transform);
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
         login.ServerChoice.items.AddRange(new[] { "DEV", "LIVE", "LOCAL" });
         login.ServerChoice.onChange.Add(new EventDelegate(login, "OnValueChange"));
@@ -246,6 +255,26 @@ public static class Scenes
     {
         foreach (var n in Needs(key)) { Add(go, n, 1); }
         return go;
+    }
+
+    /// <summary>Adds the tab and page buttons (Tabs) to their windows, in the part that the menu shows.</summary>
+    static void AddTabs(Transform ui)
+    {
+        foreach (var tabs in Tabs.Select(t => t.Split(' ')))
+        {
+            var window = ui.GetComponentsInChildren<Component>(true).First(c => c.GetType().Name == tabs[0]);
+            var parent = window.transform.Find("Window") ?? window.transform;
+            foreach (var tab in tabs.Skip(2).DefaultIfEmpty(string.Empty))
+            {
+                var button = Add(Child(parent, tabs[1] + tab), Types[tabs[1]], -1);
+                var values = tab.Split('.');
+                if (tab.Length > 0) { button.GetType().GetField("Category").SetValue(button, int.Parse(values[0])); }
+                if (values.Length > 1) { button.GetType().GetField("SubCategory").SetValue(button, int.Parse(values[1])); }
+            }
+        }
+
+        var ranking = (RankingWindow)Placed[typeof(RankingWindow)];
+        ranking.GetComponentsInChildren<AchievementClickScroll>(true)[0].TabScrollview = ranking.Scrollview.transform; // the achievements' pages
     }
 
     /// <summary>Adds the named game components to the object; references of their types point to them.</summary>

@@ -43,7 +43,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void MessageReachesTheInboxAndItsSenderBecomesAContact()
+    public void MessageReachesTheInboxItsSenderBecomesAContactAndTheReplyReachesTheSender()
     {
         string a = TestGame.UniqueName("ma"), b = TestGame.UniqueName("mb");
         LoginTests.RegisterAndOpenBase(a);
@@ -63,6 +63,13 @@ public class SocialTests
         Assert.Contains("Name=" + b + "; Level=1; ContactsCounter=1 Contacts", TestGame.Run("show"));
         Assert.Equal(0, Player.SP.CurrentPlayerData.PlayerInteraction.CurrentMessages);
         Assert.Contains(Messages.SP.Contacts.Values, c => c.PlayerName == b && !c.Blocked);
+
+        // back on the inbox tab, A answers the message: the reply reaches B's inbox
+        TestGame.Run("call MessagesTab.OnClickSetCategory", "call MessageManager.OnClickOpenDetails", "wait 1", "call MessageDetail.OnClickAnswer",
+            "set MessageWindow.MessageInput Thanks", "call MessageWindow.OnClickSendMessage", "wait 1");
+        Login(b);
+        TestGame.Run("call HUDButtonActions.OnClickOpenMessages", "wait 1");
+        Assert.Contains(Messages.SP.Inbox.Values, m => m.SenderName == a && m.Subject == "Re: Hello" && m.Text == "Thanks");
     }
 
     [Fact]
