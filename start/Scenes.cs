@@ -59,6 +59,12 @@ public static class Scenes
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
+    /// <summary>The item size of each carousel's UIWrapContent: the step its window's scroll buttons move the view.</summary>
+    static readonly Dictionary<string, int> Steps = new Dictionary<string, int>
+    {
+        { "UnitProduction::ItemGrid", 192 }, { "AcademyWindow::AvailableUpgradeGrid", 200 }, { "EnemyChoiceWindow::EnemyGrid", 200 }, { "ShopWindow::ItemGrid", 200 },
+    };
+
     /// <summary>What the code takes from a prefab through a local that another branch fills from a second prefab (the scan sees one).</summary>
     static readonly Dictionary<string, string> AlsoNeeds = new Dictionary<string, string> { { "UnitProduction::FirstSlot", "SlotChildren" } };
 
@@ -366,6 +372,8 @@ public static class Scenes
                     if ((up.Count > 0 || hidden.Contains("parent:" + key)) && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
                     var made = Make(parent, f.Name, ft, need, depth + 1);
                     f.SetValue(c, made);
+                    int step;
+                    if (Steps.TryGetValue(key, out step)) { ((GameObject)made).GetComponent<UIWrapContent>().itemSize = step; }
                     if (shown.Contains(key) && hidden.Contains(key) && (ft.Assembly == Game || need.Any(n => n.Assembly == Game)))
                     {
                         (made as GameObject ?? ((Component)made).gameObject).SetActive(false); // e.g. a window's tab: its script waits

@@ -92,7 +92,7 @@ public class AcademyShopTests
     static void Select(int card)
     {
         Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UpgradeChildren>(false)).ElementAt(card).OnClickSelectUpgrade();
-        TestGame.Run("wait 1");
+        TestGame.Run("wait 2"); // the spring brings a card two steps away to the centre
     }
 
     /// <summary>Buys the academy (shop item 8) at its offered place and finishes its construction for coins; returns its id.</summary>

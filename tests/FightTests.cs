@@ -90,6 +90,18 @@ public class FightTests
         Assert.Contains("destroyedStorage%5B" + storage + "%5D=", NetworkController.SP.LastRequest);
     }
 
+    [Fact]
+    public void ScrollingTheEnemyChoiceForwardSelectsTheNextEnemy()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("ec"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1");
+        var rows = EnemyChoiceWindow.SP.EnemyScrollview.GetComponentsInChildren<EnemyObjectManager>(false).OrderBy(r => r.transform.localPosition.x).ToList();
+        Assert.True(rows.Count >= 3);
+        Assert.True(rows[0].Shine.gameObject.activeSelf);
+        TestGame.Run("call EnemyChoiceWindow.OnClickScrollForward", "wait 1");
+        Assert.Equal(new[] { rows[1] }, rows.Where(r => r.Shine.gameObject.activeSelf));
+    }
+
     /// <summary>A new player attacks the next sector of the map.</summary>
     static void StartSectorFight()
     {
