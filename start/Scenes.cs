@@ -127,6 +127,8 @@ public static class Scenes
         Finish();
         foreach (var hud in menu.Hud) { hud.gameObject.SetActive(false); }
         AddTabs(ui.transform);
+        var shop = (ShopWindow)Placed[typeof(ShopWindow)];
+        shop.BuildingScrollview.parent = shop.ContentBuilding.transform; // the building cards sit in the container that their tab shows and hides
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
         login.ServerChoice.items.AddRange(new[] { "DEV", "LIVE", "LOCAL" });
         login.ServerChoice.onChange.Add(new EventDelegate(login, "OnValueChange"));

@@ -83,6 +83,17 @@ public class AcademyShopTests
     }
 
     /// <summary>The first shown component of that kind (that matches).</summary>
+    [Fact]
+    public void ShopSubTabsShowTheirBuildings()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tab"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1", "call ShopWindow.SetShopCategory 0 2", "wait 1");
+        Assert.Contains("ItemName=Fuel Refinery;", TestGame.Run("show"));
+        string shown = TestGame.Run("call ShopTabs.OnClickSetCategory", "wait 1", "show"); // the first tab: unit production
+        Assert.Contains("ItemName=Barracks;", shown);
+        Assert.DoesNotContain("popup", shown);
+    }
+
     static T Pick<T>(System.Func<T, bool> match = null) where T : Component
     {
         return Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<T>(false)).First(match ?? (x => true));
