@@ -48,8 +48,22 @@ public static class Scenes
         new[] { "FriendPin", "0", "FriendPin", "FriendPin" },
     };
 
+    /// <summary>
+    /// The tab and page buttons of the windows: the window, the button's script and the Category (.SubCategory) of each
+    /// button, in the order the tabs stand (none: one button with the script's methods).
+    /// </summary>
+    static readonly string[] Tabs = { "MessageWindow MessagesTab 0 1 3 4", "InvitesOverview InvitesTab 0 1", "RankingWindow RankingTabs 0 1 2",
+        "RankingWindow RankingClickScroll", "RankingWindow AchievementClickScroll", "StoryQuestWindow StoryQuestTab 0 1", "SettingsWindow SettingsTabs 1 2 3 4",
+        "AcademyWindow AcademyTab 0 1 2 3 4", "ShopWindow ShopTabs 0.0 0.1 0.2 0.3 0.4 1.0 1.1 1.2 1.3 1.4 1.5 1.6 1.7 1.8 1.9 1.10 1.11 2.0 2.1 3.0" };
+
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
+
+    /// <summary>The item size of each carousel's UIWrapContent: the step its window's scroll buttons move the view.</summary>
+    static readonly Dictionary<string, int> Steps = new Dictionary<string, int>
+    {
+        { "UnitProduction::ItemGrid", 192 }, { "AcademyWindow::AvailableUpgradeGrid", 200 }, { "EnemyChoiceWindow::EnemyGrid", 200 }, { "ShopWindow::ItemGrid", 200 },
+    };
 
     /// <summary>What the code takes from a prefab through a local or field that other branches fill from other prefabs (the scan sees one).</summary>
     static readonly Dictionary<string, string> AlsoNeeds = new Dictionary<string, string> { { "UnitProduction::FirstSlot", "SlotChildren" },
@@ -117,12 +131,18 @@ public static class Scenes
         storage.transform.parent = menu.Menus[(int)MenuController.MenuStates.buildingOverview - 1];
         var trade = (ResourceTrade)Placed[typeof(ResourceTrade)];
         trade.TradeBar.GetComponent<UIProgressBar>().onChange.Add(new EventDelegate(trade, "OnDragChanceTradeParameters"));
+        AddTabs(ui.transform);
+        var shop = (ShopWindow)Placed[typeof(ShopWindow)];
+        shop.BuildingScrollview.parent = shop.ContentBuilding.transform; // the building cards sit in the container that their tab shows and hides
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
         login.ServerChoice.items.AddRange(new[] { "DEV", "LIVE", "LOCAL" });
         login.ServerChoice.onChange.Add(new EventDelegate(login, "OnValueChange"));
         login.DeviceId.onChange.Add(new EventDelegate(login, "ToogleDeviceId"));
         var messages = (MessageWindow)Placed[typeof(MessageWindow)];
         messages.AllFriends.onChange.Add(new EventDelegate(messages, "OnChanceSendMessageToAllFriends"));
+        messages.ReceiverInput.label = messages.ReceiverName; // each input shows its text in its label
+        messages.SubjectInput.label = messages.Subject;
+        messages.MessageInput.label = messages.Message;
         UICamera.hoveredObject = ui; // touches on the world land on the UI root, as NGUI reports them
     }
 
@@ -250,6 +270,26 @@ public static class Scenes
         return go;
     }
 
+    /// <summary>Adds the tab and page buttons (Tabs) to their windows, in the part that the menu shows.</summary>
+    static void AddTabs(Transform ui)
+    {
+        foreach (var tabs in Tabs.Select(t => t.Split(' ')))
+        {
+            var window = ui.GetComponentsInChildren<Component>(true).First(c => c.GetType().Name == tabs[0]);
+            var parent = window.transform.Find("Window") ?? window.transform;
+            foreach (var tab in tabs.Skip(2).DefaultIfEmpty(string.Empty))
+            {
+                var button = Add(Child(parent, tabs[1] + tab), Types[tabs[1]], -1);
+                var values = tab.Split('.');
+                if (tab.Length > 0) { button.GetType().GetField("Category").SetValue(button, int.Parse(values[0])); }
+                if (values.Length > 1) { button.GetType().GetField("SubCategory").SetValue(button, int.Parse(values[1])); }
+            }
+        }
+
+        var ranking = (RankingWindow)Placed[typeof(RankingWindow)];
+        ranking.GetComponentsInChildren<AchievementClickScroll>(true)[0].TabScrollview = ranking.Scrollview.transform; // the achievements' pages
+    }
+
     /// <summary>Adds the named game components to the object; references of their types point to them.</summary>
     static GameObject Place(GameObject go, string names)
     {
@@ -340,6 +380,8 @@ public static class Scenes
                     var made = Make(parent, f.Name, ft, need, depth + 1);
                     f.SetValue(c, made);
                     foreach (var n in Needs("child:" + key)) { Add(Child((made as GameObject ?? ((Component)made).gameObject).transform, n.Name), n, depth + 1); } // e.g. a badge's label
+                    int step;
+                    if (Steps.TryGetValue(key, out step)) { ((GameObject)made).GetComponent<UIWrapContent>().itemSize = step; }
                     if (shown.Contains(key) && hidden.Contains(key) && (ft.Assembly == Game || need.Any(n => n.Assembly == Game)))
                     {
                         (made as GameObject ?? ((Component)made).gameObject).SetActive(false); // e.g. a window's tab: its script waits

@@ -96,6 +96,17 @@ public class AcademyShopTests
     }
 
     /// <summary>The first shown component of that kind (that matches).</summary>
+    [Fact]
+    public void ShopSubTabsShowTheirBuildings()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tab"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1", "call ShopWindow.SetShopCategory 0 2", "wait 1");
+        Assert.Contains("ItemName=Fuel Refinery;", TestGame.Run("show"));
+        string shown = TestGame.Run("call ShopTabs.OnClickSetCategory", "wait 1", "show"); // the first tab: unit production
+        Assert.Contains("ItemName=Barracks;", shown);
+        Assert.DoesNotContain("popup", shown);
+    }
+
     static T Pick<T>(System.Func<T, bool> match = null) where T : Component
     {
         return Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<T>(false)).First(match ?? (x => true));
@@ -115,7 +126,7 @@ public class AcademyShopTests
     static void Select(int card)
     {
         Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UpgradeChildren>(false)).ElementAt(card).OnClickSelectUpgrade();
-        TestGame.Run("wait 1");
+        TestGame.Run("wait 2"); // the spring brings a card two steps away to the centre
     }
 
     /// <summary>Buys the academy (shop item 8) at its offered place and finishes its construction for coins; returns its id.</summary>
