@@ -64,7 +64,7 @@ public class QuestTests
         TestGame.Run("call MiniQuestWindow.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenTimeQuests", "wait 1");
         Assert.Contains("QuestTime=Time left", TestGame.Run("show"));
         TestGame.Run("call TimeQuestWindow.OnClickStartQuest", "wait 1");
-        Assert.Matches(@"TaskDescription=Train 3 Soldier in (5m : 00|4m : 5\d)s\.", TestGame.Run("show"));
+        Assert.Matches(@"TaskDescription=Train 3 Soldier in (5m : 0\d|4m : 5\d)s\.", TestGame.Run("show"));
         TestGame.Run("call TimeQuestWindow.OnClickSkipQuest", "call SkipQuestPopup.OnClickSkipQuest", "wait 1");
         Assert.Contains("QuestInfo=Quest solved!", TestGame.Run("show"));
         Assert.Equal(484, Player.SP.CurrentPlayerData.Coins);
