@@ -134,6 +134,8 @@ public static class Scenes
         AddTabs(ui.transform);
         var shop = (ShopWindow)Placed[typeof(ShopWindow)];
         shop.BuildingScrollview.parent = shop.ContentBuilding.transform; // the building cards sit in the container that their tab shows and hides
+        var card = shop.ShopBuildingItem.GetComponent<ShopItemManager>();
+        card.Level.transform.parent = card.LevelBG.transform; // the unlock text sits on its badge, which the card hides when it can be built
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
         login.ServerChoice.items.AddRange(new[] { "DEV", "LIVE", "LOCAL" });
         login.ServerChoice.onChange.Add(new EventDelegate(login, "OnValueChange"));
