@@ -1,8 +1,9 @@
 // Stand-in for Unity IAP (namespace UnityEngine.Purchasing): Product for MobileAppTrackingManager, and the store
 // initialisation and purchase calls PaymentController wraps. A billing service: it answers UNPAID, every purchase
 // ends in OnPurchaseFailed(PaymentDeclined) unless a test has called StandardPurchasingModule.SetPaymentsAccepted(true).
-// Products are the ones the ConfigurationBuilder adds; their metadata comes from the ids (title = id,
-// price 0.99 * position, "EUR"). Callbacks run inside the call that causes them.
+// Products are the ones the ConfigurationBuilder adds; their metadata comes from the ids (title = id, "EUR", price:
+// a coin tier "...t5" costs 4.99, a product without a tier, the starter package, 0.49). Callbacks run inside the
+// call that causes them.
 using System;
 using System.Collections.Generic;
 
@@ -104,7 +105,8 @@ namespace UnityEngine.Purchasing
             var products = new Product[builder.Products.Count];
             for (int i = 0; i < products.Length; i++)
             {
-                products[i] = new Product(builder.Products[i], new ProductMetadata(builder.Products[i].id, 0.99m * (i + 1), "EUR"));
+                var tier = System.Text.RegularExpressions.Regex.Match(builder.Products[i].id, @"\.t([0-9]+)$");
+                products[i] = new Product(builder.Products[i], new ProductMetadata(builder.Products[i].id, tier.Success ? int.Parse(tier.Groups[1].Value) - 0.01m : 0.49m, "EUR"));
             }
             listener.OnInitialized(new StoreController(listener, products), new ExtensionProvider());
         }
