@@ -179,7 +179,7 @@ public static class Commands
         return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The scene and menu state, the open windows, popups and HUDs with the text of their active labels.</summary>
+    /// <summary>The scene and menu state, the open windows, popups, HUDs and tutorial text with the text of their active labels.</summary>
     public static string Show()
     {
         var text = new StringBuilder("scene " + SceneManager.GetActiveScene().buildIndex);
@@ -193,6 +193,7 @@ public static class Commands
         }
 
         foreach (var hud in menu.Hud.Where(h => h && h.gameObject.activeInHierarchy)) { text.Append("\nhud ").Append(Labels(hud)); }
+        foreach (var step in menu.TutorialPopUps.Where(t => t && t.gameObject.activeInHierarchy)) { text.Append("\ntutorial ").Append(Labels(step)); }
         return text.ToString();
     }
 

@@ -101,7 +101,11 @@ public static class Scenes
         menu.Menus = Windows.Split(' ').Select(w => Child(Place(Child(ui.transform, w), w).transform, "Window").transform).ToArray();
         menu.Hud = Huds.Select((h, i) => Place(Child(ui.transform, ((MenuController.HUDElelements)i).ToString()), h).transform).ToArray();
         Place(Child(ui.transform, "FinishBuildingWindow"), "FinishBuildingWindow");
-        Place(Child(ui.transform, "TutorialInfo"), "TutorialInfo");
+        var info = Place(Child(ui.transform, "TutorialInfo"), "TutorialInfo").GetComponent<TutorialInfo>();
+        menu.TutorialPopUps = new[] { Child(info.transform, "TutorialPopUp").transform }; // what OpenPopUp(0) shows: the step's text and button
+        info.TutorialDescription = Child(menu.TutorialPopUps[0], "TutorialDescription").AddComponent<UILabel>();
+        info.Button = Child(menu.TutorialPopUps[0], "Button");
+        Child(info.Button.transform, "Button").AddComponent<UILabel>().text = "OK"; // the button's caption in the prefab
         Place(Child(ui.transform, "TutorialChangeName"), "TutorialChangeName");
         Place(Child(menu.Menus[(int)MenuController.MenuStates.settings - 1], "ChangeNameWindow"), "ChangeNameWindow");
         var popups = ui.GetComponent<PopupManager>();
@@ -111,7 +115,7 @@ public static class Scenes
         Place(Root("MainControl"), "Loader NetworkController SoundController TimerController PlayerPrefStorage Translation PaymentController");
         Place(Root("Restarter"), "Restarter"); // not kept: ChangeAccount's coroutine must outlive the three objects it destroys
         Finish();
-        foreach (var hud in menu.Hud) { hud.gameObject.SetActive(false); }
+        foreach (var hud in menu.Hud.Concat(menu.TutorialPopUps)) { hud.gameObject.SetActive(false); }
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
         login.ServerChoice.items.AddRange(new[] { "DEV", "LIVE", "LOCAL" });
         login.ServerChoice.onChange.Add(new EventDelegate(login, "OnValueChange"));

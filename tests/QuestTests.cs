@@ -95,10 +95,10 @@ public class QuestTests
     }
 
     [Fact]
-    public void TutorialStartsAtItsFirstStep()
+    public void TutorialPlaysFromItsFirstStepToTheStoryQuests()
     {
         // The stand-in seeds new players with step 100 (done): a second server from a copy of its data seeds step 1,
-        // the first step BeginNextStep knows (0 has no case).
+        // the first step BeginNextStep knows (0 has no case), with the tutorial's base and army.
         TestGame.Boot();
         string data = Path.Combine(Path.GetTempPath(), "tutorial-data-" + Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(data, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json")).Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1"));
@@ -114,22 +114,112 @@ public class QuestTests
             string name = TestGame.UniqueName("tut");
             LoginTests.RegisterAndOpenBase(name);
             TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Tutorial.TutorialStep == 2 && Fight.SP.FightInformation.Active);
-            Assert.Equal("Welcome, " + name + "! Let us defend the base.", TutorialInfo.SP.TutorialDescription.text);
-            Assert.True(TutorialInfo.SP.Button.activeSelf);
+            Assert.Contains("tutorial TutorialPopUp: TutorialDescription=Welcome, " + name + "! Raiders have camped next to your base. Let us drive them off.; Button=OK", Commands.Show());
             Assert.Equal(Player.SP.CurrentPlayerData.Tutorial.TutorialEnemy1.HomeSector, Sector.SP.CurrentSector.Id);
 
-            // The info button leads into the fight's own sub-steps (-1, then -2 and -3 at once).
-            TestGame.Run("call TutorialInfo.OnClickChangeStep");
-            Assert.Equal("Place your units to attack.", TutorialInfo.SP.TutorialDescription.text);
-            Assert.True(MenuController.SP.TutorialPopUps[0].gameObject.activeSelf);
-            TestGame.Run("call TutorialInfo.OnClickChangeStep");
-            Assert.Equal(-3, Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
-            Assert.False(TutorialInfo.SP.Button.activeSelf);
+            // The first fight: the info button leads to the landing strip (-1, then -2 and -3 at once); the catapult breaks the
+            // wall, then the rifleman, the machete fighter and the three soldiers land, one a step, and take the headquarters.
+            Tutorial(-1, "call TutorialInfo.OnClickChangeStep");
+            Tutorial(-3, "call TutorialInfo.OnClickChangeStep");
+            Assert.Contains("TutorialDescription=Tap the landing strip to place your catapult. It breaks through walls.", Commands.Show());
+            for (int step = -4; step >= -9; step--) { Tutorial(step, "wait 1", "tap 1 19"); } // a moment to turn to the step's card
+            TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 60);
+            Assert.Contains("HeadlineLabel=Victory", Commands.Show());
+            Home(3);
+            Assert.Equal(0, Player.SP.CurrentPlayerData.RealSettler); // the fight's army is spent
+
+            // Home: two pins, the shop's barracks, its training and the free "finish all".
+            Tutorial(4, "call TutorialInfo.OnClickChangeStep");
+            Tutorial(5, "tap " + Pin());
+            Tutorial(6, "tap " + Pin());
+            Tutorial(7, "call HUDButtonActions.OnClickOpenShop");
+            Tutorial(8, "call ShopItemManager.OnClickSelectBuilding", "call ShopWindow.OnClickConfirmBuyItem");
+            Tutorial(13, "call BuildMenuHUD.OnClickBuyItem");
+            Assert.Contains("TutorialDescription=Your barracks is ready. Tap it to train soldiers.", Commands.Show());
+            Tutorial(14, "tap " + Corner(Building.BuildingTypes.barracks));
+            for (int i = 0; i < 3; i++)
+            {
+                TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress);
+                TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK");
+                TestGame.WaitFor(() => NetworkFunctionsBarracks.SP.CurrentProductionList.Count == 0);
+            }
+
+            Tutorial(15);
+            Assert.Equal(3, Player.SP.CurrentPlayerData.RealSettler); // what the free "finish all" asks for
+            int coins = Player.SP.CurrentPlayerData.Coins;
+            Tutorial(16, "call UnitProduction.OnClickConfirmCompleteAll");
+            Assert.Equal(coins, Player.SP.CurrentPlayerData.Coins);
+
+            // The second fight, against the other tutorial enemy, with the three soldiers.
+            Tutorial(17, "call HUDButtonActions.OnClickOpenPVPEnemyChoice");
+            Tutorial(18, "call EnemyChoiceWindow.OnClickStartFight");
+            Assert.Equal(Player.SP.CurrentPlayerData.Tutorial.TutorialEnemy2.HomeSector, Sector.SP.CurrentSector.Id);
+            TestGame.WaitFor(() => Fight.SP.FightInformation.Active && FightingCharacterController.SP.UnitLandingPlace.activeSelf);
+            TestGame.Run("tap 1 17", "tap 1 19", "tap 1 21");
+            TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 60);
+            Home(19);
+
+            // A defense from the shop, then the storage's upgrade; the last step's button ends the tutorial.
+            Tutorial(20, "call TutorialInfo.OnClickChangeStep");
+            Tutorial(21, "call HUDButtonActions.OnClickOpenShop");
+            Tutorial(22, "call ShopItemManager.OnClickSelectBuilding", "call ShopWindow.OnClickConfirmBuyItem");
+            Tutorial(23, "call BuildMenuHUD.OnClickBuyItem");
+            Tutorial(24, "tap " + Corner(Building.BuildingTypes.storage));
+            Tutorial(25, "call BuildingOverviewWindow.InitTabUpgrade");
+            Tutorial(26, "call UpgradeBuilding.OnClickUpgrade");
+            Assert.Contains("TutorialDescription=The upgrade is running. The tutorial is done: the story quests guide you on.; Button=OK", Commands.Show());
+            Tutorial(100, "call TutorialInfo.OnClickChangeStep");
+            Assert.False(Player.SP.CurrentPlayerData.Tutorial.IsTutorial);
+            TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.questResult); // the story quests: the soldiers trained
+            Assert.Contains("QuestDescription=Your army is growing.", Commands.Show());
         }
         finally
         {
             Environment.SetEnvironmentVariable("GAME_SERVER", shared);
             server.Stop();
         }
+    }
+
+    /// <summary>
+    /// Gives the commands until the tutorial is at the step (again when the game dropped a tap); first closes what a player
+    /// closes on the way: an achievement won, a message.
+    /// </summary>
+    static void Tutorial(int step, params string[] commands)
+    {
+        for (int tries = 0; tries < 3 && Player.SP.CurrentPlayerData.Tutorial.TutorialStep != step; tries++)
+        {
+            for (int i = 0; i < 9; i++)
+            {
+                TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress);
+                if (MenuController.SP.GetState() == MenuController.MenuStates.achievementReward) { TestGame.Run("call AchievementReward.OnClickCloseWindow", "wait 1"); }
+                else if (PopupManager.Instance.ActivePopups.Count > 0) { TestGame.Run("press OK", "wait 1"); }
+                else { break; }
+            }
+
+            TestGame.Run(commands);
+            UnityEngine.EngineHost.RunUntil(() => Player.SP.CurrentPlayerData.Tutorial.TutorialStep == step, 20);
+        }
+
+        Assert.Equal(step, Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
+    }
+
+    /// <summary>Closes the fight's end window (its result, then the loot, then home) until the base shows the step.</summary>
+    static void Home(int step)
+    {
+        while (MenuController.SP.GetState() == MenuController.MenuStates.finishFight) { TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1"); }
+        Tutorial(step);
+    }
+
+    static string Pin()
+    {
+        var pin = BuildingController.SP.SectorPins.First(p => p.activeSelf).transform.position;
+        return pin.x + " " + pin.z;
+    }
+
+    /// <summary>The tap on a building's corner tile, where its collider lies.</summary>
+    static string Corner(Building.BuildingTypes type)
+    {
+        var building = Building.SP.SectorBuildings.Values.Last(b => b.Type == type);
+        return (building.Position.x + 0.5f) + " " + (building.Position.z + 0.5f);
     }
 }

@@ -203,7 +203,7 @@ internal partial class World
         this.On("Player/tick", r =>
         {
             var h = this.Base(r, "serverData", O("currentTime", r.Now), "incomingMessages", Incoming(r.P), "incomingFriends", r.P.InvitesIn.Count,
-                "incomingFights", O("fights", A(r.P.IncomingFights)), "newsToRead", L(this.data, "news").Cast<Hashtable>().Any(n => !r.P.NewsRead.Contains(S(n, "id"))));
+                "incomingFights", O("fights", A(r.P.IncomingFights)), "newsToRead", r.P.Tutorial >= 100 && L(this.data, "news").Cast<Hashtable>().Any(n => !r.P.NewsRead.Contains(S(n, "id")))); // the news wait for the tutorial's end
             if (r.S("buildings") == "True") { ((Hashtable)h["playerData"])["currentSector"] = this.SectorJson(r.P.Home, r.P, r.Now); }
             return h;
         });
@@ -569,7 +569,7 @@ internal partial class World
         var b = this.Own(r, "buildingId");
         var jobs = all ? b.Q.ToList() : b.Q.Where(j => j.Ident == r.S("ident")).ToList();
         if (jobs.Count == 0) { throw Bad(kind + "_NOT_FOUND"); }
-        this.Pay(r.P, all ? this.Skip(b.Q[b.Q.Count - 1].End - r.Now) : this.Skip(jobs[0].End - Math.Max(r.Now, jobs[0].Start)), new int[12], false);
+        this.Pay(r.P, all ? (r.P.Tutorial < 100 ? 0 : this.Skip(b.Q[b.Q.Count - 1].End - r.Now)) : this.Skip(jobs[0].End - Math.Max(r.Now, jobs[0].Start)), new int[12], false); // the tutorial's "finish all" is free
         foreach (var j in jobs) { this.Done(r.P, b, j); }
         return kind == "UNIT" ? this.ProductionReply(r, b) : this.Base(r, "buildingData", this.BuildingJson(b, r.Now), "researches", this.Researches(r.P));
     }

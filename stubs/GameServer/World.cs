@@ -446,10 +446,11 @@ internal partial class World
         p.Fights = p.FightsMax = I(np, "fights");
         p.FriendsMax = I(np, "friends");
         p.Res = R(np, "resources");
-        foreach (DictionaryEntry e in H(np, "units")) { p.Units[int.Parse((string)e.Key, CI)] = Convert.ToInt32(e.Value, CI); }
-        foreach (DictionaryEntry e in H(np, "spells")) { p.Spells[int.Parse((string)e.Key, CI)] = Convert.ToInt32(e.Value, CI); }
+        var army = p.Tutorial < 100 ? H(np, "tutorial") : np; // a player in the tutorial starts with the base and army its steps use
+        foreach (DictionaryEntry e in H(army, "units")) { p.Units[int.Parse((string)e.Key, CI)] = Convert.ToInt32(e.Value, CI); }
+        foreach (DictionaryEntry e in H(army, "spells")) { p.Spells[int.Parse((string)e.Key, CI)] = Convert.ToInt32(e.Value, CI); }
         foreach (Hashtable a in L(H(this.data, "shop"), "avatars")) { if (I(a, "costs") == 0) { p.Avatars.Add(I(a, "id")); } }
-        p.Home = this.Build(S(np, "layout"), "home-" + p.Id, name, p, now);
+        p.Home = this.Build(S(army, "layout"), "home-" + p.Id, name, p, now);
         this.players[p.Id] = p;
         return p;
     }
