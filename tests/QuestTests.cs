@@ -200,7 +200,7 @@ public class QuestTests
             Tutorial(5, "tap " + Pin());
             Tutorial(6, "tap " + Pin());
             Tutorial(7, "call HUDButtonActions.OnClickOpenShop");
-            Tutorial(8, "call ShopItemManager.OnClickSelectBuilding", "call ShopWindow.OnClickConfirmBuyItem");
+            Tutorial(8, "wait 1", "call ShopItemManager.OnClickSelectBuilding", "call ShopWindow.OnClickConfirmBuyItem");
             Tutorial(13, "call BuildMenuHUD.OnClickBuyItem");
             Assert.Contains("TutorialDescription=Your barracks is ready. Tap it to train soldiers.", Commands.Show());
             Tutorial(14, "tap " + Corner(Building.BuildingTypes.barracks));
@@ -229,7 +229,7 @@ public class QuestTests
             // A defense from the shop, then the storage's upgrade; the last step's button ends the tutorial.
             Tutorial(20, "call TutorialInfo.OnClickChangeStep");
             Tutorial(21, "call HUDButtonActions.OnClickOpenShop");
-            Tutorial(22, "call ShopItemManager.OnClickSelectBuilding", "call ShopWindow.OnClickConfirmBuyItem");
+            Tutorial(22, "wait 1", "call ShopItemManager.OnClickSelectBuilding", "call ShopWindow.OnClickConfirmBuyItem");
             Tutorial(23, "call BuildMenuHUD.OnClickBuyItem");
             Tutorial(24, "tap " + Corner(Building.BuildingTypes.storage));
             Tutorial(25, "call BuildingOverviewWindow.InitTabUpgrade");
