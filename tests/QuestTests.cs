@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 /// <summary>Quests, achievements, news, help and the tutorial (notes/jobs.md §8, §9, §14), played from the program's start.</summary>
@@ -77,17 +75,7 @@ public class QuestTests
     public void TimeQuestThatRunsOutIsShownFailedAndItsClaimEndsIt()
     {
         // a second server from a copy of the data whose first time quest lasts 3 s
-        TestGame.Boot();
-        string data = Path.Combine(Path.GetTempPath(), "timequest-data-" + Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(data, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json")).Replace("\"amount\": 3, \"duration\": 300", "\"amount\": 3, \"duration\": 3"));
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var server = GameServerHost.Start(port, data);
-        string shared = Environment.GetEnvironmentVariable("GAME_SERVER");
-        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
-        try
+        TestGame.WithServerData(data => data.Replace("\"amount\": 3, \"duration\": 300", "\"amount\": 3, \"duration\": 3"), () =>
         {
             LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tq"));
             TestGame.Run("call HUDButtonActions.OnClickOpenTimeQuests", "wait 1", "call TimeQuestWindow.OnClickStartQuest");
@@ -96,12 +84,7 @@ public class QuestTests
             TestGame.Run("call QuestFinishedPopup.OnClickGetReward", "wait 1");
             Assert.True(TimeQuests.SP.TimeQuest.Cooldown > 0); // ended without a reward: the next quest waits for its cooldown
             Assert.Equal(500, Player.SP.CurrentPlayerData.Coins);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER", shared);
-            server.Stop();
-        }
+        });
     }
 
     [Fact]
@@ -166,17 +149,7 @@ public class QuestTests
     {
         // The stand-in seeds new players with step 100 (done): a second server from a copy of its data seeds step 1,
         // the first step BeginNextStep knows (0 has no case), with the tutorial's base and army.
-        TestGame.Boot();
-        string data = Path.Combine(Path.GetTempPath(), "tutorial-data-" + Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(data, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json")).Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1"));
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var server = GameServerHost.Start(port, data);
-        string shared = Environment.GetEnvironmentVariable("GAME_SERVER");
-        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
-        try
+        TestGame.WithServerData(data => data.Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1"), () =>
         {
             string name = TestGame.UniqueName("tut");
             LoginTests.RegisterAndOpenBase(name);
@@ -239,12 +212,7 @@ public class QuestTests
             Assert.False(Player.SP.CurrentPlayerData.Tutorial.IsTutorial);
             TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.questResult); // the story quests: the soldiers trained
             Assert.Contains("QuestDescription=Your army is growing.", Commands.Show());
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER", shared);
-            server.Stop();
-        }
+        });
     }
 
     /// <summary>

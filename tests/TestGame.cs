@@ -19,11 +19,7 @@ public static class TestGame
     {
         if (server == null)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            server = GameServerHost.Start(port, null);
+            server = GameServerHost.Start(FreePort(), null);
             Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
         }
 
@@ -38,6 +34,34 @@ public static class TestGame
         Assets.TimerController.TimeEvents.Clear();
         foreach (var f in typeof(Assets.PlayerInputEvent).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType))) { f.SetValue(null, null); }
         Program.Boot();
+    }
+
+    /// <summary>Boots, then plays against a second server started from a copy of the stand-in's data, edited.</summary>
+    public static void WithServerData(Func<string, string> edit, Action play)
+    {
+        Boot();
+        string data = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(data, edit(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "data.json"))));
+        var second = GameServerHost.Start(FreePort(), data);
+        Environment.SetEnvironmentVariable("GAME_SERVER", second.Url);
+        try
+        {
+            play();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+            second.Stop();
+        }
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     /// <summary>Runs start's commands, failing on a command error; returns what the last one printed.</summary>
