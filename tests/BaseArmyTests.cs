@@ -27,6 +27,7 @@ public class BaseArmyTests
         string barracks = OpenBarracks();
         Train(1);
         Assert.Equal(390, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Equal(497, Player.SP.CurrentPlayerData.Coins); // the soldier's 3 coins
         Assert.Equal(11, Player.SP.CurrentPlayerData.RealSettler);
         Thread.Sleep(3500); // the server's clock: the soldier takes 3 s
         TestGame.WaitFor(() => Soldiers() == 6);
@@ -60,6 +61,7 @@ public class BaseArmyTests
         TestGame.Run("call UnitProduction.OnClickAbortProduction 1");
         TestGame.WaitFor(() => Barracks.SP.GetBarrackInfo(barracks).ProductionUnits.Count == 1);
         Assert.Equal(390, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+        Assert.Equal(497, Player.SP.CurrentPlayerData.Coins);
         Assert.Equal(11, Player.SP.CurrentPlayerData.RealSettler);
         Assert.Equal(5, Soldiers());
     }
@@ -75,8 +77,22 @@ public class BaseArmyTests
         Assert.Equal("7", BuyResourcePopUp.SP.BuyNow.text);
         TestGame.Run("call BuyResourcePopUp.OnClickOpenResourceShop");
         TestGame.WaitFor(() => Barracks.SP.UnitProductions.Values.Sum(b => b.ProductionUnits.Count(p => p.Ident.Length > 0)) == 1);
-        Assert.Equal(493, Player.SP.CurrentPlayerData.Coins);
+        Assert.Equal(490, Player.SP.CurrentPlayerData.Coins); // the soldier's 3 coins and the 7 shown for the oil
         Assert.Equal(5, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount);
+    }
+
+    [Fact]
+    public void UnitOfTheUpgradedBarracksTrainsBelowItsProductionLevel()
+    {
+        // the machete fighter needs barracks level 2 (and player level 2, which the window does not check)
+        string barracks = OpenBarracks();
+        TestGame.Run("call BuildingOverviewWindow.InitTabUpgrade", "wait 1", "call UpgradeBuilding.OnClickUpgrade", "wait 1", "call BuildingOverviewWindow.OnClickCloseWindow", "tap 10.5 10.5", "wait 1", "press OK");
+        TestGame.WaitFor(() => Building.SP.SectorBuildings[barracks].Level == 2 && Building.SP.SectorBuildings[barracks].State == Building.BuildingStates.Normal);
+        TestGame.Run("call BuildingOverviewWindow.OnClickCloseWindow", "tap 10.5 10.5", "wait 1");
+        Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UnitsChildren>(false)).First(u => u.GetUnitType() == 12).OnClickSelectUnit();
+        TestGame.Run("wait 2", "call UnitProduction.OnClickConfirmProduce", "press OK");
+        TestGame.WaitFor(() => Barracks.SP.GetBarrackInfo(barracks).ProductionUnits.Any(p => p.UnitID == 12 && p.Ident.Length > 0));
+        Assert.Equal(1, Player.SP.CurrentPlayerData.PlayerLevel.Level);
     }
 
     [Fact]

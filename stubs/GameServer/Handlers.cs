@@ -4,7 +4,7 @@
 // Units/* production replies (module "Units", sent by NetworkFunctionsBarracks; buildingId = sector.buildings[].id):
 //   getProductions       buildingId                                      -> {availableUnits:[unit], buildingData:building}
 //   startProduction      buildingId, units[i][type], units[i][withCoins]  -> productionReply
-//                        (or one unit as type, withCoins; withCoins 1 = paid with coins, else resources)
+//                        (or one unit as type, withCoins; the unit's coins, and withCoins 1 = the missing resources paid with coins)
 //   finishProduction     buildingId, ident                               -> productionReply (skip costs in coins)
 //   finishAllProductions buildingId                                      -> productionReply (totalSkipCosts in coins)
 //   abortProduction      buildingId, ident                               -> productionReply (costs refunded)
@@ -519,9 +519,8 @@ internal partial class World
                 if (u == null) { throw Bad("UNIT_NOT_FOUND"); }
                 if (b.Q.Count >= St(b, "queue")) { throw new GameError(91, "QUEUE_FULL"); }
                 if (b.Level < I(u, "buildingLevel")) { throw new GameError(96, "BUILDING_LEVEL_TOO_LOW"); }
-                if (this.Level(r.P) < I(u, "level")) { throw new GameError(88, "LEVEL_TOO_LOW"); }
                 if (this.UsedSettlers(r.P) + I(u, "soldierAmount") > SettlerMax(r.P)) { throw new GameError(92, "NO_SETTLERS"); }
-                var job = new Job { Ident = this.NewId("u"), Unit = I(u, "configId"), Coins = order.Value ? this.Locked(R(u, "res"), r.P) : 0, Cost = order.Value ? Owned(R(u, "res"), r.P) : R(u, "res") };
+                var job = new Job { Ident = this.NewId("u"), Unit = I(u, "configId"), Coins = I(u, "coins") + (order.Value ? this.Locked(R(u, "res"), r.P) : 0), Cost = order.Value ? Owned(R(u, "res"), r.P) : R(u, "res") };
                 this.Pay(r.P, job.Coins, job.Cost, false);
                 job.Start = b.Q.Count > 0 ? b.Q[b.Q.Count - 1].End : r.Now;
                 job.End = job.Start + I(u, "duration");
