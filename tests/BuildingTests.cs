@@ -83,6 +83,8 @@ public class BuildingTests
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
         TestGame.Run("tap 10.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
         Assert.Contains("Value=5 ([00FF00]+3[-]); Description=Queue", TestGame.Run("show")); // the barracks' queue grows from 5 to 8
+        TestGame.Run("call BuildingOverviewWindow.OnClickCloseWindow", "tap 26.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
+        Assert.Contains("Value=2,000 ([00FF00]+1,000[-]); Description=Storage", TestGame.Run("show")); // the storage's next level raises the whole storage to 3,000
     }
 
     [Fact]

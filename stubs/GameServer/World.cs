@@ -586,12 +586,15 @@ internal partial class World
         bool has = b.Level < levels.Count;
         var h = O("upgradeActive", b.State == 2, "nextUpgradeLevel", has ? I((Hashtable)levels[b.Level], "requiredLevel") : -1, "nextUpgradeAvailable", has,
             "maxUpgrade", Stats((Hashtable)levels[levels.Count - 1], (I(b.It, "id") * 100) + levels.Count));
+        int others = this.StorageLimit(p) - (b.State == 1 ? 0 : St(b, "storage")); // a storage's preview is the player's whole storage (UpgradeBuilding shows Storage.SP.MaxAmount beside it)
+        if (Type(b) == 3) { ((Hashtable)h["maxUpgrade"])["storage"] = others + I((Hashtable)levels[levels.Count - 1], "storage"); }
         if (has)
         {
             var row = (Hashtable)levels[b.Level];
             var next = Stats(row, UpgradeId(b));
             next["settlers"] = I(row, "settlers") - St(b, "settlers");
             next["queue"] = I(row, "queue") - St(b, "queue");
+            if (Type(b) == 3) { next["storage"] = others + I(row, "storage"); }
             next["model"] = I(b.It, "model") + b.Level;
             next["requiredWorkers"] = I(b.It, "workers");
             next["duration"] = I(row, "duration");
