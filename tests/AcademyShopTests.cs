@@ -67,9 +67,9 @@ public class AcademyShopTests
         TestGame.Run("wait 1");
         Pick<ShopResourceManager>().OnClickSelectResource();
         TestGame.Run("wait 1", "call ShopWindow.OnClickConfirmBuyResource", "press OK");
-        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount == 500);
-        Assert.Equal(420, Player.SP.CurrentPlayerData.Coins);
-        Assert.Contains("ResourceStorage=In storage: 500", TestGame.Run("wait 1", "show"));
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount == 410); // the first package: 10 oil for a coin
+        Assert.Equal(429, Player.SP.CurrentPlayerData.Coins);
+        Assert.Contains("ResourceStorage=In storage: 410", TestGame.Run("wait 1", "show"));
 
         // the friend list's last card buys one more friend slot
         TestGame.Run("call ShopWindow.OnClickCloseShop", "call HUDButtonActions.OnClickOpenFriendList", "wait 1");
@@ -78,7 +78,7 @@ public class AcademyShopTests
         Assert.Contains("Coins=20", TestGame.Run("show").Split('\n')[1]);
         TestGame.Run("call BuySlotWindow.OnClickBuySlot");
         TestGame.WaitFor(() => Player.SP.CurrentPlayerData.PlayerInteraction.MaximumFriends == 6);
-        Assert.Equal(400, Player.SP.CurrentPlayerData.Coins);
+        Assert.Equal(409, Player.SP.CurrentPlayerData.Coins);
         Assert.Equal(6, Regex.Matches(TestGame.Run("wait 1", "show"), "FriendName=Add friend").Count);
     }
 
@@ -89,10 +89,10 @@ public class AcademyShopTests
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("pkg"));
         int minerals = Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount;
         TestGame.Run("tap 26.5 10.5", "wait 1", "call StorageResourceChildren#10.OnClickOpenResourceShop", "wait 1"); // the storage's minerals row
-        Assert.Contains("ResourceCosts=10; ItemName=100x / Minerals; Price=10", TestGame.Run("show"));
+        Assert.Contains("ResourceCosts=1; ItemName=10x / Minerals; Price=1", TestGame.Run("show"));
         TestGame.Run("call ShopWindow.OnClickConfirmBuyResource", "press OK");
-        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount == minerals + 100);
-        Assert.Equal(490, Player.SP.CurrentPlayerData.Coins);
+        TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount == minerals + 10);
+        Assert.Equal(499, Player.SP.CurrentPlayerData.Coins);
     }
 
     /// <summary>The first shown component of that kind (that matches).</summary>
