@@ -138,6 +138,9 @@ public static class Scenes
         AddTabs(ui.transform);
         var shop = (ShopWindow)Placed[typeof(ShopWindow)];
         shop.BuildingScrollview.parent = shop.ContentBuilding.transform; // the building cards sit in the container that their tab shows and hides
+        Inside(shop.ContentResources, shop.ResourceScrollview); // so do the other tabs' cards: a hidden tab's centred card stops sending its details
+        Inside(shop.ContentFightMaximum, shop.BoosterScrollview);
+        Inside(shop.ContentDefense, shop.ShieldScrollview);
         var card = shop.ShopBuildingItem.GetComponent<ShopItemManager>();
         card.Level.transform.parent = card.LevelBG.transform; // the unlock text sits on its badge, which the card hides when it can be built
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
@@ -257,6 +260,12 @@ public static class Scenes
         var t = owner.Find("Prefabs");
         if (t == null) { t = Child(owner, "Prefabs").transform; t.gameObject.SetActive(false); }
         return t;
+    }
+
+    /// <summary>Puts the parts in the container that the code shows and hides with them, as the window's prefab holds them.</summary>
+    static void Inside(GameObject container, params Component[] parts)
+    {
+        foreach (var part in parts) { part.transform.parent = container.transform; }
     }
 
     /// <summary>A box of 200 x 200 tiles whose top is the ground (y = 0), on the layer of that name the ray casts look for.</summary>

@@ -89,7 +89,7 @@ public class AcademyShopTests
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("pkg"));
         int minerals = Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount;
         TestGame.Run("tap 26.5 10.5", "wait 1", "call StorageResourceChildren#10.OnClickOpenResourceShop", "wait 1"); // the storage's minerals row
-        Assert.Contains("ResourceCosts=10; ItemName=100x / Minerals; Price=10", TestGame.Run("show"));
+        Assert.Matches("ItemName=100x / Minerals; Price=10; .*ResourceCosts=10;", TestGame.Run("show"));
         TestGame.Run("call ShopWindow.OnClickConfirmBuyResource", "press OK");
         TestGame.WaitFor(() => Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount == minerals + 100);
         Assert.Equal(490, Player.SP.CurrentPlayerData.Coins);
@@ -100,10 +100,14 @@ public class AcademyShopTests
     public void ShopSubTabsShowTheirBuildings()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tab"));
-        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1", "call ShopWindow.SetShopCategory 0 2", "wait 1");
+        TestGame.Run("call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 1 1", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1", "call ShopWindow.SetShopCategory 0 2", "wait 1"); // from the oil packages
         Assert.Contains("ItemName=Fuel Refinery;", TestGame.Run("show"));
         string shown = TestGame.Run("call ShopTabs.OnClickSetCategory", "wait 1", "show"); // the first tab: unit production
         Assert.Contains("ItemName=Barracks;", shown);
+        Assert.DoesNotContain("popup", shown);
+        shown = TestGame.Run("call ShopWindow.SetShopCategory 2 0", "wait 1", "call ShopWindow.SetShopCategory 2 1", "wait 1", "show"); // boosters, then shields
+        Assert.Contains("ItemName=Shield (1 hour);", shown);
+        Assert.DoesNotContain("Maximum fights", shown);
         Assert.DoesNotContain("popup", shown);
     }
 
