@@ -152,6 +152,18 @@ public static class Scenes
         messages.ReceiverInput.label = messages.ReceiverName; // each input shows its text in its label
         messages.SubjectInput.label = messages.Subject;
         messages.MessageInput.label = messages.Message;
+        Inside(messages.InboxContent, messages.InboxGrid, messages.ScrollViewInbox.transform, messages.ScrollbarInbox.transform, messages.InboxCounter); // each tab's parts in its content
+        Inside(messages.OutboxContent, messages.OutboxGrid, messages.ScrollViewOutbox.transform, messages.ScrollbarOutbox.transform, messages.OutboxCounter);
+        Inside(messages.ContactContent, messages.ContactGrid, messages.ScrollViewContact.transform, messages.ScrollbarContact.transform, messages.ContactsCounter);
+        Inside(messages.NewMessageContent, messages.Receiver.transform, messages.Subject, messages.Message, messages.AllFriends);
+        Inside(messages.Receiver, messages.ReceiverName); // the receiver's text goes with its field, which sending to all friends hides
+        var invites = (InvitesOverview)Placed[typeof(InvitesOverview)];
+        Inside(invites.InvitesContent, invites.InviteGrid, invites.ScrollViewInvites.transform, invites.ScrollbarInvites.transform);
+        Inside(invites.RequestContent, invites.RequestGrid, invites.ScrollViewRequests.transform, invites.ScrollbarRequests.transform);
+        var ranking = (RankingWindow)Placed[typeof(RankingWindow)];
+        Inside(ranking.LevelRankingContent, ranking.LevelGrid, ranking.LevelPages);
+        Inside(ranking.LeagueRankingContent, ranking.LeagueGrid, ranking.LeaguePages);
+        Inside(ranking.AchievementContent, ranking.AchievementGrid);
         UICamera.hoveredObject = ui; // touches on the world land on the UI root, as NGUI reports them
     }
 

@@ -23,7 +23,8 @@ public class SocialTests
         TestGame.Run("call HUDButtonActions.OnClickOpenFriendList", "wait 1");
         Assert.Equal(MenuController.MenuStates.inviteInfo, MenuController.SP.GetState());
         Assert.Contains("PlayerName=" + b, TestGame.Run("show"));
-        TestGame.Run("call InviteItemManager.OnClickAcceptFriendship", "wait 1", "call InvitesOverview.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenFriendList", "wait 1");
+        Assert.DoesNotContain("PlayerName=" + b, TestGame.Run("call InvitesTab#2.OnClickSetCategory", "wait 1", "show")); // the requests tab lists only A's own requests
+        TestGame.Run("call InvitesTab.OnClickSetCategory", "wait 1", "call InviteItemManager.OnClickAcceptFriendship", "wait 1", "call InvitesOverview.OnClickCloseWindow", "call HUDButtonActions.OnClickOpenFriendList", "wait 1");
         Assert.Contains("FriendLevel=1; FriendName=" + b, TestGame.Run("show"));
 
         // the visit rebuilds B's base with a pin on each resource building; tapping them all sends them at once
@@ -123,7 +124,9 @@ public class SocialTests
         // the level tab, then the search for A shows A's page with A's row marked
         TestGame.Run("call RankingWindow.SetCategory 1", "wait 1", "call RankingWindow.OnClickSearchPlayer", "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1");
         Assert.Equal(MenuController.MenuStates.ranking, MenuController.SP.GetState());
-        Assert.Contains("Headline=Level ranking;", TestGame.Run("show"));
+        string shown = TestGame.Run("show");
+        Assert.Contains("Headline=Level ranking;", shown);
+        Assert.DoesNotContain("LeaguePages=", shown); // the league tab's page counter is hidden with its list
         Assert.Equal(new[] { a }, MarkedRows());
     }
 
