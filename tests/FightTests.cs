@@ -112,20 +112,36 @@ public class FightTests
     [Fact]
     public void UnitsDestroyAPlayersStorageAndTheFinishedFightSendsItsLoot()
     {
-        string a = TestGame.UniqueName("sa"), b = TestGame.UniqueName("sb");
-        LoginTests.RegisterAndOpenBase(a);
-        LoginTests.RegisterAndOpenBase(b);
-        TestGame.Run("call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1", "call EnemyChoiceWindow.OnClickOpenPlayerSearch",
-            "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1", "call EnemyChoiceWindow.OnClickStartFight", "wait 1");
-        TestGame.WaitFor(() => Fight.SP.FightInformation.IsContdown, 5);
-        TestGame.Run("call FightHUD.OnClickEventStartPVPFight", "wait 1", "tap 39 10", "tap 39 11", "tap 39 9", "tap 39 12", "tap 39 10");
-        string storage = Building.SP.SectorBuildings.First(x => x.Value.Type == Building.BuildingTypes.storage).Key; // at (26, 10)
-        TestGame.WaitFor(() => NetworkFunctionsFightingUnits.SP.StorageBuildings.ContainsKey(storage), 30);
+        string storage = AttackAPlayerUntilTheStorageIsHit();
         Assert.Null(PopupManager.Instance.ActivePopups.FirstOrDefault(p => p)); // no error popup: the fight goes on
-        TestGame.Run("call FightHUD.OnClickEventStartFightAction", "press OK");
-        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 10);
+        FinishFight();
         Assert.Contains("action=finish", NetworkController.SP.LastRequest);
         Assert.Contains("destroyedStorage%5B" + storage + "%5D=", NetworkController.SP.LastRequest);
+
+        // a base test after it: the own base is the opponent, with no fame to win or lose
+        TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1", "call HelpWindow.OnClickCloseWindow", "wait 1", "call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1", "call EnemyChoiceWindow.StartTestFight", "wait 1");
+        TestGame.WaitFor(() => Fight.SP.IsBaseTest && Fight.SP.FightInformation.Active, 5);
+        Assert.Contains("FightFameLoose=-0; FightFameWin=+0", Commands.Show());
+        TestGame.Run("tap 39 10", "wait 1");
+        FinishFight();
+        Assert.False(FightEndWindow.SP.LeagueObject.activeSelf); // lost: the fame lost is shown only when there is some
+    }
+
+    [Fact]
+    public void AFightsLevelUpToAnOddLevelOpensTheAppRatingAfterTheLevelUpPopup()
+    {
+        // a second server whose levels 2 and 3 need 1 and 2 XP and whose bases hold only the headquarters and the storage:
+        // the storage's fall wins the fight, its XP reach level 3
+        TestGame.WithServerData(data => data.Replace("\"xp\": 100,", "\"xp\": 1,").Replace("\"xp\": 300,", "\"xp\": 2,").Replace("[2, 1, 10, 10], [3, 1, 26, 10], [4, 1, 10, 26], [5, 1, 14, 26]", "[3, 1, 26, 10]"), () =>
+        {
+            string storage = AttackAPlayerUntilTheStorageIsHit();
+            TestGame.WaitFor(() => !Building.SP.SectorBuildings.ContainsKey(storage), 60);
+            FinishFight();
+            TestGame.Run("wait 1", "call FightEndWindow.OnClickOpenMap", "call FightEndWindow.OnClickOpenMap", "call FightEndWindow.OnClickOpenMap", "wait 1");
+            Assert.Contains("You reached level 3.", Commands.Show()); // the level-up popup, applied with the end window's last click
+            TestGame.Run("press OK", "wait 1");
+            Assert.Equal(MenuController.MenuStates.appRating, MenuController.SP.GetState());
+        });
     }
 
     [Fact]
@@ -138,6 +154,27 @@ public class FightTests
         Assert.True(rows[0].Shine.gameObject.activeSelf);
         TestGame.Run("call EnemyChoiceWindow.OnClickScrollForward", "wait 1");
         Assert.Equal(new[] { rows[1] }, rows.Where(r => r.Shine.gameObject.activeSelf));
+    }
+
+    /// <summary>A second new player attacks the first one's base; returns the id of the storage the soldiers hit.</summary>
+    static string AttackAPlayerUntilTheStorageIsHit()
+    {
+        string a = TestGame.UniqueName("sa"), b = TestGame.UniqueName("sb");
+        LoginTests.RegisterAndOpenBase(a);
+        LoginTests.RegisterAndOpenBase(b);
+        TestGame.Run("call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1", "call EnemyChoiceWindow.OnClickOpenPlayerSearch",
+            "set SearchWindow.PlayerName.text " + a, "call SearchWindow.OnClickFindPlayer", "wait 1", "call EnemyChoiceWindow.OnClickStartFight", "wait 1");
+        TestGame.WaitFor(() => Fight.SP.FightInformation.IsContdown, 5);
+        TestGame.Run("call FightHUD.OnClickEventStartPVPFight", "wait 1", "tap 39 10", "tap 39 11", "tap 39 9", "tap 39 12", "tap 39 10");
+        string storage = Building.SP.SectorBuildings.First(x => x.Value.Type == Building.BuildingTypes.storage).Key; // at (26, 10)
+        TestGame.WaitFor(() => NetworkFunctionsFightingUnits.SP.StorageBuildings.ContainsKey(storage), 30);
+        return storage;
+    }
+
+    static void FinishFight()
+    {
+        TestGame.Run("call FightHUD.OnClickEventStartFightAction", "wait 1", "press OK");
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 10);
     }
 
     /// <summary>A new player attacks the next sector of the map.</summary>

@@ -70,6 +70,11 @@ internal partial class World
             var f = r.P.Fight = new FightState { S = r.P.Home, Test = true, Active = true, Timeout = r.Now + this.C("fightSeconds") };
             var h = this.SectorReply(r, r.P.Home, r.P, true);
             h["fightData"] = FightJson(f);
+
+            // The client takes the fight's opponent from fightPlayer: the player's own base, no fame to win or lose.
+            var own = this.Rival(r.P, r.Now);
+            own["fight"] = O("fameWin", 0, "fameLoose", 0);
+            h["fightPlayer"] = own;
             return h;
         });
         this.On("Fight/setUnits", r => this.Place(r, r.P.Units, "units", 14));

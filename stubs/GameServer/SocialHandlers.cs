@@ -134,7 +134,8 @@ internal partial class World
         this.On("Messages/addBlock", r => { var x = this.Other(r.S("id")); r.P.Contacts.Remove(x.Id); if (!r.P.Blocks.Contains(x.Id)) { r.P.Blocks.Add(x.Id); } return this.Contacts(r.P); });
         this.On("News/getNews", r => O("news", A(L(this.data, "news").Cast<Hashtable>().Where(n => !r.P.NewsRead.Contains(S(n, "id"))))));
         this.On("News/setRead", r => { r.P.NewsRead.Add(r.S("newsId")); return O("read", true); });
-        this.On("Achievements/getAchievements", r => O("achievements", this.Achievements(r.P), "playerData", this.PlayerJson(r.P, r.Now)));
+        // playerData only with a claimed reward: the plain fetch follows a fight's finish, whose playerData the client holds back.
+        this.On("Achievements/getAchievements", r => O("achievements", this.Achievements(r.P)));
         this.On("Achievements/receiveReward", r =>
         {
             var a = L(this.data, "achievements").Cast<Hashtable>().FirstOrDefault(x => "a" + I(x, "id") == r.S("id"));
