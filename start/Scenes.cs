@@ -191,32 +191,44 @@ public static class Scenes
                 var f = c.GetType().GetField(m[0]);
                 Type type;
                 if (f == null || !Types.TryGetValue(m[2], out type)) { continue; }
-                var go = Child(Holder(c.transform), m[0]);
-                var main = Add(go, type, 1);
-                var drop = main.GetType().GetField("DropAni"); // a pin's end animation: its clip's events, received by PinAnimationEvents
-                if (drop != null)
-                {
-                    var ani = (Animator)drop.GetValue(main);
-                    Add(ani.gameObject, typeof(LightForce.PinAnimationEvents), 2);
-                    ani.Events["StartEnd"] = new[] { "CollectResource", "DestroyPinLabel", "DestroyGameObject" };
-                }
-                var model = main.GetType().GetField("Model");
-                if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
-                var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
-                if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
-                if ((main is AbstractCharacter || main is AbstractSpell) && go.GetComponent<Rigidbody>() == null) { go.AddComponent<Rigidbody>(); } // they move: their colliders get the trigger and collision messages
-                if (main is AbstractCharacter) { go.GetComponent<BoxCollider>().isTrigger = true; } // a tower's range and a spell notice the units, which pass through
-                var building = main as AbstractBuilding;
-                if (building != null && building.AttackRange != null)
-                {
-                    UnityEngine.Object.Destroy(building.AttackRange.gameObject); // the range trigger sits on the building's own object, whose script gets its messages
-                    building.AttackRange = go.AddComponent<BoxCollider>();
-                    building.AttackRange.isTrigger = true;
-                }
                 var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                var array = Array.CreateInstance(et, int.Parse(m[1]));
-                for (int i = 0; i < array.Length; i++) { array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i); }
-                f.SetValue(c, f.FieldType.IsArray ? array : et == typeof(GameObject) ? (object)go : go.transform);
+                var array = Array.CreateInstance(et, Math.Max(1, int.Parse(m[1])));
+                var sized = new Dictionary<Vector3, GameObject>(); // one prefab per ground size
+                for (int i = 0; i < array.Length; i++)
+                {
+                    var ground = Ground(m[0], i);
+                    GameObject go;
+                    if (!sized.TryGetValue(ground, out go))
+                    {
+                        go = sized[ground] = Child(Holder(c.transform), m[0]);
+                        var main = Add(go, type, 1);
+                        var drop = main.GetType().GetField("DropAni"); // a pin's end animation: its clip's events, received by PinAnimationEvents
+                        if (drop != null)
+                        {
+                            var ani = (Animator)drop.GetValue(main);
+                            Add(ani.gameObject, typeof(LightForce.PinAnimationEvents), 2);
+                            ani.Events["StartEnd"] = new[] { "CollectResource", "DestroyPinLabel", "DestroyGameObject" };
+                        }
+                        var model = main.GetType().GetField("Model");
+                        if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
+                        var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
+                        if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
+                        if (ground.x * ground.z > 1) { box.GetComponent<BoxCollider>().center = new Vector3((ground.x - 1) / 2, 0, (ground.z - 1) / 2); box.GetComponent<BoxCollider>().size = ground; } // from the first tile over the whole ground
+                        if ((main is AbstractCharacter || main is AbstractSpell) && go.GetComponent<Rigidbody>() == null) { go.AddComponent<Rigidbody>(); } // they move: their colliders get the trigger and collision messages
+                        if (main is AbstractCharacter) { go.GetComponent<BoxCollider>().isTrigger = true; } // a tower's range and a spell notice the units, which pass through
+                        var building = main as AbstractBuilding;
+                        if (building != null && building.AttackRange != null)
+                        {
+                            UnityEngine.Object.Destroy(building.AttackRange.gameObject); // the range trigger sits on the building's own object, whose script gets its messages
+                            building.AttackRange = go.AddComponent<BoxCollider>();
+                            building.AttackRange.isTrigger = true;
+                        }
+                    }
+
+                    array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i);
+                }
+
+                f.SetValue(c, f.FieldType.IsArray ? array : array.GetValue(0));
             }
         }
 
@@ -267,6 +279,17 @@ public static class Scenes
         var box = go.AddComponent<BoxCollider>();
         box.center = new Vector3(25, -0.5f, 25);
         box.size = new Vector3(200, 1, 200);
+    }
+
+    /// <summary>
+    /// The ground a model stands on, in tiles (x, 1, z), which its collider covers: a building's size in the shop's data for its
+    /// model (ids by tens, one a level), a building site's its index (the building's width); else one tile.
+    /// </summary>
+    static Vector3 Ground(string array, int index)
+    {
+        var item = Shop.SP.ShopBuildingEntries.Values.FirstOrDefault(e => e.Model == index - (index % 10));
+        return array == "BuildingSitePrefabs" && index > 1 ? new Vector3(index, 1, index)
+            : array == "BuildingPrefabs" && item.Width > 0 ? new Vector3(item.Width, 1, item.Height) : new Vector3(1, 1, 1);
     }
 
     /// <summary>Adds to an object set by hand what the code takes from the field's object.</summary>

@@ -81,7 +81,7 @@ public class BuildingTests
     public void UpgradePreviewAddsWhatTheNextLevelGains()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
-        TestGame.Run("tap 10.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
+        TestGame.Run("tap 12.5 12.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1"); // the far corner of the barracks' 3 x 3 tiles
         Assert.Contains("Value=5 ([00FF00]+3[-]); Description=Queue", TestGame.Run("show")); // the barracks' queue grows from 5 to 8
     }
 

@@ -251,7 +251,7 @@ public class QuestTests
         return pin.x + " " + pin.z;
     }
 
-    /// <summary>The tap on a building's corner tile, where its collider lies.</summary>
+    /// <summary>The tap on a building's corner tile.</summary>
     static string Corner(Building.BuildingTypes type)
     {
         var building = Building.SP.SectorBuildings.Values.Last(b => b.Type == type);
