@@ -56,6 +56,28 @@ public static class Scenes
         "RankingWindow RankingClickScroll", "RankingWindow AchievementClickScroll", "StoryQuestWindow StoryQuestTab 0 1", "SettingsWindow SettingsTabs 1 2 3 4",
         "AcademyWindow AcademyTab 0 1 2 3 4", "ShopWindow ShopTabs 0.0 0.1 0.2 0.3 0.4 1.0 1.1 1.2 1.3 1.4 1.5 1.6 1.7 1.8 1.9 1.10 1.11 2.0 2.1 3.0" };
 
+    /// <summary>
+    /// The parts that sit inside a container their script shows and hides (script, container, parts; an array's parts go into
+    /// the container of the same index), as in the prefab: a hidden slot, badge or panel takes its texts along.
+    /// </summary>
+    static readonly string[] Inside =
+    {
+        "FightEndWindow XPObject XP", "FightEndWindow LeagueObject LeaguePoints", "PlayerDataHUD FriendInfo FriendName FriendPins", "PlayerDataHUD FightInfo FightCounter",
+        "BuyResourcePopUp Resource ResourceAmount ResourceName ResourceIcon", "QuestFinishedPopup TaskObject TaskAmount TaskIcon",
+        "AcademyWindow CurrentUpgrade CurrentUpgradeInfo", "AcademyWindow UpgradeBTN UpgradeBTNText", "AcademyWindow NonUpgradeBTN NonUpgradeBTNText",
+        "AchievementManager Reward RewardIcon RewardAmount", "ArmyItem LevelBG Level", "BuildingOverviewWindow TabAction TabActionBG TabActionIcon",
+        "FightHUD InfoDisplayUnitPlacementError InfoDisplayUnitPlacementErrorText InfoDisplayUnitPlacementErrorIcon", "FightHUD LeagueInfo League",
+        "FightHUD PveInfo PVEProgress PVEProgressPercent PVESkull1 PVESkull2 PVESkull3", "FightHUD PvpInfo PVPProgress PVPProgressPercent PVPSkull1 PVPSkull2 PVPSkull3",
+        "FightRewardWindow ShieldObject ShieldTime", "HeadquarterWindow Tabs TabSpells TabUnits", "LoginWindow NameObject NameLabel", "LoginWindow PasswordObject PasswordLabel",
+        "PaymentItem Discount DiscountAmount", "PaymentItem BonusItem BonusItemAmount BonusItemIcon", "ProductionTab Resource1 Resource1Amount Resource1Icon",
+        "ProductionTab Resource2 Resource2Amount Resource2Icon", "ProductionTab Resource3 Resource3Amount Resource3Icon",
+        "SettingsWindow AccountChangeContent AccountChangePassword AccountChangeUserName", "SettingsWindow HelpContent HelpAmount HelpHeadline HelpText",
+        "ShopDetailWindow Production ProductionIcon ProductionName", "ShopDetailWindow Resource1 Resource1Amount Resource1Icon",
+        "ShopDetailWindow Resource2 Resource2Amount Resource2Icon", "ShopDetailWindow Resource3 Resource3Amount Resource3Icon", "ShopItemManager NewBG New",
+        "SpellItemManager LevelBG LevelText", "SpellItemManager SpellAmountBG SpellAmount",
+        "UnitItemManager LevelBG LevelText", "UnitItemManager UnitAmountBG UnitAmount",
+    };
+
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
@@ -133,6 +155,9 @@ public static class Scenes
         foreach (var hud in menu.Hud.Concat(menu.TutorialPopUps)) { hud.gameObject.SetActive(false); }
         var storage = ((BuildingOverviewWindow)Placed[typeof(BuildingOverviewWindow)]).StorageContent; // inside the window: the menu switch disables it
         storage.transform.parent = menu.Menus[(int)MenuController.MenuStates.buildingOverview - 1];
+        PutInside(ui.transform);
+        var contact = ((ContactSender)Placed[typeof(ContactSender)]).ResultBG.GetComponent<ContactSenderManager>();
+        contact.Checkbox.onChange.Add(new EventDelegate(contact, "OnChanceSetCurrentNameAsReceiver")); // each row's copy calls its own row
         var trade = (ResourceTrade)Placed[typeof(ResourceTrade)];
         trade.TradeBar.GetComponent<UIProgressBar>().onChange.Add(new EventDelegate(trade, "OnDragChanceTradeParameters"));
         AddTabs(ui.transform);
@@ -297,6 +322,24 @@ public static class Scenes
     {
         foreach (var n in Needs(key)) { Add(go, n, 1); }
         return go;
+    }
+
+    /// <summary>Puts the parts (Inside) of the scripts under the root, prefabs included, into their containers.</summary>
+    static void PutInside(Transform root)
+    {
+        foreach (var w in Inside.Select(x => x.Split(' ')))
+        {
+            foreach (var c in root.GetComponentsInChildren<Component>(true).Where(x => x.GetType().Name == w[0]))
+            {
+                Func<string, Array> get = n => { var v = c.GetType().GetField(n).GetValue(c); return v as Array ?? new[] { v }; };
+                Func<object, Transform> of = o => o as Transform ?? (o as GameObject)?.transform ?? ((Component)o).transform;
+                var boxes = get(w[1]);
+                foreach (var parts in w.Skip(2).Select(get))
+                {
+                    for (int i = 0; i < parts.Length; i++) { of(parts.GetValue(i)).parent = of(boxes.GetValue(Math.Min(i, boxes.Length - 1))); }
+                }
+            }
+        }
     }
 
     /// <summary>Adds the tab and page buttons (Tabs) to their windows, in the part that the menu shows.</summary>

@@ -40,6 +40,8 @@ public class SocialTests
         Assert.Contains("FriendPins=Help 2 / 2; GlobalStorage=970", TestGame.Run("show"));
         Assert.Contains("action=pins&friend=" + Friends.SP.CurrentVisitedFriend.Id + "&pins%5B0%5D=1&pins%5B1%5D=2&", NetworkController.SP.LastRequest);
         Assert.Equal("All done", PopupManager.Instance.ActivePopups.Last().Headline.text);
+        TestGame.Run("call HUDButtonActions.OnClickGoHome", "wait 2");
+        Assert.DoesNotContain("Base of", TestGame.Run("show")); // the visit's name and pins leave with it
     }
 
     [Fact]
@@ -103,9 +105,14 @@ public class SocialTests
         // back on the inbox tab, A answers the message: the reply reaches B's inbox
         TestGame.Run("call MessagesTab.OnClickSetCategory", "call MessageManager.OnClickOpenDetails", "wait 1", "call MessageDetail.OnClickAnswer",
             "set MessageWindow.MessageInput Thanks", "call MessageWindow.OnClickSendMessage", "wait 1");
+
+        // a new message to the contact ticked in the contact picker
+        TestGame.Run("call MessageWindow.SetCategory 2", "call MessageWindow.OnClickOpenContacts", "wait 1", "set ContactSenderManager.Checkbox 1", "call ContactSender.OnClickCloseWindow",
+            "set MessageWindow.SubjectInput Picked", "call MessageWindow.OnClickSendMessage", "wait 1");
         Login(b);
         TestGame.Run("call HUDButtonActions.OnClickOpenMessages", "wait 1");
         Assert.Contains(Messages.SP.Inbox.Values, m => m.SenderName == a && m.Subject == "Re: Hello" && m.Text == "Thanks");
+        Assert.Contains(Messages.SP.Inbox.Values, m => m.SenderName == a && m.Subject == "Picked");
     }
 
     [Fact]

@@ -61,7 +61,11 @@ public class UIToggle : MonoBehaviour
             if (this.state != value)
             {
                 this.state = value;
-                UIToggle previous = current;
+                if (current != null)
+                {
+                    return; // set by another toggle's onChange (a radio group clearing its others): NGUI notifies only the first change
+                }
+
                 current = this;
                 try
                 {
@@ -69,7 +73,7 @@ public class UIToggle : MonoBehaviour
                 }
                 finally
                 {
-                    current = previous;
+                    current = null;
                 }
             }
         }

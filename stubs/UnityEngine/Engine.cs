@@ -296,6 +296,8 @@ namespace UnityEngine
             return go;
         }
 
+        static readonly MethodInfo CloneValue = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
         static object Remap(object v, Dictionary<Object, Object> map)
         {
             Object found;
@@ -306,6 +308,18 @@ namespace UnityEngine
                 var a = (Array)array.Clone();
                 for (int i = 0; i < a.Length; i++) { a.SetValue(Remap(a.GetValue(i), map), i); }
                 return a;
+            }
+
+            var type = v == null ? null : v.GetType();
+            if (type != null && type.IsClass && type.IsSerializable && !(v is Delegate) && !(type.Namespace ?? string.Empty).StartsWith("System"))
+            {
+                var copy = CloneValue.Invoke(v, null); // a serializable class outside the framework (NGUI's EventDelegate) is copied by value, its references into the copy
+                for (; type != typeof(object); type = type.BaseType)
+                {
+                    foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) { f.SetValue(copy, Remap(f.GetValue(copy), map)); }
+                }
+
+                return copy;
             }
 
             var list = v as IList;
