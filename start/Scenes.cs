@@ -56,6 +56,28 @@ public static class Scenes
         "RankingWindow RankingClickScroll", "RankingWindow AchievementClickScroll", "StoryQuestWindow StoryQuestTab 0 1", "SettingsWindow SettingsTabs 1 2 3 4",
         "AcademyWindow AcademyTab 0 1 2 3 4", "ShopWindow ShopTabs 0.0 0.1 0.2 0.3 0.4 1.0 1.1 1.2 1.3 1.4 1.5 1.6 1.7 1.8 1.9 1.10 1.11 2.0 2.1 3.0" };
 
+    /// <summary>
+    /// The parts that sit inside a container their script shows and hides (script, container, parts; an array's parts go into
+    /// the container of the same index), as in the prefab: a hidden slot, badge or panel takes its texts along.
+    /// </summary>
+    static readonly string[] Inside =
+    {
+        "FightEndWindow XPObject XP", "FightEndWindow LeagueObject LeaguePoints", "PlayerDataHUD FriendInfo FriendName FriendPins", "PlayerDataHUD FightInfo FightCounter",
+        "BuyResourcePopUp Resource ResourceAmount ResourceName ResourceIcon", "QuestFinishedPopup TaskObject TaskAmount TaskIcon",
+        "AcademyWindow CurrentUpgrade CurrentUpgradeInfo", "AcademyWindow UpgradeBTN UpgradeBTNText", "AcademyWindow NonUpgradeBTN NonUpgradeBTNText",
+        "AchievementManager Reward RewardIcon RewardAmount", "ArmyItem LevelBG Level", "BuildingOverviewWindow TabAction TabActionBG TabActionIcon",
+        "FightHUD InfoDisplayUnitPlacementError InfoDisplayUnitPlacementErrorText InfoDisplayUnitPlacementErrorIcon", "FightHUD LeagueInfo League",
+        "FightHUD PveInfo PVEProgress PVEProgressPercent PVESkull1 PVESkull2 PVESkull3", "FightHUD PvpInfo PVPProgress PVPProgressPercent PVPSkull1 PVPSkull2 PVPSkull3",
+        "FightRewardWindow ShieldObject ShieldTime", "HeadquarterWindow Tabs TabSpells TabUnits", "LoginWindow NameObject NameLabel", "LoginWindow PasswordObject PasswordLabel",
+        "PaymentItem Discount DiscountAmount", "PaymentItem BonusItem BonusItemAmount BonusItemIcon", "ProductionTab Resource1 Resource1Amount Resource1Icon",
+        "ProductionTab Resource2 Resource2Amount Resource2Icon", "ProductionTab Resource3 Resource3Amount Resource3Icon",
+        "SettingsWindow AccountChangeContent AccountChangePassword AccountChangeUserName", "SettingsWindow HelpContent HelpAmount HelpHeadline HelpText",
+        "ShopDetailWindow Production ProductionIcon ProductionName", "ShopDetailWindow Resource1 Resource1Amount Resource1Icon",
+        "ShopDetailWindow Resource2 Resource2Amount Resource2Icon", "ShopDetailWindow Resource3 Resource3Amount Resource3Icon", "ShopItemManager NewBG New",
+        "SpellItemManager LevelBG LevelText", "SpellItemManager SpellAmountBG SpellAmount",
+        "UnitItemManager LevelBG LevelText", "UnitItemManager UnitAmountBG UnitAmount",
+    };
+
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
     static readonly Dictionary<string, int> Sizes = new Dictionary<string, int> { { "FriendActivityWindow::Rewards", 3 } };
 
@@ -133,6 +155,9 @@ public static class Scenes
         foreach (var hud in menu.Hud.Concat(menu.TutorialPopUps)) { hud.gameObject.SetActive(false); }
         var storage = ((BuildingOverviewWindow)Placed[typeof(BuildingOverviewWindow)]).StorageContent; // inside the window: the menu switch disables it
         storage.transform.parent = menu.Menus[(int)MenuController.MenuStates.buildingOverview - 1];
+        PutInside(ui.transform);
+        var contact = ((ContactSender)Placed[typeof(ContactSender)]).ResultBG.GetComponent<ContactSenderManager>();
+        contact.Checkbox.onChange.Add(new EventDelegate(contact, "OnChanceSetCurrentNameAsReceiver")); // each row's copy calls its own row
         var trade = (ResourceTrade)Placed[typeof(ResourceTrade)];
         trade.TradeBar.GetComponent<UIProgressBar>().onChange.Add(new EventDelegate(trade, "OnDragChanceTradeParameters"));
         AddTabs(ui.transform);
@@ -206,32 +231,44 @@ public static class Scenes
                 var f = c.GetType().GetField(m[0]);
                 Type type;
                 if (f == null || !Types.TryGetValue(m[2], out type)) { continue; }
-                var go = Child(Holder(c.transform), m[0]);
-                var main = Add(go, type, 1);
-                var drop = main.GetType().GetField("DropAni"); // a pin's end animation: its clip's events, received by PinAnimationEvents
-                if (drop != null)
-                {
-                    var ani = (Animator)drop.GetValue(main);
-                    Add(ani.gameObject, typeof(LightForce.PinAnimationEvents), 2);
-                    ani.Events["StartEnd"] = new[] { "CollectResource", "DestroyPinLabel", "DestroyGameObject" };
-                }
-                var model = main.GetType().GetField("Model");
-                if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
-                var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
-                if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
-                if ((main is AbstractCharacter || main is AbstractSpell) && go.GetComponent<Rigidbody>() == null) { go.AddComponent<Rigidbody>(); } // they move: their colliders get the trigger and collision messages
-                if (main is AbstractCharacter) { go.GetComponent<BoxCollider>().isTrigger = true; } // a tower's range and a spell notice the units, which pass through
-                var building = main as AbstractBuilding;
-                if (building != null && building.AttackRange != null)
-                {
-                    UnityEngine.Object.Destroy(building.AttackRange.gameObject); // the range trigger sits on the building's own object, whose script gets its messages
-                    building.AttackRange = go.AddComponent<BoxCollider>();
-                    building.AttackRange.isTrigger = true;
-                }
                 var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                var array = Array.CreateInstance(et, int.Parse(m[1]));
-                for (int i = 0; i < array.Length; i++) { array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i); }
-                f.SetValue(c, f.FieldType.IsArray ? array : et == typeof(GameObject) ? (object)go : go.transform);
+                var array = Array.CreateInstance(et, Math.Max(1, int.Parse(m[1])));
+                var sized = new Dictionary<Vector3, GameObject>(); // one prefab per ground size
+                for (int i = 0; i < array.Length; i++)
+                {
+                    var ground = Ground(m[0], i);
+                    GameObject go;
+                    if (!sized.TryGetValue(ground, out go))
+                    {
+                        go = sized[ground] = Child(Holder(c.transform), m[0]);
+                        var main = Add(go, type, 1);
+                        var drop = main.GetType().GetField("DropAni"); // a pin's end animation: its clip's events, received by PinAnimationEvents
+                        if (drop != null)
+                        {
+                            var ani = (Animator)drop.GetValue(main);
+                            Add(ani.gameObject, typeof(LightForce.PinAnimationEvents), 2);
+                            ani.Events["StartEnd"] = new[] { "CollectResource", "DestroyPinLabel", "DestroyGameObject" };
+                        }
+                        var model = main.GetType().GetField("Model");
+                        if (model != null && model.GetValue(main) == null) { model.SetValue(main, Child(go.transform, "Model").transform); }
+                        var box = model != null ? ((Transform)model.GetValue(main)).gameObject : go;
+                        if (m[3] != null) { (box.GetComponent<BoxCollider>() ?? box.AddComponent<BoxCollider>()).gameObject.layer = LayerMask.NameToLayer(m[3]); }
+                        if (ground.x * ground.z > 1) { box.GetComponent<BoxCollider>().center = new Vector3((ground.x - 1) / 2, 0, (ground.z - 1) / 2); box.GetComponent<BoxCollider>().size = ground; } // from the first tile over the whole ground
+                        if ((main is AbstractCharacter || main is AbstractSpell) && go.GetComponent<Rigidbody>() == null) { go.AddComponent<Rigidbody>(); } // they move: their colliders get the trigger and collision messages
+                        if (main is AbstractCharacter) { go.GetComponent<BoxCollider>().isTrigger = true; } // a tower's range and a spell notice the units, which pass through
+                        var building = main as AbstractBuilding;
+                        if (building != null && building.AttackRange != null)
+                        {
+                            UnityEngine.Object.Destroy(building.AttackRange.gameObject); // the range trigger sits on the building's own object, whose script gets its messages
+                            building.AttackRange = go.AddComponent<BoxCollider>();
+                            building.AttackRange.isTrigger = true;
+                        }
+                    }
+
+                    array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i);
+                }
+
+                f.SetValue(c, f.FieldType.IsArray ? array : array.GetValue(0));
             }
         }
 
@@ -290,11 +327,40 @@ public static class Scenes
         box.size = new Vector3(200, 1, 200);
     }
 
+    /// <summary>
+    /// The ground a model stands on, in tiles (x, 1, z), which its collider covers: a building's size in the shop's data for its
+    /// model (ids by tens, one a level), a building site's its index (the building's width); else one tile.
+    /// </summary>
+    static Vector3 Ground(string array, int index)
+    {
+        var item = Shop.SP.ShopBuildingEntries.Values.FirstOrDefault(e => e.Model == index - (index % 10));
+        return array == "BuildingSitePrefabs" && index > 1 ? new Vector3(index, 1, index)
+            : array == "BuildingPrefabs" && item.Width > 0 ? new Vector3(item.Width, 1, item.Height) : new Vector3(1, 1, 1);
+    }
+
     /// <summary>Adds to an object set by hand what the code takes from the field's object.</summary>
     static GameObject Fit(GameObject go, string key)
     {
         foreach (var n in Needs(key)) { Add(go, n, 1); }
         return go;
+    }
+
+    /// <summary>Puts the parts (Inside) of the scripts under the root, prefabs included, into their containers.</summary>
+    static void PutInside(Transform root)
+    {
+        foreach (var w in Inside.Select(x => x.Split(' ')))
+        {
+            foreach (var c in root.GetComponentsInChildren<Component>(true).Where(x => x.GetType().Name == w[0]))
+            {
+                Func<string, Array> get = n => { var v = c.GetType().GetField(n).GetValue(c); return v as Array ?? new[] { v }; };
+                Func<object, Transform> of = o => o as Transform ?? (o as GameObject)?.transform ?? ((Component)o).transform;
+                var boxes = get(w[1]);
+                foreach (var parts in w.Skip(2).Select(get))
+                {
+                    for (int i = 0; i < parts.Length; i++) { of(parts.GetValue(i)).parent = of(boxes.GetValue(Math.Min(i, boxes.Length - 1))); }
+                }
+            }
+        }
     }
 
     /// <summary>Adds the tab and page buttons (Tabs) to their windows, in the part that the menu shows.</summary>

@@ -81,7 +81,7 @@ public class BuildingTests
     public void UpgradePreviewAddsWhatTheNextLevelGains()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("bld"));
-        TestGame.Run("tap 10.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
+        TestGame.Run("tap 12.5 12.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1"); // the far corner of the barracks' 3 x 3 tiles
         Assert.Contains("Value=5 ([00FF00]+3[-]); Description=Queue", TestGame.Run("show")); // the barracks' queue grows from 5 to 8
         TestGame.Run("call BuildingOverviewWindow.OnClickCloseWindow", "tap 26.5 10.5", "call BuildingOverviewWindow.InitTabUpgrade", "wait 1");
         Assert.Contains("Value=2,000 ([00FF00]+1,000[-]); Description=Storage", TestGame.Run("show")); // the storage's next level raises the whole storage to 3,000
