@@ -75,7 +75,12 @@ public static class Scenes
         "ShopDetailWindow Production ProductionIcon ProductionName", "ShopDetailWindow Resource1 Resource1Amount Resource1Icon",
         "ShopDetailWindow Resource2 Resource2Amount Resource2Icon", "ShopDetailWindow Resource3 Resource3Amount Resource3Icon", "ShopItemManager NewBG New",
         "SpellItemManager LevelBG LevelText", "SpellItemManager SpellAmountBG SpellAmount",
-        "UnitItemManager LevelBG LevelText", "UnitItemManager UnitAmountBG UnitAmount",
+        "UnitItemManager LevelBG LevelText", "UnitItemManager UnitAmountBG UnitAmount", "ShopWindow ContentResources ResourceScrollview",
+        "ShopWindow ContentFightMaximum BoosterScrollview", "ShopWindow ContentDefense ShieldScrollview", "MessageWindow InboxContent InboxGrid ScrollViewInbox ScrollbarInbox InboxCounter",
+        "MessageWindow OutboxContent OutboxGrid ScrollViewOutbox ScrollbarOutbox OutboxCounter", "MessageWindow ContactContent ContactGrid ScrollViewContact ScrollbarContact ContactsCounter",
+        "MessageWindow NewMessageContent Receiver Subject Message AllFriends", "MessageWindow Receiver ReceiverName", "InvitesOverview InvitesContent InviteGrid ScrollViewInvites ScrollbarInvites",
+        "InvitesOverview RequestContent RequestGrid ScrollViewRequests ScrollbarRequests", "RankingWindow LevelRankingContent LevelGrid LevelPages",
+        "RankingWindow LeagueRankingContent LeagueGrid LeaguePages", "RankingWindow AchievementContent AchievementGrid",
     };
 
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>
@@ -163,9 +168,6 @@ public static class Scenes
         AddTabs(ui.transform);
         var shop = (ShopWindow)Placed[typeof(ShopWindow)];
         shop.BuildingScrollview.parent = shop.ContentBuilding.transform; // the building cards sit in the container that their tab shows and hides
-        Inside(shop.ContentResources, shop.ResourceScrollview); // so do the other tabs' cards: a hidden tab's centred card stops sending its details
-        Inside(shop.ContentFightMaximum, shop.BoosterScrollview);
-        Inside(shop.ContentDefense, shop.ShieldScrollview);
         var card = shop.ShopBuildingItem.GetComponent<ShopItemManager>();
         card.Level.transform.parent = card.LevelBG.transform; // the unlock text sits on its badge, which the card hides when it can be built
         var login = (LoginWindow)Placed[typeof(LoginWindow)];
@@ -177,18 +179,6 @@ public static class Scenes
         messages.ReceiverInput.label = messages.ReceiverName; // each input shows its text in its label
         messages.SubjectInput.label = messages.Subject;
         messages.MessageInput.label = messages.Message;
-        Inside(messages.InboxContent, messages.InboxGrid, messages.ScrollViewInbox.transform, messages.ScrollbarInbox.transform, messages.InboxCounter); // each tab's parts in its content
-        Inside(messages.OutboxContent, messages.OutboxGrid, messages.ScrollViewOutbox.transform, messages.ScrollbarOutbox.transform, messages.OutboxCounter);
-        Inside(messages.ContactContent, messages.ContactGrid, messages.ScrollViewContact.transform, messages.ScrollbarContact.transform, messages.ContactsCounter);
-        Inside(messages.NewMessageContent, messages.Receiver.transform, messages.Subject, messages.Message, messages.AllFriends);
-        Inside(messages.Receiver, messages.ReceiverName); // the receiver's text goes with its field, which sending to all friends hides
-        var invites = (InvitesOverview)Placed[typeof(InvitesOverview)];
-        Inside(invites.InvitesContent, invites.InviteGrid, invites.ScrollViewInvites.transform, invites.ScrollbarInvites.transform);
-        Inside(invites.RequestContent, invites.RequestGrid, invites.ScrollViewRequests.transform, invites.ScrollbarRequests.transform);
-        var ranking = (RankingWindow)Placed[typeof(RankingWindow)];
-        Inside(ranking.LevelRankingContent, ranking.LevelGrid, ranking.LevelPages);
-        Inside(ranking.LeagueRankingContent, ranking.LeagueGrid, ranking.LeaguePages);
-        Inside(ranking.AchievementContent, ranking.AchievementGrid);
         UICamera.hoveredObject = ui; // touches on the world land on the UI root, as NGUI reports them
     }
 
@@ -309,12 +299,6 @@ public static class Scenes
         var t = owner.Find("Prefabs");
         if (t == null) { t = Child(owner, "Prefabs").transform; t.gameObject.SetActive(false); }
         return t;
-    }
-
-    /// <summary>Puts the parts in the container that the code shows and hides with them, as the window's prefab holds them.</summary>
-    static void Inside(GameObject container, params Component[] parts)
-    {
-        foreach (var part in parts) { part.transform.parent = container.transform; }
     }
 
     /// <summary>A box of 200 x 200 tiles whose top is the ground (y = 0), on the layer of that name the ray casts look for.</summary>
