@@ -95,7 +95,6 @@ public class AcademyShopTests
         Assert.Equal(499, Player.SP.CurrentPlayerData.Coins);
     }
 
-    /// <summary>The first shown component of that kind (that matches).</summary>
     [Fact]
     public void ShopSubTabsShowTheirBuildings()
     {
@@ -108,9 +107,11 @@ public class AcademyShopTests
         shown = TestGame.Run("call ShopWindow.SetShopCategory 2 0", "wait 1", "call ShopWindow.SetShopCategory 2 1", "wait 1", "show"); // boosters, then shields
         Assert.Contains("ItemName=Shield (1 hour);", shown);
         Assert.DoesNotContain("Maximum fights", shown);
+        Assert.DoesNotMatch("BuildingAmount=|BoosterContent=", shown); // each tab shows its own details
         Assert.DoesNotContain("popup", shown);
     }
 
+    /// <summary>The first shown component of that kind (that matches).</summary>
     static T Pick<T>(System.Func<T, bool> match = null) where T : Component
     {
         return Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<T>(false)).First(match ?? (x => true));
