@@ -148,8 +148,9 @@ public class QuestTests
     public void TutorialPlaysFromItsFirstStepToTheStoryQuests()
     {
         // The stand-in seeds new players with step 100 (done): a second server from a copy of its data seeds step 1,
-        // the first step BeginNextStep knows (0 has no case), with the tutorial's base and army.
-        TestGame.WithServerData(data => data.Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1"), () =>
+        // the first step BeginNextStep knows (0 has no case), with the tutorial's base and army; its fights outlast a
+        // fight's time (20 s), as at a player's pace: the tutorial's fights have none.
+        TestGame.WithServerData(data => data.Replace("\"tutorialStep\": 100", "\"tutorialStep\": 1").Replace("\"fightSeconds\": 180", "\"fightSeconds\": 20"), () =>
         {
             string name = TestGame.UniqueName("tut");
             LoginTests.RegisterAndOpenBase(name);
@@ -162,7 +163,7 @@ public class QuestTests
             Tutorial(-1, "call TutorialInfo.OnClickChangeStep");
             Tutorial(-3, "call TutorialInfo.OnClickChangeStep");
             Assert.Contains("TutorialDescription=Tap the landing strip to place your catapult. It breaks through walls.", Commands.Show());
-            for (int step = -4; step >= -9; step--) { Tutorial(step, "wait 1", "tap 1 19"); } // a moment to turn to the step's card
+            for (int step = -4; step >= -9; step--) { Tutorial(step, "wait 4", "tap 1 19"); } // at the README's pace
             TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.finishFight, 60);
             Assert.Contains("HeadlineLabel=Victory", Commands.Show());
             Home(3);

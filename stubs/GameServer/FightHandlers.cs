@@ -79,7 +79,8 @@ internal partial class World
             var f = this.CurrentFight(r);
             this.Report(r, f);
             bool allDown = f.S.B.Where(b => Type(b) != 4).All(b => f.Destroyed.Contains(b.Id));
-            if ((f.Timeout > 0 && r.Now >= f.Timeout) || allDown || (f.Placed > 0 && f.Alive == 0 && (f.Test || r.P.Units.Values.Sum() == 0))) { f.Active = false; }
+            // A tutorial fight has no time limit: there the client neither counts its time down nor shows it, and ends it when the camp falls.
+            if ((f.Timeout > 0 && r.Now >= f.Timeout && r.P.Tutorial >= 100) || allDown || (f.Placed > 0 && f.Alive == 0 && (f.Test || r.P.Units.Values.Sum() == 0))) { f.Active = false; }
             return O("fightData", FightJson(f));
         });
         this.On("Fight/finish", r => this.Finish(r));
