@@ -181,7 +181,7 @@ public class QuestTests
             for (int i = 0; i < 3; i++)
             {
                 TestGame.WaitFor(() => !NetworkController.SP.RequestInProgress);
-                TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK");
+                TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK", "wait 4"); // at a player's pace: longer than a soldier's training
                 TestGame.WaitFor(() => NetworkFunctionsBarracks.SP.CurrentProductionList.Count == 0);
             }
 

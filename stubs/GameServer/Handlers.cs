@@ -523,7 +523,7 @@ internal partial class World
                 var job = new Job { Ident = this.NewId("u"), Unit = I(u, "configId"), Coins = I(u, "coins") + (order.Value ? this.Locked(R(u, "res"), r.P) : 0), Cost = order.Value ? Owned(R(u, "res"), r.P) : R(u, "res") };
                 this.Pay(r.P, job.Coins, job.Cost, false);
                 job.Start = b.Q.Count > 0 ? b.Q[b.Q.Count - 1].End : r.Now;
-                job.End = job.Start + I(u, "duration");
+                job.End = job.Start + (r.P.Tutorial < 100 ? this.C("tutorialTrainingSeconds") : I(u, "duration")); // the tutorial's trainings run until its free "finish all"
                 b.Q.Add(job);
             }
 

@@ -461,8 +461,8 @@ internal partial class World
         p.PayId = this.seq;
         p.Fights = p.FightsMax = I(np, "fights");
         p.FriendsMax = I(np, "friends");
-        p.Res = R(np, "resources");
-        var army = p.Tutorial < 100 ? H(np, "tutorial") : np; // a player in the tutorial starts with the base and army its steps use
+        var army = p.Tutorial < 100 ? H(np, "tutorial") : np; // a player in the tutorial starts with the base, army and resources its steps use
+        p.Res = R(army, "resources");
         foreach (DictionaryEntry e in H(army, "units")) { p.Units[int.Parse((string)e.Key, CI)] = Convert.ToInt32(e.Value, CI); }
         foreach (DictionaryEntry e in H(army, "spells")) { p.Spells[int.Parse((string)e.Key, CI)] = Convert.ToInt32(e.Value, CI); }
         foreach (Hashtable a in L(H(this.data, "shop"), "avatars")) { if (I(a, "costs") == 0) { p.Avatars.Add(I(a, "id")); } }
