@@ -64,6 +64,13 @@ public class UIRoot : MonoBehaviour
 
     public int activeHeight = 720;
 
+    /// <summary>As NGUI's root of a fixed height: the screen's height is two world units, a pixel 2 / activeHeight of them.</summary>
+    protected void Awake()
+    {
+        float size = 2f / this.activeHeight;
+        this.transform.localScale = new Vector3(size, size, size);
+    }
+
     protected void OnEnable()
     {
         list.Add(this);
