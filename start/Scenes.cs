@@ -67,7 +67,8 @@ public static class Scenes
         "AcademyWindow CurrentUpgrade CurrentUpgradeInfo", "AcademyWindow UpgradeBTN UpgradeBTNText", "AcademyWindow NonUpgradeBTN NonUpgradeBTNText",
         "AchievementManager Reward RewardIcon RewardAmount", "ArmyItem LevelBG Level", "BuildingOverviewWindow TabAction TabActionBG TabActionIcon",
         "FightHUD InfoDisplayUnitPlacementError InfoDisplayUnitPlacementErrorText InfoDisplayUnitPlacementErrorIcon", "FightHUD LeagueInfo League",
-        "FightHUD PveInfo PVEProgress PVEProgressPercent PVESkull1 PVESkull2 PVESkull3", "FightHUD PvpInfo PVPProgress PVPProgressPercent PVPSkull1 PVPSkull2 PVPSkull3",
+        "FightHUD PveInfo PVEProgress PVEProgressPercent PVESkull1 PVESkull2 PVESkull3", "FightHUD PvpInfo PVPProgress PVPProgressPercent PVPSkull1 PVPSkull2 PVPSkull3 Name FightFameWin FightFameLoose",
+        "FightHUD TimeBG FightTime", "FightHUD SkipCooldownButton FightWarmupTime",
         "FightRewardWindow ShieldObject ShieldTime", "HeadquarterWindow Tabs TabSpells TabUnits", "LoginWindow NameObject NameLabel", "LoginWindow PasswordObject PasswordLabel",
         "PaymentItem Discount DiscountAmount", "PaymentItem BonusItem BonusItemAmount BonusItemIcon", "ProductionTab Resource1 Resource1Amount Resource1Icon",
         "ProductionTab Resource2 Resource2Amount Resource2Icon", "ProductionTab Resource3 Resource3Amount Resource3Icon",
@@ -83,6 +84,8 @@ public static class Scenes
         "MessageWindow NewMessageContent Receiver Subject Message AllFriends", "MessageWindow Receiver ReceiverName", "InvitesOverview InvitesContent InviteGrid ScrollViewInvites ScrollbarInvites",
         "InvitesOverview RequestContent RequestGrid ScrollViewRequests ScrollbarRequests", "RankingWindow LevelRankingContent LevelGrid LevelPages",
         "RankingWindow LeagueRankingContent LeagueGrid LeaguePages", "RankingWindow AchievementContent AchievementGrid",
+        "ShopWindow ContentBooster ContentFightMaximum ContentDefense",
+        "UnitProduction ProductionDetails ProductionUnitTime ProductionAllUnitsTime ProductionFinishCosts ProductionFinishAllCosts",
     };
 
     /// <summary>Arrays whose size must match the server's data: the activity reward cards (activityCards).</summary>

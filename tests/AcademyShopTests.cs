@@ -109,6 +109,12 @@ public class AcademyShopTests
         Assert.DoesNotContain("Maximum fights", shown);
         Assert.DoesNotMatch("BuildingAmount=|BoosterContent=", shown); // each tab shows its own details
         Assert.DoesNotContain("popup", shown);
+        shown = TestGame.Run("call ShopWindow.SetShopCategory 1 1", "wait 1", "show"); // from shields to resources
+        Assert.Contains("ResourceCosts=", shown);
+        Assert.DoesNotMatch("ShieldCosts=|popup", shown);
+        shown = TestGame.Run("call ShopWindow.SetShopCategory 2 0", "wait 1", "call ShopWindow.SetShopCategory 0 1", "wait 1", "show"); // from fight maximum to buildings
+        Assert.Contains("ItemName=Oil Pump;", shown);
+        Assert.DoesNotMatch("Maximum fights|BoosterContent=|popup", shown);
     }
 
     /// <summary>The first shown component of that kind (that matches).</summary>

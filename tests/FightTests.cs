@@ -121,7 +121,7 @@ public class FightTests
         // a base test after it: the own base is the opponent, with no fame to win or lose
         TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1", "call HelpWindow.OnClickCloseWindow", "wait 1", "call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1", "call EnemyChoiceWindow.StartTestFight", "wait 1");
         TestGame.WaitFor(() => Fight.SP.IsBaseTest && Fight.SP.FightInformation.Active, 5);
-        Assert.Contains("FightFameLoose=-0; FightFameWin=+0", Commands.Show());
+        Assert.Contains("FightFameWin=+0; FightFameLoose=-0", Commands.Show());
         TestGame.Run("tap 39 10", "wait 1");
         FinishFight();
         Assert.False(FightEndWindow.SP.LeagueObject.activeSelf); // lost: the fame lost is shown only when there is some
