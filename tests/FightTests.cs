@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -117,6 +118,9 @@ public class FightTests
         FinishFight();
         Assert.Contains("action=finish", NetworkController.SP.LastRequest);
         Assert.Contains("destroyedStorage%5B" + storage + "%5D=", NetworkController.SP.LastRequest);
+        var shown = TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1", "show").Split('\n'); // lost, the loot page keeps what the HUD counted
+        System.Func<string, string> loot = line => string.Join(" ", Regex.Matches(shown.First(l => l.StartsWith(line)), "ResourceAmount=(\\d+)").Cast<Match>().Select(m => m.Groups[1].Value));
+        Assert.Equal(loot("hud unitMenu"), loot("window FightEndWindow"));
 
         // a base test after it: the own base is the opponent, with no fame to win or lose
         TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1", "call HelpWindow.OnClickCloseWindow", "wait 1", "call HUDButtonActions.OnClickOpenPVPEnemyChoice", "wait 1", "call EnemyChoiceWindow.StartTestFight", "wait 1");

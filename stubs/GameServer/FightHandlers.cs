@@ -100,6 +100,7 @@ internal partial class World
         });
         this.On("Fight/buyMaxFight", r =>
         {
+            if (r.P.FightsMax >= this.C("fightMaxLimit")) { throw Bad("MAXIMUM_REACHED"); }
             this.Pay(r.P, this.C("fightMaxCost"), new int[12], false);
             r.P.FightsMax++;
             r.P.Fights++;
@@ -198,13 +199,16 @@ internal partial class World
             // plus a skull's XP at 75 %, at 100 % and for the main building.
             int fame = f.Def == null ? 0 : this.C("fameWin"), percent = (int)Math.Ceiling(100 - ((float)targets.Count(b => !f.Destroyed.Contains(b.Id)) / targets.Count * 100));
             int xp = !won || f.Def == null ? 0 : percent + (this.C("skullXp") * ((percent >= 75 ? 1 : 0) + (percent >= 100 ? 1 : 0) + (targets.Any(b => Type(b) == 0 && f.Destroyed.Contains(b.Id)) ? 1 : 0)));
+            // Against a player, won or lost, what the fight HUD counted: each of the rival's maxResources times the storage's lost
+            // share, rounded up (the HUD shows the storage hit last; the largest share reported stands for it).
+            int share = f.Storage.Values.DefaultIfEmpty(0).Max();
+            loot = f.Def != null ? this.MaxLoot(f.Def).Select(x => (int)Math.Ceiling(x * share / 100.0)).ToArray() : won ? (int[])f.S.Loot.Clone() : loot;
+            for (int i = 0; i < 12; i++) { loot[i] = this.AddRes(p, i, loot[i]); }
+            for (int i = 0; i < 12 && f.Def != null; i++) { f.Def.Res[i] = Math.Max(0, f.Def.Res[i] - loot[i]); }
             if (won)
             {
-                loot = f.Def == null ? (int[])f.S.Loot.Clone() : this.MaxLoot(f.Def).Select(x => (int)(x * damage)).ToArray();
-                for (int i = 0; i < 12; i++) { loot[i] = this.AddRes(p, i, loot[i]); }
                 if (f.Def != null)
                 {
-                    for (int i = 0; i < 12; i++) { f.Def.Res[i] = Math.Max(0, f.Def.Res[i] - loot[i]); }
                     f.Def.Fame = Math.Max(0, f.Def.Fame - this.C("fameLoose"));
                 }
                 else

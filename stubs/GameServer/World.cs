@@ -305,6 +305,7 @@ internal partial class World
             var rewards = H(this.LevelRow(l), "rewards");
             p.Coins += I(rewards, "coins");
             p.Fights += I(rewards, "fights");
+            if (p.Fights >= p.FightsMax) { p.FightNext = 0; }
             foreach (Hashtable x in L(rewards, "resources")) { this.AddRes(p, I(x, "id"), I(x, "amount")); }
             foreach (Hashtable x in L(rewards, "units")) { Add(p.Units, I(x, "id"), I(x, "amount")); }
         }
@@ -493,7 +494,7 @@ internal partial class World
             "friends", O("maximum", p.FriendsMax, "costs", this.C("friendSlotCost"), "collectAllPinCost", this.C("collectAllPinCost"), "options", O("invites", p.Invites, "messages", p.MsgOpt)),
             "isNpc", p.Npc, "isTutorialNpc", p.Npc, "isDeveloper", false, "hasFirstPaymentItem", false, "hasStartPackage", false,
             "options", O("music", p.Music, "sound", p.Sound), "avatar", p.Avatar,
-            "fights", O("maximum", p.FightsMax, "current", p.Fights, "next", p.FightNext, "start", p.FightNext > 0 ? p.FightNext - regen : 0, "costs", O("next", this.C("fightCost"), "maximum", this.C("fightMaxCost"))),
+            "fights", O("maximum", p.FightsMax, "current", p.Fights, "next", p.FightNext, "start", p.FightNext > 0 ? p.FightNext - regen : 0, "costs", O("next", this.C("fightCost"), "maximum", p.FightsMax >= this.C("fightMaxLimit") ? 0 : this.C("fightMaxCost"))),
             "maxUnitsInBattle", main == null ? 0 : St(main, "maxUnits"), "shield", p.Shield > now ? p.Shield : 0);
     }
 
