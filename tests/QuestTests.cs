@@ -209,6 +209,7 @@ public class QuestTests
             Tutorial(25, "call BuildingOverviewWindow.InitTabUpgrade");
             Tutorial(26, "call UpgradeBuilding.OnClickUpgrade");
             Assert.Contains("TutorialDescription=The upgrade is running. The tutorial is done: the story quests guide you on.; Button=OK", Commands.Show());
+            Assert.Empty(Advertisement.SP.GameAdvertisement); // past the first tick (60 s): no ad waits to open over the tutorial
             Tutorial(100, "call TutorialInfo.OnClickChangeStep");
             Assert.False(Player.SP.CurrentPlayerData.Tutorial.IsTutorial);
             TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.questResult); // the story quests: the soldiers trained

@@ -203,9 +203,9 @@ internal partial class World
         this.On("Player/tick", r =>
         {
             var h = this.Base(r, "serverData", O("currentTime", r.Now), "incomingMessages", Incoming(r.P), "incomingFriends", r.P.InvitesIn.Count,
-                "incomingFights", O("fights", A(r.P.IncomingFights)), "newsToRead", r.P.Tutorial >= 100 && L(this.data, "news").Cast<Hashtable>().Any(n => !r.P.NewsRead.Contains(S(n, "id")))); // the news wait for the tutorial's end
+                "incomingFights", O("fights", A(r.P.IncomingFights)), "newsToRead", r.P.Tutorial >= 100 && L(this.data, "news").Cast<Hashtable>().Any(n => !r.P.NewsRead.Contains(S(n, "id")))); // the news and ads wait for the tutorial's end
             if (r.S("buildings") == "True") { ((Hashtable)h["playerData"])["currentSector"] = this.SectorJson(r.P.Home, r.P, r.Now); }
-            var ads = L(this.data, "fullscreenAds").Cast<Hashtable>().Where(a => I(a, "from") <= r.Now && r.Now < I(a, "to") && r.P.AdsShown.Add(S(a, "_id"))).ToList();
+            var ads = L(this.data, "fullscreenAds").Cast<Hashtable>().Where(a => r.P.Tutorial >= 100 && I(a, "from") <= r.Now && r.Now < I(a, "to") && r.P.AdsShown.Add(S(a, "_id"))).ToList();
             if (ads.Count > 0) { h["fullscreenAds"] = A(ads); }
             return h;
         });
