@@ -335,9 +335,10 @@ public class NetworkFunctionsMap : MonoBehaviour
             System.Collections.Generic.List<ResourceCheck.ResourceCostsData> fightReward = new System.Collections.Generic.List<ResourceCheck.ResourceCostsData>();
 
             // Sector resources take precedence: enemy player data is read only when the sector has
-            // no "resources".
+            // no "resources"; a sector with resources has no enemy player.
             if (((System.Collections.Hashtable)table).ContainsKey("sectorData") && ((System.Collections.Hashtable)table.GetObject("sectorData")).ContainsKey("resources"))
             {
+                Fight.SP.CurrentEnemy = default(Fight.EnemyData);
                 JsonArray jsonResources = table.GetObject("sectorData").GetArray("resources");
                 for (int idx = 0; idx < jsonResources.Count; ++idx)
                 {

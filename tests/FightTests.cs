@@ -145,6 +145,27 @@ public class FightTests
     }
 
     [Fact]
+    public void APveWinAfterAPvpWinShowsNoLeaguePoints()
+    {
+        // a second server whose bases hold only the headquarters and the storage and whose camp has no tower: the storage's
+        // fall wins the player fight, the resource building's the sector fight
+        TestGame.WithServerData(data => data.Replace("[2, 1, 10, 10], [3, 1, 26, 10], [4, 1, 10, 26], [5, 1, 14, 26]", "[3, 1, 26, 10]").Replace("[24, 1, 14, 14], [4, 1, 24, 18]", "[4, 1, 24, 18]"), () =>
+        {
+            string storage = AttackAPlayerUntilTheStorageIsHit();
+            TestGame.WaitFor(() => !Building.SP.SectorBuildings.ContainsKey(storage), 60);
+            FinishFight();
+            TestGame.Run("wait 1", "call FightEndWindow.OnClickOpenMap", "call FightEndWindow.OnClickOpenMap", "call FightEndWindow.OnClickOpenMap", "wait 1", "call HelpWindow.OnClickCloseWindow");
+            TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.achievementReward, 10);
+            TestGame.Run("call AchievementReward.OnClickCloseWindow", "wait 1", "call HUDButtonActions.OnClickOpenSectorOverview", "wait 1", "call SectorOverviewWindow.OnClickStartFight", "wait 2");
+            TestGame.Run("call UnitItemManager#2.OnClickSelectUnit", "tap 39 17", "tap 39 18", "tap 39 19"); // the 3 riflemen
+            TestGame.WaitFor(() => Commands.Show().Contains("PVEProgressPercent=50%"), 60);
+            FinishFight();
+            Assert.Contains("HeadlineLabel=Victory", Commands.Show());
+            Assert.False(FightEndWindow.SP.LeagueObject.activeSelf); // no rival: no league points, which the server does not credit
+        });
+    }
+
+    [Fact]
     public void ScrollingTheEnemyChoiceForwardSelectsTheNextEnemy()
     {
         LoginTests.RegisterAndOpenBase(TestGame.UniqueName("ec"));
