@@ -50,7 +50,7 @@ public class QuestFinishedPopup : MonoBehaviour
     {
         for (var i = 0; i < this.questFinished.Count; i++)
         {
-            if (this.questFinished[i].Id == ident)
+            if (this.questFinished[i].Id == ident && this.questFinished[i].Type == type)
             {
                 return;
             }

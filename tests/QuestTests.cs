@@ -88,6 +88,21 @@ public class QuestTests
     }
 
     [Fact]
+    public void TimeQuestsResultOpensAfterTheWaitingMiniQuestsResultIsClaimed()
+    {
+        LoginTests.RegisterAndOpenBase(TestGame.UniqueName("tq"));
+        TestGame.Run("call HUDButtonActions.OnClickOpenTimeQuests", "wait 1", "call TimeQuestWindow.OnClickStartQuest", "wait 1", "call TimeQuestWindow.OnClickCloseWindow", "tap 10.5 10.5", "wait 2");
+        for (int i = 0; i < 3; i++)
+        {
+            TestGame.Run("call UnitProduction.OnClickConfirmProduce", "press OK", "wait 1"); // 3 soldiers, 3 s each
+        }
+
+        TestGame.WaitFor(() => TimeQuests.SP.TimeQuest.Solved, 15); // the first soldier solved the mini quest "train 1 soldier", the third the time quest
+        TestGame.Run("wait 1", "call QuestFinishedPopup.OnClickGetReward", "wait 1");
+        Assert.Contains("TaskAmount=x3; QuestInfo=Quest solved!; RewardHeadline=Rewards; ResourceAmount=15", TestGame.Run("show"));
+    }
+
+    [Fact]
     public void NewsAtStartHelpTipsInSettingsAndLegalLinks()
     {
         TestGame.Boot();
