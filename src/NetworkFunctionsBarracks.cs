@@ -57,7 +57,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     {
         ParameterCollection parameters = this.NewRequest("checkProductions", buildingId);
         parameters.Add("unitId", unitId);
-        NetworkController.SP.AddRequest(parameters, this.FinishProductionCallback, false, false);
+        NetworkController.SP.AddRequest(parameters, this.ProductionCallback, false, false);
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     {
         ParameterCollection parameters = this.NewRequest("finishProduction", buildingId);
         parameters.Add("ident", productionIdent);
-        NetworkController.SP.AddRequest(parameters, this.FinishProductionCallback, false, false);
+        NetworkController.SP.AddRequest(parameters, this.ProductionCallback, false, false);
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     {
         ParameterCollection parameters = this.NewRequest("abortProduction", buildingId);
         parameters.Add("ident", productionIdent);
-        NetworkController.SP.AddRequest(parameters, this.ProductionCallback, false, false);
+        NetworkController.SP.AddRequest(parameters, response => this.ProductionCallback(response, productionIdent), false, false);
     }
 
     /// <summary>
@@ -168,19 +168,33 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     {
         JsonObject returnValue = response.ToObject();
         Barracks.SP.AvailableUnits = NetworkFunctionsFightingUnits.SP.UpdateFightingUnitsData(returnValue.GetArray("availableUnits"));
+        List<Barracks.ProductionUnit> before = Barracks.SP.GetBarrackInfo(returnValue.GetObject("buildingData").GetString("id")).ProductionUnits;
         this.UpdateProductions(returnValue.GetObject("buildingData"));
+        this.CountFinishedUnits(returnValue.GetObject("buildingData").GetString("id"), before, string.Empty);
         UnitProduction.SP.SetAvailableUnits();
         UnitProduction.SP.UpdateInfo();
         UnitProduction.SP.SetProductionIndex(0);
     }
 
     /// <summary>
-    /// Called when a production was started, finished or aborted.
+    /// Called when a production was started, checked or finished.
     /// </summary>
     /// <param name="response">The response.</param>
     private void ProductionCallback(IJsonResult response)
     {
+        this.ProductionCallback(response, string.Empty);
+    }
+
+    /// <summary>
+    /// Called when a production was started, checked, finished or aborted: the units that left the
+    /// queue, but for the one aborted, count for the quests.
+    /// </summary>
+    /// <param name="response">The response.</param>
+    /// <param name="abortedIdent">The ident of the aborted production, else empty.</param>
+    private void ProductionCallback(IJsonResult response, string abortedIdent)
+    {
         JsonObject returnValue = response.ToObject();
+        List<Barracks.ProductionUnit> before = Barracks.SP.GetBarrackInfo(returnValue.GetObject("buildingData").GetString("id")).ProductionUnits;
 
         // Player, storage and army come first: the window refresh reads settlers and unit counts.
         if (returnValue.ContainsKey("playerData"))
@@ -199,6 +213,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
         }
 
         this.SetProductionForBuilding(returnValue.GetObject("buildingData"));
+        this.CountFinishedUnits(returnValue.GetObject("buildingData").GetString("id"), before, abortedIdent);
     }
 
     /// <summary>
@@ -216,19 +231,18 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     }
 
     /// <summary>
-    /// Called when one or more units may be finished: the units that left the queue count for the
-    /// quests.
+    /// Counts for the quests the units of a building that left its queue, but for the one aborted.
     /// </summary>
-    /// <param name="response">The response.</param>
-    private void FinishProductionCallback(IJsonResult response)
+    /// <param name="id">Building ID string.</param>
+    /// <param name="before">The queue before the reply.</param>
+    /// <param name="abortedIdent">The ident of the aborted production, else empty.</param>
+    private void CountFinishedUnits(string id, List<Barracks.ProductionUnit> before, string abortedIdent)
     {
-        List<Barracks.ProductionUnit> before = Barracks.SP.GetBarrackInfo(response.ToObject().GetObject("buildingData").GetString("id")).ProductionUnits;
-        this.ProductionCallback(response);
-        List<Barracks.ProductionUnit> after = Barracks.SP.GetBarrackInfo(response.ToObject().GetObject("buildingData").GetString("id")).ProductionUnits;
+        List<Barracks.ProductionUnit> after = Barracks.SP.GetBarrackInfo(id).ProductionUnits;
         List<int> finishedUnits = new List<int>();
         for (int i = 0; before != null && i < before.Count; i++)
         {
-            if (before[i].Ident.Length > 0 && !after.Exists(p => p.Ident == before[i].Ident))
+            if (before[i].Ident.Length > 0 && before[i].Ident != abortedIdent && !after.Exists(p => p.Ident == before[i].Ident))
             {
                 finishedUnits.Add(before[i].UnitID);
             }
@@ -247,7 +261,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     /// <param name="response">The response.</param>
     private void FinishAllProductionsCallback(IJsonResult response)
     {
-        this.FinishProductionCallback(response);
+        this.ProductionCallback(response);
         if (Player.SP.CurrentPlayerData.Tutorial.IsTutorial && Player.SP.CurrentPlayerData.Tutorial.TutorialStep == 15)
         {
             TutorialController.SP.ChangeTutorialStep();

@@ -35,6 +35,19 @@ public class BaseArmyTests
     }
 
     [Fact]
+    public void SoldierThatFinishedWhileTheBarracksWasClosedCountsForTheQuests()
+    {
+        string barracks = OpenBarracks();
+        Train(1);
+        TestGame.Run("call BuildingOverviewWindow.OnClickCloseWindow");
+        Thread.Sleep(3500); // no frames: the soldier is done on the server's clock before the client's timer asks
+        TestGame.Run("tap 10.5 10.5"); // the barracks again: the soldier has left the queue in the reply to getProductions
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.questResult, 5);
+        Assert.Contains("TaskAmount=x1; QuestInfo=Quest solved!", TestGame.Run("show")); // the mini quest "train 1 soldier"
+        Assert.Empty(Barracks.SP.GetBarrackInfo(barracks).ProductionUnits);
+    }
+
+    [Fact]
     public void FinishNowPaysCoinsForTheCurrentUnitOrTheWholeQueue()
     {
         string barracks = OpenBarracks();
