@@ -255,7 +255,7 @@ public class QuestTests
         Assert.Equal(step, Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
     }
 
-    /// <summary>Closes the fight's end window (its result, then the loot, then home) until the base shows the step.</summary>
+    /// <summary>Closes the fight's end window (its result, then home) until the base shows the step.</summary>
     static void Home(int step)
     {
         while (MenuController.SP.GetState() == MenuController.MenuStates.finishFight) { TestGame.Run("call FightEndWindow.OnClickOpenMap", "wait 1"); }
