@@ -9,7 +9,7 @@ using Assets;
 /// </summary>
 /// <remarks>
 /// Requests (buildingId = sector.buildings[].id; ident = productions[].ident):
-///   getProductions       buildingId                                       -> {availableUnits:[unit], buildingData:building}
+///   getProductions       buildingId                                       -> {availableUnits:[unit], buildingData:building, ownUnits?:[unit]}
 ///   startProduction      buildingId, units[i][type], units[i][withCoins]  -> productionReply
 ///                        (type = unit configId, withCoins = 0|1, i = 0.. in the order queued)
 ///   finishProduction     buildingId, ident                                -> productionReply
@@ -104,12 +104,14 @@ public class NetworkFunctionsBarracks : MonoBehaviour
 
     /// <summary>
     /// Updates the productions and timers of a building and refreshes the production window when it
-    /// shows this building.
+    /// shows this building; the units that left the queue, but for the one aborted, count for the
+    /// quests.
     /// </summary>
     /// <param name="table">The building data.</param>
-    public void SetProductionForBuilding(JsonObject table)
+    /// <param name="abortedIdent">The ident of the aborted production, else empty.</param>
+    public void SetProductionForBuilding(JsonObject table, string abortedIdent = "")
     {
-        this.UpdateProductions(table);
+        this.UpdateProductions(table, abortedIdent);
         if (MenuController.SP.GetState() == MenuController.MenuStates.buildingOverview
             && BuildingOverviewWindow.SP.GetBuildingId() == table.GetString("id"))
         {
@@ -161,16 +163,20 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     #region Callbacks
 
     /// <summary>
-    /// Called when the units of a building arrive: fills the unit list and the queue of the window.
+    /// Called when the units of a building arrive: fills the unit list, the army and the queue of the
+    /// window.
     /// </summary>
     /// <param name="response">The response.</param>
     private void GetUnitsCallback(IJsonResult response)
     {
         JsonObject returnValue = response.ToObject();
         Barracks.SP.AvailableUnits = NetworkFunctionsFightingUnits.SP.UpdateFightingUnitsData(returnValue.GetArray("availableUnits"));
-        List<Barracks.ProductionUnit> before = Barracks.SP.GetBarrackInfo(returnValue.GetObject("buildingData").GetString("id")).ProductionUnits;
-        this.UpdateProductions(returnValue.GetObject("buildingData"));
-        this.CountFinishedUnits(returnValue.GetObject("buildingData").GetString("id"), before, string.Empty);
+        if (returnValue.ContainsKey("ownUnits"))
+        {
+            FightingUnits.SP.FightingUnitsInformation = NetworkFunctionsFightingUnits.SP.UpdateFightingUnitsData(returnValue.GetArray("ownUnits"));
+        }
+
+        this.UpdateProductions(returnValue.GetObject("buildingData"), string.Empty);
         UnitProduction.SP.SetAvailableUnits();
         UnitProduction.SP.UpdateInfo();
         UnitProduction.SP.SetProductionIndex(0);
@@ -186,15 +192,13 @@ public class NetworkFunctionsBarracks : MonoBehaviour
     }
 
     /// <summary>
-    /// Called when a production was started, checked, finished or aborted: the units that left the
-    /// queue, but for the one aborted, count for the quests.
+    /// Called when a production was started, checked, finished or aborted.
     /// </summary>
     /// <param name="response">The response.</param>
     /// <param name="abortedIdent">The ident of the aborted production, else empty.</param>
     private void ProductionCallback(IJsonResult response, string abortedIdent)
     {
         JsonObject returnValue = response.ToObject();
-        List<Barracks.ProductionUnit> before = Barracks.SP.GetBarrackInfo(returnValue.GetObject("buildingData").GetString("id")).ProductionUnits;
 
         // Player, storage and army come first: the window refresh reads settlers and unit counts.
         if (returnValue.ContainsKey("playerData"))
@@ -212,8 +216,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
             FightingUnits.SP.FightingUnitsInformation = NetworkFunctionsFightingUnits.SP.UpdateFightingUnitsData(returnValue.GetArray("ownUnits"));
         }
 
-        this.SetProductionForBuilding(returnValue.GetObject("buildingData"));
-        this.CountFinishedUnits(returnValue.GetObject("buildingData").GetString("id"), before, abortedIdent);
+        this.SetProductionForBuilding(returnValue.GetObject("buildingData"), abortedIdent);
     }
 
     /// <summary>
@@ -289,12 +292,15 @@ public class NetworkFunctionsBarracks : MonoBehaviour
 
     /// <summary>
     /// Stores the queue of a building in Barracks.SP and keeps one timer for its first unit
-    /// (TimeEvents) and one for the whole queue (TimeAll).
+    /// (TimeEvents) and one for the whole queue (TimeAll); the units that left the queue, but for
+    /// the one aborted, count for the quests.
     /// </summary>
     /// <param name="table">The building data.</param>
-    private void UpdateProductions(JsonObject table)
+    /// <param name="abortedIdent">The ident of the aborted production, else empty.</param>
+    private void UpdateProductions(JsonObject table, string abortedIdent)
     {
         string id = table.GetString("id");
+        List<Barracks.ProductionUnit> before = Barracks.SP.GetBarrackInfo(id).ProductionUnits;
         JsonObject data = table.GetObject("data");
         JsonArray productions = data.GetArray("productions");
         Barracks.BarrackInfo info = new Barracks.BarrackInfo();
@@ -314,6 +320,7 @@ public class NetworkFunctionsBarracks : MonoBehaviour
         }
 
         Barracks.SP.UnitProductions[id] = info;
+        this.CountFinishedUnits(id, before, abortedIdent);
         bool producing = info.ProductionUnits.Count > 0;
         if (producing)
         {

@@ -48,6 +48,20 @@ public class BaseArmyTests
     }
 
     [Fact]
+    public void SoldierThatFinishedInTheBackgroundCountsForTheQuestsAndJoinsTheBarracksCount()
+    {
+        OpenBarracks();
+        Train(1);
+        TestGame.Run("call BuildingOverviewWindow.OnClickCloseWindow", "pause 5"); // the soldier leaves the queue in the tick's buildings
+        TestGame.WaitFor(() => MenuController.SP.GetState() == MenuController.MenuStates.questResult, 5);
+        Assert.Contains("TaskAmount=x1; QuestInfo=Quest solved!", TestGame.Run("show"));
+        Assert.Equal(5, Soldiers()); // the tick brings no army
+        TestGame.Run("call QuestFinishedPopup.OnClickGetReward", "wait 1", "call AdvertismentWindow.OnClickCloseAdvertisement", "tap 10.5 10.5");
+        TestGame.WaitFor(() => Soldiers() == 6); // getProductions brings it
+        Assert.Contains("UnitCount=x6; UnitName=Soldier", TestGame.Run("wait 1", "show"));
+    }
+
+    [Fact]
     public void FinishNowPaysCoinsForTheCurrentUnitOrTheWholeQueue()
     {
         string barracks = OpenBarracks();

@@ -2,7 +2,7 @@
 // from the state in World and the values of the request.
 //
 // Units/* production replies (module "Units", sent by NetworkFunctionsBarracks; buildingId = sector.buildings[].id):
-//   getProductions       buildingId                                      -> {availableUnits:[unit], buildingData:building}
+//   getProductions       buildingId                                      -> {availableUnits:[unit], buildingData:building, ownUnits:[unit]}
 //   startProduction      buildingId, units[i][type], units[i][withCoins]  -> productionReply
 //                        (or one unit as type, withCoins; the unit's coins, and withCoins 1 = the missing resources paid with coins)
 //   finishProduction     buildingId, ident                               -> productionReply (skip costs in coins)
@@ -505,7 +505,7 @@ internal partial class World
         this.On("Units/getProductions", r =>
         {
             var b = this.Own(r, "buildingId");
-            return O("buildingData", this.BuildingJson(b, r.Now), "availableUnits", A(L(this.data, "units").Cast<Hashtable>().Where(u => I(u, "production") == Type(b)).Select(u => this.UnitJson(u, r.P))));
+            return O("buildingData", this.BuildingJson(b, r.Now), "availableUnits", A(L(this.data, "units").Cast<Hashtable>().Where(u => I(u, "production") == Type(b)).Select(u => this.UnitJson(u, r.P))), "ownUnits", this.Units(r.P));
         });
         this.On("Units/startProduction", r =>
         {
