@@ -78,7 +78,7 @@ public static class Scenes
         "SpellItemManager LevelBG LevelText", "SpellItemManager SpellAmountBG SpellAmount",
         "UnitItemManager LevelBG LevelText", "UnitItemManager UnitAmountBG UnitAmount", "ShopWindow ContentBuilding BuildingAmount BuildingDuration BuildingSize BuildButton DetailCostsGrid",
         "ShopWindow ContentResources ResourceScrollview ResourceCosts ResourceStorage ResourceIcon ResourceStorageCapacity", "ShopWindow BoosterItemBG BoosterContent",
-        "ShopWindow ContentFightMaximum BoosterScrollview BoosterCosts BoosterItemBG BoosterInfoBTN BuyBoosterButton BuyBoosterCosts MaximumFightsReached",
+        "ShopWindow ContentFightMaximum BoosterScrollview BoosterItemBG BoosterInfoBTN BuyBoosterButton BuyBoosterCosts MaximumFightsReached", "ShopWindow BuyBoosterCosts BoosterCosts",
         "ShopWindow ContentDefense ShieldScrollview ShieldCosts ShieldDuration", "MessageWindow InboxContent InboxGrid ScrollViewInbox ScrollbarInbox InboxCounter",
         "MessageWindow OutboxContent OutboxGrid ScrollViewOutbox ScrollbarOutbox OutboxCounter", "MessageWindow ContactContent ContactGrid ScrollViewContact ScrollbarContact ContactsCounter",
         "MessageWindow NewMessageContent Receiver Subject Message AllFriends", "MessageWindow Receiver ReceiverName", "InvitesOverview InvitesContent InviteGrid ScrollViewInvites ScrollbarInvites",

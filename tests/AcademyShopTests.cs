@@ -60,7 +60,7 @@ public class AcademyShopTests
         TestGame.WaitFor(() => Player.SP.CurrentPlayerData.Coins == 430);
         Assert.Contains("FightCounter=6 / 6", TestGame.Run("wait 1", "show"));
         TestGame.Run("press OK", "call HUDButtonActions.OnClickOpenShop", "wait 1", "call ShopWindow.SetShopCategory 2 0", "wait 1"); // the highest maximum: no price, no buy button
-        Assert.True(ShopWindow.SP.MaximumFightsReached.activeSelf && !ShopWindow.SP.BuyBoosterButton.activeSelf);
+        Assert.True(ShopWindow.SP.MaximumFightsReached.activeSelf && !ShopWindow.SP.BuyBoosterButton.activeSelf && !ShopWindow.SP.BoosterCosts.gameObject.activeInHierarchy);
 
         // the storage window's oil row opens the shop on the oil packages
         TestGame.Run("call ShopWindow.OnClickCloseShop", "tap 26.5 10.5", "wait 1");

@@ -179,6 +179,8 @@ public class FightTests
         Assert.True(rows[0].Shine.gameObject.activeSelf);
         TestGame.Run("call EnemyChoiceWindow.OnClickScrollForward", "wait 1");
         Assert.Equal(new[] { rows[1] }, rows.Where(r => r.Shine.gameObject.activeSelf));
+        TestGame.Run("call EnemyChoiceWindow.OnClickOpenPlayerSearch", "set SearchWindow.PlayerName.text Vex", "call SearchWindow.OnClickFindPlayer", "wait 1");
+        Assert.True(EnemyChoiceWindow.SP.EnemyNoRewardInfo.activeSelf); // Captain Vex's base has no storage: no loot to offer
     }
 
     /// <summary>A second new player attacks the first one's base; returns the id of the storage the soldiers hit.</summary>

@@ -672,9 +672,11 @@ internal partial class World
         return A(L(this.data, "spells").Cast<Hashtable>().Select(s => this.SpellJson(s, p)));
     }
 
+    /// <summary>The loot a rival offers: only a storage loses resources in a fight (AbstractBuilding.ReceiveDamage), so a base without one offers none.</summary>
     private int[] MaxLoot(Player def)
     {
-        return def.Res.Select(r => (int)(r * D(this.data, "lootFraction"))).ToArray();
+        bool storage = def.Home.B.Any(b => Type(b) == 3);
+        return def.Res.Select(r => storage ? (int)(r * D(this.data, "lootFraction")) : 0).ToArray();
     }
 
     private Hashtable Rival(Player e, int now)
