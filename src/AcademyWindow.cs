@@ -649,8 +649,8 @@ public class AcademyWindow : MonoBehaviour
 				this.UpgradeLevel.text = Academy.SP.AcademyUpgrades[this.upgrade].CurrentValues.Step.ToString();
 				this.UpgradeTime.text = TimeAddon.ConvertSecondsToTimeString(Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.ProductionTime, TimeAddon.TimeFormatOptions.HoursMinutesSeconds);
 
-				// Resource rows are created once and then reused by index for later selections, so
-				// they are never rebuilt.
+				// Resource rows are created once and then reused by index for later selections.
+				// Missing rows are added and unused rows are hidden.
 				if (this.resources.Count == 0)
 				{
 					for (var i = 0; i < Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources.Count; i++)
@@ -662,7 +662,20 @@ public class AcademyWindow : MonoBehaviour
 				{
 					for (var i = 0; i < Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources.Count; i++)
 					{
-						this.resources[i].GetComponent<ResourceChildren>().SetResourceData(Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Resource, Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Amount, "ressourceIcon_" + (int)Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Resource);
+						if (i >= this.resources.Count)
+						{
+							this.SetResource(Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Resource, Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Amount, "ressourceIcon_" + (int)Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Resource);
+						}
+						else
+						{
+							this.resources[i].SetActive(true);
+							this.resources[i].GetComponent<ResourceChildren>().SetResourceData(Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Resource, Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Amount, "ressourceIcon_" + (int)Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources[i].Resource);
+						}
+					}
+
+					for (var i = Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.Resources.Count; i < this.resources.Count; i++)
+					{
+						this.resources[i].SetActive(false);
 					}
 				}
 
