@@ -61,7 +61,7 @@ namespace Assets
             {
               case StoryQuests.QuestTaskType.collectResource:
               case StoryQuests.QuestTaskType.collectProduct:
-                 if (!TimeQuests.SP.TimeQuest.Solved && amount > 0)
+                 if (amount > 0)
                  {
                    taskData.Amount += amount;
                    StoryQuests.SP.CheckFightQuestState = true;
@@ -179,7 +179,7 @@ namespace Assets
                 case StoryQuests.QuestTaskType.collectLeaguePoints:
                   if (won)
                   {
-                    taskData.Amount += amount;
+                    taskData.Amount += fame;
                     StoryQuests.SP.CheckFightQuestState = true;
                   }
 
@@ -187,7 +187,7 @@ namespace Assets
                 case StoryQuests.QuestTaskType.winBattleFully:
                   if (won && percent == 0)
                   {
-                    taskData.Amount += amount;
+                    taskData.Amount++;
                     StoryQuests.SP.CheckFightQuestState = true;
                   }
 
@@ -222,7 +222,7 @@ namespace Assets
 
       if (StoryQuests.SP.CheckFightQuestState)
       {
-        MiniQuests.SP.UpdateMiniQuest(MiniQuests.SP.MiniQuestTaskAmount);
+        StoryQuests.SP.UpdateStoryQuests();
         StoryQuests.SP.CheckFightQuestState = false;
       }
     }
