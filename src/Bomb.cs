@@ -33,9 +33,9 @@ public class Bomb : MonoBehaviour
         {
             this.transform.position = Vector3.MoveTowards(this.transform.position, this.target, Time.deltaTime * 10f);
 
-            // Arrival is measured against the target set to ground height, so a target above the
-            // ground is never reached and never explodes.
-            if (Vector3.Distance(this.transform.position, new Vector3(this.target.x, 0f, this.target.z)) <= 0.1f)
+            // Arrival is measured against the target itself, so a target at any height is reached
+            // and explodes.
+            if (Vector3.Distance(this.transform.position, this.target) <= 0.1f)
             {
                 this.Projectile.SetActive(false);
                 this.startFly = false;
