@@ -90,7 +90,7 @@ public class Building : MonoBehaviour
                         // negative z from Position.
                         attackPoints.Add(new Vector2(data.Position.x - attackDif, data.Position.z - data.Size.z));
                         attackPoints.Add(new Vector2(data.Position.x - attackDif, data.Position.z + 1));
-                        attackPoints.Add(new Vector2(data.Position.x - data.Size.z, data.Position.z - attackDif));
+                        attackPoints.Add(new Vector2(data.Position.x - data.Size.x, data.Position.z - attackDif));
                         attackPoints.Add(new Vector2(data.Position.x + 1, data.Position.z - attackDif));
                         attackDif += attackDif;
                     }
