@@ -98,6 +98,7 @@ public class BuildingOverviewWindow : MonoBehaviour
 	{
 		MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
 		BuildingController.SP.DeleteBuilding(buildingScript);
+		buildingKeys.Clear();
 	}
 	/// <summary>
 	/// Marks every wall in the selected wall's row and hands them to the wall HUD in delete mode.
