@@ -182,6 +182,7 @@ public class CameraController : MonoBehaviour
             {
                 // Ending any drag before unsubscribing keeps inAction from staying true once input
                 // stops reaching this camera.
+                this.isMoving = false;
                 this.Release(new Vector3(-1, -1, -1));
                 PlayerInputEvent.Move -= this.Move;
                 PlayerInputEvent.Zoom -= this.Zoom;
@@ -316,6 +317,7 @@ public class CameraController : MonoBehaviour
     private void OnDestroy()
     {
         this.SetActive(false);
+        PlayerInputEvent.Release -= this.Release;
     }
 
     /// <summary>
