@@ -65,6 +65,11 @@ public class CollectItemManager : MonoBehaviour
 
 	public void Setup(string picture, int amount, Vector3 startPosition, Type type)
 	{
+		if (amount <= 0)
+		{
+			return;
+		}
+
 		ItemData data;
 		// Icon count grows with the square root of the amount, capped at 50: 10 gives 4 icons,
 		// 2500 or more gives 50.
