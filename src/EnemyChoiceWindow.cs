@@ -481,6 +481,8 @@ public class EnemyChoiceWindow : MonoBehaviour
         this.itemGrid.transform.localPosition = new Vector3();
         this.itemGrid.name = "ItemGrid";
 
+        string selectedId = this.enemyId;
+
         foreach (KeyValuePair<string, Fight.EnemyData> data in Fight.SP.EnemyChoice)
         {
             GameObject enemyItem = Instantiate(this.EnemyItem, new Vector3(), Quaternion.identity) as GameObject;
@@ -507,13 +509,13 @@ public class EnemyChoiceWindow : MonoBehaviour
 
             // Only the first enemy found by enumerating the dictionary becomes the default
             // selection, and only when nothing is selected yet.
-            if (this.enemyId.Length == 0)
+            if (selectedId.Length == 0)
             {
-                this.enemyId = data.Value.Id;
+                selectedId = data.Value.Id;
             }
         }
 
-        this.SetEnemyDetail(this.enemyId);
+        this.SetEnemyDetail(selectedId);
 
         this.itemGrid.GetComponent<UIWrapContent>().SortBasedOnScrollMovement();
 
