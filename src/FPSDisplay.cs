@@ -17,7 +17,7 @@ public class FPSDisplay : MonoBehaviour
 
     private void Start()
     {
-        gameObject.SetActive(Debug.isDebugBuild);
+        enabled = Debug.isDebugBuild;
     }
 
     private void OnGUI()
