@@ -710,6 +710,9 @@ case MenuController.MenuStates.achievementReward:
 							else if (this.damage == this.percent)
 							{
 								this.startXPCount = false;
+
+								// No skull was earned here, so offset the skull XP ResetAnimations adds.
+								this.xp -= this.scullXP;
 								this.ResetAnimations();
 							}
 						}
