@@ -282,7 +282,7 @@ public class FriendActivityWindow : MonoBehaviour
 			{
 				Activity[i].spriteName = "Friend_Reward_Help_4";
 			}
-			else if(Friends.SP.FriendActivity.Stars - Mathf.CeilToInt((Friends.SP.FriendActivity.Stars / 2)) > 0 && i < Mathf.CeilToInt((Friends.SP.FriendActivity.Stars / 2)) + 1)
+			else if(Friends.SP.FriendActivity.Stars - Mathf.CeilToInt((Friends.SP.FriendActivity.Stars / 2)) * 2 > 0 && i < Mathf.CeilToInt((Friends.SP.FriendActivity.Stars / 2)) + 1)
 			{
 				Activity[i].spriteName = "Friend_Reward_Help_3";
 			}
