@@ -131,9 +131,9 @@ namespace LightForce
         this.attackRange.transform.parent = this.transform;
         // Radius scaled by (range + 1) * 0.0129; range 9 gives a scale of 0.129.
         this.attackRange.transform.localScale = new Vector3((this.building.Data.Defense.AttackRange + 1) * 0.0129f, (this.building.Data.Defense.AttackRange + 1) * 0.0129f, 1);
-        // Set at (size.x, size.y) locally, twice the size on each axis and not the footprint
-        // centre.
-        this.attackRange.transform.localPosition = new Vector3(this.size.x, 0, this.size.y);
+        // Set at the footprint centre locally, half the size plus the one cell border on each
+        // axis.
+        this.attackRange.transform.localPosition = new Vector3((this.size.x / 2) + 1, 0, (this.size.y / 2) + 1);
         this.attackRange.transform.localEulerAngles = new Vector3(90, 0, 0);
         this.attackRange.name = "AttackRange";
         this.attackRange.GetComponent<MeshRenderer>().material = this.CurrentAttackRange;
