@@ -18,9 +18,14 @@ namespace LightForce
 
     private void GetNewPosition()
     {
+      if (!this.HasFreeSlot())
+      {
+        this.StartActivityTimer();
+        return;
+      }
+
       Vector2 position = new Vector2(-1, -1);
-      // Retries until it draws an unoccupied cell; a sector with no free cell keeps this loop
-      // running forever.
+      // Retries until it draws an unoccupied cell; a sector with no free cell waits for the next timer.
       while (position.x < 0 || position.y < 0)
       {
         int posX = Random.Range(0, Sector.SP.CurrentSector.SizeWidth);
@@ -32,6 +37,22 @@ namespace LightForce
       }
 
       this.GetComponent<CharacterMovementDummy>().SetTarget(position);     
+    }
+
+    private bool HasFreeSlot()
+    {
+      for (int x = 0; x < Sector.SP.CurrentSector.SizeWidth; x++)
+      {
+        for (int y = 0; y < Sector.SP.CurrentSector.SizeHeight; y++)
+        {
+          if (!Sector.SP.SectorArrayData[x, y].SlotOccupied)
+          {
+            return true;
+          }
+        }
+      }
+
+      return false;
     }
 
     private void Update()
