@@ -76,6 +76,8 @@ public class LoginWindow : MonoBehaviour
     {
         MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
 
+        string previousUserName = Player.SP.UserName;
+
         if (!DeviceId.value)
         {
             PlayerPrefs.SetString(
@@ -93,7 +95,7 @@ public class LoginWindow : MonoBehaviour
             Player.SP.Password = string.Empty;
         }
 
-        if (!NameLabel.text.Equals(Player.SP.UserName))
+        if (!NameLabel.text.Equals(previousUserName))
         {
             PlayerPrefs.DeleteKey(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Shop");
             PlayerPrefs.DeleteKey(PlayerPrefStorage.SP.PlayerPrefsPrefix + "AppRating");
