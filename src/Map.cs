@@ -173,11 +173,10 @@ public class Map : MonoBehaviour
         CurrentMapData = new MapData();
         // Reading a struct property returns a copy; the copy is changed and written back, because
         // a direct member assignment on the property would not compile.
-        MapData insert = SP.CurrentMapData;
+        MapData insert = CurrentMapData;
         insert.Territories = new Dictionary<string, TerritoryData>();
-        // Writes through SP, not this, so on a second instance the territories land on the
-        // singleton's data.
-        SP.CurrentMapData = insert;
+        // Writes to this instance's own data, so each instance gets its own territories.
+        CurrentMapData = insert;
         // Empty until filled; code reading MapList can rely on it never being null after Awake.
         MapList = new Dictionary<int, MapListData>();
     }
