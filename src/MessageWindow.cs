@@ -332,8 +332,8 @@ public class MessageWindow : MonoBehaviour
         else
         {
             // The check is on the label text, which is reset to the translated "RECEIVER"
-            // placeholder rather than emptied, so an untouched field still passes.
-            if (!string.IsNullOrEmpty(this.ReceiverName.text))
+            // placeholder rather than emptied, so the placeholder is excluded as well.
+            if (!string.IsNullOrEmpty(this.ReceiverName.text) && this.ReceiverName.text != Translation.SP.GetTranslation("RECEIVER"))
             {
                 NetworkFunctionsMessages.SP.SendGameMessageByName(this.ReceiverName.text, this.Subject.text, this.Message.text);
                 this.ReceiverName.text = Translation.SP.GetTranslation("RECEIVER");
