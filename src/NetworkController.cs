@@ -73,6 +73,7 @@ public sealed class NetworkController : MonoBehaviour
 		}
 
 		request.Form = form;
+		request.ImportantRequest = important;
 		request.CallbackFunktion = callback;
 		request.GetRawData = getRawData;
 
@@ -94,6 +95,7 @@ public sealed class NetworkController : MonoBehaviour
 			var form = this.BuildForm(parameters, out digest);
 
 			request.Form = form;
+			request.ImportantRequest = important;
 			request.CallbackFunktion = callback;
 			request.GetRawData = getRawData;
 
@@ -106,6 +108,7 @@ public sealed class NetworkController : MonoBehaviour
 			var form = this.BuildForm(parameters, out digest);
 
 			request.Form = form;
+			request.ImportantRequest = important;
 			request.CallbackFunktion = callback;
 			request.GetRawData = getRawData;
 
