@@ -144,6 +144,8 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
     /// </summary>
     public void FinishFightRequest()
     {
+        int aliveCount = FightingCharacterController.SP.Army.Count;
+
         // The units are destroyed first and the collections cleared after the loop. Removing from
         // Army while iterating it would throw.
         foreach (KeyValuePair<int, GameObject> destroyUnit in FightingCharacterController.SP.Army)
@@ -177,8 +179,8 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
         this.SendedDestroyedBuilding.AddRange(this.DestroyedBuilding);
         this.DestroyedBuilding.Clear();
 
-        // Army was cleared just above, so this is always 0 when the finish request is sent.
-        this.unitsAlive = FightingCharacterController.SP.Army.Count;
+        // The count was taken before Army was cleared above.
+        this.unitsAlive = aliveCount;
 
         ParameterCollection variablePool = new ParameterCollection();
             variablePool.Add("module", "Fight");
@@ -1141,6 +1143,7 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
                                     else
                                     {
                                         this.StopFriendFight();
+                                        temp = Fight.SP.FightInformation;
                                     }
                                 }
                             }
