@@ -305,7 +305,7 @@ public class NetworkFunctionsProduction : MonoBehaviour
 
         // The building id must exist in SectorBuildings, because the dictionary indexer throws for
         // unknown keys.
-        if (Building.SP.SectorBuildings[data.GetObject("buildingData").GetString("id")].ShowNotification)
+        if (BuildingController.SP != null && Building.SP.SectorBuildings[data.GetObject("buildingData").GetString("id")].ShowNotification)
         {
             BuildingController.SP.SetPin(Building.SP.SectorBuildings[data.GetObject("buildingData").GetString("id")].ID, BuildingController.SP.ResourcePin);
         }
