@@ -191,8 +191,8 @@ public class NetworkFunctionsResources : MonoBehaviour
 
 						if (Building.SP.SectorBuildings.ContainsKey(table.GetString("id")))
 						{
-								// IsProducing is set to true in this branch as well.
-								Building.SP.SectorBuildings[table.GetString("id")].IsProducing = true;
+								// IsProducing is cleared in this branch.
+								Building.SP.SectorBuildings[table.GetString("id")].IsProducing = false;
 
 								Building.StorageData storage = Building.SP.SectorBuildings[table.GetString("id")].Storage;
 
@@ -204,7 +204,7 @@ public class NetworkFunctionsResources : MonoBehaviour
 
 								if (Building.SP.SectorBuildings[table.GetString("id")].Building != null)
 								{
-										Building.SP.SectorBuildings[table.GetString("id")].Building.GetComponent<AbstractBuilding>().ActivateModelAnimation();
+										Building.SP.SectorBuildings[table.GetString("id")].Building.GetComponent<AbstractBuilding>().DeactivateModelAnimation();
 								}
 						}
 				}
