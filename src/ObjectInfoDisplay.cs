@@ -54,6 +54,11 @@ public class ObjectInfoDisplay : MonoBehaviour
     private string text;
 
     /// <summary>
+    /// Below zero until a timer is set, so no countdown runs by default.
+    /// </summary>
+    private float timer = -1f;
+
+    /// <summary>
     /// Gets or sets the transform object.
     /// </summary>
     public Transform TransformObject { get; set; }
@@ -66,7 +71,11 @@ public class ObjectInfoDisplay : MonoBehaviour
     /// <summary>
     /// Gets or sets the timer.
     /// </summary>
-    public float Timer { get; set; }
+    public float Timer
+    {
+        get { return this.timer; }
+        set { this.timer = value; }
+    }
 
     /// <summary>
     /// Activate the info display.
@@ -162,7 +171,7 @@ public class ObjectInfoDisplay : MonoBehaviour
     {
         if (this.InfoDisplayLabel != null)
         {
-            // Timer starts at 0, so the label is refreshed until the timer goes below zero;
+            // Timer starts below zero; a value set here refreshes the label until it goes below zero;
             // passing a negative value turns the countdown off.
             this.Timer = timer;
         }
@@ -217,8 +226,8 @@ public class ObjectInfoDisplay : MonoBehaviour
                 // from there on shows days and hours.
                 if (this.Timer < 3600f)
                 {
-                    // Requires InfoDisplayLabel; ChangeTimer checks that, but a timer that was
-                    // never set still runs from 0 on the first frame.
+                    // Requires InfoDisplayLabel; ChangeTimer checks that, and a timer that was
+                    // never set stays below zero, so this does not run.
                     this.InfoDisplayLabel.text = this.text + TimeAddon.ConvertSecondsToTimeString(Mathf.FloorToInt(this.Timer), TimeAddon.TimeFormatOptions.MinutesSeconds);
                 }
                 else if (this.Timer >= 3600f && this.Timer < 86400f)
