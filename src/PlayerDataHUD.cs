@@ -354,13 +354,13 @@ public class PlayerDataHUD : MonoBehaviour
                              / TimeQuests.SP.TimeQuest.Task.Amount;
                 for (int a = 0; a < this.timeQuestUnits.Count; a++)
                 {
-                    // Each of the 15 units stands for about 6 percent of progress. Unit a turns
-                    // green while a is below progress / 0.06. For example, 5 of 10 gives 0.5 /
-                    // 0.06 = 8.33, so units 0 to 8 (nine units) are green. All 15 are green once
-                    // progress reaches 0.84 or more. If Amount is 0, the float division yields
+                    // Each of the 15 units stands for one fifteenth of progress. Unit a turns
+                    // green while a is below progress × unit count. For example, 5 of 10 gives 0.5
+                    // × 15 = 7.5, so units 0 to 7 (eight units) are green. All 15 are green only
+                    // once progress reaches 1. If Amount is 0, the float division yields
                     // infinity (all green) or, for 0 / 0, NaN (no comparison holds, so all
                     // transparent).
-                    if (a < unitNumber / 0.06f)
+                    if (a < unitNumber * this.timeQuestUnits.Count)
                     {
                         this.timeQuestUnits[a].GetComponent<UISprite>().spriteName = "b_quest_filler_green";
                     }
@@ -392,9 +392,9 @@ public class PlayerDataHUD : MonoBehaviour
                             / MiniQuests.SP.MiniQuest.Task.Amount;
             for (int a = 0; a < this.miniQuestUnits.Count; a++)
             {
-                // The same 6 percent per unit rule as the time quest applies here. With 15 units,
-                // a quest 84 percent done already shows a full bar.
-                if (a < unitNumber / 0.06f)
+                // The same one unit per fifteenth rule as the time quest applies here. With 15
+                // units, only a finished quest shows a full bar.
+                if (a < unitNumber * this.miniQuestUnits.Count)
                 {
                     this.miniQuestUnits[a].GetComponent<UISprite>().spriteName = "b_quest_filler_green";
                 }
@@ -433,8 +433,8 @@ public class PlayerDataHUD : MonoBehaviour
         this.MenuBottomRight.SetActive(true);
         this.MenuBottom.SetActive(true);
 
-        // The count of 15 goes with the 0.06 step in UpdateQuestProgress. 15 × 0.06 = 0.9, so
-        // changing one without the other shifts when the bar looks full.
+        // UpdateQuestProgress spreads progress over the unit count, so the bar looks full only
+        // when the quest is finished.
         for (int a = 0; a < 15; a++)
         {
             GameObject unit = Instantiate(this.ProgressUnit, new Vector3(), new Quaternion()) as GameObject;
