@@ -67,7 +67,7 @@ public class Projectile : MonoBehaviour
 
                 if (this.Animation != null)
                 {
-                    this.Animation.SetActive(false);
+                    this.Animation.SetActive(true);
                 }
 
                 for (int i = 0; i < this.Explosion.Length; i++)
