@@ -156,11 +156,16 @@ public class RankingWindow : MonoBehaviour
     }
 
     /// <summary>
-    /// An empty name sends no request, yet LoadingBG stays on and both lists stay hidden until
-    /// something else reloads them. The achievements tab is ignored.
+    /// An empty name sends no request and leaves the current view as it is. The achievements tab
+    /// is ignored.
     /// </summary>
     public void SearchPlayer(string playerName)
     {
+        if (playerName.Length == 0)
+        {
+            return;
+        }
+
         this.LoadingBG.SetActive(true);
         this.LevelRankingContent.SetActive(false);
         this.LeagueRankingContent.SetActive(false);
