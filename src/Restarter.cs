@@ -15,6 +15,8 @@ public class Restarter : MonoBehaviour
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
     public static Restarter SP;
 
+    private bool wasPaused;
+
     /// <summary>
     /// Restarts the game from scratch with cleanup of the different objects created and/or connected to CS at the moment
     /// </summary>
@@ -134,9 +136,15 @@ public class Restarter : MonoBehaviour
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        // On mobile, going to the background triggers a restart; resuming triggers nothing here.
+        // On mobile, returning from the background triggers a restart; going to the background
+        // only records the pause.
         if (pauseStatus && Application.isMobilePlatform)
         {
+            wasPaused = true;
+        }
+        else if (!pauseStatus && wasPaused && Application.isMobilePlatform)
+        {
+            wasPaused = false;
             RestartGame();
         }
     }
