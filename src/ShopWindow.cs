@@ -1112,8 +1112,14 @@ public class ShopWindow : MonoBehaviour
                 this.BuildButton.GetComponent<UIButton>().normalSprite = "b_normal_i";
             }
 
-            // Cost rows are created only once and reused afterwards while the list is non-empty.
-            // ClearShopItems empties the list.
+            // Cost rows are rebuilt for each selected building, because buildings differ in the
+            // number of non-zero costs.
+            for (int i = 0; i < this.costsItems.Count; i++)
+            {
+                Destroy(this.costsItems[i]);
+            }
+
+            this.costsItems.Clear();
             if (this.costsItems.Count == 0)
             {
                 if (Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins > 0)
