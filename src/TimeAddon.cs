@@ -4,8 +4,8 @@ public class TimeAddon {
 	public enum TimeFormatOptions { DaysHoursMinutesSeconds, DaysHoursMinutes, DaysHours, HoursMinutesSeconds, HoursMinutes, MinutesSeconds, Hours, Seconds };
 	
 	public static int GetUnixTimeNow() {
-		// This counts from the local clock, not UTC, so the value shifts with the local time zone.
-		return (int) (DateTime.Now.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+		// This counts from the UTC clock, so the value does not depend on the local time zone.
+		return (int) (DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc))).TotalSeconds;
 	}	
 	
 	/// <summary>
