@@ -40,6 +40,10 @@ public class UIButtonPressed : UIButton
 				UIButton.current = null;
 			}
 		}
+		else
+		{
+			pressTimer = -1;
+		}
 	}
 
 	private void Update()
