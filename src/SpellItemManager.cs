@@ -121,6 +121,7 @@ public class SpellItemManager : MonoBehaviour
         // and the amount tag.
         if (this.Amount == 0)
         {
+            this.currentSpellType = -1;
             if (this.Level > Player.SP.CurrentPlayerData.PlayerLevel.Level)
             {
                 this.SpellBG.spriteName = "Karte_i";

@@ -125,6 +125,7 @@ public class UnitItemManager : MonoBehaviour
         // both buttons; otherwise buy and detail appear, except during the tutorial.
         if (this.Amount == 0)
         {
+            this.currentUnitType = -1;
             if (this.Level > Player.SP.CurrentPlayerData.PlayerLevel.Level)
             {
                 this.UnitBG.spriteName = "Karte_i";
