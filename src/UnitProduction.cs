@@ -1162,9 +1162,9 @@ public class UnitProduction : MonoBehaviour
         {
             if (Barracks.SP.AvailableUnits.ContainsKey(this.currentUnit))
             {
-                // The resource icons are created once and then reused by position. Reuse assumes
-                // the new unit has no more non-zero costs than the icons first created; extra ones
-                // would index past the list.
+                // The resource icons are rebuilt for each selected unit, one per non-zero cost.
+                this.resources.ForEach(obj => Destroy(obj));
+                this.resources.Clear();
                 if (this.resources.Count == 0)
                 {
                     if (Barracks.SP.AvailableUnits[this.currentUnit].Coins > 0)
