@@ -218,7 +218,9 @@ public class UpdateWallsHUD : MonoBehaviour
         }
         else
         {
-            // Slot one is not activated here, so it stays as the last mode left it.
+            // Slot one is activated here, since a previous mode may have hidden it.
+            this.ResourceName1.gameObject.SetActive(true);
+            this.ResourceIcon1.gameObject.SetActive(true);
             this.ResourceName1.text = this.coins.ToString("n0",Player.SP.Culture_Info);
             this.ResourceIcon1.spriteName = "Icon_coin";
             if (this.coins > Player.SP.CurrentPlayerData.Coins)
