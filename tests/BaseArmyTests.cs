@@ -132,6 +132,22 @@ public class BaseArmyTests
         Assert.Equal(MenuController.MenuStates.buildingOverview, MenuController.SP.GetState());
     }
 
+    [Fact]
+    public void SwitchingToAUnitWithOneCostMoreShowsItAndSwitchingBackHidesIt()
+    {
+        // a second server whose rifleman also costs 2 fuel: one cost more than the soldier the window shows first
+        TestGame.WithServerData(data => data.Replace("\"coins\": 4, \"res\": {\"1\": 15, \"2\": 5}", "\"coins\": 4, \"res\": {\"1\": 15, \"2\": 5, \"8\": 2}"), () =>
+        {
+            OpenBarracks();
+            Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UnitsChildren>(false)).First(u => u.GetUnitType() == 2).OnClickSelectUnit();
+            TestGame.WaitFor(() => UnitProduction.SP.UnitTime.text.Contains("05s"), 5);
+            Assert.Contains("ResourceAmount=4; ResourceAmount=15; ResourceAmount=5; ResourceAmount=2", TestGame.Run("show"));
+            Scenes.Roots.Where(r => r).SelectMany(r => r.GetComponentsInChildren<UnitsChildren>(false)).First(u => u.GetUnitType() == 1).OnClickSelectUnit();
+            TestGame.WaitFor(() => UnitProduction.SP.UnitTime.text.Contains("03s"), 5);
+            Assert.Matches("ResourceAmount=3; ResourceAmount=10; ResourceAmount=5(?!; ResourceAmount)", TestGame.Run("wait 1", "show")); // no fuel row left
+        });
+    }
+
     /// <summary>Registers, taps the barracks and waits until the window has chosen a unit; returns the barracks' id.</summary>
     static string OpenBarracks()
     {
