@@ -301,25 +301,25 @@ public class AbstractBuilding : MonoBehaviour
                 pathSteps++;
                 // The open list is kept sorted by DistanceComparer, so index 0 is always the node
                 // with the lowest CompleteDistance.
-                PathNode q = open[0];
+                PathNode current = open[0];
                 open.RemoveAt(0);
-                closed.Add(q);
-                for (int i = 0; i < q.Neighebors.Count; i++)
+                closed.Add(current);
+                for (int i = 0; i < current.Neighebors.Count; i++)
                 {
-                    if (closed.Contains(pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y]))
+                    if (closed.Contains(pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y]))
                     {
                         continue;
                     }
                     else
                     {
-                        Vector2 node = q.Neighebors[i];
-                        float tentative_g_score = q.DistanceToStart + Vector2.Distance(q.Position, q.Neighebors[i]);
+                        Vector2 node = current.Neighebors[i];
+                        float tentative_g_score = current.DistanceToStart + Vector2.Distance(current.Position, current.Neighebors[i]);
 
-                        if (open.Contains(pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y]))
+                        if (open.Contains(pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y]))
                         {
                             // A neighbour already in the open list is only updated when the new
                             // path to it is strictly shorter.
-                            if (tentative_g_score >= pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y].DistanceToStart)
+                            if (tentative_g_score >= pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y].DistanceToStart)
                             {
                                 continue;
                             }
@@ -337,30 +337,30 @@ public class AbstractBuilding : MonoBehaviour
                         }
                         else
                         {
-                            PathNode node1 = pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y];
-                            node1.Parent = q.Position;
-                            node1.DistanceToStart = tentative_g_score;
-                            node1.CompleteDistance = tentative_g_score + pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y].DistanceToTarget;
-                            pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y] = node1;
+                            PathNode neighbourNode = pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y];
+                            neighbourNode.Parent = current.Position;
+                            neighbourNode.DistanceToStart = tentative_g_score;
+                            neighbourNode.CompleteDistance = tentative_g_score + pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y].DistanceToTarget;
+                            pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y] = neighbourNode;
 
                             // The open list holds its own entries, so the stored CompleteDistance
                             // is refreshed by matching Position rather than by reference.
-                            if (open.Contains(pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y]))
+                            if (open.Contains(pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y]))
                             {
                                 for (int p = 0; p < open.Count; p++)
                                 {
-                                    if (open[p].Position == q.Neighebors[i])
+                                    if (open[p].Position == current.Neighebors[i])
                                     {
-                                        PathNode node11 = open[p];
-                                        node11.CompleteDistance = pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y].CompleteDistance;
-                                        open[p] = node11;
+                                        PathNode openEntry = open[p];
+                                        openEntry.CompleteDistance = pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y].CompleteDistance;
+                                        open[p] = openEntry;
                                         break;
                                     }
                                 }
                             }
                             else
                             {
-                                open.Add(pathMap[(int)q.Neighebors[i].x, (int)q.Neighebors[i].y]);
+                                open.Add(pathMap[(int)current.Neighebors[i].x, (int)current.Neighebors[i].y]);
                             }
 
                             // Re-sorting after every insert or update keeps open[0] the cheapest
@@ -370,7 +370,7 @@ public class AbstractBuilding : MonoBehaviour
                     }
                 }
 
-                if (q.Position == targetV)
+                if (current.Position == targetV)
                 {
                     loop = false;
                     isAreachable = true;
