@@ -531,8 +531,7 @@ public class AbstractBuilding : MonoBehaviour
         {
             if (this.Data.UpgradeLevel > 0)
             {
-                var upgradeLevel = this.Data.UpgradeLevel;
-                if (upgradeLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
+                if (this.Data.UpgradeLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
                 {
                     this.SetUpgradePinState();
                 }
@@ -1342,7 +1341,7 @@ public class AbstractBuilding : MonoBehaviour
                 progressBarWidth = 160f;
             }
 
-            ((UISprite)infoDisplayHitPoints.gameObject.GetComponent<ObjectInfoDisplay>().InfoDisplayProgressBar.GetComponent<UISprite>()).width = Mathf.CeilToInt(progressBarWidth);
+            infoDisplayHitPoints.gameObject.GetComponent<ObjectInfoDisplay>().InfoDisplayProgressBar.GetComponent<UISprite>().width = Mathf.CeilToInt(progressBarWidth);
 
             // The inlay's bounding box is slightly larger than the frame's, so it is narrowed to fit inside the bar.
             infoDisplayHitPoints.gameObject.GetComponent<ObjectInfoDisplay>().InfoDisplayProgressBarInlay.width = Mathf.CeilToInt(progressBarWidth -3f);
