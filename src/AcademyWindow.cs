@@ -119,7 +119,7 @@ public class AcademyWindow : MonoBehaviour
 
 	private int timeIndex;
 
-	private string tmp = string.Empty;
+	private string message = string.Empty;
 
 	private float time = 0;
 
@@ -191,16 +191,16 @@ public class AcademyWindow : MonoBehaviour
 			// resources. Only the first failing check is shown.
 			if (Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredAcademyUpgrade > Building.SP.SectorBuildings[this.actualBuildingID].Level)
 			{
-				this.tmp = Translation.SP.GetTranslation("ERROR_CODE_96");
-				this.tmp = this.tmp.Replace("##Level##", Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredAcademyUpgrade.ToString());
-				PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
+				this.message = Translation.SP.GetTranslation("ERROR_CODE_96");
+				this.message = this.message.Replace("##Level##", Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredAcademyUpgrade.ToString());
+				PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
 				SoundController.SP.PlaySound(2);
 			}
 			else if (Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredLevel > Player.SP.CurrentPlayerData.PlayerLevel.Level)
 			{
-				this.tmp = Translation.SP.GetTranslation("ERROR_CODE_88");
-				this.tmp = this.tmp.Replace("##Level##", Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredLevel.ToString());
-				PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
+				this.message = Translation.SP.GetTranslation("ERROR_CODE_88");
+				this.message = this.message.Replace("##Level##", Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredLevel.ToString());
+				PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
 				SoundController.SP.PlaySound(2);
 			}
 			else
@@ -215,9 +215,9 @@ public class AcademyWindow : MonoBehaviour
 				}
 				else if (resourceCheckData.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
 				{
-					this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-					this.tmp = this.tmp.Replace("##Currency##", resourceCheckData.PopUpInfo[GameResources.RessourceTyp.coins].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-					PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+					this.message = Translation.SP.GetTranslation("ERROR_CODE_87");
+					this.message = this.message.Replace("##Currency##", resourceCheckData.PopUpInfo[GameResources.RessourceTyp.coins].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+					PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 					SoundController.SP.PlaySound(2);
 				}
 				else
@@ -318,13 +318,13 @@ public class AcademyWindow : MonoBehaviour
 		}
 	}
 
-	public void SetUnitID(string i, GameObject box)
+	public void SetUnitID(string upgradeId, GameObject box)
 	{
 		// Selecting the card that is already selected does nothing, so the resource rows are not
 		// rewritten.
-		if (!this.upgrade.Equals(i))
+		if (!this.upgrade.Equals(upgradeId))
 		{
-			this.upgrade = i;
+			this.upgrade = upgradeId;
 
 			for (var j = 0; j < this.upgradeButtons.Count; j++)
 			{
@@ -363,9 +363,9 @@ public class AcademyWindow : MonoBehaviour
 			}
 			else
 			{
-				this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-				this.tmp = this.tmp.Replace("##Currency##", Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-				PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+				this.message = Translation.SP.GetTranslation("ERROR_CODE_87");
+				this.message = this.message.Replace("##Currency##", Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+				PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 				SoundController.SP.PlaySound(2);
 			}
 		}
@@ -442,11 +442,11 @@ public class AcademyWindow : MonoBehaviour
 			{
 				Destroy(this.timeUnits[i]);
 			}
-			this.tmp = Translation.SP.GetTranslation("FIGHTING_UPGRADE_INFO");
-			this.tmp = this.tmp.Replace("##Upgrade##", Academy.SP.AcademyUpgrades[Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].UpgradeID].Name);
+			this.message = Translation.SP.GetTranslation("FIGHTING_UPGRADE_INFO");
+			this.message = this.message.Replace("##Upgrade##", Academy.SP.AcademyUpgrades[Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].UpgradeID].Name);
 			// The level shown is the one being researched, so it is the current step plus one.
-			this.tmp = this.tmp.Replace("##Level##", (Academy.SP.AcademyUpgrades[Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].UpgradeID].CurrentValues.Step + 1).ToString());
-			this.CurrentUpgradeInfo.text = this.tmp;
+			this.message = this.message.Replace("##Level##", (Academy.SP.AcademyUpgrades[Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].UpgradeID].CurrentValues.Step + 1).ToString());
+			this.CurrentUpgradeInfo.text = this.message;
 			this.timeUnits.Clear();
 
 			// The bar always has exactly 30 cells. The 0.03 step in the fill loops depends on this
@@ -507,7 +507,7 @@ public class AcademyWindow : MonoBehaviour
 			int lowestId = -1;
 			// This starting value is the upper bound. If every card needs 1000 or more, lowestId
 			// stays -1 and no scroll happens.
-			int lowestGoldPrice = 1000;
+			int lowestRequiredUpgrade = 1000;
 
 			var count = 0;
 
@@ -522,10 +522,10 @@ public class AcademyWindow : MonoBehaviour
 							{
 								this.SetUpgrade(item.Value);
 
-								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestGoldPrice)
+								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestRequiredUpgrade)
 								{
 									lowestId = count;
-									lowestGoldPrice = item.Value.NextUpgrade.RequiredAcademyUpgrade;
+									lowestRequiredUpgrade = item.Value.NextUpgrade.RequiredAcademyUpgrade;
 								}
 								count++;
 							}
@@ -538,10 +538,10 @@ public class AcademyWindow : MonoBehaviour
 							{
 								this.SetUpgrade(item.Value);
 
-								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestGoldPrice)
+								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestRequiredUpgrade)
 								{
 									lowestId = count;
-									lowestGoldPrice = item.Value.NextUpgrade.RequiredAcademyUpgrade;
+									lowestRequiredUpgrade = item.Value.NextUpgrade.RequiredAcademyUpgrade;
 								}
 								count++;
 							}
@@ -554,10 +554,10 @@ public class AcademyWindow : MonoBehaviour
 							{
 								this.SetUpgrade(item.Value);
 
-								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestGoldPrice)
+								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestRequiredUpgrade)
 								{
 									lowestId = count;
-									lowestGoldPrice = item.Value.NextUpgrade.RequiredAcademyUpgrade;
+									lowestRequiredUpgrade = item.Value.NextUpgrade.RequiredAcademyUpgrade;
 								}
 								count++;
 							}
@@ -570,10 +570,10 @@ public class AcademyWindow : MonoBehaviour
 							{
 								this.SetUpgrade(item.Value);
 
-								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestGoldPrice)
+								if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestRequiredUpgrade)
 								{
 									lowestId = count;
-									lowestGoldPrice = item.Value.NextUpgrade.RequiredAcademyUpgrade;
+									lowestRequiredUpgrade = item.Value.NextUpgrade.RequiredAcademyUpgrade;
 								}
 								count++;
 							}
@@ -584,10 +584,10 @@ public class AcademyWindow : MonoBehaviour
 						{
 							this.SetUpgrade(item.Value);
 
-							if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestGoldPrice)
+							if (item.Value.NextUpgrade.RequiredAcademyUpgrade < lowestRequiredUpgrade)
 							{
 								lowestId = count;
-								lowestGoldPrice = item.Value.NextUpgrade.RequiredAcademyUpgrade;
+								lowestRequiredUpgrade = item.Value.NextUpgrade.RequiredAcademyUpgrade;
 							}
 						}
 						break;
