@@ -194,14 +194,14 @@ public class AcademyWindow : MonoBehaviour
 				this.message = Translation.SP.GetTranslation("ERROR_CODE_96");
 				this.message = this.message.Replace("##Level##", Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredAcademyUpgrade.ToString());
 				PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 			}
 			else if (Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredLevel > Player.SP.CurrentPlayerData.PlayerLevel.Level)
 			{
 				this.message = Translation.SP.GetTranslation("ERROR_CODE_88");
 				this.message = this.message.Replace("##Level##", Academy.SP.AcademyUpgrades[this.upgrade].NextUpgrade.RequiredLevel.ToString());
 				PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 			}
 			else
 			{
@@ -218,7 +218,7 @@ public class AcademyWindow : MonoBehaviour
 					this.message = Translation.SP.GetTranslation("ERROR_CODE_87");
 					this.message = this.message.Replace("##Currency##", resourceCheckData.PopUpInfo[GameResources.RessourceTyp.coins].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 					PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-					SoundController.SP.PlaySound(2);
+					SoundController.SP.PlaySound(SoundController.Clips.Error);
 				}
 				else
 				{
@@ -366,7 +366,7 @@ public class AcademyWindow : MonoBehaviour
 				this.message = Translation.SP.GetTranslation("ERROR_CODE_87");
 				this.message = this.message.Replace("##Currency##", Academy.SP.GetAcedemyInfo(this.actualBuildingID).ProductionUpgrades[0].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 				PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 			}
 		}
 	}
