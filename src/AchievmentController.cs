@@ -9,11 +9,11 @@ public class AchievmentController : MonoBehaviour {
 	{
 		if (Achievements.SP.PlayerAchievements.ContainsKey((int)type))
 		{
-			Achievements.AchievementData ad = Achievements.SP.PlayerAchievements[(int)type];
+			Achievements.AchievementData achievement = Achievements.SP.PlayerAchievements[(int)type];
 			// AchievementData is copied out, changed and written back, which is needed if it is a
 			// struct.
-			ad.CurrentAmount += amount;
-			Achievements.SP.PlayerAchievements [(int)type] = ad;
+			achievement.CurrentAmount += amount;
+			Achievements.SP.PlayerAchievements [(int)type] = achievement;
 			
 			// The server refresh is only requested below step 10. Progress still accumulates after
 			// that, but no request is sent.
