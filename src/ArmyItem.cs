@@ -34,7 +34,7 @@ public class ArmyItem : MonoBehaviour
 		this.id = id;
 		if (isSpell)
 		{
-			buildingType = 12;
+			buildingType = (int)Building.BuildingTypes.laboratory;
 			ArmyMemberName.text = FightingSpells.SP.SpellsConfig[id].Name;
 			this.isAvailable = true;
 			Picture.spriteName = "Spell_" + FightingSpells.SP.SpellsConfig[this.id].Type;
