@@ -210,9 +210,9 @@ public class BuildMenuHUD : MonoBehaviour
                     {
                         if (Building.SP.SectorBuildings[this.walls[i]].UpgradeLevel >= 0)
                         {
-                            var lvl2 = Building.SP.SectorBuildings[this.walls[i]].UpgradeLevel;
-                            Player.PlayerData data2 = Player.SP.CurrentPlayerData;
-                            if (lvl2 <= data2.PlayerLevel.Level)
+                            var wallUpgradeLevel = Building.SP.SectorBuildings[this.walls[i]].UpgradeLevel;
+                            Player.PlayerData playerData = Player.SP.CurrentPlayerData;
+                            if (wallUpgradeLevel <= playerData.PlayerLevel.Level)
                             {
                                  this.upgradeWalls.Add(this.walls[i]);
                             }
