@@ -81,7 +81,7 @@ public class BuildMenuHUD : MonoBehaviour
     public void ClosePlaceMode()
     {
         // Hides the first HUD entry, which SetPlaceMode made visible.
-        MenuController.SP.Hud[0].gameObject.SetActive(false);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.buildingMenu].gameObject.SetActive(false);
         this.buildingObject = null;
         BuildingController.SP.SetNormalShader();
         // Resets the colour of a selected wall row. An empty list means no row was chosen.
@@ -318,7 +318,7 @@ public class BuildMenuHUD : MonoBehaviour
 
         this.buildingObject.GetComponent<AbstractBuilding>().SetPlaceIndicator(true);
         BuildingController.SP.SetPlacementShader(this.buildingId);
-        MenuController.SP.Hud[0].gameObject.SetActive(true);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.buildingMenu].gameObject.SetActive(true);
         this.RingMenuPositioning();
         // Only 1, 2 and 3 are handled. Any other value leaves the three button groups as they were
         // left by the last open.
