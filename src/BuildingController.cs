@@ -1081,7 +1081,7 @@ public class BuildingController : MonoBehaviour
                 // breadth first, over the 8 surrounding tiles, for the first free spot. (-1, 0,
                 // -1) means nothing was found yet.
                 Vector4 posResult = new Vector4(-1, 0, -1, 0);
-                bool test = true;
+                bool footprintFree = true;
                 // checkPos records visited tiles, with true meaning already rejected. The Vector2
                 // keys convert to Vector3 with z = 0, so they match the seed entry.
                 Dictionary<Vector3, bool> checkPos = new Dictionary<Vector3, bool>();
@@ -1147,7 +1147,7 @@ public class BuildingController : MonoBehaviour
                                 {
                                     if (!Sector.SP.SectorArrayData[(int)posToProof.x, (int)posToProof.y].SlotOccupied)
                                     {
-                                        test = true;
+                                        footprintFree = true;
                                         // Tests the footprint grown by one tile on every side. For
                                         // example, a 3 x 2 building at (10, 10) checks x 9 to 13
                                         // and z 9 to 12. This leaves a gap around the building.
@@ -1155,7 +1155,7 @@ public class BuildingController : MonoBehaviour
                                         {
                                             for (int iz = (int)posToProof.y - 1; iz < (int)posToProof.y + (Shop.SP.ShopBuildingEntries[itemData.Id].Height + 1); iz++)
                                             {
-                                                if (test)
+                                                if (footprintFree)
                                                 {
                                                     // Tiles within two of the sector edge always fail,
                                                     // so automatic placement never touches the outer
@@ -1166,18 +1166,18 @@ public class BuildingController : MonoBehaviour
                                                         iz < Sector.SP.CurrentSector.SizeHeight - 2 &&
                                                         !Sector.SP.SectorArrayData[ix, iz].SlotOccupied)
                                                     {
-                                                        // Once test turns false, the remaining iterations do
-                                                        // nothing, so the first blocked tile decides the
-                                                        // result.
+                                                        // Once footprintFree turns false, the remaining
+                                                        // iterations do nothing, so the first blocked tile
+                                                        // decides the result.
                                                         continue;
                                                     }
 
-                                                    test = false;
+                                                    footprintFree = false;
                                                 }
                                             }
                                         }
 
-                                        if (test)
+                                        if (footprintFree)
                                         {
                                             posResult = new Vector4((int)posToProof.x, 0, (int)posToProof.y, 0);
                                             findPosToCheck = false;
@@ -1273,22 +1273,22 @@ public class BuildingController : MonoBehaviour
         MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
         Vector2 returnValue = new Vector2(-1, -1);
         Vector2 callerPosition = this.lastPlacementPosition;
-        // CheckNeighbours is called with returnBlocked false, so despite the name this list holds
-        // the free orthogonal tiles around the last wall. It is null when all are taken.
-        List<Vector2> neighboursBlocked = this.CheckNeighbours(callerPosition, false, 1);
+        // CheckNeighbours is called with returnBlocked false, so this list holds the free
+        // orthogonal tiles around the last wall. It is null when all are taken.
+        List<Vector2> freeNeighbours = this.CheckNeighbours(callerPosition, false, 1);
 
-        if (neighboursBlocked != null)
+        if (freeNeighbours != null)
         {
             // returnValue was just set to (-1, -1), so this loop always runs.
             if (returnValue.x < 0 || returnValue.y < 0)
             {
-                foreach (Vector2 tile in neighboursBlocked)
+                foreach (Vector2 tile in freeNeighbours)
                 {
                     // A free tile whose mirror across the last wall is not free continues the line
                     // away from an existing wall. For example, last wall (5, 5) with (4, 5)
                     // occupied makes (6, 5) the choice.
                     Vector2 oppositeTile = callerPosition - (tile - callerPosition);
-                    if (!neighboursBlocked.Exists(obj => obj == oppositeTile))
+                    if (!freeNeighbours.Exists(obj => obj == oppositeTile))
                     {
                         returnValue = tile;
                         break;
@@ -1300,7 +1300,7 @@ public class BuildingController : MonoBehaviour
             // z+1, x-1, then z-1.
             if (returnValue.x < 0 || returnValue.y < 0)
             {
-                returnValue = neighboursBlocked[0];
+                returnValue = freeNeighbours[0];
             }
 
             // The item data of the previous wall is reused, so the next wall has the same type,
@@ -1957,10 +1957,10 @@ public class BuildingController : MonoBehaviour
     {
         // The grabbed building is swapped to index 0. PlaceBuilding reads index 0 to decide
         // whether anything moved.
-        int selectedBuilding = this.SelectedBuildings.FindIndex(obj => obj == buildingOrigin);
+        int originIndex = this.SelectedBuildings.FindIndex(obj => obj == buildingOrigin);
         SelectedBuilding swap = SelectedBuildings[0];
         this.SelectedBuildings[0] = buildingOrigin;
-        this.SelectedBuildings[selectedBuilding] = swap;
+        this.SelectedBuildings[originIndex] = swap;
 
         // All offsets are rebased so the grabbed building gets offset zero and follows the cursor
         // tile exactly. For example, offsets (0, 0, 0) and (2, 0, 0) become (-2, 0, 0) and (0, 0,
@@ -2133,9 +2133,9 @@ public class BuildingController : MonoBehaviour
         // only the SelectedBuilding layer.
         if (!this.buildingGrabbed && !CameraController.Instance.InAction)
         {
-            int building = 1 << LayerMask.NameToLayer("SelectedBuilding");
+            int selectedBuildingLayerMask = 1 << LayerMask.NameToLayer("SelectedBuilding");
             RaycastHit hit;
-            if (Physics.Raycast(Camera.main.ScreenPointToRay(pos), out hit, float.PositiveInfinity, building))
+            if (Physics.Raycast(Camera.main.ScreenPointToRay(pos), out hit, float.PositiveInfinity, selectedBuildingLayerMask))
             {
                 if (this.IsRayCastHitValid(hit) && this.SelectedBuildings != null)
                 {
@@ -2166,9 +2166,9 @@ public class BuildingController : MonoBehaviour
 
         if (this.buildingGrabbed)
         {
-            int floor = 1 << LayerMask.NameToLayer("Floor");
+            int floorLayerMask = 1 << LayerMask.NameToLayer("Floor");
             RaycastHit hit;
-            if (Physics.Raycast(Camera.main.ScreenPointToRay(pos), out hit, float.PositiveInfinity, floor) && this.IsRayCastHitValid(hit))
+            if (Physics.Raycast(Camera.main.ScreenPointToRay(pos), out hit, float.PositiveInfinity, floorLayerMask) && this.IsRayCastHitValid(hit))
             {
                 this.placeState = true;
                 foreach (SelectedBuilding building in this.SelectedBuildings)
