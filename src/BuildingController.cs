@@ -735,7 +735,7 @@ public class BuildingController : MonoBehaviour
                 string messagesLines = Translation.SP.GetTranslation("ERROR_CODE_87");
                 messagesLines = messagesLines.Replace("##Currency##", costEndTimeCoins + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(messagesLines, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
     }
@@ -1931,7 +1931,7 @@ public class BuildingController : MonoBehaviour
                     this,
                     "FinishFirstWorkerJob"),
                 this.GetSkipCosts(Building.SP.SectorBuildings[nextWorkerJobId].NextState));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
 
         return false;
