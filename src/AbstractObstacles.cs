@@ -130,13 +130,13 @@ public class AbstractObstacles : MonoBehaviour
 
         Vector4 pos = Data.Position;
         Vector3 groundSize = GetGlobalGroundSize();
-        Vector3 secPos = (Vector3)pos + groundSize;
+        Vector3 farCorner = (Vector3)pos + groundSize;
         int j = 0;
         int k = 0;
         Vector2 sectorSize = new Vector2(Sector.SP.CurrentSector.SizeWidth, Sector.SP.CurrentSector.SizeHeight);
         // Both the anchor and the far corner must lie inside the sector. If either is outside,
         // nothing is marked at all, rather than marking part of the footprint.
-        if (pos.x >= 0 && pos.x < sectorSize.x && pos.z >= 0 && pos.z < sectorSize.y && secPos.x >= 0 && secPos.x < sectorSize.x && secPos.z >= 0 && secPos.z < sectorSize.y)
+        if (pos.x >= 0 && pos.x < sectorSize.x && pos.z >= 0 && pos.z < sectorSize.y && farCorner.x >= 0 && farCorner.x < sectorSize.x && farCorner.z >= 0 && farCorner.z < sectorSize.y)
         {
             // Each case walks from the anchor toward the far corner, so j and k count up or down
             // to match the sign of the rotated size. The do-while loops always cover the anchor
