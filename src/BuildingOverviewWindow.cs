@@ -292,14 +292,12 @@ public class BuildingOverviewWindow : MonoBehaviour
 		Player.PlayerData data = Player.SP.CurrentPlayerData;
 		if (data.Tutorial.IsTutorial)	
 		{
-			Player.PlayerData data2 = Player.SP.CurrentPlayerData;
-			if (!data2.Tutorial.IsTutorial)	
+			if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial)	
 			{
 				return;
 			}
 
-			Player.PlayerData data3 = Player.SP.CurrentPlayerData;
-			if (data3.Tutorial.TutorialStep == 25)	
+			if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep == 25)	
 			{
 				return;
 			}
@@ -360,20 +358,16 @@ public class BuildingOverviewWindow : MonoBehaviour
 		Player.PlayerData data = Player.SP.CurrentPlayerData;
 		if (data.Tutorial.IsTutorial)
 		{
-			Player.PlayerData data2 = Player.SP.CurrentPlayerData;
-			if (!data2.Tutorial.IsTutorial)
+			if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
 			{
 				return;
 			}
 
-			Player.PlayerData data3 = Player.SP.CurrentPlayerData;
-			if (data3.Tutorial.TutorialStep != 24)
+			if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep != 24)
 			{
-				Player.PlayerData data4 = Player.SP.CurrentPlayerData;
-				if (data4.Tutorial.TutorialStep != 25)
+				if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep != 25)
 				{
-					Player.PlayerData data5 = Player.SP.CurrentPlayerData;
-					if (data5.Tutorial.TutorialStep != 26)
+					if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep != 26)
 					{
 						return;
 					}
@@ -389,11 +383,9 @@ public class BuildingOverviewWindow : MonoBehaviour
 		UpgradeContent.GetComponent<UpgradeBuilding>().Init(buildingScript.Data.ID);
 		tabState = BuildingTab.upgrade;
 		
-		Player.PlayerData data6 = Player.SP.CurrentPlayerData;
-		if (data6.Tutorial.IsTutorial)
+		if (Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
 		{
-			Player.PlayerData data7 = Player.SP.CurrentPlayerData;
-			if (data7.Tutorial.TutorialStep == 24)
+			if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep == 24)
 			{
 				TutorialController.SP.ChangeTutorialStep();	
 			}
