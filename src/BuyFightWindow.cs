@@ -124,9 +124,9 @@ public class BuyFightWindow : MonoBehaviour
         {
             string infoMessage = Translation.SP.GetTranslation("CONFIRM_BUY_FIGHT");
             string headLine = Translation.SP.GetTranslation("CONFIRM_BUY_FIGHT_HEADLINE");
-            PopupManager.PopupButton button1 = new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "BuyFight");
+            PopupManager.PopupButton okButton = new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "BuyFight");
             // The price is passed to the confirm popup alongside the text.
-            PopupManager.NewPopup(infoMessage, headLine, button1, Player.SP.CurrentPlayerData.FightsInfo.PriceFight);
+            PopupManager.NewPopup(infoMessage, headLine, okButton, Player.SP.CurrentPlayerData.FightsInfo.PriceFight);
         }
     }
 
@@ -148,8 +148,8 @@ public class BuyFightWindow : MonoBehaviour
             this.buySingleFight = false;
             string infoMessage = Translation.SP.GetTranslation("CONFIRM_BUY_FIGHT_MAXIMUM");
             string headLine = Translation.SP.GetTranslation("CONFIRM_BUY_FIGHT_MAXIMUM_HEADLINE");
-            PopupManager.PopupButton button1 = new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "BuyMaximum");
-            PopupManager.NewPopup(infoMessage, headLine, button1, Player.SP.CurrentPlayerData.FightsInfo.PriceMaximum);
+            PopupManager.PopupButton okButton = new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "BuyMaximum");
+            PopupManager.NewPopup(infoMessage, headLine, okButton, Player.SP.CurrentPlayerData.FightsInfo.PriceMaximum);
         }
     }
 
