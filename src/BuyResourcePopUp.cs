@@ -82,7 +82,7 @@ public class BuyResourcePopUp : MonoBehaviour
 		this.buyWithCoinsPrice = buyWithCoinsPrice;
 
 		SoundController.SP.PlaySound(2);// Sound Feedback
-        foreach (KeyValuePair<GameResources.RessourceTyp, int> t in info)
+        foreach (KeyValuePair<GameResources.RessourceTyp, int> entry in info)
         {
 			// Entries beyond the number of slot objects are dropped silently, so info larger than
 			// Resource shows only the first Resource.Length items.
@@ -91,9 +91,9 @@ public class BuyResourcePopUp : MonoBehaviour
 				this.Resource[indexer].SetActive(true);
 				// Icon sprite and translation key are both built from the numeric value of the
 				// resource type, so renumbering the enum breaks both lookups.
-				ResourceIcon[indexer].spriteName = "ressourceIcon_" + (int)t.Key;
-				ResourceAmount[indexer].text = t.Value.ToString("n0", Player.SP.Culture_Info);
-				ResourceName[indexer].text = Translation.SP.GetTranslation("RESOURCE_" + (int)t.Key);
+				ResourceIcon[indexer].spriteName = "ressourceIcon_" + (int)entry.Key;
+				ResourceAmount[indexer].text = entry.Value.ToString("n0", Player.SP.Culture_Info);
+				ResourceName[indexer].text = Translation.SP.GetTranslation("RESOURCE_" + (int)entry.Key);
 				indexer++;
 			}
 		}		
@@ -161,11 +161,11 @@ public class BuyResourcePopUp : MonoBehaviour
 		// the payment window instead.
 		if (this.buyWithCoinsPrice > Player.SP.CurrentPlayerData.Coins)
         { 
-			string izo = Translation.SP.GetTranslation("ERROR_CODE_87");
+			string message = Translation.SP.GetTranslation("ERROR_CODE_87");
 			// The message gets the price with thousands separators, in the player's culture,
 			// followed by the translated coin word.
-			izo = izo.Replace("##Currency##", this.buyWithCoinsPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-			PopupManager.NewPopup(izo, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+			message = message.Replace("##Currency##", this.buyWithCoinsPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+			PopupManager.NewPopup(message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
             SoundController.SP.PlaySound(2);
 		}
         else
