@@ -81,7 +81,7 @@ public class BuyResourcePopUp : MonoBehaviour
 		this.actionState = actionState;
 		this.buyWithCoinsPrice = buyWithCoinsPrice;
 
-		SoundController.SP.PlaySound(2);// Sound Feedback
+		SoundController.SP.PlaySound(SoundController.Clips.Error);// Sound Feedback
         foreach (KeyValuePair<GameResources.RessourceTyp, int> entry in info)
         {
 			// Entries beyond the number of slot objects are dropped silently, so info larger than
