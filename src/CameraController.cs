@@ -275,9 +275,9 @@ public class CameraController : MonoBehaviour
         // The speed is negative across the usual zoom range, which flips the drag so the ground
         // follows the finger. It grows in size with height and shrinks on higher-dpi screens. For
         // example, with y=20, ZoomMin=10, ZoomMax=40, the base is (10-10)/60-1 = -1.
-        float v = ((this.transform.position.y / 2) - this.ZoomMin) / (this.ZoomMax * 1.5f) - 1.0f;
-        v *= this.MoveSensitivity / (Screen.dpi * 0.004f);
-        return v;
+        float speed = ((this.transform.position.y / 2) - this.ZoomMin) / (this.ZoomMax * 1.5f) - 1.0f;
+        speed *= this.MoveSensitivity / (Screen.dpi * 0.004f);
+        return speed;
     }
 
     /// <summary>
