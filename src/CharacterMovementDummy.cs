@@ -98,16 +98,16 @@ public class CharacterMovementDummy : MonoBehaviour
             pathCheckList = new List<Vector2>();
             pathMap = new PathNode[Sector.SP.CurrentSector.SizeWidth, Sector.SP.CurrentSector.SizeHeight];
             pathList = new List<Vector2>();
-            bool check = true;
+            bool searching = true;
 
             for (int i = 0; i < Sector.SP.CurrentSector.SizeWidth; i++)
             {
                 for (int j = 0; j < Sector.SP.CurrentSector.SizeHeight; j++)
                 {
-                    PathNode tmp = new PathNode();
+                    PathNode node = new PathNode();
                     if (Sector.SP.SectorArrayData[i, j].SlotOccupied)
                     {
-                        tmp.State = PathNodeState.building;
+                        node.State = PathNodeState.building;
                     }
                     else if (((i == Sector.SP.CurrentSector.SizeWidth
                                 || i == Sector.SP.CurrentSector.SizeWidth - 1)
@@ -117,7 +117,7 @@ public class CharacterMovementDummy : MonoBehaviour
                             || (start.x >= Sector.SP.CurrentSector.SizeWidth
                                 && target.x < Sector.SP.CurrentSector.SizeWidth)))
                     {
-                        tmp.State = PathNodeState.building;
+                        node.State = PathNodeState.building;
                     }
                     else if ((i == Sector.SP.CurrentSector.SizeWidth
                                 && start.x < Sector.SP.CurrentSector.SizeWidth
@@ -126,14 +126,14 @@ public class CharacterMovementDummy : MonoBehaviour
                                 && start.x >= Sector.SP.CurrentSector.SizeWidth
                                 && target.x >= Sector.SP.CurrentSector.SizeWidth))
                     {
-                        tmp.State = PathNodeState.building;
+                        node.State = PathNodeState.building;
                     }
                     else
                     {
-                        tmp.State = PathNodeState.notChecked;
+                        node.State = PathNodeState.notChecked;
                     }
 
-                    pathMap[i, j] = tmp;
+                    pathMap[i, j] = node;
                 }
             }
 
@@ -141,13 +141,13 @@ public class CharacterMovementDummy : MonoBehaviour
             pathMap[(int)start.x, (int)start.y].State = PathNodeState.nothing;
             pathCheckList.Add(start);
 
-            while (check)
+            while (searching)
             {
                 if (pathCheckList.Count > 0)
                 {
-                    Vector2 tmpPos;
-                    tmpPos.x = 0;
-                    tmpPos.y = 0;
+                    Vector2 neighbour;
+                    neighbour.x = 0;
+                    neighbour.y = 0;
 
                     // Only the four straight neighbours are searched, so the path never moves
                     // diagonally.
@@ -156,64 +156,64 @@ public class CharacterMovementDummy : MonoBehaviour
                         switch (i)
                         {
                             case 0:
-                                tmpPos.x = pathCheckList[0].x + 1;
-                                tmpPos.y = pathCheckList[0].y;
+                                neighbour.x = pathCheckList[0].x + 1;
+                                neighbour.y = pathCheckList[0].y;
                                 break;
                             case 1:
-                                tmpPos.x = pathCheckList[0].x - 1;
-                                tmpPos.y = pathCheckList[0].y;
+                                neighbour.x = pathCheckList[0].x - 1;
+                                neighbour.y = pathCheckList[0].y;
                                 break;
                             case 2:
-                                tmpPos.x = pathCheckList[0].x;
-                                tmpPos.y = pathCheckList[0].y + 1;
+                                neighbour.x = pathCheckList[0].x;
+                                neighbour.y = pathCheckList[0].y + 1;
                                 break;
                             case 3:
-                                tmpPos.x = pathCheckList[0].x;
-                                tmpPos.y = pathCheckList[0].y - 1;
+                                neighbour.x = pathCheckList[0].x;
+                                neighbour.y = pathCheckList[0].y - 1;
                                 break;
                             case 4:
-                                tmpPos.x = pathCheckList[0].x + 1;
-                                tmpPos.y = pathCheckList[0].y + 1;
+                                neighbour.x = pathCheckList[0].x + 1;
+                                neighbour.y = pathCheckList[0].y + 1;
                                 break;
                             case 5:
-                                tmpPos.x = pathCheckList[0].x + 1;
-                                tmpPos.y = pathCheckList[0].y - 1;
+                                neighbour.x = pathCheckList[0].x + 1;
+                                neighbour.y = pathCheckList[0].y - 1;
                                 break;
                             case 6:
-                                tmpPos.x = pathCheckList[0].x - 1;
-                                tmpPos.y = pathCheckList[0].y + 1;
+                                neighbour.x = pathCheckList[0].x - 1;
+                                neighbour.y = pathCheckList[0].y + 1;
                                 break;
                             case 7:
-                                tmpPos.x = pathCheckList[0].x - 1;
-                                tmpPos.y = pathCheckList[0].y - 1;
+                                neighbour.x = pathCheckList[0].x - 1;
+                                neighbour.y = pathCheckList[0].y - 1;
                                 break;
                         }
 
-                        if (sectorRect.Contains(tmpPos))
+                        if (sectorRect.Contains(neighbour))
                         {
                             // Blocked cells are skipped, unless the cell is the target itself, so
                             // a target on an occupied cell can still be reached.
-                            if (pathMap[(int)tmpPos.x, (int)tmpPos.y].State == PathNodeState.building
-                                && tmpPos != target)
+                            if (pathMap[(int)neighbour.x, (int)neighbour.y].State == PathNodeState.building
+                                && neighbour != target)
                             {
                                 continue;
                             }
 
-                            if (pathMap[(int)tmpPos.x, (int)tmpPos.y].State == PathNodeState.building
+                            if (pathMap[(int)neighbour.x, (int)neighbour.y].State == PathNodeState.building
                                 && i == 0
-                                && tmpPos.x == Sector.SP.CurrentSector.SizeWidth)
+                                && neighbour.x == Sector.SP.CurrentSector.SizeWidth)
                             {
                                 continue;
                             }
 
-                            if (pathMap[(int)tmpPos.x, (int)tmpPos.y].State == PathNodeState.building
+                            if (pathMap[(int)neighbour.x, (int)neighbour.y].State == PathNodeState.building
                                 && i == 0
                                 && !(pathCheckList[0].x < Sector.SP.CurrentSector.SizeWidth - 1))
                             {
                                 continue;
                             }
 
-                            if (pathMap[(int)tmpPos.x, (int)tmpPos.y].State == PathNodeState.building
+                            if (pathMap[(int)neighbour.x, (int)neighbour.y].State == PathNodeState.building
                                 && i == 1
                                 && !(pathCheckList[0].x > Sector.SP.CurrentSector.SizeWidth))
                             {
@@ -222,20 +222,20 @@ public class CharacterMovementDummy : MonoBehaviour
 
                             // The first time a cell is reached, its Parent is set. Because the
                             // search is breadth-first, this gives a shortest path in steps.
-                            if (pathMap[(int)tmpPos.x, (int)tmpPos.y].State != PathNodeState.nothing)
+                            if (pathMap[(int)neighbour.x, (int)neighbour.y].State != PathNodeState.nothing)
                             {
-                                pathMap[(int)tmpPos.x, (int)tmpPos.y].Parent = pathCheckList[0];
+                                pathMap[(int)neighbour.x, (int)neighbour.y].Parent = pathCheckList[0];
 
-                                if (tmpPos == target)
+                                if (neighbour == target)
                                 {
-                                    pathMap[(int)tmpPos.x, (int)tmpPos.y].State = PathNodeState.target;
-                                    check = false;
+                                    pathMap[(int)neighbour.x, (int)neighbour.y].State = PathNodeState.target;
+                                    searching = false;
                                     pathFound = true;
                                 }
                                 else
                                 {
-                                    pathCheckList.Add(tmpPos);
-                                    pathMap[(int)tmpPos.x, (int)tmpPos.y].State = PathNodeState.nothing;
+                                    pathCheckList.Add(neighbour);
+                                    pathMap[(int)neighbour.x, (int)neighbour.y].State = PathNodeState.nothing;
                                 }
                             }
                         }
@@ -247,20 +247,20 @@ public class CharacterMovementDummy : MonoBehaviour
                 }
                 else
                 {
-                    check = false;
+                    searching = false;
                     pathFound = false;
                 }
             }
 
             if (pathFound)
             {
-                Vector2 tmpPosition = target;
+                Vector2 tracePosition = target;
                 // The path is traced back from the target through the Parent links, then walked in
                 // reverse so it goes from start to target.
-                while (tmpPosition != start)
+                while (tracePosition != start)
                 {
-                    pathList.Add(tmpPosition);
-                    tmpPosition = pathMap[(int)tmpPosition.x, (int)tmpPosition.y].Parent;
+                    pathList.Add(tracePosition);
+                    tracePosition = pathMap[(int)tracePosition.x, (int)tracePosition.y].Parent;
                 }
 
                 for (int i = pathList.Count - 1; i >= 0; i--)
