@@ -106,9 +106,9 @@ public class CitizenSpawnController : MonoBehaviour
     /// </summary>
     public void Deactivate()
     {
-        foreach (GameObject cit in this.Citizen)
+        foreach (GameObject citizen in this.Citizen)
         {
-            Destroy(cit);
+            Destroy(citizen);
         }
 
         this.Citizen.Clear();
@@ -133,7 +133,7 @@ public class CitizenSpawnController : MonoBehaviour
             this.waypoints.Clear();
 
             this.pathCheckList = new List<Vector2>();
-            bool check = true;
+            bool searching = true;
             // The search works on a fresh copy of Sector.SP.PathMap, so marking cells does not
             // change the shared map.
             PathNode[,] pathMap = new PathNode[Sector.SP.CurrentSector.SizeWidth, Sector.SP.CurrentSector.SizeHeight];
@@ -151,13 +151,13 @@ public class CitizenSpawnController : MonoBehaviour
             pathMap[(int)start.x, (int)start.y].State = PathNodeState.nothing;
 
             this.pathCheckList.Add(start);
-            while (check)
+            while (searching)
             {
                 if (this.pathCheckList.Count > 0)
                 {
-                    Vector2 tmpPos = new Vector2();
-                    tmpPos.x = 0;
-                    tmpPos.y = 0;
+                    Vector2 neighbour = new Vector2();
+                    neighbour.x = 0;
+                    neighbour.y = 0;
 
                     // This is a breadth-first search over 8 neighbours: first the 4 straight ones,
                     // then the 4 diagonals.
@@ -166,57 +166,57 @@ public class CitizenSpawnController : MonoBehaviour
                         switch (i)
                         {
                             case 0:
-                                tmpPos.x = this.pathCheckList[0].x + 1;
-                                tmpPos.y = this.pathCheckList[0].y;
+                                neighbour.x = this.pathCheckList[0].x + 1;
+                                neighbour.y = this.pathCheckList[0].y;
                                 break;
                             case 1:
-                                tmpPos.x = this.pathCheckList[0].x;
-                                tmpPos.y = this.pathCheckList[0].y + 1;
+                                neighbour.x = this.pathCheckList[0].x;
+                                neighbour.y = this.pathCheckList[0].y + 1;
                                 break;
                             case 2:
-                                tmpPos.x = this.pathCheckList[0].x - 1;
-                                tmpPos.y = this.pathCheckList[0].y;
+                                neighbour.x = this.pathCheckList[0].x - 1;
+                                neighbour.y = this.pathCheckList[0].y;
                                 break;
                             case 3:
-                                tmpPos.x = this.pathCheckList[0].x;
-                                tmpPos.y = this.pathCheckList[0].y - 1;
+                                neighbour.x = this.pathCheckList[0].x;
+                                neighbour.y = this.pathCheckList[0].y - 1;
                                 break;
                             case 4:
-                                tmpPos.x = this.pathCheckList[0].x + 1;
-                                tmpPos.y = this.pathCheckList[0].y + 1;
+                                neighbour.x = this.pathCheckList[0].x + 1;
+                                neighbour.y = this.pathCheckList[0].y + 1;
                                 break;
                             case 5:
-                                tmpPos.x = this.pathCheckList[0].x + 1;
-                                tmpPos.y = this.pathCheckList[0].y - 1;
+                                neighbour.x = this.pathCheckList[0].x + 1;
+                                neighbour.y = this.pathCheckList[0].y - 1;
                                 break;
                             case 6:
-                                tmpPos.x = this.pathCheckList[0].x - 1;
-                                tmpPos.y = this.pathCheckList[0].y + 1;
+                                neighbour.x = this.pathCheckList[0].x - 1;
+                                neighbour.y = this.pathCheckList[0].y + 1;
                                 break;
                             case 7:
-                                tmpPos.x = this.pathCheckList[0].x - 1;
-                                tmpPos.y = this.pathCheckList[0].y - 1;
+                                neighbour.x = this.pathCheckList[0].x - 1;
+                                neighbour.y = this.pathCheckList[0].y - 1;
                                 break;
                         }
 
                         // Only in-sector cells that are not buildings, walls or already visited
                         // are expanded.
-                        if (Sector.SP.SectorRect.Contains(tmpPos) && pathMap[(int)tmpPos.x, (int)tmpPos.y].State != PathNodeState.building && pathMap[(int)tmpPos.x, (int)tmpPos.y].State != PathNodeState.wall && pathMap[(int)tmpPos.x, (int)tmpPos.y].State != PathNodeState.nothing)
+                        if (Sector.SP.SectorRect.Contains(neighbour) && pathMap[(int)neighbour.x, (int)neighbour.y].State != PathNodeState.building && pathMap[(int)neighbour.x, (int)neighbour.y].State != PathNodeState.wall && pathMap[(int)neighbour.x, (int)neighbour.y].State != PathNodeState.nothing)
                         {
-                            pathMap[(int)tmpPos.x, (int)tmpPos.y].Parent = this.pathCheckList[0];
+                            pathMap[(int)neighbour.x, (int)neighbour.y].Parent = this.pathCheckList[0];
 
                             // Reaching target stops the outer loop, but the remaining neighbours
                             // of this cell are still visited.
-                            if (tmpPos == this.target)
+                            if (neighbour == this.target)
                             {
-                                pathMap[(int)tmpPos.x, (int)tmpPos.y].State = PathNodeState.target;
-                                check = false;
+                                pathMap[(int)neighbour.x, (int)neighbour.y].State = PathNodeState.target;
+                                searching = false;
                                 this.pathFound = true;
                             }
                             else
                             {
-                                this.pathCheckList.Add(tmpPos);
-                                pathMap[(int)tmpPos.x, (int)tmpPos.y].State = PathNodeState.nothing;
+                                this.pathCheckList.Add(neighbour);
+                                pathMap[(int)neighbour.x, (int)neighbour.y].State = PathNodeState.nothing;
                             }
                         }
                     }
@@ -229,7 +229,7 @@ public class CitizenSpawnController : MonoBehaviour
                 {
                     // The search failed once the queue is empty. pathFound is a field shared by
                     // every coroutine, so each run sets it before reading it.
-                    check = false;
+                    searching = false;
                     this.pathFound = false;
                 }
             }
