@@ -59,9 +59,7 @@ public class DestroyedBuilding : MonoBehaviour
 
             if (playerData.Tutorial.IsTutorial == true && nextStepCounter > 0f)
             {
-                Player.PlayerData playerData2 = Player.SP.CurrentPlayerData;
-
-                if (playerData2.Tutorial.TutorialStep == -3)
+                if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep == -3)
                 {
                     this.nextStepCounter -= Time.deltaTime;
 
