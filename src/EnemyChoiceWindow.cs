@@ -290,9 +290,7 @@ public class EnemyChoiceWindow : MonoBehaviour
                     }
                     else
                     {
-                        Player.PlayerData Data = Player.SP.CurrentPlayerData;
-                        
-                        if (Data.FightsInfo.CurrentFights > 0)
+                        if (Player.SP.CurrentPlayerData.FightsInfo.CurrentFights > 0)
                         {
                             // Starts the check chain. Each step may show a popup whose button
                             // calls CheckFightState to continue.
@@ -545,11 +543,9 @@ public class EnemyChoiceWindow : MonoBehaviour
     /// </summary>
     public void StartTestFight()
     {
-        Player.PlayerData Data = Player.SP.CurrentPlayerData;
-        
         // A test fight also needs a fight left. Without one, the buy-fights window opens in test
         // mode.
-        if (Data.FightsInfo.CurrentFights > 0)
+        if (Player.SP.CurrentPlayerData.FightsInfo.CurrentFights > 0)
         {
             Fight.SP.SetUnits = false;
             Fight.SP.StartFight = true;
