@@ -53,7 +53,7 @@ public class ArmyItem : MonoBehaviour
 		}
 		else
 		{
-			buildingType = (int)FightingUnits.SP.UnitsConfig[this.id].ProductionBuilding;
+			buildingType = FightingUnits.SP.UnitsConfig[this.id].ProductionBuilding;
 			ArmyMemberName.text = FightingUnits.SP.UnitsConfig[this.id].Name;
 			if (isAvailable || FightingUnits.SP.UnitsConfig[this.id].Level <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
 			{
