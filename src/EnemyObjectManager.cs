@@ -141,9 +141,7 @@ public class EnemyObjectManager : MonoBehaviour
 
         // Rounding to 4 decimals makes an item resting at the grid centre read exactly 0, which
         // Update relies on for its zero check.
-        double distance = Math.Round(Vector3.Distance(this.gridPos, base.gameObject.transform.position), 4);
-
-        float localDistance = (float)distance;
+        float localDistance = (float)Math.Round(Vector3.Distance(this.gridPos, base.gameObject.transform.position), 4);
 
         // Lets the row that starts under the centre fill the details at once, without waiting for
         // the first Update.
@@ -156,9 +154,7 @@ public class EnemyObjectManager : MonoBehaviour
     /// <summary>Update is called once per frame.</summary>
     private void Update()
     {
-        double distance = Math.Round(Vector3.Distance(this.gridPos, base.gameObject.transform.position), 4);
-
-        float localDistance = (float)distance;
+        float localDistance = (float)Math.Round(Vector3.Distance(this.gridPos, base.gameObject.transform.position), 4);
 
         // Guards the 100 / distance depth formulas below against division by zero.
         if (localDistance == 0)
