@@ -170,8 +170,8 @@ public class FightHUD : MonoBehaviour
 
         // Converts the world hit point to screen space, then into the NGUI camera's world space so
         // the popup sits over the spot.
-        Vector2 wtsp = Camera.main.WorldToScreenPoint(position);
-        this.InfoDisplayUnitPlacementError.transform.position = UICamera.currentCamera.ScreenToWorldPoint(wtsp);
+        Vector2 screenPoint = Camera.main.WorldToScreenPoint(position);
+        this.InfoDisplayUnitPlacementError.transform.position = UICamera.currentCamera.ScreenToWorldPoint(screenPoint);
         this.InfoDisplayUnitPlacementError.gameObject.SetActive(true);
         SoundController.SP.PlaySound(2);
 
