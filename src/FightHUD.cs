@@ -173,7 +173,7 @@ public class FightHUD : MonoBehaviour
         Vector2 screenPoint = Camera.main.WorldToScreenPoint(position);
         this.InfoDisplayUnitPlacementError.transform.position = UICamera.currentCamera.ScreenToWorldPoint(screenPoint);
         this.InfoDisplayUnitPlacementError.gameObject.SetActive(true);
-        SoundController.SP.PlaySound(2);
+        SoundController.SP.PlaySound(SoundController.Clips.Error);
 
         switch (type)
         {

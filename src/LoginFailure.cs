@@ -38,7 +38,7 @@ public class LoginFailure : MonoBehaviour
                 Translation.SP.GetTranslation("SET_CORRECT_USERDATA"),
                 Translation.SP.GetTranslation("WARNING"),
                 Translation.SP.GetTranslation("BUTTON_OK"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
     }
 }

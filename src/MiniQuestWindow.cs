@@ -89,7 +89,7 @@ public class MiniQuestWindow : MonoBehaviour {
 				buildingId = MiniQuests.SP.MiniQuest.Task.Id;
 			
 				PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 				break;
 			case StoryQuests.QuestTaskType.produceSpells:
 				foreach(KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
@@ -107,7 +107,7 @@ public class MiniQuestWindow : MonoBehaviour {
 				buildingId = 12;
 			
 				PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 				break;
 			case StoryQuests.QuestTaskType.produceUnits:
 				foreach(KeyValuePair<string, Building.BuildingData> item in Building.SP.SectorBuildings)
@@ -125,7 +125,7 @@ public class MiniQuestWindow : MonoBehaviour {
 				buildingId = FightingUnits.SP.UnitsConfig[MiniQuests.SP.MiniQuest.Task.Id].ProductionBuilding;
 			
 				PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 				break;
 			case StoryQuests.QuestTaskType.visitFriends:
 				MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
