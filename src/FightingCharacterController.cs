@@ -211,9 +211,9 @@ public class FightingCharacterController : MonoBehaviour
                                                         unit.GetComponent<AbstractCharacter>().SetSwarmId(data.Value.GetComponent<AbstractCharacter>().GetSwarmId());
                                                         unit.GetComponent<AbstractCharacter>().SetLeader(false);
 
-                                                        Dictionary<int, GameObject> tmp = this.Swarms[data.Value.GetComponent<AbstractCharacter>().GetSwarmId()];
-                                                        tmp.Add(unit.GetComponent<AbstractCharacter>().GetUnitId(), unit);
-                                                        this.Swarms[data.Value.GetComponent<AbstractCharacter>().GetSwarmId()] = tmp;
+                                                        Dictionary<int, GameObject> swarm = this.Swarms[data.Value.GetComponent<AbstractCharacter>().GetSwarmId()];
+                                                        swarm.Add(unit.GetComponent<AbstractCharacter>().GetUnitId(), unit);
+                                                        this.Swarms[data.Value.GetComponent<AbstractCharacter>().GetSwarmId()] = swarm;
 
                                                         // If the leader already has an aim, the new member
                                                         // takes the leader's target building and target
@@ -657,15 +657,15 @@ public class FightingCharacterController : MonoBehaviour
                     while(targetSearching)
                     {
                         //checking first item in unvisited, moving it into visited because we are on it 
-                        PathNode tmpNode = unvisitedNodes[0];
+                        PathNode currentNode = unvisitedNodes[0];
                         unvisitedNodes.RemoveAt(0);
-                        visitedNodes.Add(tmpNode);
+                        visitedNodes.Add(currentNode);
 
                         //Check all neighbours of this node
-                        for(int i = 0; i < tmpNode.Neighebors.Count; i++)
+                        for(int i = 0; i < currentNode.Neighebors.Count; i++)
                         {
                             //Check and skip if it's already in visited list
-                            if(visitedNodes.Contains(nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y]))
+                            if(visitedNodes.Contains(nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y]))
                             {
                                 continue;
                             }
@@ -673,52 +673,52 @@ public class FightingCharacterController : MonoBehaviour
                             // Ground units never enter building cells. Air units cross everything.
                             if(this.Leaders[unitId].GetComponent<AbstractCharacter>().GetData().AttackType != FightingUnits.AttackTypes.air)
                             {
-                                if(nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y].State == PathNodeState.building)
+                                if(nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y].State == PathNodeState.building)
                                 {
                                     continue;
                                 }
                             }
 
                             //Save our distance to current node if this would be the parent.
-                            float newDistanceToStart = tmpNode.DistanceToStart + Mathf.Abs((Vector2.Distance(tmpNode.Position, tmpNode.Neighebors[i])) / moveSpeed);
+                            float newDistanceToStart = currentNode.DistanceToStart + Mathf.Abs((Vector2.Distance(currentNode.Position, currentNode.Neighebors[i])) / moveSpeed);
 
                             //Here we check if it's in unvisited, than we have to compare the distances and have to adjust the nodes if necessary
-                            if(unvisitedNodes.Contains(nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y]))
+                            if(unvisitedNodes.Contains(nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y]))
                             {
                                 // A neighbor already in the open list is updated only when this
                                 // route to it is strictly shorter.
-                                if(newDistanceToStart >= nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y].DistanceToStart)
+                                if(newDistanceToStart >= nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y].DistanceToStart)
                                 {
                                     continue;
                                 }
                             }
 
                             //Set parent, distance to start and complete distance (for sorting)
-                            PathNode neighbor = nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y];
-                            neighbor.Parent = tmpNode.Position;
+                            PathNode neighbor = nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y];
+                            neighbor.Parent = currentNode.Position;
                             neighbor.DistanceToStart = newDistanceToStart;
-                            neighbor.CompleteDistance = newDistanceToStart + nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y].DistanceToTarget;
-                            nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y] = neighbor;
+                            neighbor.CompleteDistance = newDistanceToStart + nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y].DistanceToTarget;
+                            nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y] = neighbor;
 
                             //Change complete distance in unvisited to adjusted value
-                            if(unvisitedNodes.Contains(nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y]))
+                            if(unvisitedNodes.Contains(nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y]))
                             {
                                 for(int j = 0; j < unvisitedNodes.Count; j++)
                                 {
-                                    if(unvisitedNodes[j].Position != tmpNode.Neighebors[i])
+                                    if(unvisitedNodes[j].Position != currentNode.Neighebors[i])
                                     {
                                         continue;
                                     }
 
                                     PathNode tmpSucc = unvisitedNodes[j];
-                                    tmpSucc.CompleteDistance = nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y].CompleteDistance;
+                                    tmpSucc.CompleteDistance = nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y].CompleteDistance;
                                     unvisitedNodes[j] = tmpSucc;
                                     break;
                                 }
                             }
                             else
                             {
-                                unvisitedNodes.Add(nodes[(int)tmpNode.Neighebors[i].x, (int)tmpNode.Neighebors[i].y]);
+                                unvisitedNodes.Add(nodes[(int)currentNode.Neighebors[i].x, (int)currentNode.Neighebors[i].y]);
                             }
 
                             //Sorting the unvisited nodes ascending by complete distance
@@ -726,7 +726,7 @@ public class FightingCharacterController : MonoBehaviour
                         }
 
                         //Stop searching if we found our target
-                        if(tmpNode.Position == target)
+                        if(currentNode.Position == target)
                         {
                             targetSearching = false;
                             pathFound = true;
@@ -1009,15 +1009,15 @@ public class FightingCharacterController : MonoBehaviour
     {
         List<string> buildings = new List<string>();
 
-        int VIS = VISIBILITY;
+        int viewDistance = VISIBILITY;
         if(Fight.SP.FightBuildings.Count <= 10)
         {
-            VIS = 100;
+            viewDistance = 100;
         }
 
         for(int i = 0; i < Fight.SP.FightBuildings.Count; i++)
         {
-            if(Vector3.Distance(unitPos, Building.SP.SectorBuildings[Fight.SP.FightBuildings[i]].Position) < VIS)
+            if(Vector3.Distance(unitPos, Building.SP.SectorBuildings[Fight.SP.FightBuildings[i]].Position) < viewDistance)
             {
                 buildings.Add(Building.SP.SectorBuildings[Fight.SP.FightBuildings[i]].ID);
             }
@@ -1031,14 +1031,14 @@ public class FightingCharacterController : MonoBehaviour
     /// </summary>
     private bool PositionCheck(Vector3 posA, Vector3 posB)
     {
-        bool active = false;
+        bool isCloser = false;
         if(Vector3.Distance(posA, posB) < this.distance)
         {
             this.distance = Vector3.Distance(posA, posB);
-            active = true;
+            isCloser = true;
         }
 
-        return active;
+        return isCloser;
     }
 
     /// <summary>
@@ -1050,7 +1050,7 @@ public class FightingCharacterController : MonoBehaviour
         if(this.Leaders.ContainsKey(unitId))
         {
             string buildingTarget = this.Leaders[unitId].GetComponent<AbstractCharacter>().GetAimSearchData().BuildingTargetId;
-            List<Vector2> tmpWaypoints = new List<Vector2>(this.Leaders[unitId].GetComponent<AbstractCharacter>().GetAimSearchData().Waypoints);
+            List<Vector2> waypoints = new List<Vector2>(this.Leaders[unitId].GetComponent<AbstractCharacter>().GetAimSearchData().Waypoints);
             string orgBuildingTarget = this.Leaders[unitId].GetComponent<AbstractCharacter>().GetAimSearchData().OriginalBuildingTargetId;
             if(Building.SP.SectorBuildings.ContainsKey(buildingTarget))
             {
@@ -1090,12 +1090,12 @@ public class FightingCharacterController : MonoBehaviour
 
                 Vector2 targetPosition = new Vector2();
                 // The end point is the last waypoint, or the origin when there are none.
-                if(tmpWaypoints.Count > 0)
+                if(waypoints.Count > 0)
                 {
-                    targetPosition = tmpWaypoints[tmpWaypoints.Count - 1];
+                    targetPosition = waypoints[waypoints.Count - 1];
                 }
 
-                this.Leaders[unitId].GetComponent<AbstractCharacter>().SetTarget(buildingTarget, -1, tmpWaypoints, targetPosition);
+                this.Leaders[unitId].GetComponent<AbstractCharacter>().SetTarget(buildingTarget, -1, waypoints, targetPosition);
                 this.Leaders[unitId].GetComponent<AbstractCharacter>().SetAreaTargets(areaTargets);
 
                 // When the leader was sent to a wall first, it remembers the building it was
@@ -1214,25 +1214,25 @@ public class FightingCharacterController : MonoBehaviour
                                 // queued event are queued again, so no leader is left idle.
                                 this.unitAIEvents.RemoveAt(0);
 
-                                List<int> leader = new List<int>(this.Leaders.Keys);
-                                for(int i = 0; i < leader.Count; i++)
+                                List<int> leaderIds = new List<int>(this.Leaders.Keys);
+                                for(int i = 0; i < leaderIds.Count; i++)
                                 {
-                                    if(!this.Leaders[leader[i]].GetComponent<AbstractCharacter>().GetAimSearchState())
+                                    if(!this.Leaders[leaderIds[i]].GetComponent<AbstractCharacter>().GetAimSearchState())
                                     {
-                                        bool active = false;
+                                        bool isQueued = false;
                                         for(int j = 0; j < this.unitAIEvents.Count; j++)
                                         {
-                                            if(this.unitAIEvents[j].UnitId == leader[i])
+                                            if(this.unitAIEvents[j].UnitId == leaderIds[i])
                                             {
-                                                active = true;
+                                                isQueued = true;
                                                 break;
                                             }
                                         }
 
-                                        if(!active)
+                                        if(!isQueued)
                                         {
-                                            Debug.LogWarning("Resett search " + leader[i]);
-                                            this.AddUnit(leader[i]);
+                                            Debug.LogWarning("Resett search " + leaderIds[i]);
+                                            this.AddUnit(leaderIds[i]);
                                         }
                                     }
                                 }
