@@ -70,7 +70,7 @@ public class FriendActivityWindow : MonoBehaviour
 	
 	private bool rewardIsSet = false;
 	
-	private List<Friends.ActivityRewardData> tmpReward = new List<Friends.ActivityRewardData>();
+	private List<Friends.ActivityRewardData> remainingRewards = new List<Friends.ActivityRewardData>();
 	#endregion
 	
 	#region Public methods
@@ -104,19 +104,19 @@ public class FriendActivityWindow : MonoBehaviour
 	/// </summary>
 	public void OnClickCollectReward()
 	{
-		int choose = 0;
+		int chosenCount = 0;
 		for(int i = 0; i < Friends.SP.FriendActivity.Reward.Count; i++)
 		{
 			if(Friends.SP.FriendActivity.Reward[i].Choosen)
 			{
-				choose++;	
+				chosenCount++;	
 			}
 		}
-		if(choose>0)
+		if(chosenCount>0)
 		{
 			// One pick is due per 8 stars, rounded down; for example 17 stars allow 2 picks, so
 			// with 1 chosen the collect is refused. Unused picks block collecting.
-			if(Mathf.FloorToInt((float)Friends.SP.FriendActivity.Stars / 8f) > choose)
+			if(Mathf.FloorToInt((float)Friends.SP.FriendActivity.Stars / 8f) > chosenCount)
 			{
 				PopupManager.NewPopup(Translation.SP.GetTranslation("FRIEND_REWARD_OPEN"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
 			}
@@ -169,46 +169,46 @@ public class FriendActivityWindow : MonoBehaviour
 		// highlights by matching Id.
 		if(!rewardIsSet)
 		{
-			tmpReward.Clear();
-			tmpReward.AddRange(Friends.SP.FriendActivity.Reward);
+			remainingRewards.Clear();
+			remainingRewards.AddRange(Friends.SP.FriendActivity.Reward);
 			
 			// Each slot draws without replacement, so the Reward list must hold at least
 			// Rewards.Length entries or Random.Range gives an index that is out of range.
 			for(int i = 0; i < Rewards.Length; i++)
 			{
-				int rndId = Random.Range(0, tmpReward.Count);
+				int randomIndex = Random.Range(0, remainingRewards.Count);
 				
 				Rewards[i].SetActive(true);
 				
 				// The default label is the amount followed by x; shields replace it with a time
 				// string.
-				string amount = tmpReward[rndId].Amount + "x";
+				string amount = remainingRewards[randomIndex].Amount + "x";
 				string iconName = string.Empty;
 				
-				if(tmpReward[rndId].Type == Friends.RewardTypes.resource)
+				if(remainingRewards[randomIndex].Type == Friends.RewardTypes.resource)
 				{
-					iconName = "ressourceIcon_" + ((int)tmpReward[rndId].Resource);
+					iconName = "ressourceIcon_" + ((int)remainingRewards[randomIndex].Resource);
 				}
-				else if(tmpReward[rndId].Type == Friends.RewardTypes.coins)
+				else if(remainingRewards[randomIndex].Type == Friends.RewardTypes.coins)
 				{
 					iconName = "Icon_coin";	
 				}
-				else if(tmpReward[rndId].Type == Friends.RewardTypes.xp)
+				else if(remainingRewards[randomIndex].Type == Friends.RewardTypes.xp)
 				{
 					iconName = "icon_star";	
 				}
-				else if(tmpReward[rndId].Type == Friends.RewardTypes.fight)
+				else if(remainingRewards[randomIndex].Type == Friends.RewardTypes.fight)
 				{
 					iconName = "icn_fight";	
 				}
-				else if(tmpReward[rndId].Type == Friends.RewardTypes.shield)
+				else if(remainingRewards[randomIndex].Type == Friends.RewardTypes.shield)
 				{
 					iconName = "Icon_shield_activ";
-					amount = TimeAddon.ConvertSecondsToTimeString(tmpReward[rndId].Amount, TimeAddon.TimeFormatOptions.HoursMinutes);
+					amount = TimeAddon.ConvertSecondsToTimeString(remainingRewards[randomIndex].Amount, TimeAddon.TimeFormatOptions.HoursMinutes);
 				}
 				
-				Rewards[i].GetComponent<ActivityReward>().SetResourceData(tmpReward[rndId].Id, amount, iconName, tmpReward[rndId].Choosen);
-				tmpReward.RemoveAt(rndId);
+				Rewards[i].GetComponent<ActivityReward>().SetResourceData(remainingRewards[randomIndex].Id, amount, iconName, remainingRewards[randomIndex].Choosen);
+				remainingRewards.RemoveAt(randomIndex);
 			}
 			
 			rewardIsSet = true;
