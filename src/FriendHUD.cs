@@ -110,7 +110,7 @@ public class FriendHUD : MonoBehaviour
         var counter = 0;
         // Counter of the card to scroll to; it stays -1 if no card matches, and then no scrolling
         // happens because no key is -1.
-        var isVisitedFriend = -1;
+        var targetSlot = -1;
 
         List<string> playerFriendKeys = new List<string>(Friends.SP.PlayerFriends.Keys);
         // One slot more than MaximumFriends: friend cards first, then add-friend slots, and the
@@ -148,7 +148,7 @@ public class FriendHUD : MonoBehaviour
                 buttonObj.GetComponent<FriendItemManager>().SetFriendData(counter, Friends.SP.PlayerFriends[playerFriendKeys[i]].Id, Friends.SP.PlayerFriends[playerFriendKeys[i]].Name, Friends.SP.PlayerFriends[playerFriendKeys[i]].Level, Friends.SP.PlayerFriends[playerFriendKeys[i]].League, Friends.SP.PlayerFriends[playerFriendKeys[i]].AvatarId, Friends.SP.PlayerFriends[playerFriendKeys[i]].SlotRelease, activityIcon, activityAlpha, this.itemGrid.transform.position);
                 // Only the first match counts: outside a visit the first friend card is chosen,
                 // during a visit the card of the visited friend.
-                if (isVisitedFriend < 0)
+                if (targetSlot < 0)
                 {
                     var currentPlayerData = Player.SP.CurrentPlayerData;
 
@@ -156,12 +156,12 @@ public class FriendHUD : MonoBehaviour
                     {
                         if (Friends.SP.CurrentVisitedFriend.Id == Friends.SP.PlayerFriends[playerFriendKeys[i]].Id)
                         {
-                            isVisitedFriend = counter;
+                            targetSlot = counter;
                         }
                     }
                     else
                     {
-                        isVisitedFriend = counter;
+                        targetSlot = counter;
                     }
                 }
             }
@@ -187,14 +187,14 @@ public class FriendHUD : MonoBehaviour
 		// after this call.
 		this.itemGrid.GetComponent<UIWrapContent>().SortAlphabetically();
 
-        if (this.FriendItems.ContainsKey(isVisitedFriend))
+        if (this.FriendItems.ContainsKey(targetSlot))
         {
             try
             {
                 // Moving the panel by -x while shifting the clip offset by +x keeps the clipped
                 // view aligned; both must change together.
-                this.FriendsScrollview.localPosition = new Vector3(this.FriendItems[isVisitedFriend].transform.localPosition.x * -1f, this.FriendsScrollview.localPosition.y, this.FriendsScrollview.localPosition.z);
-                this.FriendsScrollview.GetComponent<UIPanel>().clipOffset = new Vector2(this.FriendItems[isVisitedFriend].transform.localPosition.x, this.FriendsScrollview.GetComponent<UIPanel>().clipOffset.y);
+                this.FriendsScrollview.localPosition = new Vector3(this.FriendItems[targetSlot].transform.localPosition.x * -1f, this.FriendsScrollview.localPosition.y, this.FriendsScrollview.localPosition.z);
+                this.FriendsScrollview.GetComponent<UIPanel>().clipOffset = new Vector2(this.FriendItems[targetSlot].transform.localPosition.x, this.FriendsScrollview.GetComponent<UIPanel>().clipOffset.y);
             }
             catch (System.Exception ex)
             {
