@@ -113,7 +113,7 @@ public class FriendItemManager : MonoBehaviour
     /// gridPos is the grid's world position at build time; Update measures each card's distance
     /// from it to scale and select.
     /// </summary>
-    public void SetFriendData(int listId, string id, string name, int level, int league, int avatarId, int deleted, string activityIcon, float activityAlpha, Vector3 gridPos)
+    public void SetFriendData(int listId, string id, string name, int level, int league, int avatarId, int slotRelease, string activityIcon, float activityAlpha, Vector3 gridPos)
     {
         this.friendId = id;
         this.listId = listId;
@@ -124,7 +124,7 @@ public class FriendItemManager : MonoBehaviour
         this.FriendLevel.text = level.ToString();
         this.FriendLeague.spriteName = "League_Icon_" + league;
         this.FriendPicture.spriteName = "Avatar_" + avatarId;
-        this.slotRelease = deleted;
+        this.slotRelease = slotRelease;
 
         if (this.slotRelease > 0)
         {
