@@ -236,24 +236,24 @@ public class HeadquarterWindow : MonoBehaviour
 
 			for (i = 0; i < haveUnits.Count; i++)
 			{
-				GameObject gameObject = Instantiate(ArmyPrefab, new Vector3(), new Quaternion()) as GameObject;
-				gameObject.transform.parent = ArmyGrid.transform;
-				gameObject.transform.localScale = new Vector3(1, 1, 1);
-				gameObject.GetComponent<ArmyItem>().SetData(haveUnits[i].Type, true, false);
-				gameObject.name = "unit_" + resources.Count;
+				GameObject unitItem = Instantiate(ArmyPrefab, new Vector3(), new Quaternion()) as GameObject;
+				unitItem.transform.parent = ArmyGrid.transform;
+				unitItem.transform.localScale = new Vector3(1, 1, 1);
+				unitItem.GetComponent<ArmyItem>().SetData(haveUnits[i].Type, true, false);
+				unitItem.name = "unit_" + resources.Count;
 
-				resources.Add(gameObject);
+				resources.Add(unitItem);
 			}
 
 			for (i = 0; i < disabledUnits.Count; i++)
 			{
-				GameObject gameObject = Instantiate(ArmyPrefab, new Vector3(), new Quaternion()) as GameObject;
-				gameObject.transform.parent = ArmyGrid.transform;
-				gameObject.transform.localScale = new Vector3(1, 1, 1);
-				gameObject.GetComponent<ArmyItem>().SetData(disabledUnits[i].Type, false, false);
-				gameObject.name = "unit_" + resources.Count;
+				GameObject unitItem = Instantiate(ArmyPrefab, new Vector3(), new Quaternion()) as GameObject;
+				unitItem.transform.parent = ArmyGrid.transform;
+				unitItem.transform.localScale = new Vector3(1, 1, 1);
+				unitItem.GetComponent<ArmyItem>().SetData(disabledUnits[i].Type, false, false);
+				unitItem.name = "unit_" + resources.Count;
 
-				resources.Add(gameObject);
+				resources.Add(unitItem);
 			}
 
 			ArmyGrid.repositionNow = true;
