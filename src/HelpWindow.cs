@@ -38,7 +38,7 @@ public class HelpWindow : MonoBehaviour
     public UIToggle DisableHelp;
 
     private int helpIndex;
-    private List<Help.HelpData> tmpHelp = new List<Help.HelpData>();
+    private List<Help.HelpData> availableHelp = new List<Help.HelpData>();
 
     #endregion
 
@@ -50,7 +50,7 @@ public class HelpWindow : MonoBehaviour
     public void Init()
     {
         // Rebuilt on every opening, so tips follow the player's current level.
-        tmpHelp = new List<Help.HelpData>();  
+        availableHelp = new List<Help.HelpData>();  
         for (int i = 0; i < Help.SP.HelpConfig.Count; i++)
         {
             if (Player.SP.CurrentPlayerData.PlayerLevel.Level >= Help.SP.HelpConfig[i].MinLevel)
@@ -59,14 +59,14 @@ public class HelpWindow : MonoBehaviour
                 // MaxLevel of -1 means no upper bound.
                 if (Player.SP.CurrentPlayerData.PlayerLevel.Level <= Help.SP.HelpConfig[i].MaxLevel || Help.SP.HelpConfig[i].MaxLevel == -1)
                 {
-                    tmpHelp.Add(Help.SP.HelpConfig[i]);
+                    availableHelp.Add(Help.SP.HelpConfig[i]);
                 }
             }
         }
 
         // Starts on a random tip. The upper bound is exclusive, so an empty list gives 0, which
         // SetHelpData shows as "no help".
-        this.helpIndex = UnityEngine.Random.Range(0, tmpHelp.Count);
+        this.helpIndex = UnityEngine.Random.Range(0, availableHelp.Count);
         this.SetHelpData();
     }
 
@@ -97,7 +97,7 @@ public class HelpWindow : MonoBehaviour
     public void OnClickSetNextHelpEntry()
     {
         // Wraps around to the first tip after the last; with 3 tips the index goes 2 then 0.
-        if (this.helpIndex + 1 < tmpHelp.Count)
+        if (this.helpIndex + 1 < availableHelp.Count)
         {
             this.helpIndex++;
         }
@@ -122,7 +122,7 @@ public class HelpWindow : MonoBehaviour
         }
         else
         {
-            this.helpIndex = tmpHelp.Count - 1;
+            this.helpIndex = availableHelp.Count - 1;
         }
 
         this.SetHelpData();
@@ -146,12 +146,12 @@ public class HelpWindow : MonoBehaviour
     {
         // Guards against an empty list or an index out of range and shows the "no help" text and 0
         // / 0 instead.
-        if (this.helpIndex > -1 && this.helpIndex < tmpHelp.Count)
+        if (this.helpIndex > -1 && this.helpIndex < availableHelp.Count)
         {            
-            this.HelpHeadline.text = Translation.SP.GetTranslation("HELP_NUMBER") + " " + tmpHelp[this.helpIndex].Id;
-            this.HelpText.text = tmpHelp[this.helpIndex].Text;
+            this.HelpHeadline.text = Translation.SP.GetTranslation("HELP_NUMBER") + " " + availableHelp[this.helpIndex].Id;
+            this.HelpText.text = availableHelp[this.helpIndex].Text;
             // Shown counting from one: index 0 of 5 tips reads "1 / 5".
-            this.HelpAmount.text = (this.helpIndex + 1) + " / " + tmpHelp.Count;
+            this.HelpAmount.text = (this.helpIndex + 1) + " / " + availableHelp.Count;
         }
         else
         {
