@@ -134,15 +134,15 @@ public class LevelUpPopUp : MonoBehaviour
         {
             if (Shop.SP.ShopBuildingEntries.ContainsKey(LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]))
             {
-                // Buildings of type 12 are neither listed nor recorded in UnlockedItems.
-                if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type != 12)
+                // Laboratories are neither listed nor recorded in UnlockedItems.
+                if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type != (int)Building.BuildingTypes.laboratory)
                 {
                     // picNumber is an offset added to the building's Model to pick the picture: 9
-                    // for types 2 and 4, and 2 for every other type.
+                    // for defenses and walls, and 2 for every other type.
                     picNumber = 2;
 
-                    if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == 2 
-                        || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == 4)
+                    if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == (int)Building.BuildingTypes.defense 
+                        || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == (int)Building.BuildingTypes.wall)
                     {
                         picNumber = 9;
                     }
@@ -171,8 +171,8 @@ public class LevelUpPopUp : MonoBehaviour
             {
                 picNumber = 2;
 
-                if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == 2
-                    || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == 4)
+                if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == (int)Building.BuildingTypes.defense
+                    || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == (int)Building.BuildingTypes.wall)
                 {
                     picNumber = 9;
                 }
@@ -303,8 +303,8 @@ public class LevelUpPopUp : MonoBehaviour
 
             // Each booster id must be a key in ShopBuildingEntries. Unlike the unlock loops, this
             // loop has no ContainsKey check.
-            if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == 2
-                || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == 4)
+            if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == (int)Building.BuildingTypes.defense
+                || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == (int)Building.BuildingTypes.wall)
             {
                 picNumber = 9;
             }

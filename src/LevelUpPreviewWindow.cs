@@ -131,10 +131,10 @@ public class LevelUpPreviewWindow : MonoBehaviour
                 // can be smaller than the configured list.
                 if (Shop.SP.ShopBuildingEntries.ContainsKey(LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]))
                 {
-                    // The sprite index is Model plus an offset. Types 2 and 4 use an offset of 9,
-                    // and all others use 2. For example, Model 3 of type 4 gives "Building_12".
+                    // The sprite index is Model plus an offset: 9 for defenses and walls, 2 for all
+                    // others. For example, a wall of Model 3 gives "Building_12".
                     int num = 2;
-                    if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == 2 || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == 4)
+                    if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == (int)Building.BuildingTypes.wall)
                     {
                         num = 9;
                     }
@@ -148,7 +148,7 @@ public class LevelUpPreviewWindow : MonoBehaviour
                 if (Shop.SP.ShopBuildingEntries.ContainsKey(LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id))
                 {
                     int num = 2;
-                    if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == 2 || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == 4)
+                    if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == (int)Building.BuildingTypes.wall)
                     {
                         num = 9;
                     }
@@ -257,9 +257,9 @@ public class LevelUpPreviewWindow : MonoBehaviour
             {
                 int num = 2;
                 // Booster buildings are looked up without a ContainsKey check, unlike unlocks, so
-                // every id here must exist in ShopBuildingEntries. The same Type 2/4 offset rule
+                // every id here must exist in ShopBuildingEntries. The same defense/wall offset rule
                 // as for unlocks picks the sprite.
-                if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == 2 || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == 4)
+                if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == (int)Building.BuildingTypes.wall)
                 {
                     num = 9;
                 }
