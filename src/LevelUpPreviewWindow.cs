@@ -133,13 +133,13 @@ public class LevelUpPreviewWindow : MonoBehaviour
                 {
                     // The sprite index is Model plus an offset: 9 for defenses and walls, 2 for all
                     // others. For example, a wall of Model 3 gives "Building_12".
-                    int num = 2;
+                    int picNumber = 2;
                     if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Type == (int)Building.BuildingTypes.wall)
                     {
-                        num = 9;
+                        picNumber = 9;
                     }
 
-                    this.SetUnlockItems(Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Name, "Building_" + (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Model + num), "ressourceIcon_" + Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].ResourceID);
+                    this.SetUnlockItems(Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Name, "Building_" + (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].Model + picNumber), "ressourceIcon_" + Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.Buildings[i]].ResourceID);
                 }
             }
 
@@ -147,14 +147,14 @@ public class LevelUpPreviewWindow : MonoBehaviour
             {
                 if (Shop.SP.ShopBuildingEntries.ContainsKey(LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id))
                 {
-                    int num = 2;
+                    int picNumber = 2;
                     if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Type == (int)Building.BuildingTypes.wall)
                     {
-                        num = 9;
+                        picNumber = 9;
                     }
 
                     // Upgrade entries put the name and the translated step level on two lines.
-                    this.SetUnlockItems(Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Name + "\n" + Translation.SP.GetTranslation("STEP") + ": " + LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Level, "Building_" + (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Model + num), "ressourceIcon_" + Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].ResourceID);
+                    this.SetUnlockItems(Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Name + "\n" + Translation.SP.GetTranslation("STEP") + ": " + LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Level, "Building_" + (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].Model + picNumber), "ressourceIcon_" + Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].UnlockItem.BuildingUpgrades[i].Id].ResourceID);
                 }
             }
 
@@ -255,16 +255,16 @@ public class LevelUpPreviewWindow : MonoBehaviour
 
             for (int i = 0; i < LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster.Count; i++)
             {
-                int num = 2;
+                int picNumber = 2;
                 // Booster buildings are looked up without a ContainsKey check, unlike unlocks, so
                 // every id here must exist in ShopBuildingEntries. The same defense/wall offset rule
                 // as for unlocks picks the sprite.
                 if (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Type == (int)Building.BuildingTypes.wall)
                 {
-                    num = 9;
+                    picNumber = 9;
                 }
 
-                this.SetBoosterRewards(1, "Building_" + (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Model + num));
+                this.SetBoosterRewards(1, "Building_" + (Shop.SP.ShopBuildingEntries[LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.BuildingBooster[i]].Model + picNumber));
             }
 
             if (LevelUpConfig.SP.LevelUp[Player.SP.CurrentPlayerData.PlayerLevel.Level + 1].Reward.Coins > 0)
@@ -349,14 +349,14 @@ public class LevelUpPreviewWindow : MonoBehaviour
     /// </summary>
     private void SetBoosterRewards(int amount, string icon)
     {
-        UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.BoosterItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
-        gameObject.transform.parent = this.RewardsGrid;
-        gameObject.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
-        gameObject.transform.localPosition = default(UnityEngine.Vector3);
-        gameObject.GetComponent<UnitRewards>().SetUnitData(amount, icon);
-        gameObject.name = "Rewards_" + this.rewardItems.Count;
-        this.rewardItems.Add(gameObject);
-        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = gameObject.transform;
+        UnityEngine.GameObject item = UnityEngine.Object.Instantiate(this.BoosterItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
+        item.transform.parent = this.RewardsGrid;
+        item.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+        item.transform.localPosition = default(UnityEngine.Vector3);
+        item.GetComponent<UnitRewards>().SetUnitData(amount, icon);
+        item.name = "Rewards_" + this.rewardItems.Count;
+        this.rewardItems.Add(item);
+        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = item.transform;
     }
 
     /// <summary>
@@ -364,14 +364,14 @@ public class LevelUpPreviewWindow : MonoBehaviour
     /// </summary>
     private void SetRewards(int amount, string icon)
     {
-        UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.RewardItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
-        gameObject.transform.parent = this.RewardsGrid;
-        gameObject.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
-        gameObject.transform.localPosition = default(UnityEngine.Vector3);
-        gameObject.GetComponent<UnitRewards>().SetUnitData(amount, icon);
-        gameObject.name = "Rewards_" + this.rewardItems.Count;
-        this.rewardItems.Add(gameObject);
-        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = gameObject.transform;
+        UnityEngine.GameObject item = UnityEngine.Object.Instantiate(this.RewardItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
+        item.transform.parent = this.RewardsGrid;
+        item.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+        item.transform.localPosition = default(UnityEngine.Vector3);
+        item.GetComponent<UnitRewards>().SetUnitData(amount, icon);
+        item.name = "Rewards_" + this.rewardItems.Count;
+        this.rewardItems.Add(item);
+        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = item.transform;
     }
 
     /// <summary>
@@ -379,14 +379,14 @@ public class LevelUpPreviewWindow : MonoBehaviour
     /// </summary>
     private void SetShieldReward(string time, string icon)
     {
-        UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.RewardItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
-        gameObject.transform.parent = this.RewardsGrid;
-        gameObject.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
-        gameObject.transform.localPosition = default(UnityEngine.Vector3);
-        gameObject.GetComponent<UnitRewards>().SetTimeData(time, icon);
-        gameObject.name = "Rewards_" + this.rewardItems.Count;
-        this.rewardItems.Add(gameObject);
-        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = gameObject.transform;
+        UnityEngine.GameObject item = UnityEngine.Object.Instantiate(this.RewardItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
+        item.transform.parent = this.RewardsGrid;
+        item.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+        item.transform.localPosition = default(UnityEngine.Vector3);
+        item.GetComponent<UnitRewards>().SetTimeData(time, icon);
+        item.name = "Rewards_" + this.rewardItems.Count;
+        this.rewardItems.Add(item);
+        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = item.transform;
     }
 
     /// <summary>
@@ -395,14 +395,14 @@ public class LevelUpPreviewWindow : MonoBehaviour
     /// </summary>
     private void SetUnits(int amount, string icon)
     {
-        UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.UnitItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
-        gameObject.transform.parent = this.RewardsGrid;
-        gameObject.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
-        gameObject.transform.localPosition = default(UnityEngine.Vector3);
-        gameObject.GetComponent<UnitRewards>().SetUnitData(amount, icon);
-        gameObject.name = "Rewards_" + this.rewardItems.Count;
-        this.rewardItems.Add(gameObject);
-        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = gameObject.transform;
+        UnityEngine.GameObject item = UnityEngine.Object.Instantiate(this.UnitItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
+        item.transform.parent = this.RewardsGrid;
+        item.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+        item.transform.localPosition = default(UnityEngine.Vector3);
+        item.GetComponent<UnitRewards>().SetUnitData(amount, icon);
+        item.name = "Rewards_" + this.rewardItems.Count;
+        this.rewardItems.Add(item);
+        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = item.transform;
     }
 
     /// <summary>
@@ -411,13 +411,13 @@ public class LevelUpPreviewWindow : MonoBehaviour
     /// </summary>
     private void SetUnlockItems(string name, string picture, string resourceIcon)
     {
-        UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.UnlockItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
-        gameObject.transform.parent = this.UnlockItemsGrid;
-        gameObject.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
-        gameObject.transform.localPosition = default(UnityEngine.Vector3);
-        gameObject.name = "UnlockItem_" + this.unlockItems.Count;
-        gameObject.GetComponent<UnlockItemManager>().SetItem(name, picture, resourceIcon);
-        this.unlockItems.Add(gameObject);
+        UnityEngine.GameObject item = UnityEngine.Object.Instantiate(this.UnlockItem, default(UnityEngine.Vector3), default(UnityEngine.Quaternion)) as UnityEngine.GameObject;
+        item.transform.parent = this.UnlockItemsGrid;
+        item.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+        item.transform.localPosition = default(UnityEngine.Vector3);
+        item.name = "UnlockItem_" + this.unlockItems.Count;
+        item.GetComponent<UnlockItemManager>().SetItem(name, picture, resourceIcon);
+        this.unlockItems.Add(item);
     }
 
     /// <summary>
