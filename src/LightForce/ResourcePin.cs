@@ -39,7 +39,7 @@ namespace LightForce
     private int amount;
     private string buildingId;
 
-    private string tmp = string.Empty;
+    private string message = string.Empty;
 
     /// <summary>
     /// Also the OK-button target of the storage-full popup, called by name, so the name must not
@@ -88,13 +88,13 @@ namespace LightForce
               }
               else
               {
-                this.tmp = Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT");
+                this.message = Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT");
                 // Fills ##Resource## with "fit / stored name", using the RESOURCE_ key of the
                 // numeric resource type.
-                this.tmp = this.tmp.Replace("##Resource##", this.amount + " / " + Building.SP.SectorBuildings[this.buildingId].Storage.Amount + " " + Translation.SP.GetTranslation("RESOURCE_" + (int)Building.SP.SectorBuildings[this.buildingId].Storage.Resource));
+                this.message = this.message.Replace("##Resource##", this.amount + " / " + Building.SP.SectorBuildings[this.buildingId].Storage.Amount + " " + Translation.SP.GetTranslation("RESOURCE_" + (int)Building.SP.SectorBuildings[this.buildingId].Storage.Resource));
                 // Button targets are method names given as strings; renaming ClearStorage or
                 // OpenStorageUpgrade breaks these buttons.
-                PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "ClearStorage"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
+                PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "ClearStorage"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
               }
             }
           }
@@ -119,9 +119,9 @@ namespace LightForce
             else
             {
               this.amount = Storage.SP.MaxAmount - Storage.SP.CurrentAmount;
-              this.tmp = Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT");
-              this.tmp = this.tmp.Replace("##Resource##", this.amount + " / " + Building.SP.SectorBuildings[this.buildingId].Storage.Amount + " " + Translation.SP.GetTranslation("RESOURCE_" + (int)Building.SP.SectorBuildings[this.buildingId].Storage.Resource));
-              PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "ClearStorage"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
+              this.message = Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT");
+              this.message = this.message.Replace("##Resource##", this.amount + " / " + Building.SP.SectorBuildings[this.buildingId].Storage.Amount + " " + Translation.SP.GetTranslation("RESOURCE_" + (int)Building.SP.SectorBuildings[this.buildingId].Storage.Resource));
+              PopupManager.NewPopup(this.message, Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "ClearStorage"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
             }
           }
           else
