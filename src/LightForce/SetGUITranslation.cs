@@ -11,7 +11,7 @@ namespace LightForce
   public class SetGUITranslation : MonoBehaviour
   {
     private UILabel label;
-    private string translationHash;
+    private string translationKey;
     private bool init = true;
 
     private void OnDisable()
@@ -26,7 +26,7 @@ namespace LightForce
       // which must not become the key.
       if (this.init)
       {
-        this.translationHash = this.label.text;
+        this.translationKey = this.label.text;
         this.init = false;
       }
 
@@ -41,7 +41,7 @@ namespace LightForce
 
     private void OnTranslationChange(object src, System.EventArgs args)
     {
-      this.label.text = Translation.SP.GetTranslation(this.translationHash);
+      this.label.text = Translation.SP.GetTranslation(this.translationKey);
     }
   }
 }
