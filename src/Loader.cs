@@ -214,12 +214,12 @@ public class Loader : MonoBehaviour
                 MenuController.SP.Hud[i].gameObject.SetActive(true);
             }
 
-            // All HUD entries are shown first, then 0, 1, 3 and 4 are hidden, leaving 2 and any
-            // from 5 on visible. Hud needs at least five entries.
-            MenuController.SP.Hud[0].gameObject.SetActive(false);
-            MenuController.SP.Hud[1].gameObject.SetActive(false);
-            MenuController.SP.Hud[3].gameObject.SetActive(false);
-            MenuController.SP.Hud[4].gameObject.SetActive(false);
+            // All HUD entries are shown first, then the first five but the general HUD are hidden,
+            // leaving it and any from 5 on visible. Hud needs at least five entries.
+            MenuController.SP.Hud[(int)MenuController.HUDElelements.buildingMenu].gameObject.SetActive(false);
+            MenuController.SP.Hud[(int)MenuController.HUDElelements.unitMenu].gameObject.SetActive(false);
+            MenuController.SP.Hud[(int)MenuController.HUDElelements.placeModeHUD].gameObject.SetActive(false);
+            MenuController.SP.Hud[(int)MenuController.HUDElelements.upgradeWallsHUD].gameObject.SetActive(false);
 
             // Register on player update event and request first HUD call
             PlayerDataHUD.SP.RegisterPlayerUpdateEvent();
