@@ -11,18 +11,18 @@ public class MenuTabs : MonoBehaviour
 
 	public void Start()
 	{
-		int amount;
+		int i;
 		
-		for (amount = 0; amount < this.AnimationTabs.Length; amount++)
+		for (i = 0; i < this.AnimationTabs.Length; i++)
 		{
-			TweenAlpha[] tweenAlphaArray = this.AnimationTabs[amount].GetComponentsInChildren<TweenAlpha>();
+			TweenAlpha[] tweenAlphaArray = this.AnimationTabs[i].GetComponentsInChildren<TweenAlpha>();
 			foreach (TweenAlpha tweenAlpha in tweenAlphaArray)
 			{
 				tweenAlpha.ResetToBeginning();
 				tweenAlpha.PlayForward();
 			}
-			this.AnimationTabs[amount].GetComponent<TweenPosition>().ResetToBeginning();
-			this.AnimationTabs[amount].GetComponent<TweenPosition>().PlayForward();
+			this.AnimationTabs[i].GetComponent<TweenPosition>().ResetToBeginning();
+			this.AnimationTabs[i].GetComponent<TweenPosition>().PlayForward();
 		}
 	}
 }
