@@ -93,7 +93,7 @@ public class MessageWindow : MonoBehaviour
     /// <summary>
     /// True while the "all friends" toggle is on; sending then ignores the receiver field.
     /// </summary>
-    private bool friendList;
+    private bool sendToAllFriends;
     /// <summary>
     /// Tracks whether the last mark-all click marked or unmarked, so the button alternates; reset
     /// to false on every tab change.
@@ -223,8 +223,8 @@ public class MessageWindow : MonoBehaviour
     {
         // Hides the receiver field while sending to all friends, since no single name is used
         // then.
-        this.friendList = this.AllFriends.value;
-        this.Receiver.SetActive(!this.friendList);
+        this.sendToAllFriends = this.AllFriends.value;
+        this.Receiver.SetActive(!this.sendToAllFriends);
     }
 
     /// <summary>
@@ -319,7 +319,7 @@ public class MessageWindow : MonoBehaviour
     /// </summary>
     public void OnClickSendMessage()
     {
-        if (this.friendList)
+        if (this.sendToAllFriends)
         {
             NetworkFunctionsMessages.SP.SendGameMessageToAllFriends(true, this.Subject.text, this.Message.text);
             this.ReceiverName.text = Translation.SP.GetTranslation("RECEIVER");
@@ -441,7 +441,7 @@ public class MessageWindow : MonoBehaviour
                 this.TabContactActive.spriteName = "tab_n";
 
                 // set send message to all friends to false
-                this.friendList = false;
+                this.sendToAllFriends = false;
                 this.AllFriends.value = false;
 
                 // set receiver name 
