@@ -95,7 +95,7 @@ public class MiniQuests : MonoBehaviour
                 {
                     // Reaching or passing the target asks the server for the quest result; a large
                     // amount can push CurrentAmount above Amount.
-                    NetworkFunctionsQuest.SP.GetQuest(MiniQuest.Id, 0);
+                    NetworkFunctionsQuest.SP.GetQuest(MiniQuest.Id, (int)MenuController.QuestCategories.Mini);
                 }
 
                 // Update Quest progress
