@@ -124,8 +124,7 @@ public sealed class NetworkController : MonoBehaviour
 		{
 			foreach (var entry in this.cookieData)
 			{
-				var tmp = cookieValue;
-				cookieValue = tmp + entry.Key + "=" + entry.Value + "; ";
+				cookieValue = cookieValue + entry.Key + "=" + entry.Value + "; ";
 			}
 		}
 
