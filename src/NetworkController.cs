@@ -438,18 +438,18 @@ public sealed class NetworkController : MonoBehaviour
 
 						try
 						{
-							var jsonResponse = table.GetBool("success").Value;
+							var succeeded = table.GetBool("success").Value;
 
-							if (jsonResponse)
+							if (succeeded)
 							{
-								Debug.Log("Succeeded: " + this.FormDataForLog(request.Form) + " | " + jsonResponse);
+								Debug.Log("Succeeded: " + this.FormDataForLog(request.Form) + " | " + succeeded);
 								request.CallbackFunktion(table.GetObject("data"));
 							}
 							else
 							{
 								Debug.LogWarning("Failed: " + this.FormDataForLog(request.Form) + " | " + table.GetObject("error").GetString("message"));
 
-								var tmp = table.GetObject("error").GetString("message") + " (" + table.GetObject("error").GetInt("number").Value + ")";
+								var errorText = table.GetObject("error").GetString("message") + " (" + table.GetObject("error").GetInt("number").Value + ")";
 
 								if (Translation.SP.Translations.Count > 0)
 								{
@@ -459,14 +459,14 @@ public sealed class NetworkController : MonoBehaviour
 									{
 										if (Debug.isDebugBuild)
 										{
-											tmp = Translation.SP.GetTranslation("ERROR_CODE_" + table.GetObject("error").GetInt("number").Value) + " (Error: " + table.GetObject("error").GetInt("number").Value + ")";
+											errorText = Translation.SP.GetTranslation("ERROR_CODE_" + table.GetObject("error").GetInt("number").Value) + " (Error: " + table.GetObject("error").GetInt("number").Value + ")";
 										}
 										else
 										{
-											tmp = Translation.SP.GetTranslation("ERROR_CODE_" + table.GetObject("error").GetInt("number").Value);
+											errorText = Translation.SP.GetTranslation("ERROR_CODE_" + table.GetObject("error").GetInt("number").Value);
 										}
 										
-										PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
+										PopupManager.NewPopup(errorText, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
 									}
 									else
 									{
@@ -474,8 +474,8 @@ public sealed class NetworkController : MonoBehaviour
 										tmpPlayer.SessionId = string.Empty;
 										Player.SP.CurrentPlayerData = tmpPlayer;
 
-										tmp = Translation.SP.GetTranslation("ERROR_CODE_" + table.GetObject("error").GetInt("number").Value);
-										PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_RESTART"), this, "RestartGame"));
+										errorText = Translation.SP.GetTranslation("ERROR_CODE_" + table.GetObject("error").GetInt("number").Value);
+										PopupManager.NewPopup(errorText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_RESTART"), this, "RestartGame"));
 									}
 								}
 								else
