@@ -159,12 +159,12 @@ public class NetworkFunctionsAcademy : MonoBehaviour
 			}
 
 			if (!addedEventTime) {
-				TimerController.Timer t = new TimerController.Timer ();
-				t.ObjectReference = table.GetString ("id");
-				t.StartTime = currProductions[0].StartTime;
-				t.EndTime = currProductions[0].EndTime;
-				t.RemainingTime = t.EndTime - TimerController.GetTimestamp ();
-				Academy.SP.TimeEvents.Add (t);
+				TimerController.Timer timer = new TimerController.Timer ();
+				timer.ObjectReference = table.GetString ("id");
+				timer.StartTime = currProductions[0].StartTime;
+				timer.EndTime = currProductions[0].EndTime;
+				timer.RemainingTime = timer.EndTime - TimerController.GetTimestamp ();
+				Academy.SP.TimeEvents.Add (timer);
 			}
 
 			//overall timer
@@ -181,12 +181,12 @@ public class NetworkFunctionsAcademy : MonoBehaviour
 			}
 			
 			if (!addedAllTime) {
-				TimerController.Timer t = new TimerController.Timer ();
-				t.ObjectReference = table.GetString ("id");
-				t.StartTime = currProductions[0].StartTime;
-				t.EndTime = currProductions[currProductions.Count-1].EndTime;
-				t.RemainingTime = t.EndTime - TimerController.GetTimestamp ();
-				Academy.SP.TimeAll.Add (t);
+				TimerController.Timer timer = new TimerController.Timer ();
+				timer.ObjectReference = table.GetString ("id");
+				timer.StartTime = currProductions[0].StartTime;
+				timer.EndTime = currProductions[currProductions.Count-1].EndTime;
+				timer.RemainingTime = timer.EndTime - TimerController.GetTimestamp ();
+				Academy.SP.TimeAll.Add (timer);
 			}
 
 			// set production animation
