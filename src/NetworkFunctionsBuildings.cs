@@ -692,7 +692,7 @@ public class NetworkFunctionsBuildings : MonoBehaviour
         List<int> buildingConfigIds = new List<int>();
         buildingConfigIds.Add(table.GetObject("buildingData").GetInt("configId").Value);
         QuestController.SP.CheckQuestStates(1, StoryQuests.QuestTaskType.buyBuilding, buildingConfigIds);
-        if (table.GetObject("buildingData").GetInt("type").Value != 4)
+        if (table.GetObject("buildingData").GetInt("type").Value != (int)Building.BuildingTypes.wall)
         {
             AchievmentController.SP.CheckAchievementStates(1, Achievements.AchievementType.buyBuildings);
         }
@@ -742,7 +742,7 @@ public class NetworkFunctionsBuildings : MonoBehaviour
             buildingConfigIds.Add(table.GetObject("buildingData").GetInt("configId").Value);
             QuestController.SP.CheckQuestStates(1, StoryQuests.QuestTaskType.buyBuilding, buildingConfigIds);
 
-            if (table.GetObject("buildingData").GetInt("type").Value != 4)
+            if (table.GetObject("buildingData").GetInt("type").Value != (int)Building.BuildingTypes.wall)
             {
                 AchievmentController.SP.CheckAchievementStates(1, Achievements.AchievementType.buyBuildings);
             }
@@ -785,15 +785,15 @@ public class NetworkFunctionsBuildings : MonoBehaviour
     {
         JsonObject json = response.ToObject();
 
-        // building is currently under construction 
-        if (json.GetObject("buildingData").GetInt("state").Value == 2)
-        {
-            // show building window
-            FinishBuildingWindow.SP.ShowPopup(json.GetObject("buildingData").GetInt("nextState").Value, (Building.BuildingStates)json.GetObject("buildingData").GetInt("state"), json.GetObject("buildingData").GetString("name"));
-        }
-        else if (json.GetObject("buildingData").GetInt("state") == 1)
+        // building is currently being upgraded
+        if (json.GetObject("buildingData").GetInt("state").Value == (int)Building.BuildingStates.Upgrading)
         {
             // show upgrade window
+            FinishBuildingWindow.SP.ShowPopup(json.GetObject("buildingData").GetInt("nextState").Value, (Building.BuildingStates)json.GetObject("buildingData").GetInt("state"), json.GetObject("buildingData").GetString("name"));
+        }
+        else if (json.GetObject("buildingData").GetInt("state") == (int)Building.BuildingStates.Building)
+        {
+            // show building window
             FinishBuildingWindow.SP.ShowPopup(json.GetObject("buildingData").GetInt("nextState").Value, (Building.BuildingStates)json.GetObject("buildingData").GetInt("state"), json.GetObject("buildingData").GetString("name"));
         }
     }
@@ -843,7 +843,7 @@ public class NetworkFunctionsBuildings : MonoBehaviour
         this.UpdateBuildingData(table.GetObject("buildingData"));
 
         // Play new level up animation
-        if (table.GetObject("buildingData").GetInt("state").Value == 0)
+        if (table.GetObject("buildingData").GetInt("state").Value == (int)Building.BuildingStates.Normal)
         {
             BuildingController.SP.StartLevelUpAni(table.GetObject("buildingData").GetString("id"));
         }
@@ -1069,7 +1069,7 @@ public class NetworkFunctionsBuildings : MonoBehaviour
             this.UpdateBuildingData(buildingData);
 
             // Play new level up animation
-            if (buildingData.GetInt("state").Value == 0)
+            if (buildingData.GetInt("state").Value == (int)Building.BuildingStates.Normal)
             {
                 BuildingController.SP.StartLevelUpAni(buildingData.GetString("id"));
             }
