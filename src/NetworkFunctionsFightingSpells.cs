@@ -54,7 +54,7 @@ public class NetworkFunctionsFightingSpells : MonoBehaviour
         for (int i = 0; i < array.Count; i++)
         {
             JsonObject temp = (JsonObject)array[i];
-            FightingSpells.FightingSpellsData updatedUnitData = new FightingSpells.FightingSpellsData
+            FightingSpells.FightingSpellsData updatedSpellData = new FightingSpells.FightingSpellsData
             {
                 Type = temp.GetInt("configId").Value,
                 AttackType = (FightingUnits.AttackTypes)temp.GetInt("type").Value,
@@ -83,29 +83,29 @@ public class NetworkFunctionsFightingSpells : MonoBehaviour
             {
                 // Resources stays unset when the key is absent, while packages are always created
                 // below.
-                updatedUnitData.Resources = new List<ResourceCheck.ResourceCostsData>();
-                JsonArray units = temp.GetArray("resources");
-                for (int i2 = 0; i2 < units.Count; i2++)
+                updatedSpellData.Resources = new List<ResourceCheck.ResourceCostsData>();
+                JsonArray resources = temp.GetArray("resources");
+                for (int i2 = 0; i2 < resources.Count; i2++)
                 {
-                    JsonObject tempRes = (JsonObject)units[i2];
+                    JsonObject tempRes = (JsonObject)resources[i2];
                     ResourceCheck.ResourceCostsData resCost = new ResourceCheck.ResourceCostsData
                     {
                         Resource = (GameResources.RessourceTyp)tempRes.GetInt("resource").Value,
                         Amount = tempRes.GetInt("amount").Value
                     };
-                    updatedUnitData.Resources.Add(resCost);
+                    updatedSpellData.Resources.Add(resCost);
                 }
             }
 
             if (temp.ContainsKey("costs"))
             {
                 // Coins stays at its default when "costs" is missing.
-                updatedUnitData.Coins = temp.GetObject("costs").GetInt("coins").Value;
+                updatedSpellData.Coins = temp.GetObject("costs").GetInt("coins").Value;
             }
 
             // The package dictionary is always created, so a spell with no "spellPackages" key
             // gets an empty dictionary rather than null.
-            updatedUnitData.SpellPackages = new Dictionary<int, FightingUnits.PackageData>();
+            updatedSpellData.SpellPackages = new Dictionary<int, FightingUnits.PackageData>();
             if (temp.ContainsKey("spellPackages"))
             {
                 JsonArray packages = temp.GetArray("spellPackages");
@@ -119,12 +119,12 @@ public class NetworkFunctionsFightingSpells : MonoBehaviour
                         Discount = (int)(tempPackages.GetDouble("discount").Value * 100d)
                     };
                     // Add throws on a repeated packageId within one spell.
-                    updatedUnitData.SpellPackages.Add(tempPackages.GetInt("packageId").Value, packageData);
+                    updatedSpellData.SpellPackages.Add(tempPackages.GetInt("packageId").Value, packageData);
                 }
             }
 
             // Add throws if two entries share a configId, so the config must list each spell once.
-            updatedGameData.Add(temp.GetInt("configId").Value, updatedUnitData);
+            updatedGameData.Add(temp.GetInt("configId").Value, updatedSpellData);
         }
         return updatedGameData;
     }
