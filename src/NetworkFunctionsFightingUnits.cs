@@ -1019,9 +1019,9 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
             }
         }
 
-        MenuController.SP.Hud[1].gameObject.SetActive(true);
-        MenuController.SP.Hud[2].gameObject.SetActive(false);
-        MenuController.SP.Hud[3].gameObject.SetActive(false);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.unitMenu].gameObject.SetActive(true);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.generalHUD].gameObject.SetActive(false);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.placeModeHUD].gameObject.SetActive(false);
 
         FightHUD.SP.SetReward(new List<ResourceCheck.ResourceCostsData>());
 
