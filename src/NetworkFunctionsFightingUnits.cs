@@ -359,8 +359,8 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
 
         Fight.SP.FightInformation = tempFightInformation;
 
-        int reward1 = 0;
-        int reward2 = 0;
+        int leagueReward = 0;
+        int xpReward = 0;
         List<ResourceCheck.ResourceCostsData> resourceRewardTemp = new List<ResourceCheck.ResourceCostsData>();
 
         // The result is 0 only when there are no victory-sector buildings. That case is shown as a
@@ -368,11 +368,11 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
         // base test.
         if ((float)Building.SP.VictorySectorBuildings.Count / Building.SP.BuildingCount == 0)
         {
-            FightEndWindow.SP.SetFightStatePrefs(true, resourceRewardTemp, reward1, reward2, false);
+            FightEndWindow.SP.SetFightStatePrefs(true, resourceRewardTemp, leagueReward, xpReward, false);
         }
         else
         {
-            FightEndWindow.SP.SetFightStatePrefs(false, resourceRewardTemp, reward1, reward2, false);
+            FightEndWindow.SP.SetFightStatePrefs(false, resourceRewardTemp, leagueReward, xpReward, false);
         }
 
         FightHUD.SP.ChangeFightingTypeButton1.SetActive(false);
