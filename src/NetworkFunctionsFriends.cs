@@ -367,11 +367,11 @@ public class NetworkFunctionsFriends : UnityEngine.MonoBehaviour {
       if (this.inviteName.Length > 0)
       {
         QuestController.SP.CheckQuestStates(1, StoryQuests.QuestTaskType.friendInvites, new System.Collections.Generic.List<int>());
-        string headline = Translation.SP.GetTranslation("SUCCESFUL_INVITED_INFO");
+        string message = Translation.SP.GetTranslation("SUCCESFUL_INVITED_INFO");
         // The translated text holds a ##Name## placeholder that is replaced with the invited
         // player's name.
-        headline = headline.Replace("##Name##", this.inviteName);
-        PopupManager.NewPopup(headline, Translation.SP.GetTranslation("SUCCESFUL_INVITED_HEADLINE"), Translation.SP.GetTranslation("BUTTON_OK"));
+        message = message.Replace("##Name##", this.inviteName);
+        PopupManager.NewPopup(message, Translation.SP.GetTranslation("SUCCESFUL_INVITED_HEADLINE"), Translation.SP.GetTranslation("BUTTON_OK"));
         this.inviteName = string.Empty;
       }
     }
