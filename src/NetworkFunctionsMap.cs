@@ -119,7 +119,7 @@ public class NetworkFunctionsMap : MonoBehaviour
 
             // "resources" is optional per sector; without it the reward list stays empty, not
             // null.
-            if (((System.Collections.Hashtable)jsonTerritory).ContainsKey("resources"))
+            if (jsonTerritory.ContainsKey("resources"))
             {
                 JsonArray jsonResources = jsonTerritory.GetArray("resources");
                 for (int idx = 0; idx < jsonResources.Count; ++idx)
@@ -213,14 +213,14 @@ public class NetworkFunctionsMap : MonoBehaviour
             Destroy(MenuController.SP.InfoDisplays);
         }
 
-        if (((System.Collections.Hashtable)table).ContainsKey("playerData"))
+        if (table.ContainsKey("playerData"))
         {
             // Player data is applied before the sector is rebuilt; the owner and fight checks
             // below read the player id.
             NetworkFunctionsPlayer.SP.UpdatePlayerData(table.GetObject("playerData"));
         }
 
-        if (((System.Collections.Hashtable)table).ContainsKey("sectorData"))
+        if (table.ContainsKey("sectorData"))
         {
             // Each building's timed info display is removed before its object is destroyed, while
             // the component can still be reached.
@@ -267,12 +267,12 @@ public class NetworkFunctionsMap : MonoBehaviour
 
             // Units and spells are replaced only when the server sends them; otherwise the
             // previous lists stay.
-            if (((System.Collections.Hashtable)table.GetObject("sectorData")).ContainsKey("ownUnits"))
+            if (table.GetObject("sectorData").ContainsKey("ownUnits"))
             {
                 FightingUnits.SP.FightingUnitsInformation = NetworkFunctionsFightingUnits.SP.UpdateFightingUnitsData(table.GetObject("sectorData").GetArray("ownUnits"));
             }
 
-            if (((System.Collections.Hashtable)table.GetObject("sectorData")).ContainsKey("ownSpells"))
+            if (table.GetObject("sectorData").ContainsKey("ownSpells"))
             {
                 FightingSpells.SP.FightingSpellsInformation = NetworkFunctionsFightingSpells.SP.UpdateFightingSpellsData(table.GetObject("sectorData").GetArray("ownSpells"));
             }
@@ -336,7 +336,7 @@ public class NetworkFunctionsMap : MonoBehaviour
 
             // Sector resources take precedence: enemy player data is read only when the sector has
             // no "resources"; a sector with resources has no enemy player.
-            if (((System.Collections.Hashtable)table).ContainsKey("sectorData") && ((System.Collections.Hashtable)table.GetObject("sectorData")).ContainsKey("resources"))
+            if (table.ContainsKey("sectorData") && table.GetObject("sectorData").ContainsKey("resources"))
             {
                 Fight.SP.CurrentEnemy = default(Fight.EnemyData);
                 JsonArray jsonResources = table.GetObject("sectorData").GetArray("resources");
@@ -350,7 +350,7 @@ public class NetworkFunctionsMap : MonoBehaviour
                     fightReward.Add(ressource);
                 }
             }
-            else if (((System.Collections.Hashtable)table).ContainsKey("fightPlayer"))
+            else if (table.ContainsKey("fightPlayer"))
             {
                 Fight.EnemyData enemy = new Fight.EnemyData();
                 enemy.Id = table.GetObject("fightPlayer").GetString("id");
@@ -368,7 +368,7 @@ public class NetworkFunctionsMap : MonoBehaviour
 
                 enemy.FightRewards = new System.Collections.Generic.List<ResourceCheck.ResourceCostsData>();
 
-                if (((System.Collections.Hashtable)table.GetObject("fightPlayer").GetObject("fight")).ContainsKey("maxResources"))
+                if (table.GetObject("fightPlayer").GetObject("fight").ContainsKey("maxResources"))
                 {
                     JsonArray jsonResources = table.GetObject("fightPlayer").GetObject("fight").GetArray("maxResources");
                     for (int idx = 0; idx < jsonResources.Count; ++idx)
@@ -388,7 +388,7 @@ public class NetworkFunctionsMap : MonoBehaviour
                 Fight.SP.CurrentEnemy = enemy;
             }
 
-            if (((System.Collections.Hashtable)table).ContainsKey("fightData"))
+            if (table.ContainsKey("fightData"))
             {
                 // "active" and "won" must be present; .Value throws on a missing bool.
                 currentFightingData.Active = table.GetObject("fightData").GetBool("active").Value;
@@ -542,7 +542,7 @@ public class NetworkFunctionsMap : MonoBehaviour
         // "mapData" must be present; the map list is optional.
         this.SectorMapUpdate(json.GetObject("mapData"));
 
-        if (((System.Collections.Hashtable)json).ContainsKey("mapList"))
+        if (json.ContainsKey("mapList"))
         {
             // The map list is refreshed before the match below, so a newly returned map can be
             // found.
