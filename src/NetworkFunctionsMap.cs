@@ -585,7 +585,7 @@ public class NetworkFunctionsMap : MonoBehaviour
             currentSector.Name = jsonSector.GetString("name");
 
             // Only type 0 counts as a step; every other type is not a step.
-            if (jsonSector.GetInt("type") == 0)
+            if (jsonSector.GetInt("type") == (int)Map.SectorTypes.step)
             {
                 currentSector.IsStep = true;
             }
