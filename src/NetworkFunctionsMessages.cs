@@ -179,7 +179,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
         JsonObject json = response.ToObject();
         // Contacts and blocked players share one dictionary, rebuilt from scratch on each reply.
         Messages.SP.Contacts.Clear();
-        if (((System.Collections.Hashtable)json).ContainsKey("contacts"))
+        if (json.ContainsKey("contacts"))
         {
             JsonArray jsonContacts = json.GetArray("contacts");
             for (int i = 0; i < jsonContacts.Count; ++i)
@@ -200,7 +200,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
             }
         }
 
-        if (((System.Collections.Hashtable)json).ContainsKey("blocks"))
+        if (json.ContainsKey("blocks"))
         {
             JsonArray jsonContacts = json.GetArray("blocks");
             for (int i = 0; i < jsonContacts.Count; ++i)
@@ -232,7 +232,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
     private void GetMessagesCallback(IJsonResult response)
     {
         JsonObject json = response.ToObject();
-        if (((System.Collections.Hashtable)json).ContainsKey("messagesSystem"))
+        if (json.ContainsKey("messagesSystem"))
         {
             JsonArray jsonSystem = json.GetArray("messagesSystem");
             for (int i = 0; i < jsonSystem.Count; ++i)
@@ -270,7 +270,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
             }
         }
 
-        if (((System.Collections.Hashtable)json).ContainsKey("messagesInbox"))
+        if (json.ContainsKey("messagesInbox"))
         {
             JsonArray jsonInbox = json.GetArray("messagesInbox");
             for (int i = 0; i < jsonInbox.Count; ++i)
@@ -300,7 +300,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
             }
         }
 
-        if (((System.Collections.Hashtable)json).ContainsKey("messagesOutbox"))
+        if (json.ContainsKey("messagesOutbox"))
         {
             JsonArray jsonOutbox = json.GetArray("messagesOutbox");
             for (int i = 0; i < jsonOutbox.Count; ++i)
@@ -332,7 +332,7 @@ public class NetworkFunctionsMessages : MonoBehaviour
             }
         }
 
-        if (((System.Collections.Hashtable)json).ContainsKey("incomingMessages"))
+        if (json.ContainsKey("incomingMessages"))
         {
             Player.PlayerData playerdata = Player.SP.CurrentPlayerData;
             // The unread count is system plus inbox. Example: 2 system and 3 inbox give 5. Both
