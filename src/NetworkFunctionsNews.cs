@@ -139,12 +139,11 @@ public class NetworkFunctionsNews : MonoBehaviour
     /// Always writes into the first advertisement slot and assumes the list has not shrunk during
     /// the download.
     /// </summary>
-    private IEnumerator LoadNewAdvertismentTexture(string texture)
+    private IEnumerator LoadNewAdvertismentTexture(string url)
     {
-        string url = texture;
         WWW download = new WWW(url);
         yield return download;
-        Debug.Log(texture);
+        Debug.Log(url);
         // The data is read, changed and written back as a whole, so the change to it is kept
         // whatever the type of the element.
         Advertisement.AdvertisementData data = Advertisement.SP.GameAdvertisement[0];
@@ -157,12 +156,11 @@ public class NetworkFunctionsNews : MonoBehaviour
     /// The index is fixed when the coroutine starts. If news is removed or reloaded during the
     /// download, the picture can land on another item or the index can go out of range.
     /// </summary>
-    private IEnumerator LoadNewTexture(string texture, int index)
+    private IEnumerator LoadNewTexture(string url, int index)
     {
-        string url = texture;
         WWW download = new WWW(url);
         yield return download;
-        Debug.Log(texture);
+        Debug.Log(url);
         News.NewsData data = News.SP.GameNews[index];
         data.Picture = download.texture;
         data.Picture.name = News.SP.GameNews[index].Id;
@@ -214,8 +212,7 @@ public class NetworkFunctionsNews : MonoBehaviour
             {
                 if (BuildingController.SP == null || BuildingController.SP.GetPlaceMode() == PlaceMode.none)
                 {
-                    Player.PlayerData playerData = Player.SP.CurrentPlayerData;
-                    if (playerData.PlayerInteraction.IsVisitFriend == false && MenuController.SP.GetState() == MenuController.MenuStates.inGame)
+                    if (Player.SP.CurrentPlayerData.PlayerInteraction.IsVisitFriend == false && MenuController.SP.GetState() == MenuController.MenuStates.inGame)
                     {
                         StartCoroutine(this.LoadTextures());
                     }
