@@ -1192,7 +1192,7 @@ public class NetworkFunctionsPlayer : MonoBehaviour
         if (json.ContainsKey("status"))
         {
             PopupManager.NewPopup(Translation.SP.GetTranslation("INCORRECT_USERDATA"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
         else
         {
