@@ -320,23 +320,23 @@ public class NetworkFunctionsProduction : MonoBehaviour
             QuestController.SP.CheckQuestStates(this.collectAmount, StoryQuests.QuestTaskType.collectProduct, questSpecifiers);
             // The resource code of the building decides which achievement counts the collected
             // amount. Other codes count toward quests only.
-            if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 6)
+            if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.algae)
             {
                 AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.collectAlgae);
             }
-            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 9)
+            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.energyDrink)
             {
                 AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.collectEnergyDrinks);
             }
-            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 10)
+            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.ammo)
             {
                 AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.collectAmmo);
             }
-            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 8)
+            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.fuel)
             {
                 AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.storeFuel);
             }
-            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 11)
+            else if (data.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.gas)
             {
                 AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.storeGas);
             }
