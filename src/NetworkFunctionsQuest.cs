@@ -221,35 +221,35 @@ public class NetworkFunctionsQuest : MonoBehaviour
             switch (result.GetObject("cooldown").GetInt("questType").Value)
             {
                 case 0:
-                    MiniQuests.MiniQuestData tempData = MiniQuests.SP.MiniQuest;
+                    MiniQuests.MiniQuestData miniQuestData = MiniQuests.SP.MiniQuest;
                     // An end of zero or less clears the cooldown; otherwise it is converted to
                     // seconds remaining from the local timestamp.
                     if (result.GetObject("cooldown").GetInt("end").Value > 0)
                     {
-                        tempData.Cooldown = result.GetObject("cooldown").GetInt("end").Value - TimerController.GetTimestamp();
-                        tempData.SkipCooldownCosts = result.GetObject("cooldown").GetInt("skipCost").Value;
+                        miniQuestData.Cooldown = result.GetObject("cooldown").GetInt("end").Value - TimerController.GetTimestamp();
+                        miniQuestData.SkipCooldownCosts = result.GetObject("cooldown").GetInt("skipCost").Value;
                     }
                     else
                     {
-                        tempData.Cooldown = 0;
+                        miniQuestData.Cooldown = 0;
                     }
 
-                    MiniQuests.SP.MiniQuest = tempData;
+                    MiniQuests.SP.MiniQuest = miniQuestData;
                     break;
 
                 case 2:
-                    TimeQuests.TimeQuestData tempData2 = TimeQuests.SP.TimeQuest;
+                    TimeQuests.TimeQuestData timeQuestData = TimeQuests.SP.TimeQuest;
                     if (result.GetObject("cooldown").GetInt("end").Value > 0)
                     {
-                        tempData2.Cooldown = result.GetObject("cooldown").GetInt("end").Value - TimerController.GetTimestamp();
-                        tempData2.SkipCooldownCosts = result.GetObject("cooldown").GetInt("skipCost").Value;
+                        timeQuestData.Cooldown = result.GetObject("cooldown").GetInt("end").Value - TimerController.GetTimestamp();
+                        timeQuestData.SkipCooldownCosts = result.GetObject("cooldown").GetInt("skipCost").Value;
                     }
                     else
                     {
-                        tempData2.Cooldown = 0;
+                        timeQuestData.Cooldown = 0;
                     }
 
-                    TimeQuests.SP.TimeQuest = tempData2;
+                    TimeQuests.SP.TimeQuest = timeQuestData;
                     break;
             }
         }
@@ -821,18 +821,18 @@ public class NetworkFunctionsQuest : MonoBehaviour
         // false, the cooldown set by the quest update above is left at its default.
         if (result.GetObject("cooldowns").GetObject("mini").GetBool("running").Value)
         {
-            MiniQuests.MiniQuestData tempData3 = MiniQuests.SP.MiniQuest;
-            tempData3.Cooldown = result.GetObject("cooldowns").GetObject("mini").GetInt("end").Value - TimerController.GetTimestamp();
-            tempData3.SkipCooldownCosts = result.GetObject("cooldowns").GetObject("mini").GetInt("skipCost").Value;
-            MiniQuests.SP.MiniQuest = tempData3;
+            MiniQuests.MiniQuestData miniQuestData = MiniQuests.SP.MiniQuest;
+            miniQuestData.Cooldown = result.GetObject("cooldowns").GetObject("mini").GetInt("end").Value - TimerController.GetTimestamp();
+            miniQuestData.SkipCooldownCosts = result.GetObject("cooldowns").GetObject("mini").GetInt("skipCost").Value;
+            MiniQuests.SP.MiniQuest = miniQuestData;
         }
 
         if (result.GetObject("cooldowns").GetObject("time").GetBool("running").Value)
         {
-            TimeQuests.TimeQuestData tempData4 = TimeQuests.SP.TimeQuest;
-            tempData4.Cooldown = result.GetObject("cooldowns").GetObject("time").GetInt("end").Value - TimerController.GetTimestamp();
-            tempData4.SkipCooldownCosts = result.GetObject("cooldowns").GetObject("time").GetInt("skipCost").Value;
-            TimeQuests.SP.TimeQuest = tempData4;
+            TimeQuests.TimeQuestData timeQuestData = TimeQuests.SP.TimeQuest;
+            timeQuestData.Cooldown = result.GetObject("cooldowns").GetObject("time").GetInt("end").Value - TimerController.GetTimestamp();
+            timeQuestData.SkipCooldownCosts = result.GetObject("cooldowns").GetObject("time").GetInt("skipCost").Value;
+            TimeQuests.SP.TimeQuest = timeQuestData;
         }
 
         // During loading only the loader phase is moved on; the HUD update is skipped because the
