@@ -81,7 +81,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
             if (MiniQuests.SP.MiniQuest.Cooldown <= 0)
             {
                 // Type 0 is the mini quest category in the popup, and no story ident is needed.
-                QuestFinishedPopup.SP.Init(0, true, string.Empty);
+                QuestFinishedPopup.SP.Init((int)MenuController.QuestCategories.Mini, true, string.Empty);
                 // Init runs every time, but SetDetails and the state switch are skipped when the
                 // result screen is already open, so it is not entered twice.
                 if (MenuController.SP.GetState() != MenuController.MenuStates.questResult)
@@ -129,7 +129,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
             {
                 // Type 2 is the time quest category, and the success flag is passed through so a
                 // timed-out quest shows as unsolved.
-                QuestFinishedPopup.SP.Init(2, TimeQuests.SP.TimeQuest.Solved, string.Empty);
+                QuestFinishedPopup.SP.Init((int)MenuController.QuestCategories.Time, TimeQuests.SP.TimeQuest.Solved, string.Empty);
                 if (MenuController.SP.GetState() != MenuController.MenuStates.questResult)
                 {
                     QuestFinishedPopup.SP.SetDetails();
@@ -220,7 +220,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
         {
             switch (result.GetObject("cooldown").GetInt("questType").Value)
             {
-                case 0:
+                case (int)MenuController.QuestCategories.Mini:
                     MiniQuests.MiniQuestData miniQuestData = MiniQuests.SP.MiniQuest;
                     // An end of zero or less clears the cooldown; otherwise it is converted to
                     // seconds remaining from the local timestamp.
@@ -237,7 +237,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
                     MiniQuests.SP.MiniQuest = miniQuestData;
                     break;
 
-                case 2:
+                case (int)MenuController.QuestCategories.Time:
                     TimeQuests.TimeQuestData timeQuestData = TimeQuests.SP.TimeQuest;
                     if (result.GetObject("cooldown").GetInt("end").Value > 0)
                     {
@@ -885,7 +885,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
         {
             if (MiniQuests.SP.MiniQuest.Cooldown <= 0)
             {
-                QuestFinishedPopup.SP.Init(0, true, string.Empty);
+                QuestFinishedPopup.SP.Init((int)MenuController.QuestCategories.Mini, true, string.Empty);
                 if (MenuController.SP.GetState() != MenuController.MenuStates.questResult)
                 {
                     QuestFinishedPopup.SP.SetDetails();
@@ -960,7 +960,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
             // the menu.
             if (StoryQuests.SP.StoryQuestEntries[keyList[i]].Solved && !StoryQuests.SP.StoryQuestEntries[keyList[i]].GotReward)
             {
-                QuestFinishedPopup.SP.Init(1, true, keyList[i]);
+                QuestFinishedPopup.SP.Init((int)MenuController.QuestCategories.Story, true, keyList[i]);
                 if (MenuController.SP.GetState() != MenuController.MenuStates.questResult)
                 {
                     QuestFinishedPopup.SP.SetDetails();
@@ -1014,7 +1014,7 @@ public class NetworkFunctionsQuest : MonoBehaviour
         {
             if (TimeQuests.SP.TimeQuest.Cooldown <= 0)
             {
-                QuestFinishedPopup.SP.Init(2, TimeQuests.SP.TimeQuest.Solved, string.Empty);
+                QuestFinishedPopup.SP.Init((int)MenuController.QuestCategories.Time, TimeQuests.SP.TimeQuest.Solved, string.Empty);
                 if (MenuController.SP.GetState() != MenuController.MenuStates.questResult)
                 {
                     QuestFinishedPopup.SP.SetDetails();
@@ -1101,11 +1101,11 @@ public class NetworkFunctionsQuest : MonoBehaviour
         collection.Add("id", ident);
         // Only types 0 and 2 send a request; any other type builds the parameters and then sends
         // nothing.
-        if (type == 0)
+        if (type == (int)MenuController.QuestCategories.Mini)
         {
             NetworkController.SP.AddRequest(collection, this.CheckMiniQuestCallback, false, false);
         }
-        else if (type == 2)
+        else if (type == (int)MenuController.QuestCategories.Time)
         {
             NetworkController.SP.AddRequest(collection, this.CheckTimeQuestCallback, false, false);
         }
@@ -1199,11 +1199,11 @@ public class NetworkFunctionsQuest : MonoBehaviour
         collection.Add("questId", ident);
         // Skip responses are routed to the full update callbacks, which update the quest, its
         // cooldown and the player data. Types other than 0 and 2 send nothing.
-        if (type == 0)
+        if (type == (int)MenuController.QuestCategories.Mini)
         {
             NetworkController.SP.AddRequest(collection, this.UpdateMiniQuestCallback, false, false);
         }
-        else if (type == 2)
+        else if (type == (int)MenuController.QuestCategories.Time)
         {
             NetworkController.SP.AddRequest(collection, this.UpdateTimeQuestCallback, false, false);
         }
@@ -1220,11 +1220,11 @@ public class NetworkFunctionsQuest : MonoBehaviour
         collection.Add("action", "skipCooldown");
         collection.Add("questType", type);
         // Same routing as SkipQuest; other types send nothing.
-        if (type == 0)
+        if (type == (int)MenuController.QuestCategories.Mini)
         {
             NetworkController.SP.AddRequest(collection, this.UpdateMiniQuestCallback, false, false);
         }
-        else if (type == 2)
+        else if (type == (int)MenuController.QuestCategories.Time)
         {
             NetworkController.SP.AddRequest(collection, this.UpdateTimeQuestCallback, false, false);
         }
