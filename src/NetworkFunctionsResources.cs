@@ -281,11 +281,11 @@ public class NetworkFunctionsResources : MonoBehaviour
 				// iron, 4 to water and 0 to hydrogen. Any other code updates only the quest.
 				if (this.collectAmount > 0)
 				{
-						System.Collections.Generic.List<int> emptyList = new System.Collections.Generic.List<int>();
+						System.Collections.Generic.List<int> questSpecifiers = new System.Collections.Generic.List<int>();
 
-						emptyList.Add(table.GetObject("buildingData").GetObject("data").GetInt("resource").Value);
+						questSpecifiers.Add(table.GetObject("buildingData").GetObject("data").GetInt("resource").Value);
 
-						QuestController.SP.CheckQuestStates(this.collectAmount, StoryQuests.QuestTaskType.collectResource, emptyList);
+						QuestController.SP.CheckQuestStates(this.collectAmount, StoryQuests.QuestTaskType.collectResource, questSpecifiers);
 
 						if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 1)
 						{
