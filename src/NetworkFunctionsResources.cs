@@ -287,23 +287,23 @@ public class NetworkFunctionsResources : MonoBehaviour
 
 						QuestController.SP.CheckQuestStates(this.collectAmount, StoryQuests.QuestTaskType.collectResource, questSpecifiers);
 
-						if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 1)
+						if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.oil)
 						{
 								AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.collectOil);
 						}
-						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 2)
+						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.mineral)
 						{
 								AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.collectMinerals);
 						}
-						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 5)
+						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.ironOre)
 						{
 								AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.collectIron);
 						}
-						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 4)
+						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.water)
 						{
 								AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.storeWater);
 						}
-						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == 0)
+						else if (table.GetObject("buildingData").GetObject("data").GetInt("resource").Value == (int)GameResources.RessourceTyp.hydrogen)
 						{
 								AchievmentController.SP.CheckAchievementStates(this.collectAmount, Achievements.AchievementType.storeHydrogen);
 						}
