@@ -236,15 +236,15 @@ public class NetworkFunctionsShop : MonoBehaviour
 		for (int i = 0; i < resourcePackages.Count; i++)
 		{
 			JsonObject jsonItem = (JsonObject)resourcePackages[i];
-			Shop.ShopResourcesData tempShopBuilding = new Shop.ShopResourcesData();
+			Shop.ShopResourcesData tempShopResource = new Shop.ShopResourcesData();
 			
-			tempShopBuilding.Id				= jsonItem.GetInt("id").Value;
-			tempShopBuilding.PriceCoins     = jsonItem.GetInt("costs").Value;
-			tempShopBuilding.Resources      = (GameResources.RessourceTyp)jsonItem.GetInt("resource").Value;
-			tempShopBuilding.Amount         = jsonItem.GetInt("amount").Value;
-			tempShopBuilding.Discount       = jsonItem.GetInt("discount").Value;
+			tempShopResource.Id				= jsonItem.GetInt("id").Value;
+			tempShopResource.PriceCoins     = jsonItem.GetInt("costs").Value;
+			tempShopResource.Resources      = (GameResources.RessourceTyp)jsonItem.GetInt("resource").Value;
+			tempShopResource.Amount         = jsonItem.GetInt("amount").Value;
+			tempShopResource.Discount       = jsonItem.GetInt("discount").Value;
 			
-			Shop.SP.ShopResourceEntries.Add(tempShopBuilding.Id, tempShopBuilding);
+			Shop.SP.ShopResourceEntries.Add(tempShopResource.Id, tempShopResource);
 		}
 		
 		// Shields.
