@@ -21,7 +21,7 @@ public class ObstacleRemove : MonoBehaviour
     public UILabel Info;
 
     private string currentId;
-    private string tmp = string.Empty;
+    private string text = string.Empty;
 
     /// <summary>
     /// Init the specified obstacle popup.
@@ -33,10 +33,10 @@ public class ObstacleRemove : MonoBehaviour
         this.currentId = obstacleId;
 
         // set headline
-        this.tmp = Translation.SP.GetTranslation("OBSTACLE_REMOVE_HEADLINE");
+        this.text = Translation.SP.GetTranslation("OBSTACLE_REMOVE_HEADLINE");
         // The obstacle id must exist in SectorObstacles; the lookup throws otherwise.
-        this.tmp = this.tmp.Replace("##Obstacle##", Obstacle.SP.SectorObstacles[this.currentId].Name);
-        this.Headline.text = this.tmp;
+        this.text = this.text.Replace("##Obstacle##", Obstacle.SP.SectorObstacles[this.currentId].Name);
+        this.Headline.text = this.text;
 
         // set costs info
         string resources = string.Empty;
@@ -58,9 +58,9 @@ public class ObstacleRemove : MonoBehaviour
             }
         }
 
-        this.tmp = Translation.SP.GetTranslation("OBSTACLE_REMOVE_INFO");
-        this.tmp = this.tmp.Replace("##Resources##", resources);
-        this.Info.text = this.tmp;
+        this.text = Translation.SP.GetTranslation("OBSTACLE_REMOVE_INFO");
+        this.text = this.text.Replace("##Resources##", resources);
+        this.Info.text = this.text;
     }
 
     /// <summary>
@@ -98,13 +98,13 @@ public class ObstacleRemove : MonoBehaviour
                 if (checkData.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
                 {
                     // open pop up to buy coins
-                    this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-                    this.tmp = this.tmp.Replace(
+                    this.text = Translation.SP.GetTranslation("ERROR_CODE_87");
+                    this.text = this.text.Replace(
                         "##Currency##", 
                         checkData.PopUpInfo[(GameResources.RessourceTyp)(-1)].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
                     // The OK button calls OpenPayment on this object by name, so that method name
                     // must stay as is.
-                    PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                    PopupManager.NewPopup(this.text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 
                     // sound
                     SoundController.SP.PlaySound(2);
