@@ -95,19 +95,19 @@ public class ObstacleRemove : MonoBehaviour
             {
                 // A -1 key marks a coin shortfall; it takes priority over any resource shortfall
                 // and leads to the payment offer.
-                if (checkData.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
+                if (checkData.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
                 {
                     // open pop up to buy coins
                     this.text = Translation.SP.GetTranslation("ERROR_CODE_87");
                     this.text = this.text.Replace(
                         "##Currency##", 
-                        checkData.PopUpInfo[(GameResources.RessourceTyp)(-1)].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+                        checkData.PopUpInfo[GameResources.RessourceTyp.coins].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
                     // The OK button calls OpenPayment on this object by name, so that method name
                     // must stay as is.
                     PopupManager.NewPopup(this.text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 
                     // sound
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
                 else
                 {
