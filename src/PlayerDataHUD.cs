@@ -344,13 +344,13 @@ public class PlayerDataHUD : MonoBehaviour
     /// </summary>
     public void UpdateQuestProgress()
     {
-        float unitNumber = 0;
+        float progress = 0;
 
         if (TimeQuests.SP.TimeQuest.StartTime > 0)
         {
             if (TimeQuests.SP.TimeQuest.Cooldown <= 0)
             {
-                unitNumber = (float)TimeQuests.SP.TimeQuest.Task.CurrentAmount
+                progress = (float)TimeQuests.SP.TimeQuest.Task.CurrentAmount
                              / TimeQuests.SP.TimeQuest.Task.Amount;
                 for (int a = 0; a < this.timeQuestUnits.Count; a++)
                 {
@@ -360,7 +360,7 @@ public class PlayerDataHUD : MonoBehaviour
                     // once progress reaches 1. If Amount is 0, the float division yields
                     // infinity (all green) or, for 0 / 0, NaN (no comparison holds, so all
                     // transparent).
-                    if (a < unitNumber * this.timeQuestUnits.Count)
+                    if (a < progress * this.timeQuestUnits.Count)
                     {
                         this.timeQuestUnits[a].GetComponent<UISprite>().spriteName = "b_quest_filler_green";
                     }
@@ -388,13 +388,13 @@ public class PlayerDataHUD : MonoBehaviour
 
         if (MiniQuests.SP.MiniQuest.Cooldown <= 0)
         {
-            unitNumber = (float)MiniQuests.SP.MiniQuest.Task.CurrentAmount
+            progress = (float)MiniQuests.SP.MiniQuest.Task.CurrentAmount
                             / MiniQuests.SP.MiniQuest.Task.Amount;
             for (int a = 0; a < this.miniQuestUnits.Count; a++)
             {
                 // The same one unit per fifteenth rule as the time quest applies here. With 15
                 // units, only a finished quest shows a full bar.
-                if (a < unitNumber * this.miniQuestUnits.Count)
+                if (a < progress * this.miniQuestUnits.Count)
                 {
                     this.miniQuestUnits[a].GetComponent<UISprite>().spriteName = "b_quest_filler_green";
                 }
