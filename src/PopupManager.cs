@@ -384,11 +384,9 @@ public class PopupManager : MonoBehaviour
 			}
 			else
 			{
-				Player.PlayerData playerListData = Player.SP.CurrentPlayerData;
-
 				// During the tutorial the close button gets no action, so the popup can only be
 				// left through its buttons.
-				if (!playerListData.Tutorial.IsTutorial)
+				if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
 				{
 					_newObject.CloseButton.onClick.Add(new EventDelegate(PopupManager.Instance, "ClosePopup"));
 				}
