@@ -138,7 +138,7 @@ public class ProductionTab : MonoBehaviour
 	private float time;
 	private int timeIndex;
 	private float tmpBarValue;
-	private string tmp = string.Empty;
+	private string text = string.Empty;
 
 	public void BuyBooster()
 	{
@@ -150,9 +150,9 @@ public class ProductionTab : MonoBehaviour
 			// offered the payment window instead.
 			if (Production.SP.WareProductions[currentBuildingId].BoosterPrice > Player.SP.CurrentPlayerData.Coins)
 			{
-				tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-				tmp = tmp.Replace("##Currency##", Production.SP.WareProductions[currentBuildingId].BoosterPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-				PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+				text = Translation.SP.GetTranslation("ERROR_CODE_87");
+				text = text.Replace("##Currency##", Production.SP.WareProductions[currentBuildingId].BoosterPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+				PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 				SoundController.SP.PlaySound(2);
 			}
 			else
@@ -223,8 +223,8 @@ public class ProductionTab : MonoBehaviour
 		startProductionInfo.Clear();
 		// ProductionRate is units per hour, so this gives the seconds for one unit, rounded up.
 		// For example, a rate of 12 gives 3600 / 12 = 300 s.
-		int tmp = Mathf.CeilToInt(3600f / Production.SP.WareProductions[currentBuildingId].ProductionRate);
-		StartProduceTime.text = TimeAddon.ConvertSecondsToTimeString(tmp, TimeAddon.TimeFormatOptions.HoursMinutesSeconds);
+		int secondsPerUnit = Mathf.CeilToInt(3600f / Production.SP.WareProductions[currentBuildingId].ProductionRate);
+		StartProduceTime.text = TimeAddon.ConvertSecondsToTimeString(secondsPerUnit, TimeAddon.TimeFormatOptions.HoursMinutesSeconds);
 		StartProductionIcon.spriteName = "ressourceIcon_" + (int)Production.SP.WareProductions[currentBuildingId].Resource;
 		CurrentProduceIcon.spriteName = "ressourceIcon_" + (int)Production.SP.WareProductions[currentBuildingId].Resource;
 		ProductionName.text = Translation.SP.GetTranslation("RESOURCE_" + (int)Production.SP.WareProductions[currentBuildingId].Resource);
@@ -330,9 +330,9 @@ public class ProductionTab : MonoBehaviour
 	/// </summary>
 	public void OnClickBuyBooster()
 	{
-		tmp = Translation.SP.GetTranslation("BOOST_PORDUCTION");
-		tmp = tmp.Replace("##Hours##", TimeAddon.ConvertSecondsToTimeString(Production.SP.WareProductions[currentBuildingId].BoosterTime, TimeAddon.TimeFormatOptions.HoursMinutes));
-		PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("BOOST_PORDUCTION_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "BuyBooster"), Production.SP.WareProductions[currentBuildingId].BoosterPrice);
+		text = Translation.SP.GetTranslation("BOOST_PORDUCTION");
+		text = text.Replace("##Hours##", TimeAddon.ConvertSecondsToTimeString(Production.SP.WareProductions[currentBuildingId].BoosterTime, TimeAddon.TimeFormatOptions.HoursMinutes));
+		PopupManager.NewPopup(text, Translation.SP.GetTranslation("BOOST_PORDUCTION_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "BuyBooster"), Production.SP.WareProductions[currentBuildingId].BoosterPrice);
 	}
 
 	public void OnClickClearStorage()
@@ -350,9 +350,9 @@ public class ProductionTab : MonoBehaviour
 				// Only part fits. For example, with a max of 100, current 80 and 30 waiting, the
 				// popup shows "20 / 30" and OK still collects.
 				int fillAmount = Storage.SP.MaxAmount - Storage.SP.CurrentAmount;
-				tmp = Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT");
-				tmp = tmp.Replace("##Resource##", fillAmount + " / " + Production.SP.WareProductions[currentBuildingId].CurrentAmountStorage + " " + Translation.SP.GetTranslation("RESOURCE_" + (int)Production.SP.WareProductions[currentBuildingId].Resource));
-				PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "ClearStorage"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
+				text = Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT");
+				text = text.Replace("##Resource##", fillAmount + " / " + Production.SP.WareProductions[currentBuildingId].CurrentAmountStorage + " " + Translation.SP.GetTranslation("RESOURCE_" + (int)Production.SP.WareProductions[currentBuildingId].Resource));
+				PopupManager.NewPopup(text, Translation.SP.GetTranslation("FILL_STORAGE_TO_LIMIT_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "ClearStorage"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
 			}
 		}
 		else
@@ -391,9 +391,9 @@ public class ProductionTab : MonoBehaviour
 			}
 			else if (tmpDataCheck.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
 			{
-				tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-				tmp = tmp.Replace("##Currency##", tmpDataCheck.PopUpInfo[(GameResources.RessourceTyp)(-1)].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-				PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+				text = Translation.SP.GetTranslation("ERROR_CODE_87");
+				text = text.Replace("##Currency##", tmpDataCheck.PopUpInfo[(GameResources.RessourceTyp)(-1)].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+				PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 				SoundController.SP.PlaySound(2);
 			}
 			else
@@ -512,9 +512,9 @@ public class ProductionTab : MonoBehaviour
 			}
 			else
 			{
-				tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-				tmp = tmp.Replace("##Currency##", Production.SP.WareProductions[currentBuildingId].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-				PopupManager.NewPopup(tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+				text = Translation.SP.GetTranslation("ERROR_CODE_87");
+				text = text.Replace("##Currency##", Production.SP.WareProductions[currentBuildingId].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+				PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 				SoundController.SP.PlaySound(2);
 			}
 		}
