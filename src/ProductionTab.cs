@@ -153,7 +153,7 @@ public class ProductionTab : MonoBehaviour
 				text = Translation.SP.GetTranslation("ERROR_CODE_87");
 				text = text.Replace("##Currency##", Production.SP.WareProductions[currentBuildingId].BoosterPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 				PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 			}
 			else
 			{
@@ -358,7 +358,7 @@ public class ProductionTab : MonoBehaviour
 		else
 		{
 			PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_95"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("UPGRADE"), this, "OpenStorageUpgrade"));
-			SoundController.SP.PlaySound(2);
+			SoundController.SP.PlaySound(SoundController.Clips.Error);
 		}
 	}
 
@@ -389,12 +389,12 @@ public class ProductionTab : MonoBehaviour
 			{
 				NetworkFunctionsProduction.SP.StartProduction(currentBuildingId, currentProductCount);
 			}
-			else if (tmpDataCheck.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
+			else if (tmpDataCheck.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
 			{
 				text = Translation.SP.GetTranslation("ERROR_CODE_87");
-				text = text.Replace("##Currency##", tmpDataCheck.PopUpInfo[(GameResources.RessourceTyp)(-1)].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+				text = text.Replace("##Currency##", tmpDataCheck.PopUpInfo[GameResources.RessourceTyp.coins].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 				PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 			}
 			else
 			{
@@ -515,7 +515,7 @@ public class ProductionTab : MonoBehaviour
 				text = Translation.SP.GetTranslation("ERROR_CODE_87");
 				text = text.Replace("##Currency##", Production.SP.WareProductions[currentBuildingId].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 				PopupManager.NewPopup(text, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-				SoundController.SP.PlaySound(2);
+				SoundController.SP.PlaySound(SoundController.Clips.Error);
 			}
 		}
 	}
