@@ -70,15 +70,15 @@ public class QuestFinishedPopup : MonoBehaviour
         var showQuestWindow = false;
         switch (this.questFinished[0].Type)
         {
-            case 0:
+            case (int)MenuController.QuestCategories.Mini:
                 NetworkFunctionsQuest.SP.GetRewardMiniQuests(MiniQuests.SP.MiniQuest.Id);
                 break;
-            case 1:
+            case (int)MenuController.QuestCategories.Story:
                 NetworkFunctionsQuest.SP.GetRewardStoryQuests(
                     StoryQuests.SP.StoryQuestEntries[this.questFinished[0].Id].ServerId);
                 showQuestWindow = true;
                 break;
-            case 2:
+            case (int)MenuController.QuestCategories.Time:
                 NetworkFunctionsQuest.SP.GetRewardTimeQuests(TimeQuests.SP.TimeQuest.Id);
                 break;
         }
@@ -135,7 +135,7 @@ public class QuestFinishedPopup : MonoBehaviour
         this.QuestInfo.text = info;
         switch (this.questFinished[0].Type)
         {
-            case 0:
+            case (int)MenuController.QuestCategories.Mini:
                 this.TaskObject.SetActive(true);
                 this.QuestDescription.text = string.Empty;
                 this.TaskAmount.text = "x"
@@ -207,7 +207,7 @@ public class QuestFinishedPopup : MonoBehaviour
 
                 this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Reposition();
                 break;
-            case 1:
+            case (int)MenuController.QuestCategories.Story:
                 this.TaskObject.SetActive(false);
                 info = StoryQuests.SP.StoryQuestConfig[this.questFinished[0].Id].FinishedDescription;
                 info = info.Replace("##Player##", Player.SP.CurrentPlayerData.Name);
@@ -257,7 +257,7 @@ public class QuestFinishedPopup : MonoBehaviour
 
                 this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Reposition();
                 break;
-            case 2:
+            case (int)MenuController.QuestCategories.Time:
                 this.TaskObject.SetActive(true);
                 this.QuestDescription.text = string.Empty;
                 this.TaskAmount.text = "x"
