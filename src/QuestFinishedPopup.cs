@@ -339,13 +339,13 @@ public class QuestFinishedPopup : MonoBehaviour
         }
     }
 
-    private void SetReward(bool isUnit, int costs, string icon)
+    private void SetReward(bool isUnit, int amount, string icon)
     {
         var reward = Instantiate(this.RewardItem, new Vector3(), new Quaternion()) as GameObject;
         reward.transform.parent = this.RewardsGrid;
         reward.transform.localScale = new Vector3(1f, 1f, 1f);
         reward.transform.localPosition = new Vector3();
-        reward.GetComponent<QuestRewards>().SetResourceData(isUnit, costs, icon);
+        reward.GetComponent<QuestRewards>().SetResourceData(isUnit, amount, icon);
         reward.name = "reward_" + this.rewardItems.Count;
         this.rewardItems.Add(reward);
         this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = reward.transform;
