@@ -141,20 +141,20 @@ public class UnitHUD : MonoBehaviour
         var fUnitTypes = new List<int>(FightingUnits.SP.UnitsConfig.Keys);
         for (var i = 0; i < fUnitTypes.Count; i++)
         {
-            int id = FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Level;
+            int unitLevel = FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Level;
             // A card is made if the unit is unlocked by player level or already owned, so owned
             // units above the player's level still appear.
-            if (id <= Player.SP.CurrentPlayerData.PlayerLevel.Level || FightingUnits.SP.FightingUnitsInformation.ContainsKey(fUnitTypes[i]))
+            if (unitLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level || FightingUnits.SP.FightingUnitsInformation.ContainsKey(fUnitTypes[i]))
             {
-                var temp = Instantiate(this.UnitBG, new Vector3(0, 0, 0), new Quaternion()) as GameObject;
-                temp.transform.parent = this.itemGrid.transform;
-                temp.transform.localScale = new Vector3(1, 1, 1);
-                temp.name = "unitItem_" + fUnitTypes[i];
+                var unitCard = Instantiate(this.UnitBG, new Vector3(0, 0, 0), new Quaternion()) as GameObject;
+                unitCard.transform.parent = this.itemGrid.transform;
+                unitCard.transform.localScale = new Vector3(1, 1, 1);
+                unitCard.name = "unitItem_" + fUnitTypes[i];
                 if (FightingUnits.SP.FightingUnitsInformation.ContainsKey(fUnitTypes[i]))
                 {
                     // The argument order here is type, level, upgrade step, unlike
                     // SpellItemManager.SetData.
-                    temp.GetComponent<UnitItemManager>().SetData(FightingUnits.SP.FightingUnitsInformation[fUnitTypes[i]].Name, FightingUnits.SP.FightingUnitsInformation[fUnitTypes[i]].Number, FightingUnits.SP.FightingUnitsInformation[fUnitTypes[i]].Type, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Level, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].UpgradeStep, this.itemGrid.transform.position);
+                    unitCard.GetComponent<UnitItemManager>().SetData(FightingUnits.SP.FightingUnitsInformation[fUnitTypes[i]].Name, FightingUnits.SP.FightingUnitsInformation[fUnitTypes[i]].Number, FightingUnits.SP.FightingUnitsInformation[fUnitTypes[i]].Type, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Level, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].UpgradeStep, this.itemGrid.transform.position);
                     if (firstValue < 0)
                     {
                         firstValue = fUnitTypes[i];
@@ -163,10 +163,10 @@ public class UnitHUD : MonoBehaviour
                 else
                 {
                     // Units that are unlocked but not owned get a card with amount zero.
-                    temp.GetComponent<UnitItemManager>().SetData(FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Name, 0, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Type, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Level, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].UpgradeStep, this.itemGrid.transform.position);
+                    unitCard.GetComponent<UnitItemManager>().SetData(FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Name, 0, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Type, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].Level, FightingUnits.SP.UnitsConfig[fUnitTypes[i]].UpgradeStep, this.itemGrid.transform.position);
                 }
 
-                this.UnitItems.Add(fUnitTypes[i], temp);
+                this.UnitItems.Add(fUnitTypes[i], unitCard);
             }
         }
 
