@@ -194,13 +194,14 @@ public class UnitItemManager : MonoBehaviour
                 unitModell.transform.localScale = new Vector3(unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize * 0.8f,
                     unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize * 0.8f,
                     unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize * 0.8f);
-                // Vertical offset depends on unit type: 13–16 sit lower (-58), 5, 9 and 10 higher
-                // (-28), others at -38; z -70 keeps the model in front of the card.
-                if (this.unitType == 13 || this.unitType == 14 || this.unitType == 15 || this.unitType == 16)    
+                // Vertical offset depends on unit type: flying units sit lower (-58), catapult,
+                // mortar and tank higher (-28), others at -38; z -70 keeps the model in front of
+                // the card.
+                if (this.unitType == (int)UnitType.FlyingUnit || this.unitType == (int)UnitType.Bomb || this.unitType == (int)UnitType.RangedBalloon || this.unitType == (int)UnitType.Toxinhunter)    
                 {
                     unitModell.transform.localPosition = new Vector3(0, -58, -70);
                 }
-                else if (this.unitType == 9 || this.unitType == 10 || this.unitType == 5)
+                else if (this.unitType == (int)UnitType.Catapult || this.unitType == (int)UnitType.Mortar || this.unitType == (int)UnitType.Tank)
                 {
                     unitModell.transform.localPosition = new Vector3(0, -28, -70);
                 }
@@ -297,11 +298,11 @@ public class UnitItemManager : MonoBehaviour
                     unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize * 0.8f,
                     unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize * 0.8f);
 
-                if (this.unitType == 13 || this.unitType == 14 || this.unitType == 15 || this.unitType == 16)    
+                if (this.unitType == (int)UnitType.FlyingUnit || this.unitType == (int)UnitType.Bomb || this.unitType == (int)UnitType.RangedBalloon || this.unitType == (int)UnitType.Toxinhunter)    
                 {
                     unitModell.transform.localPosition = new Vector3(0, -58, -70);
                 }
-                else if (this.unitType == 9 || this.unitType == 10 || this.unitType == 5)
+                else if (this.unitType == (int)UnitType.Catapult || this.unitType == (int)UnitType.Mortar || this.unitType == (int)UnitType.Tank)
                 {
                     unitModell.transform.localPosition = new Vector3(0, -28, -70);
                 }
