@@ -322,8 +322,7 @@ public class UnitItemManager : MonoBehaviour
     private void Update()
     {
         // Rounded to 4 decimals so tiny float jitter near the centre still counts as exactly zero.
-        double distance = System.Math.Round(Vector3.Distance(this.gridPos, this.gameObject.transform.position),4);
-        float distanceNumber = (float)distance;
+        float distanceNumber = (float)System.Math.Round(Vector3.Distance(this.gridPos, this.gameObject.transform.position),4);
 
         if (distanceNumber == 0)
         {
