@@ -209,9 +209,9 @@ public class UnitProduction : MonoBehaviour
     private List<GameObject> slots = new List<GameObject>();
 
     /// <summary>
-    /// Temporary String Buffer
+    /// Popup Text Buffer
     /// </summary>
-    private string tmp = string.Empty;
+    private string popupText = string.Empty;
 
     /// <summary>
     /// Unit Buttons List
@@ -258,12 +258,12 @@ public class UnitProduction : MonoBehaviour
             }
             else
             {
-                this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-                this.tmp = this.tmp.Replace(
+                this.popupText = Translation.SP.GetTranslation("ERROR_CODE_87");
+                this.popupText = this.popupText.Replace(
                     "##Currency##",
                     Barracks.SP.GetBarrackInfo(this.actualBuildingID).TotalSkipCosts.ToString("n0", Player.SP.Culture_Info)
                     + " " + Translation.SP.GetTranslation("COINS"));
-                PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
                 SoundController.SP.PlaySound(2);
             }
         }
@@ -297,9 +297,9 @@ public class UnitProduction : MonoBehaviour
                 }
                 else
                 {
-                    this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-                    this.tmp = this.tmp.Replace("##Currency##", Barracks.SP.GetBarrackInfo(this.actualBuildingID).ProductionUnits[this.currentProduction].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
-                    PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                    this.popupText = Translation.SP.GetTranslation("ERROR_CODE_87");
+                    this.popupText = this.popupText.Replace("##Currency##", Barracks.SP.GetBarrackInfo(this.actualBuildingID).ProductionUnits[this.currentProduction].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
+                    PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
                     SoundController.SP.PlaySound(2);
                 }
             }
@@ -547,9 +547,9 @@ public class UnitProduction : MonoBehaviour
                 if (Barracks.SP.AvailableUnits[this.currentUnit].SettlerAmount > Player.SP.CurrentPlayerData.SettlerAmount - Player.SP.CurrentPlayerData.RealSettler)
                 {
                     int neededSettler = Barracks.SP.AvailableUnits[this.currentUnit].SettlerAmount - (Player.SP.CurrentPlayerData.SettlerAmount - Player.SP.CurrentPlayerData.RealSettler);
-                    this.tmp = Translation.SP.GetTranslation("ERROR_CODE_92");
-                    this.tmp = this.tmp.Replace("##Amount##", neededSettler.ToString());
-                    PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
+                    this.popupText = Translation.SP.GetTranslation("ERROR_CODE_92");
+                    this.popupText = this.popupText.Replace("##Amount##", neededSettler.ToString());
+                    PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
                     SoundController.SP.PlaySound(2);
                 }
                 else if (Barracks.SP.GetBarrackInfo(this.actualBuildingID).ProductionUnits.Count >= Barracks.SP.GetBarrackInfo(this.actualBuildingID).MaxProductions)
@@ -600,9 +600,9 @@ public class UnitProduction : MonoBehaviour
                     }
                     else if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
                     {
-                        this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
-                        this.tmp = this.tmp.Replace("##Currency##", data.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
-                        PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                        this.popupText = Translation.SP.GetTranslation("ERROR_CODE_87");
+                        this.popupText = this.popupText.Replace("##Currency##", data.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
+                        PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
                         SoundController.SP.PlaySound(2);
                     }
                     else
@@ -610,69 +610,69 @@ public class UnitProduction : MonoBehaviour
                         // Coin price of the missing resources, summing each resource reported as
                         // short. The full unit cost of that resource is priced, not only the
                         // missing part.
-                        int c = 0;
+                        int coinPrice = 0;
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.hydrogen))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.hydrogen, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Hydrogen);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.hydrogen, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Hydrogen);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.oil))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.oil, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Oil);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.oil, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Oil);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.mineral))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.mineral, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Mineral);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.mineral, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Mineral);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.water))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.water, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Water);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.water, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Water);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.ironOre))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.ironOre, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.IronOre);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.ironOre, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.IronOre);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.algae))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.algae, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Algae);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.algae, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Algae);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.proteinPowder))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.proteinPowder, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.ProteinPowder);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.proteinPowder, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.ProteinPowder);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.fuel))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.fuel, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Fuel);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.fuel, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Fuel);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.crystal))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.crystal, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Crystal);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.crystal, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Crystal);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.energyDrink))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.energyDrink, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.EnergyDrink);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.energyDrink, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.EnergyDrink);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.ammo))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.ammo, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Ammo);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.ammo, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Ammo);
                         }
 
                         if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.gas))
                         {
-                            c += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.gas, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Gas);
+                            coinPrice += ResourceCheck.SP.GetResourceCoinsPrice(GameResources.RessourceTyp.gas, Barracks.SP.AvailableUnits[this.currentUnit].Ressources.Gas);
                         }
 
-                        BuyResourcePopUp.SP.Init(data.PopUpInfo, c, BuyResourcePopUp.ActionStates.produceUnit);
+                        BuyResourcePopUp.SP.Init(data.PopUpInfo, coinPrice, BuyResourcePopUp.ActionStates.produceUnit);
                         MenuController.SP.SwitchMenuState(MenuController.MenuStates.buyResource);
                     }
                 }
@@ -830,7 +830,7 @@ public class UnitProduction : MonoBehaviour
         this.itemGrid.transform.localPosition = Vector3.zero;
         this.itemGrid.name = "ItemGrid";
 
-        int count = -1;
+        int centerIndex = -1;
         
         Player.PlayerData pd = Player.SP.CurrentPlayerData;
         if (pd.Tutorial.IsTutorial)
@@ -899,11 +899,11 @@ public class UnitProduction : MonoBehaviour
             // keeping the earlier button.
             if (this.unitId > -1)
             {
-                if (count < 0)
+                if (centerIndex < 0)
                 {
                     if (Barracks.SP.AvailableUnits[unitTypeList[j]].Type == this.unitId)
                     {
-                        count = i;
+                        centerIndex = i;
                         lvlMin = Barracks.SP.AvailableUnits[unitTypeList[j]].Level;
                     }
                 }
@@ -912,7 +912,7 @@ public class UnitProduction : MonoBehaviour
             {
                 if (Barracks.SP.AvailableUnits[unitTypeList[j]].Level < lvlMin)
                 {
-                    count = i;
+                    centerIndex = i;
                     lvlMin = Barracks.SP.AvailableUnits[unitTypeList[j]].Level;
                 }
             }
@@ -937,17 +937,17 @@ public class UnitProduction : MonoBehaviour
         // name; it has to run before the centring below, which reads localPosition after sorting.
         this.itemGrid.GetComponent<UIWrapContent>().SortBasedOnScrollMovement();
 
-        if (count > -1)
+        if (centerIndex > -1)
         {
-            if (count < this.unitButtons.Count)
+            if (centerIndex < this.unitButtons.Count)
             {
                 try
                 {
                     // Shift the scroll view by the negative x of the chosen button and set the
                     // clip offset to its x, so that button appears centred; exceptions are only
                     // logged so a layout problem doesn't stop the window from opening.
-                    this.AvailableUnitsScrollview.localPosition = new Vector3(this.unitButtons[count].transform.localPosition.x * -1, this.AvailableUnitsScrollview.localPosition.y, this.AvailableUnitsScrollview.localPosition.z);
-                    this.AvailableUnitsScrollview.GetComponent<UIPanel>().clipOffset = new Vector2(this.unitButtons[count].transform.localPosition.x, this.AvailableUnitsScrollview.GetComponent<UIPanel>().clipOffset.y);
+                    this.AvailableUnitsScrollview.localPosition = new Vector3(this.unitButtons[centerIndex].transform.localPosition.x * -1, this.AvailableUnitsScrollview.localPosition.y, this.AvailableUnitsScrollview.localPosition.z);
+                    this.AvailableUnitsScrollview.GetComponent<UIPanel>().clipOffset = new Vector2(this.unitButtons[centerIndex].transform.localPosition.x, this.AvailableUnitsScrollview.GetComponent<UIPanel>().clipOffset.y);
                 }
                 catch (System.Exception ex)
                 {
