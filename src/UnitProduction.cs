@@ -385,13 +385,11 @@ public class UnitProduction : MonoBehaviour
             }
             else
             {
-                Player.PlayerData pdata2 = Player.SP.CurrentPlayerData;
-                if (pdata2.Tutorial.IsTutorial)
+                if (Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
                 {
-                    Player.PlayerData pdata3 = Player.SP.CurrentPlayerData;
                     // Tutorial skip-all needs no confirmation or coin check, but only at step 15
                     // and only when RealSettler is exactly 3.
-                    if (pdata3.Tutorial.TutorialStep == 15)
+                    if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep == 15)
                     {
                         if (Player.SP.CurrentPlayerData.RealSettler == 3)
                         {
@@ -575,11 +573,9 @@ public class UnitProduction : MonoBehaviour
                             // step returns silently with no popup.
                             if (pdata.Tutorial.IsTutorial)
                             {
-                                Player.PlayerData pdata2 = Player.SP.CurrentPlayerData;
-                                if (pdata2.Tutorial.IsTutorial)
+                                if (Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
                                 {
-                                    Player.PlayerData pdata3 = Player.SP.CurrentPlayerData;
-                                    if (pdata3.Tutorial.TutorialStep != 14)
+                                    if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep != 14)
                                     {
                                         return;
                                     }
