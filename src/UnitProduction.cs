@@ -264,7 +264,7 @@ public class UnitProduction : MonoBehaviour
                     Barracks.SP.GetBarrackInfo(this.actualBuildingID).TotalSkipCosts.ToString("n0", Player.SP.Culture_Info)
                     + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
     }
@@ -300,7 +300,7 @@ public class UnitProduction : MonoBehaviour
                     this.popupText = Translation.SP.GetTranslation("ERROR_CODE_87");
                     this.popupText = this.popupText.Replace("##Currency##", Barracks.SP.GetBarrackInfo(this.actualBuildingID).ProductionUnits[this.currentProduction].SkipCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
                     PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
             }
         }
@@ -548,12 +548,12 @@ public class UnitProduction : MonoBehaviour
                     this.popupText = Translation.SP.GetTranslation("ERROR_CODE_92");
                     this.popupText = this.popupText.Replace("##Amount##", neededSettler.ToString());
                     PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
                 else if (Barracks.SP.GetBarrackInfo(this.actualBuildingID).ProductionUnits.Count >= Barracks.SP.GetBarrackInfo(this.actualBuildingID).MaxProductions)
                 {
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_MAXIMUM_SLOTS"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
                 else
                 {
@@ -591,7 +591,7 @@ public class UnitProduction : MonoBehaviour
                         else
                         {
                             PopupManager.NewPopup(Translation.SP.GetTranslation("WARNING_MAX_PRODUCTION_REACHED"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                            SoundController.SP.PlaySound(2);
+                            SoundController.SP.PlaySound(SoundController.Clips.Error);
                         }
                     }
                     else if (data.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
@@ -599,7 +599,7 @@ public class UnitProduction : MonoBehaviour
                         this.popupText = Translation.SP.GetTranslation("ERROR_CODE_87");
                         this.popupText = this.popupText.Replace("##Currency##", data.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
                         PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                        SoundController.SP.PlaySound(2);
+                        SoundController.SP.PlaySound(SoundController.Clips.Error);
                     }
                     else
                     {

@@ -343,7 +343,7 @@ public class UpgradePopUp : MonoBehaviour
 					message = message.Replace("##Currency##", popUpData.PopUpInfo[(GameResources.RessourceTyp)(-1)] + " " + Translation.SP.GetTranslation("COINS"));
 					PopupManager.NewPopup(message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 
-					SoundController.SP.PlaySound(2);
+					SoundController.SP.PlaySound(SoundController.Clips.Error);
 				}
 			}
 		}
