@@ -250,9 +250,7 @@ public class UnitsChildren : MonoBehaviour
 	{
 		// Distance is rounded to 4 decimals so tiny floating drift near the centre is read as
 		// zero.
-		double orderItemDistance = System.Math.Round(Vector3.Distance(this.gridPos, this.gameObject.transform.position), 4);
-
-		float distance = (float)orderItemDistance;
+		float distance = (float)System.Math.Round(Vector3.Distance(this.gridPos, this.gameObject.transform.position), 4);
 
 		// Zero is bumped to 0.01 so the 100 / distance depth below stays finite: the centred card
 		// gets a base depth of 10000.
