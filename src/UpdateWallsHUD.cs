@@ -67,10 +67,10 @@ public class UpdateWallsHUD : MonoBehaviour
                     {
                         // Resource type -1 in PopUpInfo stands for missing coins; only that case
                         // shows a popup, which links to the payment window.
-                        if (resourceCheck.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
+                        if (resourceCheck.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
                         {
                             string text = Translation.SP.GetTranslation("ERROR_CODE_87");
-                            text = text.Replace("##Currency##", resourceCheck.PopUpInfo[(GameResources.RessourceTyp)(-1)] + " " + Translation.SP.GetTranslation("COINS"));
+                            text = text.Replace("##Currency##", resourceCheck.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
                             PopupManager.NewPopup(
                                text,
                                 Translation.SP.GetTranslation("WARNING"),
@@ -129,7 +129,7 @@ public class UpdateWallsHUD : MonoBehaviour
         this.CoinsAmount.gameObject.SetActive(false);
         this.CoinsIcon.gameObject.SetActive(false);
 
-        MenuController.SP.Hud[4].gameObject.SetActive(true);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.upgradeWallsHUD].gameObject.SetActive(true);
         this.RingMenuPositioning();
     }
 
@@ -237,7 +237,7 @@ public class UpdateWallsHUD : MonoBehaviour
         text = text.Replace("##Amount##", this.walls.Count.ToString("n0",Player.SP.Culture_Info));
         this.Info.text = text;
 
-        MenuController.SP.Hud[4].gameObject.SetActive(true);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.upgradeWallsHUD].gameObject.SetActive(true);
         this.RingMenuPositioning();
     }
 
@@ -257,7 +257,7 @@ public class UpdateWallsHUD : MonoBehaviour
     private void ClosePlaceMode()
     {
         BuildingController.SP.SetDeselectedMaterialColor(this.walls);
-        MenuController.SP.Hud[4].gameObject.SetActive(false);
+        MenuController.SP.Hud[(int)MenuController.HUDElelements.upgradeWallsHUD].gameObject.SetActive(false);
         this.buildingObject = null;
     }
 }
