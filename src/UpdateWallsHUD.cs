@@ -107,8 +107,8 @@ public class UpdateWallsHUD : MonoBehaviour
         {
             // Converts the building's world position through screen space into UI space so the
             // ring sits over the building.
-            Vector2 p = Camera.main.WorldToScreenPoint(this.buildingObject.position);
-            this.transform.position = UICamera.currentCamera.ScreenToWorldPoint(p);  
+            Vector2 screenPoint = Camera.main.WorldToScreenPoint(this.buildingObject.position);
+            this.transform.position = UICamera.currentCamera.ScreenToWorldPoint(screenPoint);  
         }
     }
 
