@@ -66,13 +66,13 @@ public class UpgradeBar : MonoBehaviour
 		// MaximumValueParameter should run once per bar.
 		for (int i = 0; i < 30; i++)
 		{
-			GameObject Obj = Instantiate(this.ProgressUnit, new Vector3(), new Quaternion()) as GameObject;
-			Obj.transform.parent = this.AmountGrid.transform;
-			Obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-			Obj.transform.localPosition = new Vector3(0, 0, 0);
+			GameObject segment = Instantiate(this.ProgressUnit, new Vector3(), new Quaternion()) as GameObject;
+			segment.transform.parent = this.AmountGrid.transform;
+			segment.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			segment.transform.localPosition = new Vector3(0, 0, 0);
 			// Segments are named by index so the grid sorts them in order when it repositions.
-			Obj.name = "amount_" + this.amountUnits.Count;
-			this.amountUnits.Add(Obj);
+			segment.name = "amount_" + this.amountUnits.Count;
+			this.amountUnits.Add(segment);
 		}
 
 		if (description.Length > 0)
@@ -169,12 +169,12 @@ public class UpgradeBar : MonoBehaviour
 
 		for (int i = 0; i < 30; i++)
 		{
-			GameObject Obj = Instantiate(this.ProgressUnit, new Vector3(), new Quaternion()) as GameObject;
-			Obj.transform.parent = this.AmountGrid.transform;
-			Obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-			Obj.transform.localPosition = new Vector3(0, 0, 0);
-			Obj.name = "amount_" + this.amountUnits.Count;
-			this.amountUnits.Add(Obj);
+			GameObject segment = Instantiate(this.ProgressUnit, new Vector3(), new Quaternion()) as GameObject;
+			segment.transform.parent = this.AmountGrid.transform;
+			segment.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			segment.transform.localPosition = new Vector3(0, 0, 0);
+			segment.name = "amount_" + this.amountUnits.Count;
+			this.amountUnits.Add(segment);
 		}
 
 		this.AmountGrid.GetComponent<UIGrid>().repositionNow = true;
