@@ -330,9 +330,7 @@ public class UpgradeBuilding : MonoBehaviour
             if (Building.SP.CurrentUpgradeData.NextUpgradeLevel > Player.SP.CurrentPlayerData.PlayerLevel.Level)
             {
                 this.UpgradeInfoText.transform.parent.gameObject.SetActive(true);
-                // This local tmp hides the field of the same name.
-                string tmp = Translation.SP.GetTranslation("UPGRADE_FAILED_BY_PLAYER_LEVEL");
-                this.UpgradeInfoText.text = tmp.Replace("##Level##", Building.SP.CurrentUpgradeData.NextUpgradeLevel.ToString());
+                this.UpgradeInfoText.text = Translation.SP.GetTranslation("UPGRADE_FAILED_BY_PLAYER_LEVEL").Replace("##Level##", Building.SP.CurrentUpgradeData.NextUpgradeLevel.ToString());
             }
             else
             {
