@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UpgradeBuilding : MonoBehaviour
 {
-    private string tmp = string.Empty;
+    private string popupText = string.Empty;
     
     private List<GameObject> costsItems;
     private List<GameObject> currentParametersItems;
@@ -143,14 +143,14 @@ public class UpgradeBuilding : MonoBehaviour
         // case.
         if (!tmpPlayerData.Tutorial.IsTutorial)
         {
-            this.tmp = Translation.SP.GetTranslation("UPGRADE_INSTANT_CONFIRM");
-            this.tmp = this.tmp.Replace("##Name##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
+            this.popupText = Translation.SP.GetTranslation("UPGRADE_INSTANT_CONFIRM");
+            this.popupText = this.popupText.Replace("##Name##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
             // The popup names the target level, which is the current level plus one. A level 4
             // building reads as level 5.
-            this.tmp = this.tmp.Replace("##Level##", (Building.SP.SectorBuildings[this.currentBuildingId].Level + 1).ToString());
+            this.popupText = this.popupText.Replace("##Level##", (Building.SP.SectorBuildings[this.currentBuildingId].Level + 1).ToString());
             // The instant cost passed in is the same value UpdateInfo shows on the instant
             // buttons.
-            PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("UPGRADE_INSTANT_CONFIRM_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "InstantUpgrade"), Building.SP.CurrentUpgradeData.InstantUpgradeCosts);
+            PopupManager.NewPopup(this.popupText, Translation.SP.GetTranslation("UPGRADE_INSTANT_CONFIRM_HEADLINE"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "InstantUpgrade"), Building.SP.CurrentUpgradeData.InstantUpgradeCosts);
         }
     }
 
@@ -579,14 +579,14 @@ public class UpgradeBuilding : MonoBehaviour
     /// </summary>
     private void SetCosts(GameResources.RessourceTyp id, int costs, string icon)
     {
-        GameObject tmpObject = Instantiate(this.CostsItem, new Vector3(), new Quaternion()) as GameObject;
+        GameObject costRow = Instantiate(this.CostsItem, new Vector3(), new Quaternion()) as GameObject;
         // Assigning parent keeps the world transform, which alters local scale, so the scale is
         // set back to 1.
-        tmpObject.transform.parent = this.DetailCostsGrid.transform;
-        tmpObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        tmpObject.GetComponent<ResourceChildren>().SetResourceData(id, costs, icon);
-        tmpObject.name = "ressource_" + this.costsItems.Count;
-        this.costsItems.Add(tmpObject);
+        costRow.transform.parent = this.DetailCostsGrid.transform;
+        costRow.transform.localScale = new Vector3(1f, 1f, 1f);
+        costRow.GetComponent<ResourceChildren>().SetResourceData(id, costs, icon);
+        costRow.name = "ressource_" + this.costsItems.Count;
+        this.costsItems.Add(costRow);
     }
     
     /// <summary>
@@ -595,31 +595,31 @@ public class UpgradeBuilding : MonoBehaviour
     /// </summary>
     private void SetCurrentMaximumParameters(int amount, string icon, int maxAmount, string description)
     {
-        GameObject tmpObject = Instantiate(this.CurrentUpgrade, new Vector3(), new Quaternion()) as GameObject;
-        tmpObject.transform.parent = this.CurrentParametersGrid.transform;
-        tmpObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        tmpObject.GetComponent<UpgradeBar>().MaximumValueParameter(amount, icon, maxAmount, description);
-        tmpObject.name = "parameter_" + this.currentParametersItems.Count;
-        this.currentParametersItems.Add(tmpObject);
+        GameObject parameterRow = Instantiate(this.CurrentUpgrade, new Vector3(), new Quaternion()) as GameObject;
+        parameterRow.transform.parent = this.CurrentParametersGrid.transform;
+        parameterRow.transform.localScale = new Vector3(1f, 1f, 1f);
+        parameterRow.GetComponent<UpgradeBar>().MaximumValueParameter(amount, icon, maxAmount, description);
+        parameterRow.name = "parameter_" + this.currentParametersItems.Count;
+        this.currentParametersItems.Add(parameterRow);
     }
 
     private void SetCurrentParameters(int amount, string icon, int upgradeAmount, int maxAmount, bool showTime, string description)
     {
-        GameObject tmpObject = Instantiate(this.CurrentUpgrade, new Vector3(), new Quaternion()) as GameObject;
-        tmpObject.transform.parent = this.CurrentParametersGrid.transform;
-        tmpObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        GameObject parameterRow = Instantiate(this.CurrentUpgrade, new Vector3(), new Quaternion()) as GameObject;
+        parameterRow.transform.parent = this.CurrentParametersGrid.transform;
+        parameterRow.transform.localScale = new Vector3(1f, 1f, 1f);
         
         // Only an UpgradeID above 0 shows the upgrade part of the bar. An id of 0 counts as an
         // available upgrade in UpdateInfo, but here it is drawn without that part.
         if (Building.SP.CurrentUpgradeData.UpgradeID > 0)
         {
-            tmpObject.GetComponent<UpgradeBar>().Init(amount, icon, upgradeAmount, maxAmount, true, showTime, string.Empty, description);
+            parameterRow.GetComponent<UpgradeBar>().Init(amount, icon, upgradeAmount, maxAmount, true, showTime, string.Empty, description);
         }
         else
         {
-            tmpObject.GetComponent<UpgradeBar>().Init(amount, icon, upgradeAmount, maxAmount, false, showTime, string.Empty, description);
+            parameterRow.GetComponent<UpgradeBar>().Init(amount, icon, upgradeAmount, maxAmount, false, showTime, string.Empty, description);
         }
-        tmpObject.name = "parameter_" + this.currentParametersItems.Count;
-        this.currentParametersItems.Add(tmpObject);
+        parameterRow.name = "parameter_" + this.currentParametersItems.Count;
+        this.currentParametersItems.Add(parameterRow);
     }
 }
