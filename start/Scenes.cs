@@ -223,11 +223,11 @@ public static class Scenes
         {
             foreach (var m in Models)
             {
-                var f = c.GetType().GetField(m[0]);
+                var field = c.GetType().GetField(m[0]);
                 Type type;
-                if (f == null || !Types.TryGetValue(m[2], out type)) { continue; }
-                var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                var array = Array.CreateInstance(et, Math.Max(1, int.Parse(m[1])));
+                if (field == null || !Types.TryGetValue(m[2], out type)) { continue; }
+                var elementType = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+                var array = Array.CreateInstance(elementType, Math.Max(1, int.Parse(m[1])));
                 var sized = new Dictionary<Vector3, GameObject>(); // one prefab per ground size
                 for (int i = 0; i < array.Length; i++)
                 {
@@ -260,10 +260,10 @@ public static class Scenes
                         }
                     }
 
-                    array.SetValue(et == typeof(GameObject) ? (object)go : go.transform, i);
+                    array.SetValue(elementType == typeof(GameObject) ? (object)go : go.transform, i);
                 }
 
-                f.SetValue(c, f.FieldType.IsArray ? array : array.GetValue(0));
+                field.SetValue(c, field.FieldType.IsArray ? array : array.GetValue(0));
             }
         }
 
@@ -301,9 +301,9 @@ public static class Scenes
     /// <summary>An inactive child that keeps prefabs (and placeholders of singletons) from running.</summary>
     static Transform Holder(Transform owner)
     {
-        var t = owner.Find("Prefabs");
-        if (t == null) { t = Child(owner, "Prefabs").transform; t.gameObject.SetActive(false); }
-        return t;
+        var holder = owner.Find("Prefabs");
+        if (holder == null) { holder = Child(owner, "Prefabs").transform; holder.gameObject.SetActive(false); }
+        return holder;
     }
 
     /// <summary>A box of 200 x 200 tiles whose top is the ground (y = 0), on the layer of that name the ray casts look for.</summary>
@@ -377,32 +377,32 @@ public static class Scenes
     {
         foreach (var name in names.Split(' '))
         {
-            Type t;
-            if (!Types.TryGetValue(name, out t)) { Console.WriteLine("[start] no class " + name); continue; }
-            Placed[t] = Add(go, t, -1);
+            Type type;
+            if (!Types.TryGetValue(name, out type)) { Console.WriteLine("[start] no class " + name); continue; }
+            Placed[type] = Add(go, type, -1);
         }
 
         return go;
     }
 
     /// <summary>AddSceneComponent for game classes (with what the code takes from the component's own object), else AddComponent.</summary>
-    static Component Add(GameObject go, Type t, int depth)
+    static Component Add(GameObject go, Type type, int depth)
     {
-        if (t.IsAbstract || t.IsInterface || t == typeof(Transform)) { return null; }
-        var have = (Component)GetOne.MakeGenericMethod(t).Invoke(go, null);
+        if (type.IsAbstract || type.IsInterface || type == typeof(Transform)) { return null; }
+        var have = (Component)GetOne.MakeGenericMethod(type).Invoke(go, null);
         if (have != null) { return have; }
-        if (t.Assembly != Game)
+        if (type.Assembly != Game)
         {
-            var added = go.AddComponent(t);
-            var r = added as Renderer;
-            if (r != null) { r.material = r.material; } // a renderer in a scene has its material
+            var added = go.AddComponent(type);
+            var renderer = added as Renderer;
+            if (renderer != null) { renderer.material = renderer.material; } // a renderer in a scene has its material
             return added;
         }
 
-        var c = (Component)AddScene.MakeGenericMethod(t).Invoke(null, new object[] { go });
-        for (var b = t; b.Assembly == Game; b = b.BaseType) { foreach (var n in Needs("self:" + b.FullName)) { Add(go, n, depth); } }
-        if (depth >= 0) { Compose(c, depth); } else { Fresh.Add(c); }
-        return c;
+        var component = (Component)AddScene.MakeGenericMethod(type).Invoke(null, new object[] { go });
+        for (var b = type; b.Assembly == Game; b = b.BaseType) { foreach (var n in Needs("self:" + b.FullName)) { Add(go, n, depth); } }
+        if (depth >= 0) { Compose(component, depth); } else { Fresh.Add(component); }
+        return component;
     }
 
     /// <summary>A placeholder object named after the field: the field's component plus the needed ones.</summary>
@@ -420,64 +420,64 @@ public static class Scenes
     }
 
     /// <summary>Sets the null scene references of a component, as the scene file would have (see the top of the file).</summary>
-    static void Compose(Component c, int depth)
+    static void Compose(Component component, int depth)
     {
         if (depth > 4) { return; }
-        var home = c.transform;
-        for (var t = c.GetType(); t.Assembly == Game; t = t.BaseType)
+        var home = component.transform;
+        for (var t = component.GetType(); t.Assembly == Game; t = t.BaseType)
         {
             foreach (var f in t.GetFields(All))
             {
-                if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) { continue; }
+                if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(component) != null) { continue; }
                 string key = Key(f);
                 var need = Needs(key);
                 bool prefab = instantiated.Contains(key);
-                Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : null, cast;
-                if (casts.TryGetValue(key, out cast) && (et ?? ft).IsAssignableFrom(cast)) { if (et != null) { et = cast; } else { ft = cast; } } // the type the code casts it to
-                if (et != null && typeof(UnityEngine.Object).IsAssignableFrom(et))
+                Type fieldType = f.FieldType, elementType = fieldType.IsArray ? fieldType.GetElementType() : null, cast;
+                if (casts.TryGetValue(key, out cast) && (elementType ?? fieldType).IsAssignableFrom(cast)) { if (elementType != null) { elementType = cast; } else { fieldType = cast; } } // the type the code casts it to
+                if (elementType != null && typeof(UnityEngine.Object).IsAssignableFrom(elementType))
                 {
                     if (!indexed.Contains(key) && !prefab) { continue; }
-                    bool cheap = et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et);
+                    bool cheap = elementType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(elementType);
                     int size;
                     if (!Sizes.TryGetValue(key, out size)) { size = cheap || depth == 0 || prefab ? 16 : 4; }
-                    var a = Array.CreateInstance(ft.GetElementType(), size);
-                    var shared = prefab ? Make(Holder(c.transform), f.Name, et, need, depth + 1) : null;
-                    for (int i = 0; i < a.Length; i++) { a.SetValue(shared ?? Make(home, f.Name + i, et, need, depth + 1), i); }
-                    f.SetValue(c, a);
+                    var array = Array.CreateInstance(fieldType.GetElementType(), size);
+                    var shared = prefab ? Make(Holder(component.transform), f.Name, elementType, need, depth + 1) : null;
+                    for (int i = 0; i < array.Length; i++) { array.SetValue(shared ?? Make(home, f.Name + i, elementType, need, depth + 1), i); }
+                    f.SetValue(component, array);
                 }
-                else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
+                else if (fieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fieldType))
                 {
-                    var target = ft.Assembly == Game ? ft : (ft == typeof(GameObject) || ft == typeof(Transform)) && need.Count == 1 && need[0].Assembly == Game ? need[0] : null;
-                    Component p;
-                    if (target != null && Placed.TryGetValue(target, out p) && p)
+                    var target = fieldType.Assembly == Game ? fieldType : (fieldType == typeof(GameObject) || fieldType == typeof(Transform)) && need.Count == 1 && need[0].Assembly == Game ? need[0] : null;
+                    Component placed;
+                    if (target != null && Placed.TryGetValue(target, out placed) && placed)
                     {
-                        f.SetValue(c, ft == typeof(GameObject) ? (object)p.gameObject : ft == typeof(Transform) ? p.transform : p);
+                        f.SetValue(component, fieldType == typeof(GameObject) ? (object)placed.gameObject : fieldType == typeof(Transform) ? placed.transform : placed);
                         continue;
                     }
 
-                    bool single = new[] { "SP", "Instance" }.Any(n => ft.GetField(n, BindingFlags.Static | BindingFlags.Public) != null);
+                    bool single = new[] { "SP", "Instance" }.Any(n => fieldType.GetField(n, BindingFlags.Static | BindingFlags.Public) != null);
                     var up = Needs("parent:" + key);
-                    var parent = prefab || single ? Holder(c.transform) : home;
+                    var parent = prefab || single ? Holder(component.transform) : home;
                     if ((up.Count > 0 || hidden.Contains("parent:" + key)) && parent == home) { parent = ((GameObject)Make(home, f.Name + "Parent", typeof(GameObject), up, depth + 1)).transform; }
-                    var made = Make(parent, f.Name, ft, need, depth + 1);
-                    f.SetValue(c, made);
+                    var made = Make(parent, f.Name, fieldType, need, depth + 1);
+                    f.SetValue(component, made);
                     foreach (var n in Needs("child:" + key)) { Add(Child((made as GameObject ?? ((Component)made).gameObject).transform, n.Name), n, depth + 1); } // e.g. a badge's label
                     int step;
                     if (Steps.TryGetValue(key, out step)) { ((GameObject)made).GetComponent<UIWrapContent>().itemSize = step; }
-                    if (shown.Contains(key) && hidden.Contains(key) && (ft.Assembly == Game || need.Any(n => n.Assembly == Game)))
+                    if (shown.Contains(key) && hidden.Contains(key) && (fieldType.Assembly == Game || need.Any(n => n.Assembly == Game)))
                     {
                         (made as GameObject ?? ((Component)made).gameObject).SetActive(false); // e.g. a window's tab: its script waits
                     }
                 }
-                else if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
+                else if (typeof(UnityEngine.Object).IsAssignableFrom(fieldType))
                 {
-                    f.SetValue(c, Make(home, f.Name, ft, need, depth + 1));
+                    f.SetValue(component, Make(home, f.Name, fieldType, need, depth + 1));
                 }
             }
         }
     }
 
-    static string Key(FieldInfo f) { return f.DeclaringType.FullName + "::" + f.Name; }
+    static string Key(FieldInfo field) { return field.DeclaringType.FullName + "::" + field.Name; }
 
     static List<Type> Needs(string key)
     {
@@ -513,18 +513,18 @@ public static class Scenes
                 var code = new List<KeyValuePair<OpCode, int>>();
                 for (int i = 0; i < il.Length;)
                 {
-                    short v = il[i++];
-                    if (v == 0xFE) { v = (short)(0xFE00 | il[i++]); }
-                    OpCode op = ops[v];
-                    var ot = op.OperandType;
-                    int size = ot == OperandType.InlineNone ? 0 : ot == OperandType.ShortInlineBrTarget || ot == OperandType.ShortInlineI || ot == OperandType.ShortInlineVar ? 1
-                        : ot == OperandType.InlineVar ? 2 : ot == OperandType.InlineI8 || ot == OperandType.InlineR ? 8
-                        : ot == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, i) : 4;
+                    short opValue = il[i++];
+                    if (opValue == 0xFE) { opValue = (short)(0xFE00 | il[i++]); }
+                    OpCode op = ops[opValue];
+                    var operandType = op.OperandType;
+                    int size = operandType == OperandType.InlineNone ? 0 : operandType == OperandType.ShortInlineBrTarget || operandType == OperandType.ShortInlineI || operandType == OperandType.ShortInlineVar ? 1
+                        : operandType == OperandType.InlineVar ? 2 : operandType == OperandType.InlineI8 || operandType == OperandType.InlineR ? 8
+                        : operandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, i) : 4;
                     code.Add(new KeyValuePair<OpCode, int>(op, size == 1 ? il[i] : size == 2 ? BitConverter.ToUInt16(il, i) : size >= 4 ? BitConverter.ToInt32(il, i) : 0));
                     i += size;
                 }
 
-                Type[] ta = type.IsGenericType ? type.GetGenericArguments() : null, ma = m.IsGenericMethod ? m.GetGenericArguments() : null;
+                Type[] typeArgs = type.IsGenericType ? type.GetGenericArguments() : null, methodArgs = m.IsGenericMethod ? m.GetGenericArguments() : null;
                 var stack = new Stack<string>();
                 var locals = new string[body.LocalVariables.Count + 1];
                 Func<string> pop = () => stack.Count > 0 ? stack.Pop() : null;
@@ -539,67 +539,67 @@ public static class Scenes
                         if (name == "ldarg.0" && !m.IsStatic) { stack.Push("self:" + type.FullName); }
                         else if (name.StartsWith("ldarg") && !name.StartsWith("ldarga")) { stack.Push(Arg(m, slot - (m.IsStatic ? 0 : 1))); }
                         else if (name.StartsWith("ldloc") && !name.StartsWith("ldloca")) { stack.Push(slot < locals.Length ? locals[slot] : null); }
-                        else if (name.StartsWith("stloc")) { var v = pop(); if (slot < locals.Length) { locals[slot] = v; } }
+                        else if (name.StartsWith("stloc")) { var value = pop(); if (slot < locals.Length) { locals[slot] = value; } }
                         else if (name == "ldfld" || name == "ldsfld" || name == "stfld")
                         {
-                            var f = m.Module.ResolveField(arg, ta, ma);
-                            string key = Key(f), a;
+                            var field = m.Module.ResolveField(arg, typeArgs, methodArgs);
+                            string key = Key(field), aliased;
                             if (name == "stfld")
                             {
-                                var v = pop();
+                                var value = pop();
                                 pop();
-                                if (v != null && f.Name.StartsWith("<")) { alias[key] = v; } else if (v != null) { flows.Add(new KeyValuePair<string, string>(v, key)); }
+                                if (value != null && field.Name.StartsWith("<")) { alias[key] = value; } else if (value != null) { flows.Add(new KeyValuePair<string, string>(value, key)); }
                                 continue;
                             }
                             if (name == "ldfld") { pop(); }
-                            var ft = f.FieldType;
-                            bool objects = typeof(UnityEngine.Object).IsAssignableFrom(ft) || ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType())
-                                || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetGenericArguments()[0]);
-                            stack.Push(f.Name == "<>4__this" ? "self:" + ft.FullName : alias.TryGetValue(key, out a) ? a : objects ? key : null);
+                            var fieldType = field.FieldType;
+                            bool objects = typeof(UnityEngine.Object).IsAssignableFrom(fieldType) || fieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(fieldType.GetElementType())
+                                || fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) && typeof(UnityEngine.Object).IsAssignableFrom(fieldType.GetGenericArguments()[0]);
+                            stack.Push(field.Name == "<>4__this" ? "self:" + fieldType.FullName : alias.TryGetValue(key, out aliased) ? aliased : objects ? key : null);
                         }
-                        else if (name.StartsWith("ldelem")) { pop(); var v = pop(); if (v != null) { indexed.Add(v); } stack.Push(v); }
-                        else if (name.StartsWith("stelem")) { var v = pop(); pop(); var a = pop(); if (v != null && a != null) { flows.Add(new KeyValuePair<string, string>(v, a)); } }
+                        else if (name.StartsWith("ldelem")) { pop(); var value = pop(); if (value != null) { indexed.Add(value); } stack.Push(value); }
+                        else if (name.StartsWith("stelem")) { var value = pop(); pop(); var array = pop(); if (value != null && array != null) { flows.Add(new KeyValuePair<string, string>(value, array)); } }
                         else if (name == "castclass" && stack.Count > 0 && stack.Peek() != null)
                         {
-                            var to = m.Module.ResolveType(arg, ta, ma);
+                            var to = m.Module.ResolveType(arg, typeArgs, methodArgs);
                             if (typeof(Component).IsAssignableFrom(to)) { casts[stack.Peek()] = to; }
                         }
                         else if (name == "castclass" || name == "isinst" || name == "unbox.any") { }
                         else if (name == "dup") { stack.Push(stack.Count > 0 ? stack.Peek() : null); }
                         else if (name == "call" || name == "callvirt" || name == "newobj")
                         {
-                            var mb = m.Module.ResolveMethod(arg, ta, ma);
-                            var args = new string[mb.GetParameters().Length];
+                            var callee = m.Module.ResolveMethod(arg, typeArgs, methodArgs);
+                            var args = new string[callee.GetParameters().Length];
                             for (int j = args.Length - 1; j >= 0; j--) { args[j] = pop(); }
-                            string self = !mb.IsStatic && name != "newobj" ? pop() : null, push = null;
-                            var mi = mb as MethodInfo;
-                            for (int j = 0; j < args.Length; j++) { if (args[j] != null) { flows.Add(new KeyValuePair<string, string>(args[j], Arg(mb, j))); } }
-                            if (mb.Name.StartsWith("GetComponent") && mb.Name != "GetComponentInParent" && mb.IsGenericMethod && self != null)
+                            string self = !callee.IsStatic && name != "newobj" ? pop() : null, push = null;
+                            var calleeInfo = callee as MethodInfo;
+                            for (int j = 0; j < args.Length; j++) { if (args[j] != null) { flows.Add(new KeyValuePair<string, string>(args[j], Arg(callee, j))); } }
+                            if (callee.Name.StartsWith("GetComponent") && callee.Name != "GetComponentInParent" && callee.IsGenericMethod && self != null)
                             {
-                                var need = mi.GetGenericArguments()[0];
-                                if (mb.Name == "GetComponentInChildren" && !self.StartsWith("self:")) { self = "child:" + self; } // a child carries it (Compose)
+                                var need = calleeInfo.GetGenericArguments()[0];
+                                if (callee.Name == "GetComponentInChildren" && !self.StartsWith("self:")) { self = "child:" + self; } // a child carries it (Compose)
                                 List<Type> list;
                                 if (!needs.TryGetValue(self, out list)) { needs[self] = list = new List<Type>(); }
                                 if (!list.Contains(need) && typeof(Component).IsAssignableFrom(need)) { list.Add(need); }
-                                if (Tested(code, k + 1, m, ta, ma)) { optional.Add(self + "|" + need.FullName); }
+                                if (Tested(code, k + 1, m, typeArgs, methodArgs)) { optional.Add(self + "|" + need.FullName); }
                             }
-                            else if (mb.Name == "get_gameObject" || mb.Name == "get_transform") { push = self; }
-                            else if (mb.Name == "get_parent" && self != null && !self.StartsWith("parent:")) { push = "parent:" + self; }
-                            else if (mb.Name == "SetActive" && self != null && code[k - 1].Key.Name.StartsWith("ldc.i4.")) { (code[k - 1].Key.Name == "ldc.i4.1" ? shown : hidden).Add(self); }
-                            else if (mb.Name == "Instantiate" && mb.DeclaringType == typeof(UnityEngine.Object) && args[0] != null) { instantiated.Add(args[0]); push = args[0]; }
-                            else if (self != null && (mb.DeclaringType.IsArray || mb.DeclaringType.IsGenericType && mb.DeclaringType.GetGenericTypeDefinition() == typeof(List<>)))
+                            else if (callee.Name == "get_gameObject" || callee.Name == "get_transform") { push = self; }
+                            else if (callee.Name == "get_parent" && self != null && !self.StartsWith("parent:")) { push = "parent:" + self; }
+                            else if (callee.Name == "SetActive" && self != null && code[k - 1].Key.Name.StartsWith("ldc.i4.")) { (code[k - 1].Key.Name == "ldc.i4.1" ? shown : hidden).Add(self); }
+                            else if (callee.Name == "Instantiate" && callee.DeclaringType == typeof(UnityEngine.Object) && args[0] != null) { instantiated.Add(args[0]); push = args[0]; }
+                            else if (self != null && (callee.DeclaringType.IsArray || callee.DeclaringType.IsGenericType && callee.DeclaringType.GetGenericTypeDefinition() == typeof(List<>)))
                             {
-                                if (mb.Name == "get_Item" || mb.Name == "Get") { indexed.Add(self); push = self; }
-                                if ((mb.Name == "Add" || mb.Name == "Insert" || mb.Name == "Set") && args[args.Length - 1] != null) { flows.Add(new KeyValuePair<string, string>(args[args.Length - 1], self)); }
+                                if (callee.Name == "get_Item" || callee.Name == "Get") { indexed.Add(self); push = self; }
+                                if ((callee.Name == "Add" || callee.Name == "Insert" || callee.Name == "Set") && args[args.Length - 1] != null) { flows.Add(new KeyValuePair<string, string>(args[args.Length - 1], self)); }
                             }
-                            if (name == "newobj" || mi != null && mi.ReturnType != typeof(void)) { stack.Push(push); }
+                            if (name == "newobj" || calleeInfo != null && calleeInfo.ReturnType != typeof(void)) { stack.Push(push); }
                         }
                         else if (name == "ret" || name == "throw" || name == "calli" || name.StartsWith("br") && !name.StartsWith("brtrue") && !name.StartsWith("brfalse") || name.StartsWith("leave")) { stack.Clear(); }
                         else
                         {
-                            string p = op.StackBehaviourPop.ToString(), q = op.StackBehaviourPush.ToString();
-                            for (int n = p == "Pop0" ? 0 : p.Split('_').Length; n > 0; n--) { pop(); }
-                            for (int n = q == "Push0" ? 0 : q == "Push1_push1" ? 2 : 1; n > 0; n--) { stack.Push(null); }
+                            string pops = op.StackBehaviourPop.ToString(), pushes = op.StackBehaviourPush.ToString();
+                            for (int n = pops == "Pop0" ? 0 : pops.Split('_').Length; n > 0; n--) { pop(); }
+                            for (int n = pushes == "Push0" ? 0 : pushes == "Push1_push1" ? 2 : 1; n > 0; n--) { stack.Push(null); }
                         }
                     }
                     catch (Exception)
@@ -629,14 +629,14 @@ public static class Scenes
         }
     }
 
-    static string Arg(MethodBase m, int index) { return "arg:" + m.DeclaringType.FullName + "." + m.Name + ":" + index; }
+    static string Arg(MethodBase method, int index) { return "arg:" + method.DeclaringType.FullName + "." + method.Name + ":" + index; }
 
     /// <summary>Whether the value just returned is only tested (== null, != null, ??, if (component)).</summary>
-    static bool Tested(List<KeyValuePair<OpCode, int>> code, int k, MethodBase m, Type[] ta, Type[] ma)
+    static bool Tested(List<KeyValuePair<OpCode, int>> code, int k, MethodBase method, Type[] typeArgs, Type[] methodArgs)
     {
         if (k >= code.Count) { return false; }
         string name = code[k].Key.Name;
         return name == "ldnull" || name == "dup" || name.StartsWith("brtrue") || name.StartsWith("brfalse")
-            || name == "call" && m.Module.ResolveMethod(code[k].Value, ta, ma).Name.StartsWith("op_");
+            || name == "call" && method.Module.ResolveMethod(code[k].Value, typeArgs, methodArgs).Name.StartsWith("op_");
     }
 }
