@@ -165,11 +165,11 @@ public static class Commands
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
         {
-            var f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
-            var p = f == null ? t.GetProperty(name, Members | BindingFlags.DeclaredOnly) : null;
-            if (f == null && p == null) { continue; }
-            if (!write) { return f != null ? f.GetValue(target) : p.GetValue(target, null); }
-            if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); } else { p.SetValue(target, Convert(value, p.PropertyType), null); }
+            var field = t.GetField(name, Members | BindingFlags.DeclaredOnly);
+            var property = field == null ? t.GetProperty(name, Members | BindingFlags.DeclaredOnly) : null;
+            if (field == null && property == null) { continue; }
+            if (!write) { return field != null ? field.GetValue(target) : property.GetValue(target, null); }
+            if (field != null) { field.SetValue(target, Convert(value, field.FieldType)); } else { property.SetValue(target, Convert(value, property.PropertyType), null); }
             return null;
         }
 
@@ -184,12 +184,12 @@ public static class Commands
         return type != null && (type.Name == name || IsA(type.BaseType, name));
     }
 
-    static object Convert(string s, Type t)
+    static object Convert(string text, Type type)
     {
-        if (t == typeof(string)) { return s; }
-        if (t.IsEnum) { return Enum.Parse(t, s, true); }
-        if (t == typeof(bool)) { return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase); }
-        return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        if (type == typeof(string)) { return text; }
+        if (type.IsEnum) { return Enum.Parse(type, text, true); }
+        if (type == typeof(bool)) { return text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase); }
+        return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
     /// <summary>The scene and menu state, the open windows, popups, HUDs and tutorial text with the text of their active labels.</summary>
