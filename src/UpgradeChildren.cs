@@ -201,11 +201,11 @@ public class UpgradeChildren : MonoBehaviour
                         this.unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize, 
                         this.unitModell.transform.GetComponent<AbstractCharacter>().PreviewSize);
                     // Vertical offsets are hand-tuned per unit kind: air units sit lower, at -84,
-                    // or -105 for Type 14. Ground Types 5, 9 and 10 sit at -37.2 and every other
+                    // or -105 for the bomb. Tank, catapult and mortar sit at -37.2 and every other
                     // ground unit at -40. All of them share z -70.
                     if (FightingUnits.SP.UnitsConfig[modellId].AttackType == FightingUnits.AttackTypes.air)
                     {
-                        if (FightingUnits.SP.UnitsConfig[modellId].Type == 14)
+                        if (FightingUnits.SP.UnitsConfig[modellId].Type == (int)UnitType.Bomb)
                         {
                             this.unitModell.transform.localPosition = new Vector3(0, -105, -70);
                         }
@@ -216,9 +216,9 @@ public class UpgradeChildren : MonoBehaviour
                     }
                     else
                     {
-                        if (FightingUnits.SP.UnitsConfig[modellId].Type == 5 || 
-                            FightingUnits.SP.UnitsConfig[modellId].Type == 9 || 
-                            FightingUnits.SP.UnitsConfig[modellId].Type == 10)
+                        if (FightingUnits.SP.UnitsConfig[modellId].Type == (int)UnitType.Tank || 
+                            FightingUnits.SP.UnitsConfig[modellId].Type == (int)UnitType.Catapult || 
+                            FightingUnits.SP.UnitsConfig[modellId].Type == (int)UnitType.Mortar)
                         {
                             this.unitModell.transform.localPosition = new Vector3(0, -37.2f, -70.0f);
                         }
