@@ -40,11 +40,11 @@ public class UpgradeConfirm : MonoBehaviour
 
 		this.resources.Clear();
 
-		var t = Translation.SP.GetTranslation("BUILDING_UPGRADE_CONFIRM");
-		t = t.Replace("##Name##", buildingName);
-		t = t.Replace("##Step##", upgrade.ToString());
+		var infoText = Translation.SP.GetTranslation("BUILDING_UPGRADE_CONFIRM");
+		infoText = infoText.Replace("##Name##", buildingName);
+		infoText = infoText.Replace("##Step##", upgrade.ToString());
 
-		this.UpgradeInfo.text = t;
+		this.UpgradeInfo.text = infoText;
 
 		this.UpgradeTime.text = TimeAddon.ConvertSecondsToTimeString(Building.SP.CurrentUpgradeData.Duration, TimeAddon.TimeFormatOptions.HoursMinutesSeconds);
 
@@ -169,15 +169,15 @@ public class UpgradeConfirm : MonoBehaviour
 
 	private void SetCosts(GameResources.RessourceTyp id, int costs, string icon)
 	{
-		var temp = Instantiate(RessourcePrefab, new Vector3(), new Quaternion()) as GameObject;
-		temp.transform.parent = this.ProduceInfo.transform;
-		temp.transform.localScale = new Vector3(1f, 1f, 1f);
+		var costRow = Instantiate(RessourcePrefab, new Vector3(), new Quaternion()) as GameObject;
+		costRow.transform.parent = this.ProduceInfo.transform;
+		costRow.transform.localScale = new Vector3(1f, 1f, 1f);
 		// Rows start at the panel origin; DynamicLayoutCenter sets their x afterwards.
-		temp.transform.localPosition = new Vector3();
-		temp.GetComponent<ResourceChildren>().SetResourceData(id, costs, icon);
+		costRow.transform.localPosition = new Vector3();
+		costRow.GetComponent<ResourceChildren>().SetResourceData(id, costs, icon);
 		// Names follow the creation order, for example coin row "ressource_0", then the first
 		// resource "ressource_1".
-		temp.name = "ressource_" + this.resources.Count;
-		this.resources.Add(temp);
+		costRow.name = "ressource_" + this.resources.Count;
+		this.resources.Add(costRow);
 	}
 }
