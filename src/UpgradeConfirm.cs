@@ -50,9 +50,9 @@ public class UpgradeConfirm : MonoBehaviour
 
 		if (Building.SP.CurrentUpgradeData.PriceCoins > 0)
 		{
-			// A type value of -1 marks the coin row, which has no resource enum member; the same
-			// marker is used for coins in UpgradePopUp and as a key in the resource check result.
-			this.SetCosts((GameResources.RessourceTyp)(-1), Building.SP.CurrentUpgradeData.PriceCoins, "Icon_coin");
+			// The coins type (-1) marks the coin row; the same marker is used for coins in
+			// UpgradePopUp and as a key in the resource check result.
+			this.SetCosts(GameResources.RessourceTyp.coins, Building.SP.CurrentUpgradeData.PriceCoins, "Icon_coin");
 		}
 
 		if (Building.SP.CurrentUpgradeData.Resources.Hydrogen > 0)
