@@ -139,9 +139,9 @@ public class UpgradeController : MonoBehaviour
             // button opens the payment window.
             if (ResourceCheckResult.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
             {
-                string okText = Translation.SP.GetTranslation("ERROR_CODE_87");
-                okText = okText.Replace("##Currency##", ResourceCheckResult.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
-                PopupManager.NewPopup(okText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                string warningText = Translation.SP.GetTranslation("ERROR_CODE_87");
+                warningText = warningText.Replace("##Currency##", ResourceCheckResult.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
+                PopupManager.NewPopup(warningText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
                 SoundController.SP.PlaySound(SoundController.Clips.UIButton);
             }
             else
@@ -153,9 +153,9 @@ public class UpgradeController : MonoBehaviour
                 {
                     if (Building.SP.CurrentUpgradeData.PriceResourcesLocked > Player.SP.CurrentPlayerData.Coins)
                     {
-                        string okText = Translation.SP.GetTranslation("ERROR_CODE_87");
-                        okText = okText.Replace("##Currency##", Building.SP.CurrentUpgradeData.PriceResourcesLocked + " " + Translation.SP.GetTranslation("COINS"));
-                        PopupManager.NewPopup(okText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                        string warningText = Translation.SP.GetTranslation("ERROR_CODE_87");
+                        warningText = warningText.Replace("##Currency##", Building.SP.CurrentUpgradeData.PriceResourcesLocked + " " + Translation.SP.GetTranslation("COINS"));
+                        PopupManager.NewPopup(warningText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
                         SoundController.SP.PlaySound(SoundController.Clips.UIButton);
                         return;
                     }
@@ -219,9 +219,9 @@ public class UpgradeController : MonoBehaviour
             }
             else
             {
-                string okText = Translation.SP.GetTranslation("ERROR_CODE_87");
-                okText = okText.Replace("##Currency##", Building.SP.CurrentUpgradeData.InstantUpgradeCosts + " " + Translation.SP.GetTranslation("COINS"));
-                PopupManager.NewPopup(okText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
+                string warningText = Translation.SP.GetTranslation("ERROR_CODE_87");
+                warningText = warningText.Replace("##Currency##", Building.SP.CurrentUpgradeData.InstantUpgradeCosts + " " + Translation.SP.GetTranslation("COINS"));
+                PopupManager.NewPopup(warningText, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
                 SoundController.SP.PlaySound(SoundController.Clips.UIButton);
             }
         }
