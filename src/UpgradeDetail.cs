@@ -334,14 +334,14 @@ public class UpgradeDetail : MonoBehaviour
                 {
                     // Gold is stored as a multiplier, and its bonus is shown as the excess over 1
                     // in percent and rounded. For example, 1.15 shows as 15.
-                    int num = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Gold - 1) * 100);
-                    int num2 = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].NextUpgrade.Gold - 1) * 100);
-                    int num3 = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].MaxUpgrade.Gold - 1) * 100);
+                    int currentPercent = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Gold - 1) * 100);
+                    int nextPercent = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].NextUpgrade.Gold - 1) * 100);
+                    int maxPercent = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].MaxUpgrade.Gold - 1) * 100);
                     this.SetCurrentParameters(
-                        num, 
+                        currentPercent, 
                         "Icon_coin", 
-                        num2, 
-                        num3, 
+                        nextPercent, 
+                        maxPercent, 
                         false, 
                         true, 
                         string.Empty, 
@@ -349,12 +349,12 @@ public class UpgradeDetail : MonoBehaviour
                 }
                 else
                 {
-                    int num4 = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Gold - 1) * 100);
+                    int currentPercent = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Gold - 1) * 100);
                     this.SetCurrentParameters(
-                        num4, 
+                        currentPercent, 
                         "Icon_coin", 
-                        num4, 
-                        num4, 
+                        currentPercent, 
+                        currentPercent, 
                         false, 
                         false, 
                         string.Empty, 
@@ -363,12 +363,12 @@ public class UpgradeDetail : MonoBehaviour
             }
             else
             {
-                int num4 = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Gold - 1) * 100);
+                int currentPercent = Mathf.RoundToInt((Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Gold - 1) * 100);
                 this.SetCurrentParameters(
-                    num4, 
+                    currentPercent, 
                     "Icon_coin", 
-                    num4, 
-                    num4, 
+                    currentPercent, 
+                    currentPercent, 
                     false, 
                     false, 
                     string.Empty, 
@@ -385,15 +385,15 @@ public class UpgradeDetail : MonoBehaviour
                     // Haste and Resurrect are fractions scaled to percent and rounded rather than
                     // truncated, unlike Heal. For example, 0.125 shows as 12. No "%" unit is
                     // passed for these rows.
-                    int num = Mathf.RoundToInt(
+                    int currentPercent = Mathf.RoundToInt(
                         Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Haste * 100);
-                    int num2 = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].NextUpgrade.Haste * 100);
-                    int num3 = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].MaxUpgrade.Haste * 100);
+                    int nextPercent = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].NextUpgrade.Haste * 100);
+                    int maxPercent = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].MaxUpgrade.Haste * 100);
                     this.SetCurrentParameters(
-                        num, 
+                        currentPercent, 
                         "icon_booster", 
-                        num2, 
-                        num3, 
+                        nextPercent, 
+                        maxPercent, 
                         false, 
                         true, 
                         string.Empty, 
@@ -401,12 +401,12 @@ public class UpgradeDetail : MonoBehaviour
                 }
                 else
                 {
-                    int num4 = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Haste * 100);
+                    int currentPercent = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Haste * 100);
                     this.SetCurrentParameters(
-                        num4, 
+                        currentPercent, 
                         "icon_booster", 
-                        num4, 
-                        num4, 
+                        currentPercent, 
+                        currentPercent, 
                         false, 
                         false, 
                         string.Empty, 
@@ -415,12 +415,12 @@ public class UpgradeDetail : MonoBehaviour
             }
             else
             {
-                int num4 = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Haste * 100);
+                int currentPercent = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Haste * 100);
                 this.SetCurrentParameters(
-                    num4, 
+                    currentPercent, 
                     "icon_booster", 
-                    num4, 
-                    num4, 
+                    currentPercent, 
+                    currentPercent, 
                     false, 
                     false, 
                     string.Empty, 
@@ -434,17 +434,17 @@ public class UpgradeDetail : MonoBehaviour
             {
                 if (Academy.SP.AcademyUpgrades[upgradeId].NextUpgrade.Resurrect > Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Resurrect)
                 {
-                    int num = Mathf.RoundToInt(
+                    int currentPercent = Mathf.RoundToInt(
                         Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Resurrect * 100);
-                    int num2 = Mathf.RoundToInt(
+                    int nextPercent = Mathf.RoundToInt(
                         Academy.SP.AcademyUpgrades[upgradeId].NextUpgrade.Resurrect * 100);
-                    int num3 = Mathf.RoundToInt(
+                    int maxPercent = Mathf.RoundToInt(
                         Academy.SP.AcademyUpgrades[upgradeId].MaxUpgrade.Resurrect * 100);
                     this.SetCurrentParameters(
-                        num, 
+                        currentPercent, 
                         "icon_verteidigung", 
-                        num2, 
-                        num3, 
+                        nextPercent, 
+                        maxPercent, 
                         false, 
                         true, 
                         string.Empty, 
@@ -452,13 +452,13 @@ public class UpgradeDetail : MonoBehaviour
                 }
                 else
                 {
-                    int num4 = Mathf.RoundToInt(
+                    int currentPercent = Mathf.RoundToInt(
                         Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Resurrect * 100);
                     this.SetCurrentParameters(
-                        num4, 
+                        currentPercent, 
                         "icon_verteidigung", 
-                        num4, 
-                        num4, 
+                        currentPercent, 
+                        currentPercent, 
                         false, 
                         false, 
                         string.Empty, 
@@ -467,12 +467,12 @@ public class UpgradeDetail : MonoBehaviour
             }
             else
             {
-                int num4 = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Resurrect * 100);
+                int currentPercent = Mathf.RoundToInt(Academy.SP.AcademyUpgrades[upgradeId].CurrentValues.Resurrect * 100);
                 this.SetCurrentParameters(
-                    num4, 
+                    currentPercent, 
                     "icon_verteidigung", 
-                    num4, 
-                    num4, 
+                    currentPercent, 
+                    currentPercent, 
                     false, 
                     false, 
                     string.Empty, 
