@@ -92,11 +92,11 @@ public class UpgradePopUp : MonoBehaviour
 		// A single wall takes the normal single-building path below.
 		if (Building.SP.SectorBuildings[this.currentBuildingId].Type == Building.BuildingTypes.wall && this.walls.Count > 1)
 		{
-			var t = Translation.SP.GetTranslation("UPGRADE_WALLS_POPUP_INFORMATION");
-			t = t.Replace("##BuildingName##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
-			t = t.Replace("##Amount##", this.walls.Count.ToString());
+			var infoText = Translation.SP.GetTranslation("UPGRADE_WALLS_POPUP_INFORMATION");
+			infoText = infoText.Replace("##BuildingName##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
+			infoText = infoText.Replace("##Amount##", this.walls.Count.ToString());
 
-			this.UpgradeInfo.text = t;
+			this.UpgradeInfo.text = infoText;
 
 			// The coin cost is passed as 0, so this check covers the resources only; coins are
 			// checked again on click.
@@ -153,12 +153,12 @@ public class UpgradePopUp : MonoBehaviour
 		}
 		else
 		{
-			var t = Translation.SP.GetTranslation("UPGRADE_POPUP_INFORMATION");
-			t = t.Replace("##BuildingName##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
-			t = t.Replace("##Current##", Building.SP.SectorBuildings[this.currentBuildingId].Level.ToString());
-			t = t.Replace("##Next##", (Building.SP.SectorBuildings[this.currentBuildingId].Level + 1).ToString());
+			var infoText = Translation.SP.GetTranslation("UPGRADE_POPUP_INFORMATION");
+			infoText = infoText.Replace("##BuildingName##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
+			infoText = infoText.Replace("##Current##", Building.SP.SectorBuildings[this.currentBuildingId].Level.ToString());
+			infoText = infoText.Replace("##Next##", (Building.SP.SectorBuildings[this.currentBuildingId].Level + 1).ToString());
 
-			this.UpgradeInfo.text = t;
+			this.UpgradeInfo.text = infoText;
 
 			// Unlike the wall branch, this list includes the duration row, so the offsets below
 			// count that row: one item stays centered, three move to -160.5, four to -245. Two
@@ -385,25 +385,25 @@ public class UpgradePopUp : MonoBehaviour
 
 	private void SetCosts(GameResources.RessourceTyp id, int costs, string icon)
 	{
-		var temp = Instantiate(CostsItem, new Vector3(), new Quaternion()) as GameObject;
-		temp.transform.parent = this.DetailCostsGrid.transform;
-		temp.transform.localScale = new Vector3(1f, 1f, 1f);
-		temp.GetComponent<ResourceChildren>().SetResourceData(id, costs, icon);
-		temp.name = "ressource_" + this.costsItems.Count;
-		this.costsItems.Add(temp);
+		var costRow = Instantiate(CostsItem, new Vector3(), new Quaternion()) as GameObject;
+		costRow.transform.parent = this.DetailCostsGrid.transform;
+		costRow.transform.localScale = new Vector3(1f, 1f, 1f);
+		costRow.GetComponent<ResourceChildren>().SetResourceData(id, costs, icon);
+		costRow.name = "ressource_" + this.costsItems.Count;
+		this.costsItems.Add(costRow);
 	}
 
 	private void SetTime(GameResources.RessourceTyp id, string time, string icon)
 	{
-		var temp = Instantiate(CostsItem, new Vector3(), new Quaternion()) as GameObject;
-		temp.transform.parent = this.DetailCostsGrid.transform;
-		temp.transform.localScale = new Vector3(1f, 1f, 1f);
+		var timeRow = Instantiate(CostsItem, new Vector3(), new Quaternion()) as GameObject;
+		timeRow.transform.parent = this.DetailCostsGrid.transform;
+		timeRow.transform.localScale = new Vector3(1f, 1f, 1f);
 
-		temp.GetComponent<ResourceChildren>().SetResourceData(id, 0, icon);
-		temp.GetComponent<ResourceChildren>().SetResourceAmountAsString(Color.white, time);
+		timeRow.GetComponent<ResourceChildren>().SetResourceData(id, 0, icon);
+		timeRow.GetComponent<ResourceChildren>().SetResourceAmountAsString(Color.white, time);
 
 		// This name counts resources, not costsItems, so it can repeat a name given by SetCosts.
-		temp.name = "ressource_" + this.resources.Count;
-		this.costsItems.Add(temp);
+		timeRow.name = "ressource_" + this.resources.Count;
+		this.costsItems.Add(timeRow);
 	}
 }
