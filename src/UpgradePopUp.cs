@@ -105,7 +105,7 @@ public class UpgradePopUp : MonoBehaviour
 
 			if(this.coins > 0)
 			{
-				this.SetCosts((GameResources.RessourceTyp)(-1), this.coins, "Icon_coin");
+				this.SetCosts(GameResources.RessourceTyp.coins, this.coins, "Icon_coin");
 			}
 
 			for(int i = 0; i < this.resources.Count; i++)
@@ -168,7 +168,7 @@ public class UpgradePopUp : MonoBehaviour
 
 			if (Building.SP.CurrentUpgradeData.PriceCoins > 0)
 			{
-				this.SetCosts((GameResources.RessourceTyp)(-1), Building.SP.CurrentUpgradeData.PriceCoins, "Icon_coin");
+				this.SetCosts(GameResources.RessourceTyp.coins, Building.SP.CurrentUpgradeData.PriceCoins, "Icon_coin");
 			}
 
 			if (Building.SP.CurrentUpgradeData.Resources.Hydrogen > 0)
@@ -337,10 +337,10 @@ public class UpgradePopUp : MonoBehaviour
 					this.OnClickCloseWindow();
 					NetworkFunctionsBuildings.SP.UpgradeAllWallsRequest(this.walls);
 				}
-				else if (popUpData.PopUpInfo.ContainsKey((GameResources.RessourceTyp)(-1)))
+				else if (popUpData.PopUpInfo.ContainsKey(GameResources.RessourceTyp.coins))
 				{
 					var message = Translation.SP.GetTranslation("ERROR_CODE_87");
-					message = message.Replace("##Currency##", popUpData.PopUpInfo[(GameResources.RessourceTyp)(-1)] + " " + Translation.SP.GetTranslation("COINS"));
+					message = message.Replace("##Currency##", popUpData.PopUpInfo[GameResources.RessourceTyp.coins] + " " + Translation.SP.GetTranslation("COINS"));
 					PopupManager.NewPopup(message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
 
 					SoundController.SP.PlaySound(SoundController.Clips.Error);
