@@ -173,7 +173,7 @@ public class UpgradePopUp : MonoBehaviour
 
 			if (Building.SP.CurrentUpgradeData.Resources.Hydrogen > 0)
 			{
-				this.SetCosts((GameResources.RessourceTyp)(GameResources.RessourceTyp.hydrogen), Building.SP.CurrentUpgradeData.Resources.Hydrogen, "ressourceIcon_" + (int)GameResources.RessourceTyp.hydrogen);
+				this.SetCosts(GameResources.RessourceTyp.hydrogen, Building.SP.CurrentUpgradeData.Resources.Hydrogen, "ressourceIcon_" + (int)GameResources.RessourceTyp.hydrogen);
 			}
 
 			if (Building.SP.CurrentUpgradeData.Resources.Oil > 0)
