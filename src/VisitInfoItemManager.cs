@@ -40,12 +40,12 @@ public class VisitInfoItemManager : MonoBehaviour
         this.VisitdBG.spriteName = backgroundName;
         // The date counts seconds from 1970-01-01 with no time zone shift, e.g. 86400 gives
         // 1970-01-02.
-        DateTime gdDateTime = new DateTime(1970, 1, 1, 0, 0, 0);
-        gdDateTime = gdDateTime.AddSeconds(date);
+        DateTime visitDateTime = new DateTime(1970, 1, 1, 0, 0, 0);
+        visitDateTime = visitDateTime.AddSeconds(date);
 
         // Only day and month are compared, not the year, so a date from the same day a year ago
         // also shows as today.
-        if (gdDateTime.Day == DateTime.Today.Day && gdDateTime.Month == DateTime.Today.Month)
+        if (visitDateTime.Day == DateTime.Today.Day && visitDateTime.Month == DateTime.Today.Month)
         {
             this.VisitDate.text = Translation.SP.GetTranslation("TODAY");
         }
@@ -53,14 +53,14 @@ public class VisitInfoItemManager : MonoBehaviour
         {
             // AddDays(-1) handles month edges: on 1 March it compares against the last day of
             // February.
-            if (gdDateTime.Day == DateTime.Today.AddDays(-1).Day && gdDateTime.Month == DateTime.Today.AddDays(-1).Month)
+            if (visitDateTime.Day == DateTime.Today.AddDays(-1).Day && visitDateTime.Month == DateTime.Today.AddDays(-1).Month)
             {
                 this.VisitDate.text = Translation.SP.GetTranslation("YESTERDAY");
             }
             else
             {
                 // Older dates show as day.month.two-digit year, e.g. 05.03.21.
-                this.VisitDate.text = gdDateTime.ToString("dd.MM.yy");
+                this.VisitDate.text = visitDateTime.ToString("dd.MM.yy");
             }
         }
 
