@@ -28,10 +28,10 @@ public class WorkerInfoPopUp : MonoBehaviour
     {
         // The template holds the ##Current## and ##Max## placeholders; each one is replaced with a
         // plain number.
-        string tmpStr = Translation.SP.GetTranslation("WORKER_EMPLOYMENT");
-        tmpStr = tmpStr.Replace("##Current##", Player.SP.CurrentPlayerData.CurrentWorkers.ToString());
-        tmpStr = tmpStr.Replace("##Max##", Player.SP.CurrentPlayerData.MaximumWorkers.ToString());
-        this.WorkerEmployment.text = tmpStr;
+        string employmentText = Translation.SP.GetTranslation("WORKER_EMPLOYMENT");
+        employmentText = employmentText.Replace("##Current##", Player.SP.CurrentPlayerData.CurrentWorkers.ToString());
+        employmentText = employmentText.Replace("##Max##", Player.SP.CurrentPlayerData.MaximumWorkers.ToString());
+        this.WorkerEmployment.text = employmentText;
     }
 
     /// <summary>
