@@ -229,13 +229,13 @@ public class UnitDetailWindow : MonoBehaviour
     /// <param name="amount">The amount.</param>
     private void SetResource(GameResources.RessourceTyp id, int amount, string icon)
     {
-        GameObject obj = (GameObject)Instantiate(RessourcePrefab, new Vector3(), new Quaternion());
-        obj.transform.parent = RessourceGrid.transform;
+        GameObject resourceRow = (GameObject)Instantiate(RessourcePrefab, new Vector3(), new Quaternion());
+        resourceRow.transform.parent = RessourceGrid.transform;
         // The scale is reset after parenting to keep rows at prefab size.
-        obj.transform.localScale = new Vector3(1, 1, 1);
-        obj.GetComponent<ResourceChildren>().SetResourceData(id, amount, icon);
-        obj.name = "ressource_" + resources.Count;
-        resources.Add(obj);
+        resourceRow.transform.localScale = new Vector3(1, 1, 1);
+        resourceRow.GetComponent<ResourceChildren>().SetResourceData(id, amount, icon);
+        resourceRow.name = "ressource_" + resources.Count;
+        resources.Add(resourceRow);
     }
 
     /// <summary>
@@ -245,13 +245,13 @@ public class UnitDetailWindow : MonoBehaviour
     /// <param name="time">The time.</param>
     private void SetTime(GameResources.RessourceTyp id, string time, string icon)
     {
-        GameObject obj = (GameObject)Instantiate(RessourcePrefab, new Vector3(), new Quaternion());
-        obj.transform.parent = RessourceGrid.transform;
-        obj.transform.localScale = new Vector3(1, 1, 1);
+        GameObject timeRow = (GameObject)Instantiate(RessourcePrefab, new Vector3(), new Quaternion());
+        timeRow.transform.parent = RessourceGrid.transform;
+        timeRow.transform.localScale = new Vector3(1, 1, 1);
         // Created with amount 0, then the text is overwritten with the formatted build time.
-        obj.GetComponent<ResourceChildren>().SetResourceData(id, 0, icon);
-        obj.GetComponent<ResourceChildren>().SetResourceAmountAsString(Color.white, time);
-        obj.name = "ressource_" + resources.Count;
-        resources.Add(obj);
+        timeRow.GetComponent<ResourceChildren>().SetResourceData(id, 0, icon);
+        timeRow.GetComponent<ResourceChildren>().SetResourceAmountAsString(Color.white, time);
+        timeRow.name = "ressource_" + resources.Count;
+        resources.Add(timeRow);
     }
 }
