@@ -1036,7 +1036,7 @@ public class UnitProduction : MonoBehaviour
         // ProductionUnits.Count are filled, and the rest are shown locked at 0.3 alpha. Slot 0 is
         // the larger running slot with no close button, so the running unit can't be removed from
         // here.
-        for (int i = 0; i < 15; i++)
+        for (int i = 0; i < Barracks.ProductionSlots; i++)
         {
             GameObject slot;
             if (i == 0)
