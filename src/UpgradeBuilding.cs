@@ -138,10 +138,10 @@ public class UpgradeBuilding : MonoBehaviour
 
     public void OnClickInstantUpgrade()
     {
-        Player.PlayerData tmpPlayerData = Player.SP.CurrentPlayerData;
+        Player.PlayerData playerData = Player.SP.CurrentPlayerData;
         // Instant upgrade is unavailable for the whole tutorial. No popup is shown at all in that
         // case.
-        if (!tmpPlayerData.Tutorial.IsTutorial)
+        if (!playerData.Tutorial.IsTutorial)
         {
             this.popupText = Translation.SP.GetTranslation("UPGRADE_INSTANT_CONFIRM");
             this.popupText = this.popupText.Replace("##Name##", Building.SP.SectorBuildings[this.currentBuildingId].Name);
@@ -156,10 +156,10 @@ public class UpgradeBuilding : MonoBehaviour
 
     public void OnClickUpgrade()
     {
-        Player.PlayerData tmpPlayerData = Player.SP.CurrentPlayerData;
+        Player.PlayerData playerData = Player.SP.CurrentPlayerData;
         // Outside the tutorial this always upgrades. Inside it, upgrading works only at tutorial
         // step 25.
-        if (!tmpPlayerData.Tutorial.IsTutorial || (tmpPlayerData.Tutorial.IsTutorial && tmpPlayerData.Tutorial.TutorialStep == 25))
+        if (!playerData.Tutorial.IsTutorial || (playerData.Tutorial.IsTutorial && playerData.Tutorial.TutorialStep == 25))
         {
             this.Upgrade();
         }
@@ -172,13 +172,13 @@ public class UpgradeBuilding : MonoBehaviour
     {
         List<string> allWallsToUpgrade = new List<string>();
         
-        foreach (KeyValuePair<string, Building.BuildingData> tmpBuilding in Building.SP.SectorBuildings)
+        foreach (KeyValuePair<string, Building.BuildingData> building in Building.SP.SectorBuildings)
         {
             // A wall qualifies only if its UpgradeLevel is between 0 and the player level,
             // inclusive. A negative UpgradeLevel is always skipped.
-            if (tmpBuilding.Value.Type == Building.BuildingTypes.wall && tmpBuilding.Value.UpgradeLevel >= 0 && tmpBuilding.Value.UpgradeLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
+            if (building.Value.Type == Building.BuildingTypes.wall && building.Value.UpgradeLevel >= 0 && building.Value.UpgradeLevel <= Player.SP.CurrentPlayerData.PlayerLevel.Level)
             {
-                allWallsToUpgrade.Add(tmpBuilding.Value.ID);
+                allWallsToUpgrade.Add(building.Value.ID);
             }
         }
         
