@@ -452,17 +452,17 @@ public class RankingFightPopup : MonoBehaviour
 	{
 		// The instance is placed under the grid with unit scale so the layout measures it at its
 		// prefab size.
-		GameObject gameObject = Instantiate(this.ResourcePrefab, new Vector3(0, 0, 0), new Quaternion()) as GameObject;
-		gameObject.transform.parent = this.RewardGrid;
-		gameObject.transform.localScale = new Vector3(1, 1, 1);
-		gameObject.transform.localPosition = new Vector3(0, 0, 0);
+		GameObject rewardItem = Instantiate(this.ResourcePrefab, new Vector3(0, 0, 0), new Quaternion()) as GameObject;
+		rewardItem.transform.parent = this.RewardGrid;
+		rewardItem.transform.localScale = new Vector3(1, 1, 1);
+		rewardItem.transform.localPosition = new Vector3(0, 0, 0);
 
-		gameObject.GetComponent<QuestRewards>().SetResourceData(false, costs, icon);
-		gameObject.name = "reward_" + this.lootItems.Count;
-		this.lootItems.Add(gameObject);
+		rewardItem.GetComponent<QuestRewards>().SetResourceData(false, costs, icon);
+		rewardItem.name = "reward_" + this.lootItems.Count;
+		this.lootItems.Add(rewardItem);
 		// The slot is the item's position in lootItems, so the count must not exceed the array
 		// length set in Init.
-		this.RewardGrid.GetComponent<DynamicLayoutCenter>().Elements[this.lootItems.Count - 1] = gameObject.transform;
+		this.RewardGrid.GetComponent<DynamicLayoutCenter>().Elements[this.lootItems.Count - 1] = rewardItem.transform;
 	}
 
 	/// <summary>
