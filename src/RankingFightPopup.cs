@@ -402,7 +402,7 @@ public class RankingFightPopup : MonoBehaviour
 				int lootAmount = 0;
 				for (int i = 0; i < this.rankingEntry.FightRewards.Count; i++)
 				{
-					lootAmount += (int)this.rankingEntry.FightRewards[i].Amount;
+					lootAmount += this.rankingEntry.FightRewards[i].Amount;
 				}
 
 				// A zero fame gain warns first, and the storage check is then skipped for this
