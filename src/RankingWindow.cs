@@ -402,11 +402,11 @@ public class RankingWindow : MonoBehaviour
                         this.LoadingBG.SetActive(true);
                         this.LevelRankingContent.SetActive(false);
                         this.LeagueRankingContent.SetActive(false);
-                        int rPage = Ranking.SP.LevelRanking.CurrentPage + step;
-                        NetworkFunctionsRanking.SP.GetLevelRankingRequest(rPage, string.Empty);
+                        int requestedPage = Ranking.SP.LevelRanking.CurrentPage + step;
+                        NetworkFunctionsRanking.SP.GetLevelRankingRequest(requestedPage, string.Empty);
                         // The label is updated right away, before the reply arrives, so it shows
                         // the requested page even while loading.
-                        this.LevelPages.text = (rPage + 1) + " / " + Ranking.SP.LevelRanking.MaxPages;
+                        this.LevelPages.text = (requestedPage + 1) + " / " + Ranking.SP.LevelRanking.MaxPages;
                     }
                 }
 
@@ -419,9 +419,9 @@ public class RankingWindow : MonoBehaviour
                         this.LoadingBG.SetActive(true);
                         this.LevelRankingContent.SetActive(false);
                         this.LeagueRankingContent.SetActive(false);
-                        int lPage = Ranking.SP.LeagueRanking.CurrentPage + step;
-                        NetworkFunctionsRanking.SP.GetLeagueRankingRequest(lPage, string.Empty);
-                        this.LeaguePages.text = (lPage + 1) + " / " + Ranking.SP.LeagueRanking.MaxPages;
+                        int requestedPage = Ranking.SP.LeagueRanking.CurrentPage + step;
+                        NetworkFunctionsRanking.SP.GetLeagueRankingRequest(requestedPage, string.Empty);
+                        this.LeaguePages.text = (requestedPage + 1) + " / " + Ranking.SP.LeagueRanking.MaxPages;
                     }
                 }
 
