@@ -136,11 +136,11 @@ public class Resource : MonoBehaviour
                                 // stops instead.
                                 if (RessourceProductions[TimeEvents[i].ObjectReference].CurrentAmountStorage < RessourceProductions[TimeEvents[i].ObjectReference].MaxAmountStorage)
                                 {
-                                    ResourceData insert = RessourceProductions[TimeEvents[i].ObjectReference];
+                                    ResourceData production = RessourceProductions[TimeEvents[i].ObjectReference];
                                     // The production entry and the building storage are both
                                     // raised by one, keeping the two counts in step.
-                                    insert.CurrentAmountStorage++;
-                                    RessourceProductions[TimeEvents[i].ObjectReference] = insert;
+                                    production.CurrentAmountStorage++;
+                                    RessourceProductions[TimeEvents[i].ObjectReference] = production;
 
                                     // Update sector building
                                     Building.StorageData editData = Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].Storage;
@@ -148,7 +148,7 @@ public class Resource : MonoBehaviour
                                     Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].Storage = editData;
 
                                     // Check if NotificationPin flag has to be set (42% of max amount storage):
-                                    if ((Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].State == Building.BuildingStates.Normal) && (insert.CurrentAmountStorage >= insert.MaxAmountStorage * 42 / 100) && (!Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].ShowNotification))
+                                    if ((Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].State == Building.BuildingStates.Normal) && (production.CurrentAmountStorage >= production.MaxAmountStorage * 42 / 100) && (!Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].ShowNotification))
                                     {
                                         Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].ShowNotification = true;
 
@@ -161,11 +161,11 @@ public class Resource : MonoBehaviour
                                 }
                                 else
                                 {
-                                    ResourceData insert = RessourceProductions[TimeEvents[i].ObjectReference];
+                                    ResourceData production = RessourceProductions[TimeEvents[i].ObjectReference];
                                     // Production stops at full storage; the timer stays in the
                                     // list but is skipped while Producing is false.
-                                    insert.Producing = false;
-                                    RessourceProductions[TimeEvents[i].ObjectReference] = insert;
+                                    production.Producing = false;
+                                    RessourceProductions[TimeEvents[i].ObjectReference] = production;
 
                                     // Deactivate model animation
                                     Building.SP.SectorBuildings[TimeEvents[i].ObjectReference].Building.GetComponent<AbstractBuilding>().DeactivateModelAnimation();
