@@ -151,8 +151,7 @@ public class ResourceCheck : MonoBehaviour {
 		// 8^1.5 = 22.63, minus 2 gives 20.63, which rounds up to 21.
 		float lockedRessourcePrice = Mathf.Pow(amount,Storage.SP.ResourceLockedFactor[resource]) - Storage.SP.ResourceLockedMinusFactor[resource];
 		// The price is never below 1 coin, even when the formula gives zero or less.
-		int lockedRessourcePriceRounded = Mathf.Max(1,Mathf.CeilToInt(lockedRessourcePrice));
-		return lockedRessourcePriceRounded;
+		return Mathf.Max(1,Mathf.CeilToInt(lockedRessourcePrice));
 	}
 	
 	void Awake () {
