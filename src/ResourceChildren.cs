@@ -16,7 +16,7 @@ public class ResourceChildren : MonoBehaviour
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
     public UISimpleBar ProgressBar;
 
-    private int shopCategory;
+    private int resourceId;
 
     public void SetResourceAmountAsString(Color textColor, string amount)
     {
@@ -26,7 +26,7 @@ public class ResourceChildren : MonoBehaviour
 
     public void SetResourceID(GameResources.RessourceTyp id)
     {
-        this.shopCategory = (int)id;
+        this.resourceId = (int)id;
     }
 
     /// <summary>
@@ -35,13 +35,13 @@ public class ResourceChildren : MonoBehaviour
     /// </summary>
     public void SetResourceData(GameResources.RessourceTyp id, int amount, string iconName)
     {
-        this.shopCategory = (int)id;
+        this.resourceId = (int)id;
         if (this.gameObject.GetComponent<UIButtonScale>() != null)
         {
             this.gameObject.GetComponent<UIButtonScale>().enabled = false;
             // The press-scale effect is turned back on only for a resource id of zero or above, so
             // a negative id leaves the row without the effect.
-            if (this.shopCategory > -1)
+            if (this.resourceId > -1)
             {
                 this.gameObject.GetComponent<UIButtonScale>().enabled = true;
             }
