@@ -84,15 +84,15 @@ public class ResourceChildren : MonoBehaviour
                 if (amount > Player.SP.CurrentPlayerData.SettlerAmount - Player.SP.CurrentPlayerData.RealSettler)
                 {
                     this.ResourceAmount.color = Color.red;
-                    int tmp = Player.SP.CurrentPlayerData.SettlerAmount - Player.SP.CurrentPlayerData.RealSettler;
+                    int freeSettlers = Player.SP.CurrentPlayerData.SettlerAmount - Player.SP.CurrentPlayerData.RealSettler;
                     // The difference can go negative. It is clamped to 0 so the label never shows
                     // a negative "have" count.
-                    if (tmp < 0)
+                    if (freeSettlers < 0)
                     {
-                        tmp = 0;
+                        freeSettlers = 0;
                     }
 
-                    this.ResourceAmount.text = tmp.ToString("n0", Player.SP.Culture_Info) + "/" + amount.ToString("n0", Player.SP.Culture_Info);
+                    this.ResourceAmount.text = freeSettlers.ToString("n0", Player.SP.Culture_Info) + "/" + amount.ToString("n0", Player.SP.Culture_Info);
                 }
                 else
                 {
