@@ -250,7 +250,7 @@ public class ResourceProduction : MonoBehaviour
 
         // Fill ratio of the building's own store. A MaxAmountStorage of 0 would make this float
         // division give infinity or NaN rather than throw.
-        float amount = (float)Resource.SP.RessourceProductions[this.currentBuildingId].CurrentAmountStorage / (float)Resource.SP.RessourceProductions[this.currentBuildingId].MaxAmountStorage;
+        float fillRatio = (float)Resource.SP.RessourceProductions[this.currentBuildingId].CurrentAmountStorage / (float)Resource.SP.RessourceProductions[this.currentBuildingId].MaxAmountStorage;
 
         // A booster is running only if its event exists and still has time left. Otherwise the buy
         // button is shown with its price.
@@ -276,7 +276,7 @@ public class ResourceProduction : MonoBehaviour
         {
             // Each unit stands for 3% of the store, so 30 units cover 90%. For example, a ratio of
             // 0.5 gives 16.7, which lights units 0 to 16. Any ratio above 0.87 lights all 30.
-            if (i < amount / (0.03f))
+            if (i < fillRatio / (0.03f))
             {
                 this.amountUnits[i].GetComponent<UISprite>().spriteName = "zeit_a";
             }
@@ -318,11 +318,11 @@ public class ResourceProduction : MonoBehaviour
     private void Update()
     {
         this.CurrentProduce.text = Resource.SP.RessourceProductions[this.currentBuildingId].CurrentAmountStorage.ToString("n0", Player.SP.Culture_Info) + " /" + Resource.SP.RessourceProductions[this.currentBuildingId].MaxAmountStorage.ToString("n0", Player.SP.Culture_Info);
-        float amount = (float)Resource.SP.RessourceProductions[this.currentBuildingId].CurrentAmountStorage / (float)Resource.SP.RessourceProductions[this.currentBuildingId].MaxAmountStorage;
+        float fillRatio = (float)Resource.SP.RessourceProductions[this.currentBuildingId].CurrentAmountStorage / (float)Resource.SP.RessourceProductions[this.currentBuildingId].MaxAmountStorage;
 
         for (int i = 0; i < this.amountUnits.Count; i++)
         {
-            if (i < amount / (0.03f))
+            if (i < fillRatio / (0.03f))
             {
                 this.amountUnits[i].GetComponent<UISprite>().spriteName = "zeit_a";
             }
