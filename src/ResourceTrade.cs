@@ -40,7 +40,7 @@ public class ResourceTrade : MonoBehaviour
         private int currentTradeCount;
         private int currrentXP;
         private GameResources.RessourceTyp resourceId;
-        private string tmp = string.Empty;
+        private string labelText = string.Empty;
 
         //Functions
         #region ClickAction
@@ -108,13 +108,13 @@ public class ResourceTrade : MonoBehaviour
             currrentXP = Mathf.FloorToInt(currentTradeCount * Storage.SP.StorageResources[resourceId].Exchange);
 
             //Print it
-            tmp = Translation.SP.GetTranslation("TRADE_INFORMATION");
+            labelText = Translation.SP.GetTranslation("TRADE_INFORMATION");
             // The placeholders are replaced in the translated template. "n0" gives whole numbers
             // with group separators in the player's culture.
-            tmp = tmp.Replace("##Amount##", currentTradeCount.ToString("n0", Player.SP.Culture_Info));
-            tmp = tmp.Replace("##Resource##", Translation.SP.GetTranslation("RESOURCE_" + (int)resourceId));
-            tmp = tmp.Replace("##XpAmount##", currrentXP.ToString("n0", Player.SP.Culture_Info));
-            TradeInfo.text = tmp;
+            labelText = labelText.Replace("##Amount##", currentTradeCount.ToString("n0", Player.SP.Culture_Info));
+            labelText = labelText.Replace("##Resource##", Translation.SP.GetTranslation("RESOURCE_" + (int)resourceId));
+            labelText = labelText.Replace("##XpAmount##", currrentXP.ToString("n0", Player.SP.Culture_Info));
+            TradeInfo.text = labelText;
         }
         #endregion
 
@@ -126,19 +126,19 @@ public class ResourceTrade : MonoBehaviour
             //Icon
             ResourceIcon.spriteName = "ressourceIcon_" + (int)resourceId;
             //Storage
-            tmp = Translation.SP.GetTranslation("TRADE_STORAGE_HEADLINE");
-            tmp = tmp.Replace("##Resource##", Translation.SP.GetTranslation("RESOURCE_" + (int)resourceId));
-            TradeHeadline.text = tmp;
-            tmp = Translation.SP.GetTranslation("TRADE_STORAGE");
-            tmp = tmp.Replace("##Amount##", Storage.SP.StorageResources[resourceId].Amount.ToString("n0", Player.SP.Culture_Info));
-            ResourceStorageAmount.text = tmp;
+            labelText = Translation.SP.GetTranslation("TRADE_STORAGE_HEADLINE");
+            labelText = labelText.Replace("##Resource##", Translation.SP.GetTranslation("RESOURCE_" + (int)resourceId));
+            TradeHeadline.text = labelText;
+            labelText = Translation.SP.GetTranslation("TRADE_STORAGE");
+            labelText = labelText.Replace("##Amount##", Storage.SP.StorageResources[resourceId].Amount.ToString("n0", Player.SP.Culture_Info));
+            ResourceStorageAmount.text = labelText;
 
             //Trade
-            tmp = Translation.SP.GetTranslation("TRADE_INFORMATION");
-            tmp = tmp.Replace("##Amount##", "0");
-            tmp = tmp.Replace("##Resource##", Translation.SP.GetTranslation("RESOURCE_" + (int)resourceId));
-            tmp = tmp.Replace("##XpAmount##", "0");
-            TradeInfo.text = tmp;
+            labelText = Translation.SP.GetTranslation("TRADE_INFORMATION");
+            labelText = labelText.Replace("##Amount##", "0");
+            labelText = labelText.Replace("##Resource##", Translation.SP.GetTranslation("RESOURCE_" + (int)resourceId));
+            labelText = labelText.Replace("##XpAmount##", "0");
+            TradeInfo.text = labelText;
             TradeBar.GetComponent<UIProgressBar>().value = currentTradeCount / 100;
             currentTradeCount = Mathf.RoundToInt((TradeBar.GetComponent<UIProgressBar>().value * 100 * Storage.SP.StorageResources[resourceId].Amount) / 100);
         }
