@@ -33,8 +33,7 @@ public class Restarter : MonoBehaviour
             }
             else
             {
-                Player.PlayerData cPlayerData = Player.SP.CurrentPlayerData;
-                if (!cPlayerData.Tutorial.IsTutorial)
+                if (!Player.SP.CurrentPlayerData.Tutorial.IsTutorial)
                 {
                     MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
                     PopupManager.Instance.ClosePopup();
@@ -94,8 +93,7 @@ public class Restarter : MonoBehaviour
         {
             // Input handlers are detached before the objects are torn down, so no input reaches
             // them during the reload.
-            PlayerInputEvent.ClickAction ClickAction = ClickController.SP.Click;
-            PlayerInputEvent.Click -= ClickAction;
+            PlayerInputEvent.Click -= ClickController.SP.Click;
             PlayerInputEvent.SpawnUnit -= ClickController.SP.SpawnUnit;
             PlayerInputEvent.MoveBuilding -= ClickController.SP.MoveBuilding;
             CameraController.Instance.SetActive(false);
