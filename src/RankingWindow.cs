@@ -111,7 +111,7 @@ public class RankingWindow : MonoBehaviour
 
     public void OnClickSearchPlayer()
     {
-        SearchWindow.SP.SetSearchParameters(3);
+        SearchWindow.SP.SetSearchParameters((int)SearchWindow.SearchStates.serachRanking);
         MenuController.SP.SwitchMenuState(MenuController.MenuStates.searchPlayer);
     }
 
