@@ -24,9 +24,7 @@ public class SceneJumper : MonoBehaviour {
 	{
 		if(!startedWithRightScene)
 		{
-            Scene currentScene = SceneManager.GetActiveScene();
-			var s = currentScene.name;
-            if(s == SceneName)
+            if(SceneManager.GetActiveScene().name == SceneName)
 			{	
 				startedWithRightScene = true;
 			}
