@@ -30,7 +30,7 @@ public class Sector : MonoBehaviour
 	/// </summary>
 	public void InitData()
 	{
-		this.SectorArrayData = new Sector.SectorPositionData[(int)this.CurrentSector.SizeWidth, (int)this.CurrentSector.SizeHeight];
+		this.SectorArrayData = new Sector.SectorPositionData[this.CurrentSector.SizeWidth, this.CurrentSector.SizeHeight];
 		this.SectorRect = new Rect(0f, 0f, (float)this.CurrentSector.SizeWidth, (float)this.CurrentSector.SizeHeight);
 		for (int i = 0; i < this.SectorRect.width; i++)
 		{
@@ -52,8 +52,7 @@ public class Sector : MonoBehaviour
 			// player is visiting a friend, who gets HUD 2 like an owner.
 			if (!Sector.SP.CurrentSector.IsOwner || Fight.SP.IsBaseTest)
 			{
-				Player.PlayerData playerData = Player.SP.CurrentPlayerData;
-				if (!playerData.PlayerInteraction.IsVisitFriend)
+				if (!Player.SP.CurrentPlayerData.PlayerInteraction.IsVisitFriend)
 				{
 					MenuController.SP.Hud[1].gameObject.SetActive(true);
 					MenuController.SP.Hud[2].gameObject.SetActive(false);
@@ -71,10 +70,7 @@ public class Sector : MonoBehaviour
 	/// </summary>
 	public void SetPathMap()
 	{
-        var sectorSizeWidth = this.CurrentSector.SizeWidth;
-        var sectorSizeHeight = this.CurrentSector.SizeHeight;
-
-        this.PathMap = new PathNode[sectorSizeWidth, sectorSizeHeight];
+        this.PathMap = new PathNode[this.CurrentSector.SizeWidth, this.CurrentSector.SizeHeight];
 		for (int i = 0; i < this.CurrentSector.SizeWidth; i++)
 		{
 			for (int j = 0; j < this.CurrentSector.SizeHeight; j++)
