@@ -47,20 +47,20 @@ public class Sector : MonoBehaviour
 		if (SceneManager.GetActiveScene().buildIndex == 1)
 		{
 			this.SetPlaceGridsSize();
-			MenuController.SP.Hud[3].gameObject.SetActive(false);
-			// For a foreign sector or a base test, HUD 1 is shown instead of HUD 2, unless the
-			// player is visiting a friend, who gets HUD 2 like an owner.
+			MenuController.SP.Hud[(int)MenuController.HUDElelements.placeModeHUD].gameObject.SetActive(false);
+			// For a foreign sector or a base test, the unit menu is shown instead of the general
+			// HUD, unless the player is visiting a friend, who gets the general HUD like an owner.
 			if (!Sector.SP.CurrentSector.IsOwner || Fight.SP.IsBaseTest)
 			{
 				if (!Player.SP.CurrentPlayerData.PlayerInteraction.IsVisitFriend)
 				{
-					MenuController.SP.Hud[1].gameObject.SetActive(true);
-					MenuController.SP.Hud[2].gameObject.SetActive(false);
+					MenuController.SP.Hud[(int)MenuController.HUDElelements.unitMenu].gameObject.SetActive(true);
+					MenuController.SP.Hud[(int)MenuController.HUDElelements.generalHUD].gameObject.SetActive(false);
 					return;
 				}
 			}
-			MenuController.SP.Hud[1].gameObject.SetActive(false);
-			MenuController.SP.Hud[2].gameObject.SetActive(true);
+			MenuController.SP.Hud[(int)MenuController.HUDElelements.unitMenu].gameObject.SetActive(false);
+			MenuController.SP.Hud[(int)MenuController.HUDElelements.generalHUD].gameObject.SetActive(true);
 		}
 	}
 
