@@ -35,10 +35,10 @@ public class SectorList : MonoBehaviour
     {
         for (int i = 0; i < Sector.SP.SectorOverview.Count; i++)
         {
-            GameObject newQuestManager = Instantiate(this.SectorDetailItem, new Vector3(), new Quaternion()) as GameObject;
-            newQuestManager.transform.parent = this.SectorGrid;
-            newQuestManager.transform.localScale = new Vector3(1f, 1f, 1f);
-            newQuestManager.transform.localPosition = new Vector3(0f, 0f, 0f);
+            GameObject newSectorItem = Instantiate(this.SectorDetailItem, new Vector3(), new Quaternion()) as GameObject;
+            newSectorItem.transform.parent = this.SectorGrid;
+            newSectorItem.transform.localScale = new Vector3(1f, 1f, 1f);
+            newSectorItem.transform.localPosition = new Vector3(0f, 0f, 0f);
             string type = string.Empty;
             if (Sector.SP.SectorOverview[i].IsStep)
             {
@@ -49,9 +49,9 @@ public class SectorList : MonoBehaviour
                 type = "Sektor";
             }
 
-            newQuestManager.GetComponent<SectorDetailItem>().SetsectorDetails(Sector.SP.SectorOverview[i].Id, Sector.SP.SectorOverview[i].Name, type);
-            newQuestManager.name = "sectorItem_" + Sector.SP.SectorOverview[i].Id;
-            this.sectorItems.Add(newQuestManager);
+            newSectorItem.GetComponent<SectorDetailItem>().SetsectorDetails(Sector.SP.SectorOverview[i].Id, Sector.SP.SectorOverview[i].Name, type);
+            newSectorItem.name = "sectorItem_" + Sector.SP.SectorOverview[i].Id;
+            this.sectorItems.Add(newSectorItem);
         }
 
         this.SectorGrid.GetComponent<UIGrid>().repositionNow = true;
