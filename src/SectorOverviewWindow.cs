@@ -183,10 +183,10 @@ public class SectorOverviewWindow : MonoBehaviour
     /// </summary>
     public void OnClickGetPreviousMap()
     {
-        int nextMapOrder = Map.SP.CurrentMapOrder - 1;
-        if (Map.SP.MapList.ContainsKey(nextMapOrder))
+        int previousMapOrder = Map.SP.CurrentMapOrder - 1;
+        if (Map.SP.MapList.ContainsKey(previousMapOrder))
         {
-            NetworkFunctionsMap.SP.MapOverviewRequest(Map.SP.MapList[nextMapOrder].Id);
+            NetworkFunctionsMap.SP.MapOverviewRequest(Map.SP.MapList[previousMapOrder].Id);
         }
     }
 
