@@ -203,9 +203,7 @@ public class SectorOverviewWindow : MonoBehaviour
     /// </summary>
     public void OnClickStartFight()
     {
-        Player.PlayerData playerData = Player.SP.CurrentPlayerData;
-
-        if (playerData.FightsInfo.CurrentFights > 0)
+        if (Player.SP.CurrentPlayerData.FightsInfo.CurrentFights > 0)
         {
             Fight.SP.SetUnits = false;
 
