@@ -411,31 +411,31 @@ public class SectorOverviewWindow : MonoBehaviour
 
     private void SetCollectableResource(GameResources.RessourceTyp id, int amount, string icon)
     {
-        GameObject obj = Instantiate(
+        GameObject resourceItem = Instantiate(
             this.RessourcePrefab, new Vector3(), new Quaternion()) as GameObject;
-        obj.transform.parent = this.RessourceCollectGrid.transform;
-        obj.transform.localScale = new Vector3(1, 1, 1);
-        obj.transform.localPosition = new Vector3();
+        resourceItem.transform.parent = this.RessourceCollectGrid.transform;
+        resourceItem.transform.localScale = new Vector3(1, 1, 1);
+        resourceItem.transform.localPosition = new Vector3();
 
-        obj.GetComponent<ResourceChildren>().SetResourceData(id, amount, icon);
-        obj.GetComponent<ResourceChildren>().SetResourceAmountAsString(
+        resourceItem.GetComponent<ResourceChildren>().SetResourceData(id, amount, icon);
+        resourceItem.GetComponent<ResourceChildren>().SetResourceAmountAsString(
             Color.white, amount.ToString("n0", Player.SP.Culture_Info));
-        obj.name = "ressource_" + this.resources.Count;
-        this.resources.Add(obj);
+        resourceItem.name = "ressource_" + this.resources.Count;
+        this.resources.Add(resourceItem);
     }
 
     private void SetResourceReward(GameResources.RessourceTyp id, int amount, string icon)
     {
-        GameObject obj = Instantiate(
+        GameObject resourceItem = Instantiate(
             this.RessourcePrefab, new Vector3(), new Quaternion()) as GameObject;
-        obj.transform.parent = this.RessourceRewardGrid.transform;
-        obj.transform.localScale = new Vector3(1, 1, 1);
-        obj.transform.localPosition = new Vector3();
+        resourceItem.transform.parent = this.RessourceRewardGrid.transform;
+        resourceItem.transform.localScale = new Vector3(1, 1, 1);
+        resourceItem.transform.localPosition = new Vector3();
 
-        obj.GetComponent<ResourceChildren>().SetResourceData(id, amount, icon);
-        obj.GetComponent<ResourceChildren>().SetResourceAmountAsString(
+        resourceItem.GetComponent<ResourceChildren>().SetResourceData(id, amount, icon);
+        resourceItem.GetComponent<ResourceChildren>().SetResourceAmountAsString(
             Color.white, amount.ToString("n0", Player.SP.Culture_Info));
-        obj.name = "ressource_" + this.resources.Count;
-        this.resources.Add(obj);
+        resourceItem.name = "ressource_" + this.resources.Count;
+        this.resources.Add(resourceItem);
     }
 }
