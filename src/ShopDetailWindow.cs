@@ -367,62 +367,62 @@ public class ShopDetailWindow : MonoBehaviour
         {
             // The icon index differs from the order of the checks: Crystal uses 3 but is checked
             // after Fuel's 8.
-            this.SetResource(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Hydrogen, "ressourceIcon_" + 0);
+            this.SetResource(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Hydrogen, "ressourceIcon_" + (int)GameResources.RessourceTyp.hydrogen);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Oil > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Oil, "ressourceIcon_" + 1);
+            this.SetResource(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Oil, "ressourceIcon_" + (int)GameResources.RessourceTyp.oil);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Mineral > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Mineral, "ressourceIcon_" + 2);
+            this.SetResource(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Mineral, "ressourceIcon_" + (int)GameResources.RessourceTyp.mineral);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Water > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Water, "ressourceIcon_" + 4);
+            this.SetResource(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Water, "ressourceIcon_" + (int)GameResources.RessourceTyp.water);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.IronOre > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.IronOre, "ressourceIcon_" + 5);
+            this.SetResource(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.IronOre, "ressourceIcon_" + (int)GameResources.RessourceTyp.ironOre);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Algae > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Algae, "ressourceIcon_" + 6);
+            this.SetResource(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Algae, "ressourceIcon_" + (int)GameResources.RessourceTyp.algae);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.ProteinPowder > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.ProteinPowder, "ressourceIcon_" + 7);
+            this.SetResource(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.ProteinPowder, "ressourceIcon_" + (int)GameResources.RessourceTyp.proteinPowder);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Fuel > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Fuel, "ressourceIcon_" + 8);
+            this.SetResource(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Fuel, "ressourceIcon_" + (int)GameResources.RessourceTyp.fuel);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Crystal > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Crystal, "ressourceIcon_" + 3);
+            this.SetResource(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Crystal, "ressourceIcon_" + (int)GameResources.RessourceTyp.crystal);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.EnergyDrink > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.EnergyDrink, "ressourceIcon_" + 9);
+            this.SetResource(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.EnergyDrink, "ressourceIcon_" + (int)GameResources.RessourceTyp.energyDrink);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Ammo > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Ammo, "ressourceIcon_" + 10);
+            this.SetResource(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Ammo, "ressourceIcon_" + (int)GameResources.RessourceTyp.ammo);
         }
 
         if (Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Gas > 0)
         {
-            this.SetResource(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Gas, "ressourceIcon_" + 11);
+            this.SetResource(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[currentBuilding].Resources.Gas, "ressourceIcon_" + (int)GameResources.RessourceTyp.gas);
         }
 
         // The last two rows always come after the costs. One shows "current / max" building
