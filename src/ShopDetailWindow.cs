@@ -604,22 +604,22 @@ public class ShopDetailWindow : MonoBehaviour
     /// </summary>
     private void SetSpells(FightingSpells.FightingSpellsData spell, string buildingName)
     {
-        GameObject unit = Instantiate(this.UnitPrefab, default(Vector3), default(Quaternion)) as GameObject;
-        unit.transform.parent = this.UnitGrid.transform;
-        unit.transform.localScale = new Vector3(1, 1, 1);
-        unit.GetComponent<ShopDetailUnit>().SetSpellData(spell, buildingName);
-        unit.name = "spell_" + this.units.Count;
-        this.units.Add(unit);
+        GameObject spellTile = Instantiate(this.UnitPrefab, default(Vector3), default(Quaternion)) as GameObject;
+        spellTile.transform.parent = this.UnitGrid.transform;
+        spellTile.transform.localScale = new Vector3(1, 1, 1);
+        spellTile.GetComponent<ShopDetailUnit>().SetSpellData(spell, buildingName);
+        spellTile.name = "spell_" + this.units.Count;
+        this.units.Add(spellTile);
     }
 
     private void SetUnits(FightingUnits.FightingUnitData unit, string buildingName)
     {
-        GameObject unity = Instantiate(this.UnitPrefab, default(Vector3), default(Quaternion)) as GameObject;
-        unity.transform.parent = this.UnitGrid.transform;
-        unity.transform.localScale = new Vector3(1, 1, 1);
-        unity.GetComponent<ShopDetailUnit>().SetUnitData(unit, buildingName);
-        unity.name = "unit_" + this.units.Count;
-        this.units.Add(unity);
+        GameObject unitTile = Instantiate(this.UnitPrefab, default(Vector3), default(Quaternion)) as GameObject;
+        unitTile.transform.parent = this.UnitGrid.transform;
+        unitTile.transform.localScale = new Vector3(1, 1, 1);
+        unitTile.GetComponent<ShopDetailUnit>().SetUnitData(unit, buildingName);
+        unitTile.name = "unit_" + this.units.Count;
+        this.units.Add(unitTile);
     }
 
     /// <summary>
