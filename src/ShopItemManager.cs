@@ -115,7 +115,7 @@ public class ShopItemManager : MonoBehaviour
         // The shine is switched off first and only turned back on in the clicked branch.
         this.Shine.SetActive(false);
         
-        // Row 2 is the default offset into BuildingPrefabs; entries of type 2 or 4 use offset 9
+        // Row 2 is the default offset into BuildingPrefabs; defense and wall entries use offset 9
         // instead. The same sum also picks the locked sprite name.
         int newModelRow = 2;
 
@@ -126,7 +126,7 @@ public class ShopItemManager : MonoBehaviour
             Destroy(this.buildingModell.gameObject);
         }
 
-        if (Shop.SP.ShopBuildingEntries[this.item.ItemId].Type == 2 || Shop.SP.ShopBuildingEntries[this.item.ItemId].Type == 4)
+        if (Shop.SP.ShopBuildingEntries[this.item.ItemId].Type == (int)Building.BuildingTypes.defense || Shop.SP.ShopBuildingEntries[this.item.ItemId].Type == (int)Building.BuildingTypes.wall)
         {
             newModelRow = 9;
         }
