@@ -149,8 +149,8 @@ public class ShopItemManager : MonoBehaviour
                 this.buildingModell.parent = this.Picture.transform;
                 // The preview scale is ShopSize minus a tenth of it, rounded up; a ShopSize of 10
                 // gives 9.
-                int pSize = Mathf.CeilToInt((this.buildingModell.GetComponent<AbstractBuilding>().ShopSize - (this.buildingModell.GetComponent<AbstractBuilding>().ShopSize / 10)));
-                this.buildingModell.localScale = new Vector3(pSize, pSize, pSize);
+                int previewScale = Mathf.CeilToInt((this.buildingModell.GetComponent<AbstractBuilding>().ShopSize - (this.buildingModell.GetComponent<AbstractBuilding>().ShopSize / 10)));
+                this.buildingModell.localScale = new Vector3(previewScale, previewScale, previewScale);
                 // The preview is placed at z -200 with a fixed tilt so it sits in front of the
                 // card sprites.
                 this.buildingModell.localPosition = new Vector3(this.buildingModell.GetComponent<AbstractBuilding>().ShopPosition.x, this.buildingModell.GetComponent<AbstractBuilding>().ShopPosition.y, -200);
@@ -195,8 +195,8 @@ public class ShopItemManager : MonoBehaviour
                 this.buildingModell = Instantiate(BuildingController.SP.BuildingPrefabs[Shop.SP.ShopBuildingEntries[this.item.ItemId].Model + newModelRow], new Vector3(), new Quaternion()) as Transform; // get model out of the BuildingPrefabs array
                 this.buildingModell.name = "Preview_" + Shop.SP.ShopBuildingEntries[this.item.ItemId].Name;
                 this.buildingModell.parent = this.Picture.transform;
-                int pSize = Mathf.CeilToInt(this.buildingModell.GetComponent<AbstractBuilding>().ShopSize - (this.buildingModell.GetComponent<AbstractBuilding>().ShopSize / 10));
-                this.buildingModell.localScale = new Vector3(pSize, pSize, pSize);
+                int previewScale = Mathf.CeilToInt(this.buildingModell.GetComponent<AbstractBuilding>().ShopSize - (this.buildingModell.GetComponent<AbstractBuilding>().ShopSize / 10));
+                this.buildingModell.localScale = new Vector3(previewScale, previewScale, previewScale);
                 this.buildingModell.localPosition = new Vector3(this.buildingModell.GetComponent<AbstractBuilding>().ShopPosition.x, this.buildingModell.GetComponent<AbstractBuilding>().ShopPosition.y, -200);
                 this.buildingModell.rotation = Quaternion.Euler(345, 315, 15);
 
