@@ -154,13 +154,13 @@ public class ShopFightMaximumManager : MonoBehaviour
             // Depth grows as 100 / dis so the card nearest the centre draws above its neighbours,
             // e.g. dis 0.25 gives 401 and dis 0.1 gives 1001. The +1/+2/+3 offsets keep
             // background, text and price in the same order as the flat depths below.
-            this.ItemBG.depth = Mathf.CeilToInt(((int)100 / dis) + 1);
-            this.Shine.GetComponent<UISprite>().depth = Mathf.CeilToInt(((int)100 / dis) + 1);
-            this.ItemName.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.Picture.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.PriceBG.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.PriceIcon.depth = Mathf.CeilToInt(((int)100 / dis) + 3);
-            this.Price.depth = Mathf.CeilToInt(((int)100 / dis) + 3);
+            this.ItemBG.depth = Mathf.CeilToInt((100 / dis) + 1);
+            this.Shine.GetComponent<UISprite>().depth = Mathf.CeilToInt((100 / dis) + 1);
+            this.ItemName.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.Picture.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.PriceBG.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.PriceIcon.depth = Mathf.CeilToInt((100 / dis) + 3);
+            this.Price.depth = Mathf.CeilToInt((100 / dis) + 3);
 
             // Under 0.2 the card counts as centred and pushes its details every frame while it
             // stays there.

@@ -328,16 +328,16 @@ public class ShopItemManager : MonoBehaviour
 
             // Each widget keeps its flat depth offset (+1 to +6) on top of 100 / dis, so level
             // text stays over its background and the locked icon over the card.
-            this.ItemBG.depth = Mathf.CeilToInt(((int)100 / dis) + 1); 
-            this.Shine.GetComponent<UISprite>().depth = Mathf.CeilToInt(((int)100 / dis) + 1);
-            this.ItemName.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.LockedIcon.depth = Mathf.CeilToInt(((int)100 / dis) + 3);
-            this.Picture.GetComponent<UISprite>().depth = Mathf.CeilToInt(((int)100 / dis) + 3);
-            this.LevelBG.GetComponent<UISprite>().depth = Mathf.CeilToInt(((int)100 / dis) + 5);
-            this.Level.depth = Mathf.CeilToInt(((int)100 / dis) + 6);
-            this.Resource.depth = Mathf.CeilToInt(((int)100 / dis) + 4);
-            this.New.depth = Mathf.CeilToInt(((int)100 / dis) + 4);
-            this.NewBG.depth = Mathf.CeilToInt(((int)100 / dis) + 3);
+            this.ItemBG.depth = Mathf.CeilToInt((100 / dis) + 1); 
+            this.Shine.GetComponent<UISprite>().depth = Mathf.CeilToInt((100 / dis) + 1);
+            this.ItemName.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.LockedIcon.depth = Mathf.CeilToInt((100 / dis) + 3);
+            this.Picture.GetComponent<UISprite>().depth = Mathf.CeilToInt((100 / dis) + 3);
+            this.LevelBG.GetComponent<UISprite>().depth = Mathf.CeilToInt((100 / dis) + 5);
+            this.Level.depth = Mathf.CeilToInt((100 / dis) + 6);
+            this.Resource.depth = Mathf.CeilToInt((100 / dis) + 4);
+            this.New.depth = Mathf.CeilToInt((100 / dis) + 4);
+            this.NewBG.depth = Mathf.CeilToInt((100 / dis) + 3);
 
             // Under 0.2 the card counts as centred and sends its details every frame.
             if (dis < 0.2f)

@@ -164,15 +164,15 @@ public class ShopShieldManager : MonoBehaviour
         {
             this.Item.transform.localScale = new Vector3(1.55f - dis, 1.45f - dis, 1f);
 
-            this.ItemBG.depth = Mathf.CeilToInt(((int)100 / dis) + 1);
-            this.Shine.GetComponent<UISprite>().depth = Mathf.CeilToInt(((int)100 / dis) + 1);
-            this.ItemName.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.Picture.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.PriceBG.depth = Mathf.CeilToInt(((int)100 / dis) + 2);
-            this.PriceIcon.depth = Mathf.CeilToInt(((int)100 / dis) + 3);
-            this.Price.depth = Mathf.CeilToInt(((int)100 / dis) + 3);
-            this.Discount.GetComponent<UISprite>().depth = Mathf.CeilToInt(((int)100 / dis) + 3);
-            this.Discount.GetComponentInChildren<UILabel>().depth = Mathf.CeilToInt(((int)100 / dis) + 4);
+            this.ItemBG.depth = Mathf.CeilToInt((100 / dis) + 1);
+            this.Shine.GetComponent<UISprite>().depth = Mathf.CeilToInt((100 / dis) + 1);
+            this.ItemName.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.Picture.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.PriceBG.depth = Mathf.CeilToInt((100 / dis) + 2);
+            this.PriceIcon.depth = Mathf.CeilToInt((100 / dis) + 3);
+            this.Price.depth = Mathf.CeilToInt((100 / dis) + 3);
+            this.Discount.GetComponent<UISprite>().depth = Mathf.CeilToInt((100 / dis) + 3);
+            this.Discount.GetComponentInChildren<UILabel>().depth = Mathf.CeilToInt((100 / dis) + 4);
 
             // Under 0.2 the card counts as centred and sends its details every frame.
             if (dis < 0.2f)
