@@ -1131,62 +1131,62 @@ public class ShopWindow : MonoBehaviour
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen, Storage.SP.StorageResources[GameResources.RessourceTyp.hydrogen].Amount, "ressourceIcon_" + 0);
+                    this.SetCosts(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen, Storage.SP.StorageResources[GameResources.RessourceTyp.hydrogen].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.hydrogen);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Oil > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Oil, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount, "ressourceIcon_" + 1);
+                    this.SetCosts(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Oil, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.oil);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Mineral > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Mineral, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount, "ressourceIcon_" + 2);
+                    this.SetCosts(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Mineral, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.mineral);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Water > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Water, Storage.SP.StorageResources[GameResources.RessourceTyp.water].Amount, "ressourceIcon_" + 4);
+                    this.SetCosts(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Water, Storage.SP.StorageResources[GameResources.RessourceTyp.water].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.water);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.IronOre > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[this.itemId].Resources.IronOre, Storage.SP.StorageResources[GameResources.RessourceTyp.ironOre].Amount, "ressourceIcon_" + 5);
+                    this.SetCosts(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[this.itemId].Resources.IronOre, Storage.SP.StorageResources[GameResources.RessourceTyp.ironOre].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.ironOre);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Algae > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Algae, Storage.SP.StorageResources[GameResources.RessourceTyp.algae].Amount, "ressourceIcon_" + 6);
+                    this.SetCosts(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Algae, Storage.SP.StorageResources[GameResources.RessourceTyp.algae].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.algae);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.ProteinPowder > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[this.itemId].Resources.ProteinPowder, Storage.SP.StorageResources[GameResources.RessourceTyp.proteinPowder].Amount, "ressourceIcon_" + 7);
+                    this.SetCosts(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[this.itemId].Resources.ProteinPowder, Storage.SP.StorageResources[GameResources.RessourceTyp.proteinPowder].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.proteinPowder);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Fuel > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Fuel, Storage.SP.StorageResources[GameResources.RessourceTyp.fuel].Amount, "ressourceIcon_" + 8);
+                    this.SetCosts(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Fuel, Storage.SP.StorageResources[GameResources.RessourceTyp.fuel].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.fuel);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Crystal > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Crystal, Storage.SP.StorageResources[GameResources.RessourceTyp.crystal].Amount, "ressourceIcon_" + 3);
+                    this.SetCosts(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Crystal, Storage.SP.StorageResources[GameResources.RessourceTyp.crystal].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.crystal);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.EnergyDrink > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[this.itemId].Resources.EnergyDrink, Storage.SP.StorageResources[GameResources.RessourceTyp.energyDrink].Amount, "ressourceIcon_" + 9);
+                    this.SetCosts(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[this.itemId].Resources.EnergyDrink, Storage.SP.StorageResources[GameResources.RessourceTyp.energyDrink].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.energyDrink);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Ammo > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Ammo, Storage.SP.StorageResources[GameResources.RessourceTyp.ammo].Amount, "ressourceIcon_" + 10);
+                    this.SetCosts(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Ammo, Storage.SP.StorageResources[GameResources.RessourceTyp.ammo].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.ammo);
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Gas > 0)
                 {
-                    this.SetCosts(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Gas, Storage.SP.StorageResources[GameResources.RessourceTyp.gas].Amount, "ressourceIcon_" + 11);
+                    this.SetCosts(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Gas, Storage.SP.StorageResources[GameResources.RessourceTyp.gas].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.gas);
                 }
             }
             else
@@ -1204,73 +1204,73 @@ public class ShopWindow : MonoBehaviour
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen, Storage.SP.StorageResources[GameResources.RessourceTyp.hydrogen].Amount, "ressourceIcon_" + 0);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.hydrogen, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen, Storage.SP.StorageResources[GameResources.RessourceTyp.hydrogen].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.hydrogen);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Oil > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Oil, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount, "ressourceIcon_" + 1);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.oil, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Oil, Storage.SP.StorageResources[GameResources.RessourceTyp.oil].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.oil);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Mineral > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Mineral, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount, "ressourceIcon_" + 2);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.mineral, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Mineral, Storage.SP.StorageResources[GameResources.RessourceTyp.mineral].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.mineral);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Water > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Water, Storage.SP.StorageResources[GameResources.RessourceTyp.water].Amount, "ressourceIcon_" + 4);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.water, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Water, Storage.SP.StorageResources[GameResources.RessourceTyp.water].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.water);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.IronOre > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[this.itemId].Resources.IronOre, Storage.SP.StorageResources[GameResources.RessourceTyp.ironOre].Amount, "ressourceIcon_" + 5);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.ironOre, Shop.SP.ShopBuildingEntries[this.itemId].Resources.IronOre, Storage.SP.StorageResources[GameResources.RessourceTyp.ironOre].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.ironOre);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Algae > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Algae, Storage.SP.StorageResources[GameResources.RessourceTyp.algae].Amount, "ressourceIcon_" + 6);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.algae, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Algae, Storage.SP.StorageResources[GameResources.RessourceTyp.algae].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.algae);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.ProteinPowder > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[this.itemId].Resources.ProteinPowder, Storage.SP.StorageResources[GameResources.RessourceTyp.proteinPowder].Amount, "ressourceIcon_" + 7);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.proteinPowder, Shop.SP.ShopBuildingEntries[this.itemId].Resources.ProteinPowder, Storage.SP.StorageResources[GameResources.RessourceTyp.proteinPowder].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.proteinPowder);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Fuel > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Fuel, Storage.SP.StorageResources[GameResources.RessourceTyp.fuel].Amount, "ressourceIcon_" + 8);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.fuel, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Fuel, Storage.SP.StorageResources[GameResources.RessourceTyp.fuel].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.fuel);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Crystal > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Crystal, Storage.SP.StorageResources[GameResources.RessourceTyp.crystal].Amount, "ressourceIcon_" + 3);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.crystal, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Crystal, Storage.SP.StorageResources[GameResources.RessourceTyp.crystal].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.crystal);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.EnergyDrink > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[this.itemId].Resources.EnergyDrink, Storage.SP.StorageResources[GameResources.RessourceTyp.energyDrink].Amount, "ressourceIcon_" + 9);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.energyDrink, Shop.SP.ShopBuildingEntries[this.itemId].Resources.EnergyDrink, Storage.SP.StorageResources[GameResources.RessourceTyp.energyDrink].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.energyDrink);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Ammo > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Ammo, Storage.SP.StorageResources[GameResources.RessourceTyp.ammo].Amount, "ressourceIcon_" + 10);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.ammo, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Ammo, Storage.SP.StorageResources[GameResources.RessourceTyp.ammo].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.ammo);
                     i++;
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Gas > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Gas, Storage.SP.StorageResources[GameResources.RessourceTyp.gas].Amount, "ressourceIcon_" + 11);
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.gas, Shop.SP.ShopBuildingEntries[this.itemId].Resources.Gas, Storage.SP.StorageResources[GameResources.RessourceTyp.gas].Amount, "ressourceIcon_" + (int)GameResources.RessourceTyp.gas);
                     i++;
                 }
             }
