@@ -1840,31 +1840,31 @@ public class ShopWindow : MonoBehaviour
     private void ChangeNewMarkerStates()
     {
         this.NewUnitProduction.SetActive(false);
-        if (Shop.SP.UnlockedItems.ContainsKey(0))
+        if (Shop.SP.UnlockedItems.ContainsKey((int)Shop.ShopBuildingCategory.unitProduction))
         {
             this.NewUnitProduction.SetActive(true);
         }
 
         this.NewResourceBuildings.SetActive(false);
-        if (Shop.SP.UnlockedItems.ContainsKey(1))
+        if (Shop.SP.UnlockedItems.ContainsKey((int)Shop.ShopBuildingCategory.resources))
         {
             this.NewResourceBuildings.SetActive(true);
         }
 
         this.NewProductionBuildings.SetActive(false);
-        if (Shop.SP.UnlockedItems.ContainsKey(2))
+        if (Shop.SP.UnlockedItems.ContainsKey((int)Shop.ShopBuildingCategory.production))
         {
             this.NewProductionBuildings.SetActive(true);
         }
 
         this.NewDefenseBuildings.SetActive(false);
-        if (Shop.SP.UnlockedItems.ContainsKey(3))
+        if (Shop.SP.UnlockedItems.ContainsKey((int)Shop.ShopBuildingCategory.defense))
         {
             this.NewDefenseBuildings.SetActive(true);
         }
 
         this.NewSpecialBuildings.SetActive(false);
-        if (Shop.SP.UnlockedItems.ContainsKey(4))
+        if (Shop.SP.UnlockedItems.ContainsKey((int)Shop.ShopBuildingCategory.special))
         {
             this.NewSpecialBuildings.SetActive(true);
         }
@@ -2079,10 +2079,10 @@ public class ShopWindow : MonoBehaviour
             {
                 if (itemIdCenter < 0)
                 {
-                    // In subcategories 1 and 2 the requested id is compared with the building's
-                    // ResourceId. In every other subcategory it is compared with the shop entry
-                    // id.
-                    if (this.subCategory == 1 || this.subCategory == 2)
+                    // For resource and production buildings the requested id is compared with
+                    // the building's ResourceId. In every other subcategory it is compared with
+                    // the shop entry id.
+                    if (this.subCategory == (int)Shop.ShopBuildingCategory.resources || this.subCategory == (int)Shop.ShopBuildingCategory.production)
                     {
                         if (itemData[listPosition].ResourceId == this.buildingId)
                         {
