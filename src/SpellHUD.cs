@@ -183,15 +183,15 @@ public class SpellHUD : MonoBehaviour
         {
             if (FightingSpells.SP.FightingSpellsInformation.ContainsKey(fSpellTypes[i]))
             {
-                var temp = Instantiate(this.SpellBG, new Vector3(0, 0, 0), new Quaternion()) as GameObject;
-                temp.transform.parent = this.itemGrid.transform;
-                temp.transform.localScale = new Vector3(1, 1, 1);
-                temp.name = "spellItem_" + fSpellTypes[i];
+                var spellCard = Instantiate(this.SpellBG, new Vector3(0, 0, 0), new Quaternion()) as GameObject;
+                spellCard.transform.parent = this.itemGrid.transform;
+                spellCard.transform.localScale = new Vector3(1, 1, 1);
+                spellCard.name = "spellItem_" + fSpellTypes[i];
                 // This check repeats the outer one, so the else branch with a zero amount is never
                 // reached.
                 if (FightingSpells.SP.FightingSpellsInformation.ContainsKey(fSpellTypes[i]))
                 {
-                    temp.GetComponent<SpellItemManager>().SetData(FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Name, FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Number, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].UpgradeStep, FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Level, FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Type, this.itemGrid.transform.position);
+                    spellCard.GetComponent<SpellItemManager>().SetData(FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Name, FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Number, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].UpgradeStep, FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Level, FightingSpells.SP.FightingSpellsInformation[fSpellTypes[i]].Type, this.itemGrid.transform.position);
                     // Remembers the first owned spell so the view can open on it when no card was
                     // chosen before.
                     if (firstValue < 0)
@@ -201,10 +201,10 @@ public class SpellHUD : MonoBehaviour
                 }
                 else
                 {
-                    temp.GetComponent<SpellItemManager>().SetData(FightingSpells.SP.SpellsConfig[fSpellTypes[i]].Name, 0, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].UpgradeStep, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].Level, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].Type, this.itemGrid.transform.position);
+                    spellCard.GetComponent<SpellItemManager>().SetData(FightingSpells.SP.SpellsConfig[fSpellTypes[i]].Name, 0, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].UpgradeStep, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].Level, FightingSpells.SP.SpellsConfig[fSpellTypes[i]].Type, this.itemGrid.transform.position);
                 }
 
-                this.SpellItems.Add(fSpellTypes[i], temp);
+                this.SpellItems.Add(fSpellTypes[i], spellCard);
             }
         }
 
