@@ -223,8 +223,7 @@ public class SpellItemManager : MonoBehaviour
     {
         // Rounding to four places and the zero guard keep the 100 / distance divisions below
         // finite.
-        double d = System.Math.Round(Vector3.Distance(this.gridPos, this.gameObject.transform.position), 4);
-        float distance = (float)d;
+        float distance = (float)System.Math.Round(Vector3.Distance(this.gridPos, this.gameObject.transform.position), 4);
         if (distance == 0)
         {
             distance = 0.01f;
