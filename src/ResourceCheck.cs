@@ -28,11 +28,11 @@ public class ResourceCheck : MonoBehaviour {
 		resourceCheckData.PopUpInfo = new Dictionary<GameResources.RessourceTyp, int>();
 		
 		
-		// A coin shortfall is stored under resource key -1, which is not a named resource type.
+		// A coin shortfall is stored under the coins key, which is not a stored resource type.
 		if (coins > Player.SP.CurrentPlayerData.Coins){
 			resourceCheckData.ResourceCheckFailed = true;
 			int amount = coins - Player.SP.CurrentPlayerData.Coins;
-			resourceCheckData.PopUpInfo.Add((GameResources.RessourceTyp)(-1),amount);
+			resourceCheckData.PopUpInfo.Add(GameResources.RessourceTyp.coins,amount);
 		}
 		
 		if (resources.Hydrogen > Storage.SP.StorageResources[GameResources.RessourceTyp.hydrogen].Amount){
@@ -129,7 +129,7 @@ public class ResourceCheck : MonoBehaviour {
 		if (coins > Player.SP.CurrentPlayerData.Coins){
 			resourceCheckData.ResourceCheckFailed = true;
 			int amount = coins - Player.SP.CurrentPlayerData.Coins;
-			resourceCheckData.PopUpInfo.Add((GameResources.RessourceTyp)(-1),amount);
+			resourceCheckData.PopUpInfo.Add(GameResources.RessourceTyp.coins,amount);
 		}
 		
 		for (int i = 0; i < resourceCostsData.Count; i++) {

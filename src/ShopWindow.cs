@@ -1124,9 +1124,8 @@ public class ShopWindow : MonoBehaviour
             {
                 if (Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins > 0)
                 {
-                    // The resource type -1 stands for coins here. It is paired with the coin icon
-                    // and the player's coin balance.
-                    this.SetCosts((GameResources.RessourceTyp)(-1), Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins, Player.SP.CurrentPlayerData.Coins, "Icon_coin");
+                    // The coins type is paired with the coin icon and the player's coin balance.
+                    this.SetCosts(GameResources.RessourceTyp.coins, Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins, Player.SP.CurrentPlayerData.Coins, "Icon_coin");
                 }
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].Resources.Hydrogen > 0)
@@ -1198,7 +1197,7 @@ public class ShopWindow : MonoBehaviour
 
                 if (Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins > 0)
                 {
-                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData((GameResources.RessourceTyp)(-1), Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins, Player.SP.CurrentPlayerData.Coins, "Icon_coin");
+                    this.costsItems[i].GetComponent<ShopCosts>().SetPriceData(GameResources.RessourceTyp.coins, Shop.SP.ShopBuildingEntries[this.itemId].PriceCoins, Player.SP.CurrentPlayerData.Coins, "Icon_coin");
                     i++;
                 }
 
