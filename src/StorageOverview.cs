@@ -30,7 +30,7 @@ public class StorageOverview : MonoBehaviour
     public UILabel StorageLimit;
     private List<GameObject> resources = new List<GameObject>();
 
-    private string tmp = string.Empty;
+    private string labelText = string.Empty;
 
     /// <summary>
     /// Inits the storage overview
@@ -69,11 +69,11 @@ public class StorageOverview : MonoBehaviour
     {
         // The limit line shows the current total against the maximum, both in the player's number
         // format.
-        tmp = Translation.SP.GetTranslation("STORAGE_LIMIT");
-        tmp = tmp.Replace("##Amount##", Storage.SP.CurrentAmount.ToString("n0", Player.SP.Culture_Info));
-        tmp = tmp.Replace("##MaxAmount##", Storage.SP.MaxAmount.ToString("n0", Player.SP.Culture_Info));
+        labelText = Translation.SP.GetTranslation("STORAGE_LIMIT");
+        labelText = labelText.Replace("##Amount##", Storage.SP.CurrentAmount.ToString("n0", Player.SP.Culture_Info));
+        labelText = labelText.Replace("##MaxAmount##", Storage.SP.MaxAmount.ToString("n0", Player.SP.Culture_Info));
 
-        StorageLimit.text = tmp;
+        StorageLimit.text = labelText;
 
         // UpdateInfo only adds rows. Rows are removed only in OnDisable, so calling it twice while
         // enabled lists every resource twice.
