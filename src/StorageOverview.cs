@@ -127,21 +127,21 @@ public class StorageOverview : MonoBehaviour
     {
         // The parent is set after creation, so the scale is reset below to keep rows at prefab
         // size.
-        GameObject obj = (GameObject)Instantiate(RessourcePrefab, new Vector3(), new Quaternion());
+        GameObject resourceRow = (GameObject)Instantiate(RessourcePrefab, new Vector3(), new Quaternion());
 
         if (isResource)
         {
-            obj.transform.parent = ResourceGrid.transform;
+            resourceRow.transform.parent = ResourceGrid.transform;
         }
         else
         {
-            obj.transform.parent = ProductionGrid.transform;
+            resourceRow.transform.parent = ProductionGrid.transform;
         }
 
-        obj.transform.localScale = new Vector3(1, 1, 1);
-        obj.GetComponent<StorageResourceChildren>().SetResourceData(resourceId, amount, icon);
+        resourceRow.transform.localScale = new Vector3(1, 1, 1);
+        resourceRow.GetComponent<StorageResourceChildren>().SetResourceData(resourceId, amount, icon);
         // The name carries the row's index in the list.
-        obj.name = "resource_" + resources.Count;
-        resources.Add(obj);
+        resourceRow.name = "resource_" + resources.Count;
+        resources.Add(resourceRow);
     }
 }
