@@ -41,7 +41,7 @@ public class StoryQuests : MonoBehaviour
                 // A quest with no tasks never counts as complete.
                 if (!storyQuest.GotReward && 0 < storyQuestTasks.Count)
 				{
-					var flag = true;
+					var allTasksMet = true;
 
 					for (var taskIndex = 0; taskIndex < storyQuestTasks.Count; taskIndex++)
 					{
@@ -57,11 +57,11 @@ public class StoryQuests : MonoBehaviour
 						{
 							if (taskIndex < storyQuestConfig[questId].Tasks.Count && taskAmount < storyQuestConfig[questId].Tasks[taskIndex].Amount)
 							{
-								flag = false;
+								allTasksMet = false;
 							}
 						}
 					}
-					if (flag)
+					if (allTasksMet)
 					{
 						// This fires once per completed quest in the same pass, so several
 						// requests can go out together.
