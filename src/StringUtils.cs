@@ -8,12 +8,12 @@ public class StringUtils : MonoBehaviour {
 	
 	public static string GetRandomString(int length){
 		string randomString = (Time.deltaTime+UnityEngine.Random.Range(1,999999)).ToString()+"ahsfdsgahrahaeh"+UnityEngine.Random.Range(1,999999).ToString()+"trdhrsdhtsrtzrg"+Time.time.ToString();
-		MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
-		byte[] bs = System.Text.Encoding.UTF8.GetBytes(randomString);
-		bs = x.ComputeHash(bs);
+		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(randomString);
+		bytes = md5.ComputeHash(bytes);
 		// An MD5 hash gives 32 hex characters, so length must be between 0 and 32 or Substring
 		// throws.
-		string hash = BitConverter.ToString(bs).Replace("-", string.Empty).ToLower().Substring(0, length);
+		string hash = BitConverter.ToString(bytes).Replace("-", string.Empty).ToLower().Substring(0, length);
 		return hash.ToString();
 	}
 }
