@@ -13,7 +13,6 @@ public class StringUtils : MonoBehaviour {
 		bytes = md5.ComputeHash(bytes);
 		// An MD5 hash gives 32 hex characters, so length must be between 0 and 32 or Substring
 		// throws.
-		string hash = BitConverter.ToString(bytes).Replace("-", string.Empty).ToLower().Substring(0, length);
-		return hash.ToString();
+		return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLower().Substring(0, length);
 	}
 }
