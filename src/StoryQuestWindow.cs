@@ -318,7 +318,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.shopCategory = (int)Shop.SP.ShopBuildingEntries[taskId].Category;
                 if (this.shopCategory == 1 || this.shopCategory == 2)
                 {
-                    this.buildingId = (int)Shop.SP.ShopBuildingEntries[taskId].ResourceID;
+                    this.buildingId = Shop.SP.ShopBuildingEntries[taskId].ResourceID;
                 }
                 else
                 {
@@ -355,7 +355,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.shopCategory = (int)Shop.SP.ShopBuildingEntries[taskId].Category;
                 if (this.shopCategory == 1 || this.shopCategory == 2)
                 {
-                    this.buildingId = (int)Shop.SP.ShopBuildingEntries[taskId].ResourceID;
+                    this.buildingId = Shop.SP.ShopBuildingEntries[taskId].ResourceID;
                 }
                 else
                 {
@@ -571,7 +571,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.keys = new List<StoryQuests.StoryQuestConfigData>(filteredKeys);
                 // Site was reset to 0 above, so the counter here always starts at page 1. An empty
                 // list shows "1 / 0".
-                this.SiteCounter.text = ((int)(Mathf.CeilToInt(this.site / 6f) + 1)) + " / " + ((int)(Mathf.CeilToInt(this.keys.Count / 6f)));
+                this.SiteCounter.text = (Mathf.CeilToInt(this.site / 6f) + 1) + " / " + Mathf.CeilToInt(this.keys.Count / 6f);
                 this.SetQuests(this.site);
                 this.Headline.text = Translation.SP.GetTranslation("HEADLINE_STORYQUEST");
 
@@ -596,7 +596,7 @@ public class StoryQuestWindow : MonoBehaviour
                 // repaint the first quest in the new category's layout.
                 this.currentIdent = string.Empty;
                 this.keys = new List<StoryQuests.StoryQuestConfigData>(filteredKeys);
-                this.SiteCounter.text = ((int)(Mathf.CeilToInt(this.site / 6f) + 1)) + " / " + ((int)(Mathf.CeilToInt(this.keys.Count / 6f)));
+                this.SiteCounter.text = (Mathf.CeilToInt(this.site / 6f) + 1) + " / " + Mathf.CeilToInt(this.keys.Count / 6f);
                 this.SetQuests(this.site);
                 this.Headline.text = Translation.SP.GetTranslation("HEADLINE_CLOSED_STORYQUEST");
 
