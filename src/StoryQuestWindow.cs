@@ -765,9 +765,7 @@ public class StoryQuestWindow : MonoBehaviour
                     this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements = new Transform[StoryQuests.SP.StoryQuestConfig[ident].Rewards.Count];
                     for (i = 0; i < StoryQuests.SP.StoryQuestConfig[ident].Rewards.Count; i++)
                     {
-                        StoryQuests.StoryQuestConfigData data = StoryQuests.SP.StoryQuestConfig[ident];
-                        StoryQuests.RewardData reward = data.Rewards[i];
-                        switch (reward.Type)
+                        switch (StoryQuests.SP.StoryQuestConfig[ident].Rewards[i].Type)
                         {
                             case StoryQuests.QuestRewardType.resource:
                             case StoryQuests.QuestRewardType.product:
@@ -803,8 +801,7 @@ public class StoryQuestWindow : MonoBehaviour
                             // example "STORY_QUEST_TASKDESC_" + 3. Placeholders are then filled
                             // per type.
                             string description = Translation.SP.GetTranslation("STORY_QUEST_TASKDESC_" + (int)StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Type);
-                            StoryQuests.TaskData task = StoryQuests.SP.StoryQuestConfig[ident].Tasks[i];
-                            switch (task.Type)
+                            switch (StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Type)
                             {
                                 case StoryQuests.QuestTaskType.collectResource:
                                     description = description.Replace("##Amount##", StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Amount.ToString());
