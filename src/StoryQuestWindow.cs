@@ -703,7 +703,7 @@ public class StoryQuestWindow : MonoBehaviour
     /// <param name="ident">The story quest identifier.</param>
     public void ShowDetails(string ident)
     {
-        string tempString;
+        string descriptionText;
         int i;
 
         // Repeated clicks on the quest already shown do nothing. Callers that need a redraw with
@@ -728,13 +728,13 @@ public class StoryQuestWindow : MonoBehaviour
 
             this.Title.text = StoryQuests.SP.StoryQuestConfig[ident].Title;
 
-            tempString = StoryQuests.SP.StoryQuestConfig[ident].Description;
+            descriptionText = StoryQuests.SP.StoryQuestConfig[ident].Description;
 
             // "##Player##" in the description is replaced with the player's name. All occurrences
             // are replaced.
-            tempString = tempString.Replace("##Player##", Player.SP.CurrentPlayerData.Name);
+            descriptionText = descriptionText.Replace("##Player##", Player.SP.CurrentPlayerData.Name);
 
-            this.Description.text = tempString;
+            this.Description.text = descriptionText;
 
             for (i = 0; i < this.rewardItems.Count; i++)
             {
