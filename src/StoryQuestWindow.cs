@@ -813,11 +813,11 @@ public class StoryQuestWindow : MonoBehaviour
                                     description = description.Replace("##Name##", Translation.SP.GetTranslation("BUILDING_" + StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id));
 
                                     // The building icon number is Model + 2 by default and Model +
-                                    // 9 for shop types 2 and 4. For example, Model 1 gives
+                                    // 9 for defense and wall buildings. For example, Model 1 gives
                                     // "Building_3", or "Building_10" for those types.
                                     rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 2;
-                                    if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 2 ||
-                                        Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 4)
+                                    if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.defense ||
+                                        Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.wall)
                                     {
                                         rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 9;
                                     }
@@ -832,8 +832,8 @@ public class StoryQuestWindow : MonoBehaviour
                                     description = description.Replace("##Name##", Translation.SP.GetTranslation("BUILDING_" + StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id));
 
                                     rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 2;
-                                    if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 2 ||
-                                        Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 4)
+                                    if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.defense ||
+                                        Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.wall)
                                     {
                                         rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 9;
                                     }
@@ -961,8 +961,8 @@ public class StoryQuestWindow : MonoBehaviour
                                 description = description.Replace("##Name##", Translation.SP.GetTranslation("BUILDING_" + StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id));
 
                                 rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 2;
-                                if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 2 ||
-                                    Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 4)
+                                if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.defense ||
+                                    Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.wall)
                                 {
                                     rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 9;
                                 }
@@ -974,8 +974,8 @@ public class StoryQuestWindow : MonoBehaviour
                                 description = description.Replace("##Name##", Translation.SP.GetTranslation("BUILDING_" + StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id));
 
                                 rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 2;
-                                if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 2 ||
-                                    Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == 4)
+                                if (Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.defense ||
+                                    Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Type == (int)Building.BuildingTypes.wall)
                                 {
                                     rendering = Shop.SP.ShopBuildingEntries[StoryQuests.SP.StoryQuestConfig[ident].Tasks[i].Id].Model + 9;
                                 }
