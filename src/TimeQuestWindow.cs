@@ -201,10 +201,10 @@ public class TimeQuestWindow : MonoBehaviour
                         }
                     }
 
-                    // Shop category 1 is used when the task type has enum value 0, and category 2
-                    // for the other collect type. Both are kept in fields because the popup calls
-                    // OpenShop later by name.
-                    if (TimeQuests.SP.TimeQuest.Task.Type == 0)
+                    // Shop category 1 is used for collectResource, and category 2 for the other
+                    // collect type. Both are kept in fields because the popup calls OpenShop later
+                    // by name.
+                    if (TimeQuests.SP.TimeQuest.Task.Type == StoryQuests.QuestTaskType.collectResource)
                     {
                         this.shopCategory = 1;
                     }
