@@ -294,15 +294,15 @@ public class StoryQuestWindow : MonoBehaviour
                     }
                 }
 
-                // No matching building exists, so the shop is preset to category 1 for resources
-                // or 2 for products, with the task id as the building to show.
+                // No matching building exists, so the shop is preset to the resource or the
+                // production building category, with the task id as the building to show.
                 if (type == StoryQuests.QuestTaskType.collectResource)
                 {
-                    this.shopCategory = 1;
+                    this.shopCategory = (int)Shop.ShopBuildingCategory.resources;
                 }
                 else
                 {
-                    this.shopCategory = 2;
+                    this.shopCategory = (int)Shop.ShopBuildingCategory.production;
                 }
 
                 this.buildingId = taskId;
@@ -313,10 +313,10 @@ public class StoryQuestWindow : MonoBehaviour
 
                 break;
             case StoryQuests.QuestTaskType.buyBuilding:
-                // For shop categories 1 and 2, the shop is pointed at the entry's ResourceID
-                // rather than the task id.
+                // For resource and production buildings, the shop is pointed at the entry's
+                // ResourceID rather than the task id.
                 this.shopCategory = (int)Shop.SP.ShopBuildingEntries[taskId].Category;
-                if (this.shopCategory == 1 || this.shopCategory == 2)
+                if (this.shopCategory == (int)Shop.ShopBuildingCategory.resources || this.shopCategory == (int)Shop.ShopBuildingCategory.production)
                 {
                     this.buildingId = Shop.SP.ShopBuildingEntries[taskId].ResourceID;
                 }
@@ -353,7 +353,7 @@ public class StoryQuestWindow : MonoBehaviour
                 }
 
                 this.shopCategory = (int)Shop.SP.ShopBuildingEntries[taskId].Category;
-                if (this.shopCategory == 1 || this.shopCategory == 2)
+                if (this.shopCategory == (int)Shop.ShopBuildingCategory.resources || this.shopCategory == (int)Shop.ShopBuildingCategory.production)
                 {
                     this.buildingId = Shop.SP.ShopBuildingEntries[taskId].ResourceID;
                 }
@@ -396,7 +396,7 @@ public class StoryQuestWindow : MonoBehaviour
                     }
                 }
 
-                this.shopCategory = 4;
+                this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                 this.buildingId = 14;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
                 SoundController.SP.PlaySound(2);
@@ -435,7 +435,7 @@ public class StoryQuestWindow : MonoBehaviour
                     }
                 }
 
-                this.shopCategory = 4;
+                this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                 this.buildingId = 12;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
                 SoundController.SP.PlaySound(2);
@@ -461,7 +461,7 @@ public class StoryQuestWindow : MonoBehaviour
                     }
                 }
 
-                this.shopCategory = 4;
+                this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                 this.buildingId = 11;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
                 SoundController.SP.PlaySound(2);
@@ -490,8 +490,9 @@ public class StoryQuestWindow : MonoBehaviour
                     }
                 }
 
-                // Shop category 0 is used with the unit's production building as the shop target.
-                this.shopCategory = 0;
+                // The unit production category is used with the unit's production building as the
+                // shop target.
+                this.shopCategory = (int)Shop.ShopBuildingCategory.unitProduction;
                 this.buildingId = FightingUnits.SP.UnitsConfig[taskId].ProductionBuilding;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
                 SoundController.SP.PlaySound(2);

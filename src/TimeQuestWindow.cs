@@ -201,16 +201,16 @@ public class TimeQuestWindow : MonoBehaviour
                         }
                     }
 
-                    // Shop category 1 is used for collectResource, and category 2 for the other
-                    // collect type. Both are kept in fields because the popup calls OpenShop later
-                    // by name.
+                    // The resource building category is used for collectResource, and the
+                    // production building category for the other collect type. Both are kept in
+                    // fields because the popup calls OpenShop later by name.
                     if (TimeQuests.SP.TimeQuest.Task.Type == StoryQuests.QuestTaskType.collectResource)
                     {
-                        this.shopCategory = 1;
+                        this.shopCategory = (int)Shop.ShopBuildingCategory.resources;
                     }
                     else
                     {
-                        this.shopCategory = 2;
+                        this.shopCategory = (int)Shop.ShopBuildingCategory.production;
                     }
 
                     this.buildingId = TimeQuests.SP.TimeQuest.Task.Id;
@@ -238,7 +238,7 @@ public class TimeQuestWindow : MonoBehaviour
 
                     // These fixed values are passed unchanged to the shop when no laboratory
                     // exists.
-                    this.shopCategory = 4;
+                    this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                     this.buildingId = 12;
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
                     SoundController.SP.PlaySound(2);
@@ -261,7 +261,7 @@ public class TimeQuestWindow : MonoBehaviour
                         }
                     }
 
-                    this.shopCategory = 0;
+                    this.shopCategory = (int)Shop.ShopBuildingCategory.unitProduction;
                     this.buildingId = FightingUnits.SP.UnitsConfig[TimeQuests.SP.TimeQuest.Task.Id].ProductionBuilding;
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
                     SoundController.SP.PlaySound(2);
