@@ -520,17 +520,17 @@ public class TimeQuestWindow : MonoBehaviour
     {
         // The item is placed under the grid, then its scale and position are reset so the grid
         // layout decides where it goes.
-        var go = Instantiate(this.RewardItem, Vector3.zero, default(Quaternion)) as GameObject;
-        go.transform.parent = this.RewardsGrid;
-        go.transform.localScale = new Vector3(1, 1, 1);
-        go.transform.localPosition = Vector3.zero;
-        go.GetComponent<QuestRewards>().SetResourceData(isUnit, costs, icon);
+        var rewardItem = Instantiate(this.RewardItem, Vector3.zero, default(Quaternion)) as GameObject;
+        rewardItem.transform.parent = this.RewardsGrid;
+        rewardItem.transform.localScale = new Vector3(1, 1, 1);
+        rewardItem.transform.localPosition = Vector3.zero;
+        rewardItem.GetComponent<QuestRewards>().SetResourceData(isUnit, costs, icon);
         // Items are numbered in the order they are created: reward_0, reward_1 and so on.
-        go.name = "reward_" + this.rewardItems.Count;
-        this.rewardItems.Add(go);
+        rewardItem.name = "reward_" + this.rewardItems.Count;
+        this.rewardItems.Add(rewardItem);
         // The index is count minus one after the add, so the first reward fills slot 0. The array
         // must already have at least this many slots.
-        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = go.transform;
+        this.RewardsGrid.GetComponent<DynamicLayoutCenter>().Elements[this.rewardItems.Count - 1] = rewardItem.transform;
     }
 
     /// <summary>
