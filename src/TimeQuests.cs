@@ -41,10 +41,7 @@ public class TimeQuests : MonoBehaviour
 					timeQuest.Task.CurrentAmount += amount;
 					this.TimeQuest = timeQuest;
 
-					timeQuest = this.TimeQuest;
-					var currentAmount = timeQuest.Task.CurrentAmount;
-					timeQuest = this.TimeQuest;
-					if (currentAmount >= timeQuest.Task.Amount)
+					if (this.TimeQuest.Task.CurrentAmount >= this.TimeQuest.Task.Amount)
 					{
 						NetworkFunctionsQuest.SP.GetQuest(this.TimeQuest.Id, 2);
 					}
