@@ -31,8 +31,7 @@ public class TutorialController : MonoBehaviour
     /// </summary>
     public void BeginNextStep()
     {
-        var playerData = Player.SP.CurrentPlayerData;
-        Debug.Log(playerData.Tutorial.TutorialStep);
+        Debug.Log(Player.SP.CurrentPlayerData.Tutorial.TutorialStep);
 		
 		// Any previous arrow is destroyed before a step may spawn a new one, so only one arrow
 		// reference is kept.
@@ -505,9 +504,8 @@ public class TutorialController : MonoBehaviour
     /// </summary>
     public void ChangeTutorialStep()
     {
-		var playerData = Player.SP.CurrentPlayerData;
         // Does nothing outside the tutorial, so callers can invoke it at any time.
-        if (playerData.Tutorial.IsTutorial == true)
+        if (Player.SP.CurrentPlayerData.Tutorial.IsTutorial == true)
 		{
             if (Player.SP.CurrentPlayerData.Tutorial.TutorialStep > 0)
 			{
