@@ -206,15 +206,15 @@ public class TutorialController : MonoBehaviour
 				// wins.
 				if (BuildingController.SP.GetPlaceMode() != PlaceMode.none)
 				{
-					int ID = 0;
+					int shopEntryId = 0;
 					foreach (KeyValuePair<int, Shop.ShopBuildingData> pair in Shop.SP.ShopBuildingEntries)
 					{
 						if (pair.Value.Type == 1)
 						{
-							ID = pair.Value.Id;
+							shopEntryId = pair.Value.Id;
 						}
 					}
-					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[ID], false);
+					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[shopEntryId], false);
 				}
 				TutorialInfo.SP.Init(Translation.SP.GetTranslation("TUTORIAL_DESCRIPTION_12"), false);
 				OpenPopUp(0);
@@ -412,20 +412,20 @@ public class TutorialController : MonoBehaviour
 			case 22:
 				if (BuildingController.SP.GetPlaceMode() != PlaceMode.none)
 				{
-					int ID2 = 0;
+					int shopEntryId = 0;
 					foreach (KeyValuePair<int, Shop.ShopBuildingData> pair in Shop.SP.ShopBuildingEntries)
 					{
 						if (pair.Value.Type == 2)
 						{
-							// Looks only for shop entry 24 of type 2; if it is absent, ID2 stays
-							// 0.
+							// Looks only for shop entry 24 of type 2; if it is absent,
+							// shopEntryId stays 0.
 							if (pair.Value.Id == 24)
 							{
-								ID2 = pair.Value.Id;
+								shopEntryId = pair.Value.Id;
 							}
 						}
 					}
-					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[ID2], false);
+					BuildingController.SP.PlaceBuildingFromShop(Shop.SP.ShopBuildingEntries[shopEntryId], false);
 				}
 				TutorialInfo.SP.Init(Translation.SP.GetTranslation("TUTORIAL_DESCRIPTION_25"), false);
 				OpenPopUp(0);
