@@ -202,14 +202,14 @@ public class TutorialController : MonoBehaviour
 				break;
 			case 8:
 				// If the player is already placing something, this restarts placement with the
-				// shop building of type 1; with several matches the last one in the dictionary
+				// barracks shop building; with several matches the last one in the dictionary
 				// wins.
 				if (BuildingController.SP.GetPlaceMode() != PlaceMode.none)
 				{
 					int shopEntryId = 0;
 					foreach (KeyValuePair<int, Shop.ShopBuildingData> pair in Shop.SP.ShopBuildingEntries)
 					{
-						if (pair.Value.Type == 1)
+						if (pair.Value.Type == (int)Building.BuildingTypes.barracks)
 						{
 							shopEntryId = pair.Value.Id;
 						}
@@ -415,10 +415,10 @@ public class TutorialController : MonoBehaviour
 					int shopEntryId = 0;
 					foreach (KeyValuePair<int, Shop.ShopBuildingData> pair in Shop.SP.ShopBuildingEntries)
 					{
-						if (pair.Value.Type == 2)
+						if (pair.Value.Type == (int)Building.BuildingTypes.defense)
 						{
-							// Looks only for shop entry 24 of type 2; if it is absent,
-							// shopEntryId stays 0.
+							// Looks only for shop entry 24 of the defense type; if it is
+							// absent, shopEntryId stays 0.
 							if (pair.Value.Id == 24)
 							{
 								shopEntryId = pair.Value.Id;
