@@ -5,7 +5,7 @@ using UnityEngine;
 [AddComponentMenu("NGUI/Interaction/Button")]
 public class UIButtonPressed : UIButton 
 {
-	private float pressValue;
+	private float repeatInterval;
 	private float pressTimer = -1;
 
 	[SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Reviewed.")]
@@ -30,7 +30,7 @@ public class UIButtonPressed : UIButton
 				pressTimer = 0f;
 				// The first repeat waits TimeUntilSecondEvent; e.g. 0.5 with TimeReduction 2 and
 				// TimeMin 0.1 gives 0.5, 0.25, 0.125, then 0.1.
-				pressValue = TimeUntilSecondEvent;
+				repeatInterval = TimeUntilSecondEvent;
 				UIButton.current = this;
 				EventDelegate.Execute(OnPressEvents);
 			}
@@ -51,17 +51,17 @@ public class UIButtonPressed : UIButton
 		if(pressTimer >= 0f)
 		{
 			pressTimer += Time.deltaTime;
-			if (pressTimer >= pressValue)
+			if (pressTimer >= repeatInterval)
 			{
 				// A TimeReduction of 0 keeps the interval fixed and avoids dividing by zero.
 				if (Mathf.Abs(TimeReduction) > 0f)
 				{
-					if (pressValue > TimeMin)
+					if (repeatInterval > TimeMin)
 					{
-						pressValue /= TimeReduction;
-						if (pressValue < TimeMin)
+						repeatInterval /= TimeReduction;
+						if (repeatInterval < TimeMin)
 						{
-							pressValue = TimeMin;
+							repeatInterval = TimeMin;
 						}
 					}
 				}
