@@ -332,7 +332,7 @@ public class BuildingController : MonoBehaviour
                         Translation.SP.GetTranslation("BUTTON_OK"),
                         this,
                         "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
             else
             {
@@ -1406,7 +1406,7 @@ public class BuildingController : MonoBehaviour
                                 Translation.SP.GetTranslation("BUTTON_OK"),
                                 this,
                                 "OpenPayment"));
-                        SoundController.SP.PlaySound(2);
+                        SoundController.SP.PlaySound(SoundController.Clips.Error);
                     }
                     else
                     {
@@ -1423,7 +1423,7 @@ public class BuildingController : MonoBehaviour
                 else
                 {
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_18"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
             }
         }

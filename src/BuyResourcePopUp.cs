@@ -166,7 +166,7 @@ public class BuyResourcePopUp : MonoBehaviour
 			// followed by the translated coin word.
 			message = message.Replace("##Currency##", this.buyWithCoinsPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 			PopupManager.NewPopup(message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
 		}
         else
         {

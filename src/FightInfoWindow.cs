@@ -132,7 +132,7 @@ public class FightInfoWindow : MonoBehaviour
 				text,
 				Translation.SP.GetTranslation("WARNING"),
 				new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-			SoundController.SP.PlaySound(2);
+			SoundController.SP.PlaySound(SoundController.Clips.Error);
 		}
 		else
 		{

@@ -39,11 +39,11 @@ public class HUDButtonActions : MonoBehaviour
                 // translated coin word, for example "50 Coins" when the cost is 50.
                 message = message.Replace("##Currency##", Player.SP.CurrentPlayerData.PlayerInteraction.CollectAllFriendsRewards + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(message, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
                 return;
             }
             PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_NO_PINS"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
     }
 

@@ -153,7 +153,7 @@ public class MiniQuestWindow : MonoBehaviour {
 			string text = Translation.SP.GetTranslation("ERROR_CODE_87");
 			text = text.Replace("##Currency##",MiniQuests.SP.MiniQuest.SkipCooldownCosts+" "+Translation.SP.GetTranslation("COINS"));
 			PopupManager.NewPopup(text,Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-			SoundController.SP.PlaySound(2);
+			SoundController.SP.PlaySound(SoundController.Clips.Error);
 			return;
 		}
 		

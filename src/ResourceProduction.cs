@@ -88,7 +88,7 @@ public class ResourceProduction : MonoBehaviour
                 this.tmp = Translation.SP.GetTranslation("ERROR_CODE_87");
                 this.tmp = this.tmp.Replace("##Currency##", Resource.SP.RessourceProductions[this.currentBuildingId].BoosterPrice.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
                 PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
             else
             {

@@ -128,7 +128,7 @@ public class SettingsWindow : MonoBehaviour
         else
         {
             PopupManager.NewPopup(Translation.SP.GetTranslation("ENTER_OTHER_NAME"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
     }
 
@@ -144,7 +144,7 @@ public class SettingsWindow : MonoBehaviour
         else
         {
             PopupManager.NewPopup(Translation.SP.GetTranslation("SET_PASSWORD"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
     }
     
@@ -176,7 +176,7 @@ public class SettingsWindow : MonoBehaviour
         else
         {
             PopupManager.NewPopup(Translation.SP.GetTranslation("SET_CORRECT_USERDATA"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
     }
     

@@ -461,7 +461,7 @@ public class ShopWindow : MonoBehaviour
                     "##Currency##", Player.SP.CurrentPlayerData.FightsInfo.PriceMaximum.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 
                 PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
     }
@@ -517,7 +517,7 @@ public class ShopWindow : MonoBehaviour
                                 this.tmp = this.tmp.Replace("##Currency##", resourceCheckResult.PopUpInfo[(GameResources.RessourceTyp)(-1)].ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 
                                 PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                                SoundController.SP.PlaySound(2);
+                                SoundController.SP.PlaySound(SoundController.Clips.Error);
                             }
                             else
                             {
@@ -534,19 +534,19 @@ public class ShopWindow : MonoBehaviour
                         else
                         {
                             PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_18"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                            SoundController.SP.PlaySound(2);
+                            SoundController.SP.PlaySound(SoundController.Clips.Error);
                         }
                     }
                     else
                     {
                         PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_18"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                        SoundController.SP.PlaySound(2);
+                        SoundController.SP.PlaySound(SoundController.Clips.Error);
                     }
                 }
                 else
                 {
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_18"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
             }
             else
@@ -556,7 +556,7 @@ public class ShopWindow : MonoBehaviour
                 if (Shop.SP.ShopBuildingEntries[this.itemId].IsNotAllowedInSector || Shop.SP.ShopBuildingEntries[this.itemId].MaximumInSectorIsReached || Shop.SP.ShopBuildingEntries[this.itemId].MaximumOverAllIsReached)
                 {
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_18"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
                 else if (Player.SP.CurrentPlayerData.PlayerLevel.Level < Shop.SP.ShopBuildingEntries[this.itemId].RequiredLevel)
                 {
@@ -564,7 +564,7 @@ public class ShopWindow : MonoBehaviour
                     this.tmp = this.tmp.Replace("##Level##", Shop.SP.ShopBuildingEntries[this.itemId].RequiredLevel.ToString());
 
                     PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
             }
         }
@@ -603,7 +603,7 @@ public class ShopWindow : MonoBehaviour
                 else
                 {
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ERROR_CODE_95"), Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                 }
             }
             else
@@ -613,7 +613,7 @@ public class ShopWindow : MonoBehaviour
                     "##Currency##", Shop.SP.ShopResourceEntries[this.itemId].PriceCoins.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 
                 PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
     }
@@ -636,7 +636,7 @@ public class ShopWindow : MonoBehaviour
                     "##Currency##", Shop.SP.ShopShieldEntries[this.itemId].PriceCoins.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
 
                 PopupManager.NewPopup(this.tmp, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
             }
         }
     }

@@ -27,7 +27,7 @@ public class SkipQuestPopup : MonoBehaviour
                 info,
                 Translation.SP.GetTranslation("WARNING"),
                 new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
         else
         {

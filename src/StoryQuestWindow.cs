@@ -309,7 +309,7 @@ public class StoryQuestWindow : MonoBehaviour
                 // The shop opens only when the popup's OK button is pressed. The button calls
                 // OpenShop on this object by method name, so renaming OpenShop breaks the button.
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
 
                 break;
             case StoryQuests.QuestTaskType.buyBuilding:
@@ -363,7 +363,7 @@ public class StoryQuestWindow : MonoBehaviour
                 }
 
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
 
                 break;
             case StoryQuests.QuestTaskType.winBattleFully:
@@ -399,7 +399,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                 this.buildingId = 14;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
 
                 break;
             case StoryQuests.QuestTaskType.friendInvites:
@@ -438,7 +438,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                 this.buildingId = 12;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
 
                 break;
             case StoryQuests.QuestTaskType.upgradeUnit:
@@ -464,7 +464,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                 this.buildingId = 11;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
 
                 break;
             case StoryQuests.QuestTaskType.produceUnits:
@@ -495,7 +495,7 @@ public class StoryQuestWindow : MonoBehaviour
                 this.shopCategory = (int)Shop.ShopBuildingCategory.unitProduction;
                 this.buildingId = FightingUnits.SP.UnitsConfig[taskId].ProductionBuilding;
                 PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                SoundController.SP.PlaySound(2);
+                SoundController.SP.PlaySound(SoundController.Clips.Error);
 
                 break;
             case StoryQuests.QuestTaskType.changeName:

@@ -217,7 +217,7 @@ public class TimeQuestWindow : MonoBehaviour
                     // "OpenShop" is called by name when the popup button is pressed. It reads
                     // buildingId and shopCategory, so both must be set before this popup opens.
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                     break;
                 }
 
@@ -241,7 +241,7 @@ public class TimeQuestWindow : MonoBehaviour
                     this.shopCategory = (int)Shop.ShopBuildingCategory.special;
                     this.buildingId = 12;
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                     break;
                 }
 
@@ -264,7 +264,7 @@ public class TimeQuestWindow : MonoBehaviour
                     this.shopCategory = (int)Shop.ShopBuildingCategory.unitProduction;
                     this.buildingId = FightingUnits.SP.UnitsConfig[TimeQuests.SP.TimeQuest.Task.Id].ProductionBuilding;
                     PopupManager.NewPopup(Translation.SP.GetTranslation("ACTION_FAILED_BY_BUILDING"), Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenShop"));
-                    SoundController.SP.PlaySound(2);
+                    SoundController.SP.PlaySound(SoundController.Clips.Error);
                     break;
                 }
 
@@ -313,7 +313,7 @@ public class TimeQuestWindow : MonoBehaviour
             // "12.500".
             content = content.Replace("##Currency##", TimeQuests.SP.TimeQuest.SkipCooldownCosts.ToString("n0", Player.SP.Culture_Info) + " " + Translation.SP.GetTranslation("COINS"));
             PopupManager.NewPopup(content, Translation.SP.GetTranslation("WARNING"), new PopupManager.PopupButton(Translation.SP.GetTranslation("BUTTON_OK"), this, "OpenPayment"));
-            SoundController.SP.PlaySound(2);
+            SoundController.SP.PlaySound(SoundController.Clips.Error);
         }
         else
         {

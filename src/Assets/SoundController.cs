@@ -40,7 +40,7 @@ namespace Assets
 
     /// <summary>
     /// Named indices into MenuSounds. Callers also play by number: 0 placing, 1 fight result
-    /// skull, 2 error, 5 reward, 8 level up.
+    /// skull, 5 reward, 8 level up.
     /// </summary>
     public enum Clips
     {
