@@ -1124,7 +1124,11 @@ public class NetworkFunctionsFightingUnits : MonoBehaviour
                             // trigger.
                             if (temp.Timeout <= 0 || this.time >= 10)
                             {
+                                // The update can end a friend fight, so the copy is written
+                                // before it and read again after it.
+                                Fight.SP.FightInformation = temp;
                                 this.FightUpdate();
+                                temp = Fight.SP.FightInformation;
 
                                 if (this.time >= 10)
                                 {
