@@ -106,10 +106,18 @@ public class Loader : MonoBehaviour
             Player.SP.UserName = string.Empty;
         }
 
-        // Loading PassWord
+        // Loading PassWord, which is saved encrypted. One saved in plain text by an older version
+        // does not decrypt and is read as it is.
         if (PlayerPrefs.HasKey(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password"))
         {
-            Player.SP.Password = PlayerPrefs.GetString(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password");
+            try
+            {
+                Player.SP.Password = PlayerPrefStorage.SP.GetData("Password");
+            }
+            catch (System.Exception)
+            {
+                Player.SP.Password = PlayerPrefs.GetString(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password");
+            }
         }
         else
         {

@@ -28,8 +28,7 @@ public class LoginFailure : MonoBehaviour
             MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
             PlayerPrefs.SetString(
                 PlayerPrefStorage.SP.PlayerPrefsPrefix + "Username", NameLabel.text);
-            PlayerPrefs.SetString(
-                PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password", PasswordLabel.text);
+            PlayerPrefStorage.SP.SaveData("Password", PasswordLabel.text);
             Restarter.SP.ChangeAccount();
         }
         else

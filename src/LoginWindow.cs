@@ -82,8 +82,7 @@ public class LoginWindow : MonoBehaviour
         {
             PlayerPrefs.SetString(
                 PlayerPrefStorage.SP.PlayerPrefsPrefix + "Username", NameLabel.text);
-            PlayerPrefs.SetString(
-                PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password", PasswordLabel.value);
+            PlayerPrefStorage.SP.SaveData("Password", PasswordLabel.value);
             Player.SP.UserName = NameLabel.text;
             Player.SP.Password = PasswordLabel.value;
         }
@@ -125,8 +124,7 @@ public class LoginWindow : MonoBehaviour
         MenuController.SP.SwitchMenuState(MenuController.MenuStates.inGame);
         PlayerPrefs.SetString(
             PlayerPrefStorage.SP.PlayerPrefsPrefix + "Username", NameLabel.text);
-        PlayerPrefs.SetString(
-            PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password", PasswordLabel.value);
+        PlayerPrefStorage.SP.SaveData("Password", PasswordLabel.value);
         Player.SP.UserName = NameLabel.text;
         Player.SP.Password = PasswordLabel.value;
 

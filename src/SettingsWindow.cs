@@ -188,7 +188,7 @@ public class SettingsWindow : MonoBehaviour
     public void ChangeToExistingAccount()
     {
         PlayerPrefs.SetString(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Username", this.AccountChangeUserName.text);
-        PlayerPrefs.SetString(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password", this.AccountChangePassword.value);
+        PlayerPrefStorage.SP.SaveData("Password", this.AccountChangePassword.value);
 
         PlayerPrefs.DeleteKey(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Shop");
         PlayerPrefs.DeleteKey(PlayerPrefStorage.SP.PlayerPrefsPrefix + "AppRating");

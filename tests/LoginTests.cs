@@ -65,6 +65,7 @@ public class LoginTests
         Assert.True(Shop.SP.ShopAvatarEntries.Count > 0 && FightingUnits.SP.UnitsConfig.Count > 0 && LevelUpConfig.SP.LevelUp.Count > 0 && Help.SP.HelpConfig.Count > 0);
         Assert.Contains("Coins=500", TestGame.Run("show"));
         Assert.Equal(name, PlayerPrefs.GetString(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Username"));
+        Assert.NotEqual("pw-" + name, PlayerPrefs.GetString(PlayerPrefStorage.SP.PlayerPrefsPrefix + "Password")); // kept encrypted
         string id = Player.SP.CurrentPlayerData.Id;
 
         TestGame.Boot(clearPrefs: false);
