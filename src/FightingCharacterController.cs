@@ -109,7 +109,8 @@ public class FightingCharacterController : MonoBehaviour
             if(!this.setUnit && this.Type > 0)
             {
                 // Marks a placement as in progress so that a second click cannot place a unit
-                // before this one is done. It is cleared again at the end of this block.
+                // before this one is done. It is cleared again at the end of this block, or in
+                // the catch.
                 this.setUnit = true;
                 // During the tutorial only the unit type expected at the current step may be
                 // placed. Outside the tutorial any type may be placed.
@@ -244,11 +245,11 @@ public class FightingCharacterController : MonoBehaviour
                                             if(!this.isSwarmMember)
                                             {
                                                 // The swarm id joins the unit type digits and the
-                                                // unit id digits as text. Type 3 and unit 12 give
-                                                // swarm 312. If the joined text does not fit an int,
-                                                // Convert.ToInt32 throws, and the catch in OnClick
-                                                // shows the message.
-                                                int swarmId = Convert.ToInt32(string.Format("{0}{1}", FightingUnits.SP.FightingUnitsInformation[this.Type].Type, unit.GetComponent<AbstractCharacter>().GetUnitId()));
+                                                // unit id as five digits. Type 3 and unit 12 give
+                                                // swarm 300012, so no two leaders share one. If the
+                                                // joined text does not fit an int, Convert.ToInt32
+                                                // throws, and the catch in OnClick shows the message.
+                                                int swarmId = Convert.ToInt32(string.Format("{0}{1:D5}", FightingUnits.SP.FightingUnitsInformation[this.Type].Type, unit.GetComponent<AbstractCharacter>().GetUnitId()));
 
                                                 unit.GetComponent<AbstractCharacter>().SetSwarmId(swarmId);
                                                 unit.GetComponent<AbstractCharacter>().SetLeader(true);
@@ -368,8 +369,9 @@ public class FightingCharacterController : MonoBehaviour
         catch(Exception exc)
         {
             // Any failure during placement is logged and shown to the player as a warning popup
-            // instead of being passed to Unity.
+            // instead of being passed to Unity, and the next click may place again.
             Debug.Log(exc);
+            this.setUnit = false;
             PopupManager.NewPopup(exc.Message, Translation.SP.GetTranslation("WARNING"), Translation.SP.GetTranslation("BUTTON_OK"));
         }
     }
@@ -1164,13 +1166,13 @@ public class FightingCharacterController : MonoBehaviour
             AimSearch.UnitAIData data = this.unitAIEvents[0];
             // Drives the head of the AI queue one stage per frame: waiting, then choseAim, then
             // calculatePath, then informSwarm. Each handler may set the head back to waiting or
-            // remove it. The Count check keeps the stage from being written to an empty queue
-            // after such a removal.
+            // remove it. The stage moves on only while the head is still the event read above,
+            // so such a reset or removal is kept.
             switch(this.unitAIEvents[0].State)
             {
                 case AimSearch.UnitAIState.waiting:
                     this.ChooseNextTarget(this.unitAIEvents[0].UnitId);
-                    if(data.State == AimSearch.UnitAIState.waiting && this.unitAIEvents.Count > 0)
+                    if(this.unitAIEvents.Count > 0 && this.unitAIEvents[0].Equals(data))
                     {
                         data.State = AimSearch.UnitAIState.choseAim;
                         this.unitAIEvents[0] = data;
@@ -1179,7 +1181,7 @@ public class FightingCharacterController : MonoBehaviour
                     break;
                 case AimSearch.UnitAIState.choseAim:
                     this.CheckPath(this.unitAIEvents[0].UnitId);
-                    if(data.State == AimSearch.UnitAIState.choseAim && this.unitAIEvents.Count > 0)
+                    if(this.unitAIEvents.Count > 0 && this.unitAIEvents[0].Equals(data))
                     {
                         data.State = AimSearch.UnitAIState.calculatePath;
                         this.unitAIEvents[0] = data;
@@ -1188,7 +1190,7 @@ public class FightingCharacterController : MonoBehaviour
                     break;
                 case AimSearch.UnitAIState.calculatePath:
                     this.SetTargetData(this.unitAIEvents[0].UnitId);
-                    if(data.State == AimSearch.UnitAIState.calculatePath && this.unitAIEvents.Count > 0)
+                    if(this.unitAIEvents.Count > 0 && this.unitAIEvents[0].Equals(data))
                     {
                         data.State = AimSearch.UnitAIState.informSwarm;
                         this.unitAIEvents[0] = data;

@@ -36,6 +36,20 @@ public class FightTests
     }
 
     [Fact]
+    public void ASoldierLeaderWhoseIdFollowsAMortarsTypeDigitsFoundsASwarmOfItsOwn()
+    {
+        // the mortar (type 11) is unit 0 and the soldier at (1, 30) unit 10: their type and id digits join to the same text
+        TestGame.WithServerData(data => data.Replace("\"units\": {\"1\": 5, \"2\": 3}", "\"units\": {\"11\": 1, \"1\": 11}"), () =>
+        {
+            StartSectorFight();
+            TestGame.Run(new[] { "call UnitItemManager#12.OnClickSelectUnit", "wait 1", "tap 39 15", "call UnitItemManager#1.OnClickSelectUnit", "wait 1" }
+                .Concat(Enumerable.Repeat("tap 39 23", 9)).Concat(new[] { "tap 1 30", "tap 1 34" }).ToArray());
+            Assert.Equal(12, FightingCharacterController.SP.Army.Count);
+            Assert.DoesNotContain("Warning", Commands.Show());
+        });
+    }
+
+    [Fact]
     public void SpellCastOnTheGroundHitsTheBuildingsItCovers()
     {
         StartSectorFight();
