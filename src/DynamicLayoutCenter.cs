@@ -84,7 +84,8 @@ public class DynamicLayoutCenter : MonoBehaviour
 			this.init = false;
 			this.initialPosition = this.transform.localPosition;
 			this.startPosition = new Vector3();
-			this.RecalculateLayout();
 		}
+
+		this.RecalculateLayout();
 	}
 }
